@@ -1,0 +1,592 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Text;
+using BraraRia.N_MISPRO;
+using BraraRia.N_CONTROL;
+using BraraRia.N_MISPRO.Data;
+using BraraRia.N_MISPRO.MISPROAS;
+using BraraRia.N_MISPRO.Utility;
+using System.Linq;
+
+
+namespace BraraRia.SalesQuote
+{
+    /// <summary>
+    /// 报价单主表信息
+    /// </summary>
+    public partial class XLBJDInfo : BraraRia.N_MODEL.Page.BDOBillBase
+    {
+        /// <summary>
+        /// 获取材料清单表
+        /// </summary>
+        /// <returns>key为报价产品|系列型号|系列规格|系列标准|电压等级|显示序号,value为表体信息</returns>
+        private Dictionary<string, Dictionary<string, XLCLQDLEntity>> GetCLQDTable()
+        {
+            // 取数据明细
+            DataSet dsSource = GetCLCBTable(txtBJDID.Text.Trim());
+
+            // 取材料名称
+            Dictionary<string, string> dicCLMC = GetCLMCDic();
+
+            // 存放返回值
+            Dictionary<string, Dictionary<string, XLCLQDLEntity>> dicCLQDT = new Dictionary<string, Dictionary<string, XLCLQDLEntity>>();
+            if (dsSource.Tables[0].Rows.Count > 0)
+            {
+                dicCLQDT = new Dictionary<string, Dictionary<string, XLCLQDLEntity>>(dsSource.Tables[0].Rows.Count);
+            }
+
+            int nXH = dsSource.Tables[0].Columns.IndexOf("XLXSBJDMX_BJCP");
+            int nXLXHID = dsSource.Tables[0].Columns.IndexOf("XLXSBJDMX_XLXHID");
+            int nXLGGID = dsSource.Tables[0].Columns.IndexOf("XLXSBJDMX_XLGGID");
+            int nXLBZID = dsSource.Tables[0].Columns.IndexOf("XLXSBJDMX_XLBZID");
+            int nDYDJ = dsSource.Tables[0].Columns.IndexOf("XLXSBJDMX_DYDJID");
+            int nXSSXID = dsSource.Tables[0].Columns.IndexOf("XLXSBJDMX_XSSX");
+
+            StringBuilder sbTempKey = new StringBuilder(100);
+            for (int i = 0; i < dsSource.Tables[0].Rows.Count; i++)
+            {
+                DataRow dr = dsSource.Tables[0].Rows[i];
+                sbTempKey.Length = 0;
+                sbTempKey.Append(dr[nXH].ToString().Trim()).Append("|");
+                sbTempKey.Append(dr[nXLXHID].ToString().Trim()).Append("|");
+                sbTempKey.Append(dr[nXLGGID].ToString().Trim()).Append("|");
+                sbTempKey.Append(dr[nXLBZID].ToString().Trim()).Append("|");
+                sbTempKey.Append(dr[nDYDJ].ToString().Trim()).Append("|");
+                sbTempKey.Append(dr[nXSSXID].ToString().Trim());
+
+                string sKey = sbTempKey.ToString();
+
+                if (!dicCLQDT.ContainsKey(sKey))
+                {
+                    // 单行明细的材料信息
+                    Dictionary<string, XLCLQDLEntity> dicSingleRow = new Dictionary<string, XLCLQDLEntity>(80);
+
+                    for (int j = 1; j <= 80; j++)
+                    {
+                        string sG = j.ToString().PadLeft(2, '0');
+                        string sCLSL = "XLXSBJDCLCB_CLSL" + sG;
+                        string sCLDJ = "XLXSBJDCLCB_CLDJ" + sG;
+                        string sCLID = "XLXSBJDCLCB_CLID" + sG;
+
+                        double dCLSL = CMISproConvert.StrToFloat(dr[sCLSL].ToString().Trim(), 0);
+                        if (dCLSL <= 0) continue;
+
+                        string sBJCLID = dr[sCLID].ToString().Trim().Split('|')[0];
+
+                        XLCLQDLEntity xinfo = new XLCLQDLEntity();
+                        xinfo.MaterialListCode = sG;
+                        xinfo.MaterialQuantity = dCLSL;
+                        xinfo.MaterialPrice = CMISproConvert.StrToFloat(dr[sCLDJ].ToString().Trim(), 0);
+                        xinfo.LossRate = 0;
+                        xinfo.MaterialPriceRatio = 1;
+                        xinfo.BJCLID = sBJCLID;
+                        if (dicCLMC.ContainsKey(sBJCLID))
+                            xinfo.CategoryName = dicCLMC[sBJCLID];
+                        dicSingleRow.Add(sG, xinfo);
+                    }
+
+                    if (dicSingleRow.Count > 0)
+                        dicCLQDT.Add(sKey, dicSingleRow);
+                }
+
+            }
+
+            return dicCLQDT;
+        }
+
+        /// <summary>
+        /// 报价单核取材料成本
+        /// </summary>
+        private void ExportQuoteMaterialCost()
+        {
+            // 获取材料清单
+            Dictionary<string, Dictionary<string, XLCLQDLEntity>> dicCLQDT = GetCLQDTable();
+
+            DataSet ds = new DataSet();
+
+            DataTable dt = new DataTable();
+            dt.TableName = "报价单行情材料成本";
+
+            dt.Columns.Add("显示序号", typeof(double));
+            dt.Columns.Add("报价产品", typeof(string));
+            dt.Columns.Add("型号", typeof(string));
+            dt.Columns.Add("规格", typeof(string));
+            dt.Columns.Add("标准", typeof(string));
+            dt.Columns.Add("电压等级", typeof(string));
+            dt.Columns.Add("材料编码", typeof(string));
+            dt.Columns.Add("材料名称", typeof(string));
+            dt.Columns.Add("材料价格(元/Kg)", typeof(double));
+            dt.Columns.Add("材料用量", typeof(double));
+            dt.Columns.Add("材料成本", typeof(double));
+
+            // 避免出现同一个材料出现多个
+            Dictionary<string, DataRow> dicCLMC = new Dictionary<string, DataRow>();
+            foreach (string sCprKey in dicCLQDT.Keys)
+            {
+                bool hasData = false;
+                string[] sCprKeyArr = sCprKey.Split('|');
+                string sXH = sCprKeyArr[0];
+                string sXLXHMC = sCprKeyArr[1];
+                string sXNGGMC = sCprKeyArr[2];
+                string sBZ = sCprKeyArr[3];
+                string sDYDJ = sCprKeyArr[4];
+                double dXSSX = CMISproConvert.StrToFloat(sCprKeyArr[5], 0);
+                foreach (string sFourKey in dicCLQDT[sCprKey].Keys)
+                {
+                    XLCLQDLEntity xinfo = dicCLQDT[sCprKey][sFourKey];
+                    // 材料用量 = 材料清单量 * (1 - 损耗) * 价格比例
+                    double dCLYL = NumberUtils.RoundX(xinfo.MaterialQuantity * (1 - xinfo.LossRate / 100) * xinfo.MaterialPriceRatio, 6);
+                    if (dCLYL == 0) continue;
+                    string sCLID = xinfo.BJCLID;
+                    string sCLMC = xinfo.CategoryName;
+                    double dCLDJ = xinfo.MaterialPrice;
+                    double dCLCB = NumberUtils.RoundX(dCLDJ * dCLYL, 6);
+                    string sKey = dXSSX.ToString() + "|" + sCLID;
+                    if (dicCLMC.ContainsKey(sKey))
+                    {
+                        DataRow drfind = dicCLMC[sKey];
+                        double dOldCLYL = CMISproConvert.StrToFloat(drfind["材料用量"].ToString(), 0);
+                        double dOldCLCB = CMISproConvert.StrToFloat(drfind["材料成本"].ToString(), 0);
+                        drfind["材料用量"] = dOldCLYL + dCLYL;
+                        drfind["材料成本"] = dOldCLCB + dCLCB;
+                        drfind["材料价格(元/Kg)"] = NumberUtils.RoundX((dOldCLCB + dCLCB) / (dOldCLYL + dCLYL), 6);
+                    }
+                    else
+                    {
+                        DataRow dr = dt.NewRow();
+                        dr["显示序号"] = dXSSX;
+                        dr["报价产品"] = sXH;
+                        dr["型号"] = sXLXHMC;
+                        dr["规格"] = sXNGGMC;
+                        dr["标准"] = sBZ;
+                        dr["电压等级"] = sDYDJ;
+                        dr["材料编码"] = sCLID;
+                        dr["材料名称"] = sCLMC;
+                        dr["材料价格(元/Kg)"] = dCLDJ;
+                        dr["材料用量"] = dCLYL;
+                        dr["材料成本"] = dCLCB;
+
+                        dt.Rows.Add(dr);
+
+                        // 加入过滤集合
+                        dicCLMC.Add(sKey, dr);
+                    }
+                    hasData = true;
+                }
+                if (hasData)
+                {
+                    DataRow drEmp = dt.NewRow();
+                    dt.Rows.Add(drEmp);
+                }
+            }
+
+            ds.Tables.Add(dt);
+
+            NpoiSheetData sheetData = new NpoiSheetData();
+            sheetData.ColumnStyle = new Dictionary<string, NpoiColumnStyle>();
+            NpoiColumnStyle style = new NpoiColumnStyle();
+            style.DataFormat = "0;-0;;@";
+            sheetData.ColumnStyle.Add("A", style);
+            style.DataFormat = "0.000;-0.000;;@";
+            sheetData.ColumnStyle.Add("I", style);
+            style.DataFormat = "0.000000;-0.000000;;@";
+            sheetData.ColumnStyle.Add("J", style);
+            style.DataFormat = "0.0000;-0.0000;;@";
+            sheetData.ColumnStyle.Add("K", style);
+
+            sheetData.ColumnType = new Dictionary<string, NpoiColumnType>();
+            string sCL = "";
+            sCL = TExcelData.ColIndexToReference(0);
+            sheetData.ColumnType.Add(sCL, NpoiColumnType._default);
+            sCL = TExcelData.ColIndexToReference(8);
+            sheetData.ColumnType.Add(sCL, NpoiColumnType._default);
+            sCL = TExcelData.ColIndexToReference(9);
+            sheetData.ColumnType.Add(sCL, NpoiColumnType._default);
+            sCL = TExcelData.ColIndexToReference(10);
+            sheetData.ColumnType.Add(sCL, NpoiColumnType._default);
+
+            //得到excel的临时文件名称
+            string sTempName = CurSession.UserId.Trim() + Guid.NewGuid().ToString() + "材料成本";
+            //得到excel的临时文件路径
+            string sFileName = FileService.CombineTempPath(sTempName + ".xlsx");
+            string sErr = string.Empty;
+            //创建临时文件
+            TExcelData.CreateExcel_XLSX_NPOI(sFileName, ds, true, null, sheetData, ref sErr);
+            //如果创建没有异常的话，则输出
+            if (sErr.Equals(""))
+            {
+                //获得文件后缀名
+                FileInfo fi = new FileInfo(sFileName);
+                //拼接到客户端的地址
+                string sExportFileName = Page.ResolveClientUrl("~") + "/N_MODEL/Dialog/TempFileDownload.ashx?TempFileName=" + fi.Name + "&FileName=" + sTempName + fi.Extension;
+                //调用接口
+                string sJSCode = "var JLDCDiv = document.createElement('div');" +
+                                 "JLDCDiv.style.width=0;" +
+                                 "JLDCDiv.style.height=0;" +
+                                 "JLDCDiv.id = 'DivifrDownLoad'; " +
+                                 "var ele=document.documentElement||document.body;" +
+                                 "ele.appendChild(JLDCDiv);" +
+                                 "var iJLDCfrm = document.createElement('iframe');" +
+                                 "iJLDCfrm.id = 'iJLDCfrmDownLoad';" +
+                                 "iJLDCfrm.src = '" + sExportFileName + "';" +
+                                 "iJLDCfrm.style.width = 0;" +
+                                 "iJLDCfrm.style.height = 0; " +
+                                 "JLDCDiv.appendChild(iJLDCfrm);";
+
+                base.AjaxRunScript("OPENJLDC", sJSCode);
+            }
+            else
+                base.ShowMessage(sErr);
+        }
+
+        /// <summary>
+        /// 判断产品是否在材料清单中存在
+        /// </summary>
+        /// <param name="sXLXHID">系列型号</param>
+        /// <param name="sXLGGID">系列规格</param>
+        /// <param name="sXLBZID">系列标准</param>
+        /// <param name="sDYDJID">电压等级</param>
+        /// <returns></returns>
+        private bool HasCLQD(string sXLXHID, string sXLGGID, string sXLBZID, string sDYDJID)
+        {
+            TDatabase DB = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder sql = new SqlBuilder(DB);
+            sql.Clear();
+            sql.Add(" select 1 from XLXSCLQD where XLXSCLQD_XLXHID=:pXLXHID and XLXSCLQD_XLGGID=:pXLGGID and XLXSCLQD_XLBZID=:pXLBZID and XLXSCLQD_DYDJID=:pDYDJID and XLXSCLQD_WPID='ZZZZ' ");
+            sql.ParamByName("pXLXHID").Value = sXLXHID ?? "";
+            sql.ParamByName("pXLGGID").Value = sXLGGID ?? "";
+            sql.ParamByName("pXLBZID").Value = sXLBZID ?? "";
+            sql.ParamByName("pDYDJID").Value = sDYDJID ?? "";
+            if (DB.OpenDataSet(sql).Tables[0].Rows.Count > 0)
+                return true;
+            else
+                return false;
+        }
+
+        /// <summary>
+        /// 判断报价单是否已存在核取材料
+        /// </summary>
+        /// <param name="sBJDID">报价单ID</param>
+        /// <returns></returns>
+        private bool HasBJDCLHQ(string sBJDID)
+        {
+            TDatabase DB = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder sql = new SqlBuilder(DB);
+            sql.Clear();
+            sql.Add(" select top 1 XLXSBJDCLHQ_BJCLID from XLXSBJDCLHQ where XLXSBJDCLHQ_BJDID=:pBJDID ");
+            sql.ParamByName("pBJDID").Value = sBJDID ?? "";
+            return DB.OpenDataSet(sql).Tables[0].Rows.Count > 0;
+        }
+
+        /// <summary>
+        /// 调整报价
+        /// </summary>
+        private void Round_TZBJ()
+        {
+            PricingCategoryInfo binfo = XLBJDUtils.GetBJFLXX(CategoryCombo.SelectedValue.Trim());
+
+            OpenDialogPage("../Components/N_XLXSBJ/XLBJD_BJSSWRInfo.aspx", new string[] { 
+                "BJDID="+txtBJDID.Text.Trim(),"JCLLX="+binfo.QuoteBaseMaterialType,"LJJCLLX="+binfo.AccessoryMaterialType,
+                "BJLJJCLLX="+binfo.QuoteAccessoryMaterialType,"CPBJMRXSWS="+binfo.ProductQuoteDecimals,"btnRefresh1="+btnRefresh1.ClientID});
+        }
+
+        private string CheckMaterialCategoryByPayment(string sBJDID, string sXH)
+        {
+            TDatabase DB = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder sql = new SqlBuilder(DB);
+            sql.Clear();
+            sql.Add(" select XLXSBJD_BJFLID,case when ISNULL(A.XLXSBJXHML_CPMLID,' ') = ' ' then ISNULL(B.XLXSBJXHML_CPMLID,' ') else ISNULL(A.XLXSBJXHML_CPMLID,' ') end as CPMLID from XLXSBJDMX ");
+            sql.Add(" left join XLXSBJD on XLXSBJD_BJDID = XLXSBJDMX_BJDID ");
+            sql.Add(" left join XLXSBJDQYFZB on XLXSBJDQYFZB_XZQHID = XLXSBJD_XZQHID ");
+            sql.Add(" left join XLXSBJXHML A on A.XLXSBJXHML_XLXHID = XLXSBJDMX_XLXHID and A.XLXSBJXHML_DYDJID = isnull(XLXSBJDMX_DYDJID, ' ')");
+            sql.Add(" left join XLXSBJXHML B on B.XLXSBJXHML_XLXHID = XLXSBJDMX_XLXHID and B.XLXSBJXHML_DYDJID = ' ' ");
+            sql.Add(" where XLXSBJDMX_BJDID = :pBJDID and XLXSBJDMX_XH = :pXH ");
+            sql.Add(" and (XLXSBJDQYFZB_YFJSFS like '%3%' or XLXSBJDQYFZB_YFJSFS like '%4%') ");
+            sql.ParamByName("pBJDID").Value = sBJDID;
+            sql.ParamByName("pXH").Value = CMISproConvert.StrToFloat(sXH);
+            DataSet wDS = DB.OpenDataSet(sql);
+            if (wDS.Tables[0].Rows.Count > 0)
+            {
+                string sBJFLID = wDS.Tables[0].Rows[0]["XLXSBJD_BJFLID"].ToString().Trim();
+                string sCPMLID = wDS.Tables[0].Rows[0]["CPMLID"].ToString().Trim();
+                //根据产品类型进行筛选
+                sql.Clear();
+                sql.Add(" select 1 from XLXSBJDQYFB4SY1 where XLXSBJDQYFB4SY1_CPMLID = :pCPMLID ");
+                sql.ParamByName("pCPMLID").Value = sCPMLID;
+                if (DB.OpenDataSet(sql).Tables[0].Rows.Count > 0)
+                {
+                    List<AdjustmentRuleInfo> tmpList = XLBJDUtils.GetBJFLYZOrderByXSXH(sBJFLID);
+                    foreach (AdjustmentRuleInfo yinfo in tmpList)
+                    {
+                        if (yinfo.ConditionTargetId.Equals("100860071"))
+                            return "Y";
+                    }
+                }
+            }
+            return "N";
+        }
+
+        /// <summary>
+        /// 根据因素编码、原重、供应商ID、物料ID、计划生成时间-->获取运输运费
+        /// </summary>
+        /// <param name="sYSJDID">因素编码</param>
+        /// <param name="sGYSID">供应商ID</param>
+        /// <param name="sYFWLID">运费物料ID</param>
+        /// <param name="fZZL">原重</param>
+        /// <returns>运输运费</returns>
+        public static double GetYSFY(string sYSJDID, string sGYSID, string sYFWLID, double fZZL)
+        {
+            double itmp = 0;
+            if (sGYSID.Trim().Equals(""))
+            {
+                return itmp;
+            }
+            else
+            {
+                //获取计划生成时间
+                string sPC = "";
+                TDatabase databaseERP = TContextDatabases.GetDatabase("DBERP");
+                SqlBuilder sql = new SqlBuilder(databaseERP);
+
+                #region 获取计划时间段
+                sql.Clear();
+                sql.Add(" select YSXL_YSXLID from YSXL ");
+                sql.Add(" left join YSXLMX on YSXLMX_YSXLID = YSXL_YSXLID  ");
+                sql.Add(" where isnull(YSXL_TYBZ,'N') <> 'Y' ");
+                sql.Add(" and exists(select 1 from YSXLMX where YSXLMX_YSXLID = YSXL_YSXLID and YSXLMX_YSJDID = :pYSXLMX_YSJDID) ");
+                sql.Add(" and not exists(select 1 from YSXLMX where YSXLMX_YSXLID = YSXL_YSXLID and YSXLMX_YSJDID <> :pYSXLMX_YSJDID) ");
+                sql.Add(" order by YSXL_YSXLID");
+                sql.ParamByName("pYSXLMX_YSJDID").Value = sYSJDID;
+                DataSet yds = databaseERP.OpenDataSet(sql);
+                #endregion
+
+                if (yds.Tables[0].Rows.Count > 0)
+                {
+                    sPC = yds.Tables[0].Rows[0][0].ToString().Trim();
+                    sql.Clear();
+                    sql.Add(" select CHJJJGBMX_WLJG from CHJJJGBMX ");
+                    sql.Add(" left join CHJJJGB on CHJJJGB_JGBLX = CHJJJGBMX_JGBLX and CHJJJGB_JGBBH = CHJJJGBMX_JGBBH and CHJJJGB_JGBQH = CHJJJGBMX_JGBQH  ");
+                    sql.Add("  left join YFJZQJ on YFJZQJ_WLID = CHJJJGBMX_WLID and YFJZQJ_YFJZQH = SUBSTRING(CHJJJGBMX_JJPC,21,10) ");
+                    sql.Add("  where CHJJJGBMX_JGBLX = 'YF' and CHJJJGBMX_JGBBH = :pCHJJJGBMX_JGBBH  ");
+                    sql.Add("   and CHJJJGBMX_WLID =:pCHJJJGBMX_WLID and  CHJJJGBMX_JJPC like :pCHJJJGBMX_JJPC   ");
+                    sql.Add("   and YFJZQJ_YFJZSX > :pZZL and YFJZQJ_YFJZXX  <= :pZZL   ");
+                    sql.Add("    and CHJJJGB_KSRQ<=:pRQ and IsNull(CHJJJGB_JSRQ,Convert(DateTime,'9999-12-31'))>=:pRQ ");
+                    sql.ParamByName("pCHJJJGBMX_JGBBH").Value = sGYSID;
+                    sql.ParamByName("pCHJJJGBMX_WLID").Value = sYFWLID;
+                    sql.ParamByName("pCHJJJGBMX_JJPC").Value = sPC.PadRight(10, ' ') + sYSJDID.PadRight(10,' ') + "%";
+                    sql.ParamByName("pZZL").Value = fZZL;
+                    sql.ParamByName("pRQ").Value = DateTime.Now;
+
+                    yds = databaseERP.OpenDataSet(sql);
+                    if (yds.Tables[0].Rows.Count > 0)
+                    {
+                        itmp = CMISproConvert.StrToFloat(yds.Tables[0].Rows[0][0].ToString().Trim());
+                    }
+                }
+                return itmp;
+            }
+        }
+
+        /// <summary>
+        /// 判断字典实体中是否有某个指定的值
+        /// </summary>
+        /// <param name="dic">字典实体</param>
+        /// <param name="sValue">指定的值</param>
+        /// <returns>布尔类型</returns>
+        public static bool dicValueContained(Dictionary<string, string> dic, string sValue)
+        {
+            foreach (string sv in dic.Values)
+            {
+                if (sv.Contains(sValue))
+                    return true;
+            }
+            return false;
+        }
+
+        #region 获取特殊因子
+        /// <summary>
+        /// 获取特殊因子
+        /// </summary>
+        /// <param name="sTZYZZIDs">调整因子ID集合</param>
+        /// <param name="dYZZ">原重</param>
+        /// <param name="dicTYZZYZIDValue">特殊因子的值信息</param>
+        /// <returns>输出下来的函数增量</returns>
+        public static double GetTYZZ(string sTZYZZIDs, double dYZZ,Dictionary<string, double> dicTYZZYZIDValue)
+        {
+            string[] sYZIDArr = sTZYZZIDs.Split(',');
+            for (int i = 0; i < sYZIDArr.Length; i++)
+            {
+                // 如果当前因子包含在因子集合
+                if (dicTYZZYZIDValue.ContainsKey(sYZIDArr[i]))
+                {
+                    string sJJFS = XLBJDUtils.GetYZXXByYZID(sYZIDArr[i]).SettleMode;
+
+                    if (sJJFS == "JD")
+                        dYZZ = dYZZ * (1 + dicTYZZYZIDValue[sYZIDArr[i]] / 100);
+                    else if (sJJFS == "KD")
+                    {
+                        if (dicTYZZYZIDValue[sYZIDArr[i]] != 100)
+                            dYZZ = dYZZ / (1 - dicTYZZYZIDValue[sYZIDArr[i]] / 100);
+                    }
+                    else
+                        dYZZ = dYZZ + dicTYZZYZIDValue[sYZIDArr[i]];
+                }
+            }
+            return dYZZ;
+        }
+        #endregion
+
+        /// <summary>
+        /// 菜单-明细操作
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        protected void btnMXOper_DropDown(object sender, EventArgs e)
+        {
+            this.btnMXOper.Nodes.Clear();
+            this.btnMXOper.Nodes.Add(new gtTreeNode("WBBJD", "按外部报价单导入"));
+            this.btnMXOper.Nodes.Add(new gtTreeNode("QDDR", "按材料清单导入"));
+            this.btnMXOper.Nodes.Add(new gtTreeNode("WXCJD", "按微信查价单导入"));
+            this.btnMXOper.Nodes.Add(new gtTreeNode("TZBZ", "调整标准"));
+            if (this.BaseQuoteCheck.Style["display"] != "none")
+            {
+                if (this.BaseQuoteCheck.Checked)
+                {
+                    this.btnMXOper.Nodes.Add(new gtTreeNode("JZBJHS", "无税报价"));
+                }
+                else
+                    this.btnMXOper.Nodes.Add(new gtTreeNode("JZBJHS", "含税报价"));
+            }
+            base.MenuAreaUpdate();
+        }
+
+        /// <summary>
+        /// 菜单-明细操作
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="value"></param>
+        protected void btnMXOper_MenuItemClick(object sender, string value)
+        {
+            PricingCategoryInfo finfo = XLBJDUtils.GetBJFLXX(CategoryCombo.SelectedValue.Trim());
+            bool hascompare = YXLRBJCP(finfo.EnterQuoteProductId, txtWPID.Value.Trim());
+
+            TPageParams p = new TPageParams();
+            switch (value)
+            {
+                #region 操作代码
+                case "WBBJD"://外部报价单
+                    {
+                        p.UrlPath = "XLBJD_WBBJDDRList.aspx";
+                        p.AddString("BJFLID", CategoryCombo.SelectedValue.Trim());
+                        p.AddString("BJDID", txtBJDID.Text.Trim());
+                        p.AddString("BJRQ", QuoteDate.Text);
+                        p.AddString("JLDW", GetOption(100860000, "BJU003"));
+                        p.AddString("JGBID", InstitutionCombo.SelectedValue.Trim());
+                        p.AddString("JGCIDS", ClassIdList.Text.Trim());
+                        p.AddString("BJLY", txtBJLY.Text.Trim());
+                        p.AddString("JSBLFS", SettlementMethod.Text.Trim());
+                        p.AddString("XSQYID", SalesAreaCombo.SelectedValue.Trim());
+                        p.AddString("PJLX", BillTypeComboBox.SelectedValue.Trim());
+                        p.AddString("FKQXNR", PaymentTermCombo.SelectedValue.Trim());
+                        p.AddString("SYDWID", SalesUnitComboBox.SelectedValue.Trim());
+                        p.AddString("HSBZ", BaseQuoteCheck.Checked ? "Y" : "N");
+                        p.AddString("JCLLX", finfo.QuoteBaseMaterialType);
+                        p.AddString("LJJCLLX", finfo.AccessoryMaterialType);
+                        p.AddString("BJDHQLY", finfo.QuoteAcquireSource);
+                        p.AddString("YXLRBJCP", hascompare ? "Y" : "N");
+                        //核取报价单材料成本
+                        if (finfo.InvestMaterialFetch.Equals("Y"))
+                        {
+                            if (HasBJDCLHQ(txtBJDID.Text.Trim()))
+                                p.AddString("NeedUpdBJDHQCLCB", "Y");
+                        }
+                        p.AddString("TBJCLID", finfo.SubstituteMaterialId);
+                        p.AddString("LBJCLID", finfo.LinkedMaterialId);
+                        p.AddString("TJ", CopperPrice.Value.ToString());
+                        p.AddString("LJ", AccumulatedAmount.Value.ToString());
+                        p.AddString("CPBJMRXSWS", finfo.ProductQuoteDecimals);
+                        p.AddString("XSYXJ", finfo.ShowIsOrdinal);
+                        p.AddString("XSYZ", finfo.ShowVerify);
+                        p.AddString("XSYSCP", finfo.ShowCompleteProduct);
+                        p.AddString("XSBH", finfo.ShowSeparator);
+                        p.AddString("XSCPBJXJ", finfo.ShowProductQuoteDetail);
+
+                        EntryTimeBox.Text = CMISproConvert.ConvertTime(DateTime.Now);
+                        OpenModuleDialog(100860043, p, btnRefreshWBBJD.ClientID);
+                    }
+                    break;
+                case "QDDR"://清单导入
+                    {
+                        p.UrlPath = "XLBJD_PLDRList.aspx";
+                        p.AddString("BJFLID", CategoryCombo.SelectedValue.Trim());
+                        p.AddString("BJDID", txtBJDID.Text.Trim());
+                        p.AddString("BJRQ", QuoteDate.Text);
+                        p.AddString("JLDW", GetOption(100860000, "BJU003"));
+                        p.AddString("JGBID", InstitutionCombo.SelectedValue.Trim());
+                        p.AddString("JGCIDS", ClassIdList.Text.Trim());
+                        p.AddString("BJLY", txtBJLY.Text.Trim());
+                        p.AddString("JSBLFS", SettlementMethod.Text.Trim());
+                        p.AddString("XSQYID", SalesAreaCombo.SelectedValue.Trim());
+                        p.AddString("PJLX", BillTypeComboBox.SelectedValue.Trim());
+                        p.AddString("FKQXNR", PaymentTermCombo.SelectedValue.Trim());
+                        p.AddString("SYDWID", SalesUnitComboBox.SelectedValue.Trim());
+                        p.AddString("HSBZ", BaseQuoteCheck.Checked ? "Y" : "N");
+                        p.AddString("JCLLX", finfo.QuoteBaseMaterialType);
+                        p.AddString("LJJCLLX", finfo.AccessoryMaterialType);
+                        p.AddString("BJDHQLY", finfo.QuoteAcquireSource);
+                        //核取报价单材料成本
+                        if (finfo.InvestMaterialFetch.Equals("Y"))
+                        {
+                            if (HasBJDCLHQ(txtBJDID.Text.Trim()))
+                                p.AddString("NeedUpdBJDHQCLCB", "Y");
+                        }
+                        p.AddString("TBJCLID", finfo.SubstituteMaterialId);
+                        p.AddString("LBJCLID", finfo.LinkedMaterialId);
+                        p.AddString("TJ", CopperPrice.Value.ToString());
+                        p.AddString("LJ", AccumulatedAmount.Value.ToString());
+                        p.AddString("CPBJMRXSWS", finfo.ProductQuoteDecimals);
+                        base.OpenDialogClickBtn(p, RefreshCostButton.ClientID.ToString());
+                    }
+                    break;
+                case "WXCJD":
+                    {
+                        p.UrlPath = "WXXLCJDList.aspx";
+                        p.AddString("BJDID", txtBJDID.Text.Trim());
+                        base.OpenModuleDialog(100860099, p, RefreshCostButton.ClientID);
+                    }
+                    break;
+
+                case "JZBJHS":
+                    {
+                        this.UpdateByJZBJHS(BaseQuoteCheck.Checked, true);
+                    }
+                    break;
+
+                case "TZBZ":
+                    {
+                        bool checkedFlag = QuoteDetailGrid.CheckBox && !string.IsNullOrEmpty(QuoteDetailGrid.CheckedRows);
+
+                        if (!checkedFlag) 
+                        {
+                            this.txtPLSZAll.Value = "Y";
+                        }
+                        else
+                            this.txtPLSZAll.Value = "N";
+
+                        p.UrlPath = "XLBJD_MX_BJCPInfo.aspx";
+                        p.AddString("BJFLID", CategoryCombo.SelectedValue.Trim());
+                        p.AddString("PLSZAll", this.txtPLSZAll.Value);
+                        p.AddString("BJDID", txtBJDID.Text.Trim());
+                        p.AddString("txtPLSZBZID", this.txtPLSZBZID.ClientID);
+                        p.AddString("txtPLSZAllCID", this.txtPLSZAll.ClientID);
+                        p.AddString("btnRefreshPLTZBZ", this.btnRefreshPLTZBZ.ClientID);
+                        this.OpenDialog(p);
+                    }
+                    break;
+                #endregion
+            }
+        }
+    }
+}
