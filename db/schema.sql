@@ -1,0 +1,2 @@
+-- The module's tables in PostgreSQL.
+select 1;
