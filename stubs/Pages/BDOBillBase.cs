@@ -1,0 +1,384 @@
+// Stands in for the missing framework: the bill (card) page base. On first load the call action
+// decides the state: AddNew -> OnNewRecorder; otherwise InitQueryString + LoadRecord, then Copy ->
+// OnCopyRecorder, paCEdit -> edit; a missing record -> OnNullRecorder. The toolbar's Save writes
+// the controls bound by the entity's DataMember(CtlName) into CurEntity and inserts or updates it.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using BraraRia.N_CONTROL;
+using BraraRia.N_MISPRO;
+using BraraRia.N_MISPRO.Data;
+using BraraRia.N_MISPRO.TableCache;
+using BraraRia.N_WORKFLOW;
+
+namespace BraraRia.N_MODEL.Page
+{
+    using Control = System.Web.UI.Control;
+    using Table = System.Web.UI.WebControls.Table;
+    using DataTable = System.Data.DataTable;
+    using SqlBuilder = BraraRia.N_MISPRO.Data.SqlBuilder;
+
+    public class BDOBillBase : OperationBase
+    {
+        public new EntityObject CurEntity { get; set; }
+        public TAttachDoc _AttDoc { get; private set; }
+        /// <summary>The workflow definition of this bill (the page sets it from _CurWorkFlow.GetWFID).</summary>
+        public object WorkFlowId { get; set; }
+        /// <summary>The loaded bill's workflow instance.</summary>
+        public object WorkFlowInst { get; set; }
+
+        public BDOBillBase() { _AttDoc = new TAttachDoc(); }
+
+        /// <summary>The signed-in user is the system's person in charge.</summary>
+        public bool isSupervisorUser
+        {
+            get
+            {
+                TSystemInfo s = SystemInfoUtils.GetSystem();
+                return s != null && s.FzrGh != null && s.FzrGh.ToString().Trim() == CurSession.UserId.Trim();
+            }
+        }
+
+        protected MasterBDOBill BillMaster { get { return CurMaster as MasterBDOBill; } }
+
+        public new void InitPage()
+        {
+            base.InitPage();
+            if (RightDenied) return;
+            if (IsPostBack) { InitQueryString(); return; }
+            TPageCallAction action = PageParam.CallAction;
+            if (action == TPageCallAction.AddNew || !HasKey())
+            {
+                OnNewRecorder();
+            }
+            else
+            {
+                InitQueryString();
+                ControlState = TControlState.Normal;
+                LoadRecord();
+                if (!RecordLoaded) OnNullRecorder();
+                else if (action == TPageCallAction.Copy) OnCopyRecorder();
+                else if (action == TPageCallAction.paCEdit && Master_BeforeEditAction(this, EventArgs.Empty)) ControlState = TControlState.Edit;
+            }
+            RefreshForm();
+            SetControlState();
+            SetComboxItems();
+        }
+
+        /// <summary>True when the page was opened for an existing bill (a key or workflow instance is passed).</summary>
+        private bool HasKey()
+        {
+            foreach (KeyValuePair<string, string> kv in PageParam.Items)
+                if (!kv.Key.StartsWith("_") && kv.Value.Trim() != "") return true;
+            return false;
+        }
+
+        protected override void WireToolbar()
+        {
+            base.WireToolbar();
+            On("btnNew", (s, e) => { OnNewRecorder(); RefreshForm(); SetControlState(); SetComboxItems(); });
+            On("btnEdit", (s, e) => BeginEdit(s, e));
+            On("btnCopy", (s, e) => { OnCopyRecorder(); RefreshForm(); SetControlState(); });
+            On("btnDelete", (s, e) => DeleteRecord(s, e));
+            On("btnSave", (s, e) => SaveRecord(s, e));
+            On("btnCancel", (s, e) => CancelEdit());
+            On("btnRefresh", (s, e) => { InitQueryString(); ControlState = TControlState.Normal; LoadRecord(); RefreshForm(); SetControlState(); SetComboxItems(); });
+            On("btnWorkflow", (s, e) => WorkflowRunner.SubmitBill(this));
+        }
+
+        #region record life cycle
+        public bool RecordLoaded { get; private set; }
+
+        /// <summary>Which key the entity loads; pages set it from PageParam or the form.</summary>
+        protected virtual void InitQueryString() { }
+
+        /// <summary>Loads the bill through the entity and shows its fields in their controls.</summary>
+        protected virtual void LoadRecord()
+        {
+            RecordLoaded = false;
+            if (CurEntity == null) return;
+            CurEntity.QueryByKey();
+            DataTable t = CurEntity.Entites;
+            if (t == null || t.Rows.Count == 0) return;
+            RecordLoaded = true;
+            DataRow row = t.Rows[0];
+            foreach (DataMemberAttribute m in CurEntity.EntityFields.Values)
+            {
+                if (string.IsNullOrEmpty(m.CtlName) || !t.Columns.Contains(m.DbField)) continue;
+                Control c = FindBound(m.CtlName);
+                if (c != null) SetBoundValue(c, row[m.DbField], m);
+            }
+            if (t.Columns.Contains(WfColumn("WFINST"))) WorkFlowInst = row[WfColumn("WFINST")].ToString().Trim();
+            if (t.Columns.Contains(WfColumn("WFID")) && row[WfColumn("WFID")].ToString().Trim() != "")
+                WorkFlowId = row[WfColumn("WFID")].ToString().Trim();
+        }
+
+        private string WfColumn(string suffix) { return CurEntity.EntityTable.Table + "_" + suffix; }
+
+        /// <summary>A blank bill: every bound control gets its default value.</summary>
+        protected virtual void OnNewRecorder()
+        {
+            ControlState = TControlState.New;
+            if (CurEntity == null) return;
+            foreach (DataMemberAttribute m in CurEntity.EntityFields.Values)
+            {
+                Control c = string.IsNullOrEmpty(m.CtlName) ? null : FindBound(m.CtlName);
+                if (c != null) SetBoundValue(c, m.DefValue ?? "", m);
+            }
+        }
+
+        /// <summary>The loaded bill becomes a new one: its keys and workflow fields are cleared.</summary>
+        protected virtual void OnCopyRecorder()
+        {
+            ControlState = TControlState.Copy;
+            if (CurEntity == null) return;
+            foreach (DataMemberAttribute m in CurEntity.EntityFields.Values)
+            {
+                if (string.IsNullOrEmpty(m.CtlName)) continue;
+                if (!m.IsKey && !IsWorkflowColumn(m.DbField)) continue;
+                Control c = FindBound(m.CtlName);
+                if (c != null) SetBoundValue(c, "", m);
+            }
+        }
+
+        private static bool IsWorkflowColumn(string field)
+        {
+            string f = (field ?? "").ToUpperInvariant();
+            foreach (string s in new[] { "_WFID", "_WFINST", "_WPID", "_WFAWAITER", "_WFHANDLER", "_ACTNAME" })
+                if (f.EndsWith(s)) return true;
+            return false;
+        }
+
+        /// <summary>No bill with the given key: the form is shown empty and read-only.</summary>
+        protected virtual void OnNullRecorder()
+        {
+            ControlState = TControlState.Normal;
+            ShowMessage("记录不存在或已被删除！");
+        }
+
+        /// <summary>Redraws what depends on the loaded values (pages extend it).</summary>
+        protected virtual void RefreshForm() { }
+
+        /// <summary>Bound controls are editable only while adding, copying or editing; the toolbar follows the state.</summary>
+        protected override void SetControlState()
+        {
+            bool editing = ControlState == TControlState.New || ControlState == TControlState.Copy || ControlState == TControlState.Edit;
+            if (CurEntity != null)
+                foreach (DataMemberAttribute m in CurEntity.EntityFields.Values)
+                {
+                    WebControl c = string.IsNullOrEmpty(m.CtlName) ? null : FindBound(m.CtlName) as WebControl;
+                    if (c != null) c.Enabled = editing;
+                }
+            MasterOperation mo = CurMaster;
+            if (mo == null) return;
+            bool canEdit = BillMaster == null || BillMaster.CanEdit;
+            bool loaded = ControlState == TControlState.Normal && RecordLoadedOrKeyed();
+            mo.EnableSaveBtn = editing;
+            mo.EnableCancelBtn = editing;
+            mo.EnableNewBtn = !editing;
+            mo.EnableEditBtn = loaded && canEdit;
+            mo.EnableDeleteBtn = loaded && canEdit;
+            mo.EnableCopyBtn = loaded;
+            mo.EnableWorkflowBtn = loaded;
+        }
+
+        private bool RecordLoadedOrKeyed()
+        {
+            if (RecordLoaded) return true;
+            if (CurEntity == null) return false;
+            foreach (DataMemberAttribute m in CurEntity.EntityFields.Values)
+                if (m.IsKey && !string.IsNullOrEmpty(m.CtlName))
+                {
+                    Control c = FindBound(m.CtlName);
+                    if (c != null && SingleQueryBase.GetControlValue(c).Trim() != "") return true;
+                }
+            return false;
+        }
+
+        protected virtual bool Master_BeforeEditAction(object sender, EventArgs e)
+        {
+            if (CurEntity != null && !CurEntity.CanEdit()) return false;
+            return BillMaster == null || BillMaster.CanEdit;
+        }
+
+        private void BeginEdit(object sender, EventArgs e)
+        {
+            InitQueryString();
+            LoadRecord();
+            if (!Master_BeforeEditAction(sender, e)) { ShowMessage("当前单据不允许修改！"); return; }
+            ControlState = TControlState.Edit;
+            RefreshForm();
+            SetControlState();
+            SetComboxItems();
+        }
+
+        private void CancelEdit()
+        {
+            ControlState = TControlState.Normal;
+            InitQueryString();
+            LoadRecord();
+            RefreshForm();
+            SetControlState();
+            SetComboxItems();
+        }
+
+        protected virtual bool Master_BeforeSaveAction(object sender, EventArgs e) { return true; }
+        protected virtual bool Master_AfterSaveAction(object sender, EventArgs e) { return true; }
+
+        /// <summary>Validates, lets the page prepare, writes the bound controls into the entity and inserts or updates it.</summary>
+        private void SaveRecord(object sender, EventArgs e)
+        {
+            TControlState state = ControlState;
+            if (state != TControlState.New && state != TControlState.Copy && state != TControlState.Edit) return;
+            if (!DataLogicValid()) return;
+            if (!Master_BeforeSaveAction(sender, e)) return;
+            if (CurEntity == null) return;
+            foreach (DataMemberAttribute m in CurEntity.EntityFields.Values)
+            {
+                Control c = string.IsNullOrEmpty(m.CtlName) ? null : FindBound(m.CtlName);
+                if (c != null) CurEntity.SetField(m.DbField, SingleQueryBase.GetControlValue(c));
+            }
+            try
+            {
+                bool inserting = state != TControlState.Edit;
+                if (inserting)
+                {
+                    CurEntity.Insert();
+                    WorkflowRunner.StartBill(this);
+                }
+                else CurEntity.Update();
+            }
+            catch (Exception ex)
+            {
+                ShowMessage("保存失败：" + ex.Message);
+                return;
+            }
+            if (!string.IsNullOrEmpty(CurEntity.WarningMsg)) ShowMessage(CurEntity.WarningMsg);
+            ControlState = TControlState.Normal;
+            if (Master_AfterSaveAction(sender, e))
+            {
+                SetControlState();
+            }
+        }
+
+        private void DeleteRecord(object sender, EventArgs e)
+        {
+            if (!Master_BeforeDeleteAction(sender, e)) return;
+            if (CurEntity == null) return;
+            try { CurEntity.Delete(); }
+            catch (Exception ex) { ShowMessage("删除失败：" + ex.Message); return; }
+            ControlState = TControlState.Delete;
+            OnNewRecorder();
+            ControlState = TControlState.Normal;
+            RefreshForm();
+            SetControlState();
+        }
+        #endregion
+
+        /// <summary>The value shown in the control bound to an entity field ("" when none).</summary>
+        internal string BoundValue(EntityObject entity, string dbField)
+        {
+            DataMemberAttribute m;
+            if (!entity.EntityFields.TryGetValue(dbField, out m) || string.IsNullOrEmpty(m.CtlName)) return "";
+            Control c = FindBound(m.CtlName);
+            return c == null ? "" : SingleQueryBase.GetControlValue(c).Trim();
+        }
+
+        /// <summary>After a workflow action the bill is loaded again.</summary>
+        internal void ReloadAfterWorkflow()
+        {
+            InitQueryString();
+            ControlState = TControlState.Normal;
+            LoadRecord();
+            RefreshForm();
+            SetControlState();
+            SetComboxItems();
+        }
+
+        #region bound controls
+        /// <summary>A control of the page's content by ID.</summary>
+        protected Control FindBound(string id)
+        {
+            Control root = CurMaster == null ? null : CurMaster.ContentFormControl;
+            Control c = root == null ? FindControl(id) : root.FindControl(id);
+            return c ?? FindControl(id);
+        }
+
+        private static void SetBoundValue(Control c, object value, DataMemberAttribute m)
+        {
+            string s;
+            if (value is DateTime)
+                s = m.CtlType == FieldType.Date || m.CtlType == FieldType.DATE ? ((DateTime)value).ToString("yyyy-MM-dd") : ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss");
+            else s = Convert.ToString(value).Trim();
+            if (c is gtNumTextBox) { double d; ((gtNumTextBox)c).Value = double.TryParse(s, out d) ? d : 0; return; }
+            SingleQueryBase.SetControlValue(c, s);
+        }
+        #endregion
+
+        #region dialogs
+        private static TPageParams ParamsOf(string url, string title, string[] keyValues)
+        {
+            TPageParams p = new TPageParams();
+            p.UrlPath = url;
+            p.Title = title;
+            p.CallAction = TPageCallAction.ShowModal;
+            if (keyValues != null)
+                foreach (string kv in keyValues)
+                {
+                    if (kv == null) continue;
+                    int i = kv.IndexOf('=');
+                    if (i > 0) p.AddString(kv.Substring(0, i), kv.Substring(i + 1));
+                }
+            return p;
+        }
+
+        public void OpenDialogPage(string url, params string[] keyValues) { OpenDialog(ParamsOf(url, null, keyValues)); }
+        public void OpenDialogPageTitle(string url, string title, params string[] keyValues) { OpenDialog(ParamsOf(url, title, keyValues)); }
+        public void OpenDialogClickBtnPage(string url, string buttonId, string[] keyValues) { OpenDialogClickBtn(ParamsOf(url, null, keyValues), buttonId); }
+        public void OpenModuleDialogPage(int umid, string url, params string[] keyValues) { OpenModuleDialog(umid, ParamsOf(url, null, keyValues)); }
+        public void OpenModuleDialogPageRefresh(int umid, string url, string buttonId, params string[] keyValues) { OpenModuleDialog(umid, ParamsOf(url, null, keyValues), buttonId); }
+        public void OpenFuncModuleDialogPage(int umid, string url, params string[] keyValues) { OpenFuncModuleDialog(umid, ParamsOf(url, null, keyValues)); }
+        public void OpenFuncModuleDialogPageRefresh(int umid, string url, string buttonId, params string[] keyValues) { OpenFuncModuleDialog(umid, ParamsOf(url, null, keyValues), buttonId); }
+        #endregion
+
+        #region grid hooks, report codes, captions
+        protected virtual bool Grid_BeforeHeaderMenuClick(object sender, AjaxGridViewMenuClickEventArgs e) { return true; }
+        protected virtual void Grid_OnHeaderMenuClick(object sender, AjaxGridViewMenuClickEventArgs e) { }
+        /// <summary>Controls whose values a report's code SQL may use as parameters (the bound controls).</summary>
+        protected virtual Dictionary<string, Control> CodeSQLParam()
+        {
+            Dictionary<string, Control> d = new Dictionary<string, Control>();
+            if (CurEntity != null)
+                foreach (DataMemberAttribute m in CurEntity.EntityFields.Values)
+                {
+                    Control c = string.IsNullOrEmpty(m.CtlName) ? null : FindBound(m.CtlName);
+                    if (c != null) d[m.DbField] = c;
+                }
+            return d;
+        }
+        /// <summary>The code class of a component of a report; "" when none.</summary>
+        protected virtual string CodeClass(string ComponentID) { return ""; }
+
+        /// <summary>Renames grid column headers: the dictionary maps a field name to its caption.</summary>
+        public void SetGridBQBM(object grid, Dictionary<string, string> captions)
+        {
+            if (grid == null || captions == null) return;
+            foreach (KeyValuePair<string, string> kv in captions)
+            {
+                if (grid is gtAjaxGridView)
+                {
+                    gtAjaxGridViewColumn col = ((gtAjaxGridView)grid).FindColumnByFieldName(kv.Key);
+                    if (col != null) col.HeaderText = kv.Value;
+                }
+                else if (grid is gtGridView)
+                {
+                    DataControlField col = ((gtGridView)grid).FindColumnByFieldName(kv.Key);
+                    if (col != null) col.HeaderText = kv.Value;
+                }
+            }
+        }
+        #endregion
+    }
+}
