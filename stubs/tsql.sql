@@ -163,3 +163,50 @@ create table BQBM (
   BQBMMC   varchar(100),
   primary key (BQBMBDBM, BQBMZD)
 );
+
+-- Workflow stand-in (stubs/Workflow): processes, their steps, and the running instances.
+-- WFSTEP.WP_AWAITER: the user ids awaited at the step, comma-wrapped (',1001,'); blank = whoever started the instance.
+-- WFSTEP.WP_BZSWID: the business state the step stands for (TWorkflow.Utils.WFGetBZSWID); the module reads
+--   '0010' (quote being entered/submitted), '0030' (feedback) and 'ZZZZ' (finished).
+-- WFSTEP.WP_EDIT 'Y': the awaiter may edit the document at that step. WP_TJ: 'PARAM=VALUE' condition, blank = always.
+-- The last step by WP_XH is the stop step; reaching it ends the instance.
+create table WFPROC (
+    WF_ID         varchar(20)  not null primary key,
+    WF_CODE       varchar(40)  not null unique,
+    WF_NAME       varchar(100) not null,
+    WF_QY         char(1)      not null default 'Y',
+    WF_DISPATCHER varchar(40)  not null default ' '
+);
+
+create table WFSTEP (
+    WF_ID      varchar(20)  not null,
+    WP_ID      varchar(10)  not null,
+    WP_NAME    varchar(100) not null,
+    WP_XH      int          not null,
+    WP_AWAITER varchar(250) not null default ' ',
+    WP_BZSWID  varchar(10)  not null default ' ',
+    WP_EDIT    char(1)      not null default 'N',
+    WP_TJ      varchar(100) not null default ' ',
+    primary key (WF_ID, WP_ID)
+);
+
+create table WFINST (
+    WI_WFID    varchar(20)   not null,
+    WI_INST    numeric(18,0) not null,
+    WI_WPID    varchar(10)   not null,
+    WI_AWAITER varchar(500)  not null default ' ',
+    WI_HANDLER varchar(500)  not null default ' ',
+    WI_STARTER varchar(40)   not null default ' ',
+    WI_STATE   char(1)       not null default '0',
+    WI_ACTNAME varchar(40)   not null default ' ',
+    WI_OPINION varchar(500)  not null default ' ',
+    WI_SJ      timestamp,
+    primary key (WI_WFID, WI_INST)
+);
+
+-- The quote's process (registered by the module as "XLXSBJ_BJD"): entry/submit -> review -> finished.
+insert into WFPROC (WF_ID, WF_CODE, WF_NAME, WF_QY, WF_DISPATCHER) values ('WF01', 'XLXSBJ_BJD', '销售报价单', 'Y', '1001');
+insert into WFSTEP (WF_ID, WP_ID, WP_NAME, WP_XH, WP_AWAITER, WP_BZSWID, WP_EDIT, WP_TJ) values
+    ('WF01', '1010', '报价提交', 10, ' ',      '0010', 'Y', ' '),
+    ('WF01', '1020', '报价审核', 20, ',1001,', '0020', 'N', ' '),
+    ('WF01', 'ZZZZ', '结束',     99, ' ',      'ZZZZ', 'N', ' ');
