@@ -1,9 +1,32 @@
 -- Stands in for the missing framework: SQL Server built-ins and the framework's SQL functions for PostgreSQL.
 -- Safe to load again into the same database (create or replace / if not exists).
 
--- isnull(a, b): coalesce; anycompatible lets isnull(numeric_col, 0) and isnull(char_col, ' ') resolve.
+-- isnull(a, b): coalesce, typed as its first argument as on SQL Server. The general form covers
+-- isnull(numeric_col, 0), isnull(max(n), 0) and typed parameters. A text first argument (rtrim(...),
+-- or an untyped string parameter, which PostgreSQL's resolution sends here as text, as an nvarchar
+-- parameter is on SQL Server) gives text: isnull(:p, 0) with 'N' or '12.5' and isnull(rtrim(c), 0.0).
+-- A char column keeps char (trailing blanks insignificant): isnull(char_col, ' ').
 create or replace function isnull(anycompatible, anycompatible) returns anycompatible
   language sql immutable as $$ select coalesce($1, $2) $$;
+create or replace function isnull(text, anycompatible) returns text
+  language sql immutable as $$ select coalesce($1, $2::text) $$;
+create or replace function isnull(bpchar, anycompatible) returns bpchar
+  language sql immutable as $$ select coalesce($1, $2::bpchar) $$;
+
+-- A string stored into a number or date column converts, as SQL Server converts it on insert/update
+-- (insert ... values (isnull(:p, 0)) into a numeric column). Assignment casts apply only to stored
+-- values, not to operator or function resolution, so they add no ambiguity.
+do $$
+declare s text; t text;
+begin
+  foreach s in array array['text', 'varchar', 'bpchar'] loop
+    foreach t in array array['numeric', 'integer', 'bigint', 'timestamp'] loop
+      if not exists (select 1 from pg_cast where castsource = s::regtype and casttarget = t::regtype) then
+        execute format('create cast (%s as %s) with inout as assignment', s, t);
+      end if;
+    end loop;
+  end loop;
+end $$;
 
 -- len(s): length without trailing blanks, as on SQL Server.
 create or replace function len(text) returns integer

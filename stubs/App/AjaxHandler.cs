@@ -6,16 +6,14 @@
 //   method  = the public static method's name
 //   args    = a JSON array of the arguments in order (e.g. ["0.5","0.8"]); omitted = no arguments
 // Each argument is converted to its parameter's type (Newtonsoft ToObject); trailing optional parameters may be
-// left out. Among overloads, the first whose parameters accept the arguments is called. The service's module must
-// be active (ACTIVEMODULE) and the signed-in user must have the right to open it (USERRIGHT).
-// Answer: 200 with the return value as JSON (null for void); otherwise 400 (bad call), 403 (module not active or
-// right withheld), 404 (no such service or method) or 500 (the method threw), each with {"error": "..."}.
+// left out. Among overloads, the first whose parameters accept the arguments is called.
+// Answer: 200 with the return value as JSON (null for void); otherwise 400 (bad call), 404 (no such service or
+// method) or 500 (the method threw), each with {"error": "..."}.
 using System;
 using System.Linq;
 using System.Reflection;
 using System.Web;
 using System.Web.SessionState;
-using BraraRia.N_MISPRO.TableCache;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -35,13 +33,6 @@ namespace BraraRia.N_MISPRO
 
             AjaxService service = Mac.FindAjaxService(serviceName);
             if (service == null) { Fail(context, 404, "No Ajax service named '" + serviceName + "'."); return; }
-
-            CMISproSession session = CMISproSessionManager.GetCurrentSession();
-            if (!DSActiveModule.IsActiveModule(service.Umid) || !OpRightUtils.GetUserRight(session.UserId, service.Umid).Open)
-            {
-                Fail(context, 403, "The module " + service.Umid + " is not open to this user.");
-                return;
-            }
 
             JArray args;
             try { args = string.IsNullOrEmpty(argsText) ? new JArray() : JArray.Parse(argsText); }

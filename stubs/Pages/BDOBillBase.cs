@@ -85,7 +85,7 @@ namespace BraraRia.N_MODEL.Page
             On("btnSave", (s, e) => SaveRecord(s, e));
             On("btnCancel", (s, e) => CancelEdit());
             On("btnRefresh", (s, e) => { InitQueryString(); ControlState = TControlState.Normal; LoadRecord(); RefreshForm(); SetControlState(); SetComboxItems(); });
-            On("btnWorkflow", (s, e) => WorkflowRunner.SubmitBill(this));
+            WorkflowRunner.WireButton(CurMaster, action => WorkflowRunner.RunBill(this, action));
         }
 
         #region record life cycle
@@ -245,8 +245,7 @@ namespace BraraRia.N_MODEL.Page
                 bool inserting = state != TControlState.Edit;
                 if (inserting)
                 {
-                    CurEntity.Insert();
-                    WorkflowRunner.StartBill(this);
+                    if (CurEntity.Insert()) WorkflowRunner.StartBill(this);
                 }
                 else CurEntity.Update();
             }

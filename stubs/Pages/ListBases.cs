@@ -16,7 +16,7 @@ namespace BraraRia.N_MODEL.Page
     using DataTable = System.Data.DataTable;
     using SqlBuilder = BraraRia.N_MISPRO.Data.SqlBuilder;
 
-    /// <summary>A list page: New/View/Edit/Copy open sURLTarget, Delete deletes through CurEntity, the workflow button submits.</summary>
+    /// <summary>A list page: New/View/Edit/Copy open sURLTarget, Delete deletes through CurEntity, the workflow button submits or sends back.</summary>
     public class SingleGridBase : OperationBase, IWFHooks
     {
         public string sURLTarget { get; set; }
@@ -45,7 +45,7 @@ namespace BraraRia.N_MODEL.Page
                 copy.Click += (s, e) => { if (((Button)s).OnClientClick == StandardCopyScript) OpenCard(TPageCallAction.Copy, true); };
             }
             On("btnDelete", (s, e) => DeleteSelected(s, e));
-            On("btnWorkflow", (s, e) => SubmitSelected());
+            WorkflowRunner.WireButton(CurMaster, RunWorkflow);
         }
 
         private const string StandardCopyScript = "return true;";
@@ -93,12 +93,12 @@ namespace BraraRia.N_MODEL.Page
             if (done) Master_AfterDeleteAction(sender, e);
         }
 
-        /// <summary>Submits the selected document to its next workflow step.</summary>
-        protected virtual void SubmitSelected()
+        /// <summary>Submits the selected document to its next workflow step, or sends it back.</summary>
+        protected virtual void RunWorkflow(TWFAction action)
         {
             TPageParams keys = new TPageParams();
             if (!AddSelectedKeys(keys)) return;
-            WorkflowRunner.Submit(this, keys);
+            WorkflowRunner.Run(this, keys, action);
         }
 
         /// <summary>Applies the query page's condition (CurQueryEntity) to CurEntity before a query.</summary>
