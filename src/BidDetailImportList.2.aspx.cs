@@ -13,7 +13,7 @@ namespace BraraRia.SalesQuote
         private void ApplyWbbjdMatches(TDatabase dberp, SqlBuilder SQL, bool bClearXLBZIDAndDYDJID, string sJGBID, string sDefXLBZID, string sDefDYDJID, string sDRHHList, int VnewID, ref string ErrorNo)
         {
             // 是否比价单比品牌型号打原则
-            bool BZDPPDY = XLBJDUtils.GetQuoteConfigByMdId(100860043).XLXSBJPZ_BZDPPDY.Trim().Equals("Y");
+            bool BZDPPDY = XLBJDUtils.GetQuoteConfigByMdId(100860043).CopyBrandMatchRule.Trim().Equals("Y");
 
             #region 先清除之前匹配已有的销帮号的备注或者打样代号
             // On Oracle and DM the XLWBBJDMX_WHR column serves as a scratch state flag for this

@@ -18,32 +18,6 @@ namespace BraraRia.SalesQuote
 {
     public partial class BidDetailImportList : BraraRia.N_MODEL.Page.OperationBase
     {
-        protected gtToolButton ProductItemButton;
-        protected gtToolButton SpecFormatRuleButton;
-        /// <summary>
-        /// 型号调整
-        /// </summary>
-        protected gtToolButton ModelAdjustButton;
-        /// <summary>
-        /// 系统自动等效对照补单品型号
-        /// </summary>
-        protected gtToolButton EquivalentReplaceButton;
-
-        protected gtButton btnCallBack;
-
-        protected gtTextBox txtWBBJDID;
-        protected gtAjaxGridView QueryGrid;
-
-        private List<string> modelIdList = new List<string>();//型号代码组
-        private List<string> specIdList = new List<string>();//规格型号代码组
-        private List<string> voltageIdList = new List<string>();//电压等级代码组
-        private List<string> lstBJXHList = new List<string>();//计划参数设置表设定需要维护的型号List
-
-        /// <summary>
-        /// 获取解析系统参数设置表设定是否使用定型替换等效规则
-        /// </summary>      
-        private bool UseDxthEquivalentRules { get { return XLBJDUtils.GetQuoteConfigByMdId(100860043).XLXSBJPZ_WBBJDDXTHDXGZ.Equals("Y"); } }
-
         /// <summary>
         /// Highlights each id column in yellow when its matching flag column (XHBHG, GGBHG,
         /// DYDJBHG) is exactly "Y" after trimming; any other value, including empty, leaves the

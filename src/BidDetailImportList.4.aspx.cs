@@ -57,7 +57,7 @@ namespace BraraRia.SalesQuote
                 SQL_1.ParamByName("pBJDID").Value = bjdid;
                 DataSet P_DataSet = DB.OpenDataSet(SQL_1);
 
-                DataSet resultDataSet = this.GetXLWBBJDANXX("01");
+                DataSet resultDataSet = GetXLWBBJDANXX("01");
 
                 // Quote settings for this module. They control whether quote models are loaded and
                 // whether XDBZ is checked after replacing.
@@ -179,14 +179,14 @@ namespace BraraRia.SalesQuote
                         {
                             //替换完校验同步
                             if (szModel.MeasureConvertProduct.Equals("Y"))
-                                this.UpdateXDBZ(ref P_DataSet);
+                                UpdateXDBZ(ref P_DataSet);
 
                             // Rule 7 first saves every change made so far, runs its own database
                             // update on the checked lines, then reloads them. Without the reload,
                             // later rules and the final UpdateData would work on stale rows and
                             // write back over what TZXH_7_SQL changed.
                             this.UpdateData(DB, SQL, wbbjdid, bjdid, P_DataSet);
-                            this.TZXH_7_SQL(DB, SQL, wbbjdid, bjdid, chkvalues);
+                            TZXH_7_SQL(DB, SQL, wbbjdid, bjdid, chkvalues);
                             P_DataSet = DB.OpenDataSet(SQL_1);
                         }
                     }
@@ -215,14 +215,14 @@ namespace BraraRia.SalesQuote
                 ApplyModelRegexMap(ref P_DataSet);
                 //替换完校验同步
                 if (szModel.MeasureConvertProduct.Equals("Y"))
-                    this.UpdateXDBZ(ref P_DataSet);
+                    UpdateXDBZ(ref P_DataSet);
 
                 this.UpdateData(DB, SQL, wbbjdid, bjdid, P_DataSet);
                 // With configured rules, TZXH_7_SQL runs only if rule 7 is in the configuration.
                 // With defaults, it always runs, after the rows are saved.
                 if (!isExist)
                 {
-                    this.TZXH_7_SQL(DB, SQL, wbbjdid, bjdid, chkvalues);
+                    TZXH_7_SQL(DB, SQL, wbbjdid, bjdid, chkvalues);
                 }
 
                 // Refresh the grid so it shows the saved values.
@@ -245,7 +245,7 @@ namespace BraraRia.SalesQuote
                 // owner.
                 this.SpecAdjustButton.Nodes.Add(new gtTreeNode("G", "选项配置"));
             }
-            DataSet resultDataSet = this.GetXLWBBJDANXX("02");
+            DataSet resultDataSet = GetXLWBBJDANXX("02");
 
             if (resultDataSet != null && resultDataSet.Tables.Count > 0 && resultDataSet.Tables[0].Rows.Count > 0)
             {
@@ -323,48 +323,48 @@ namespace BraraRia.SalesQuote
                     // unchanged, but they are still checked and saved below.
                     if (ItemIndex.Equals("1"))
                     {
-                        this.ExtractNumericSpec(ref P_DataSet);
+                        ExtractNumericSpec(ref P_DataSet);
                     }
                     else if (ItemIndex.Equals("2"))
                     {
-                        this.PrefixUnitFactors(ref P_DataSet);
+                        PrefixUnitFactors(ref P_DataSet);
                     }
                     else if (ItemIndex.Equals("3"))
                     {
-                        this.ReplaceLetterXWithAsterisk(ref P_DataSet);
+                        ReplaceLetterXWithAsterisk(ref P_DataSet);
                     }
                     else if (ItemIndex.Equals("6"))
                     {
-                        this.TZGG_6(ref P_DataSet);
+                        ReplaceLetterXWithTimes(ref P_DataSet);
                     }
                     else if (ItemIndex.Equals("4"))
                     {
-                        this.RemoveTrailingZeroDecimal(ref P_DataSet);
+                        RemoveTrailingZeroDecimal(ref P_DataSet);
                     }
                     else if (ItemIndex.Equals("7"))
                     {
-                        this.RemoveMillimeterUnits2(ref P_DataSet);
+                        RemoveMillimeterUnits2(ref P_DataSet);
                     }
                     else if (ItemIndex.Equals("8"))
                     {
-                        this.NormalizeSpecifications(ref P_DataSet);
+                        NormalizeSpecifications(ref P_DataSet);
                     }
                     else if (ItemIndex.Equals("9"))
                     {
-                        this.RemoveSpecificationSpaces(ref P_DataSet);
+                        RemoveSpecificationSpaces(ref P_DataSet);
                     }
                     else if (ItemIndex.Equals("A"))
                     {
-                        this.FullWidthBracketsToAscii(ref P_DataSet);
+                        FullWidthBracketsToAscii(ref P_DataSet);
                     }
                     else if (ItemIndex.Equals("B"))
                     {
-                        this.ReplaceXinWithMultiplier(ref P_DataSet);
+                        ReplaceXinWithMultiplier(ref P_DataSet);
                     }
 
                     //替换完校验同步
                     if (szModel.MeasureConvertProduct.Equals("Y"))
-                        this.UpdateXDBZ(ref P_DataSet);
+                        UpdateXDBZ(ref P_DataSet);
 
                     this.UpdateData(DB, SQL, wbbjdid, bjdid, P_DataSet);
                     this.btnCallBack_Click(null, null);
@@ -403,7 +403,7 @@ namespace BraraRia.SalesQuote
                 SQL.ParamByName("pBJDID").Value = bjdid;
                 DataSet P_DataSet = DB.OpenDataSet(SQL);
 
-                DataSet resultDataSet = this.GetXLWBBJDANXX("02");
+                DataSet resultDataSet = GetXLWBBJDANXX("02");
 
                 // Configured spec rules apply in row order. A code with no branch here changes
                 // nothing.
@@ -413,43 +413,43 @@ namespace BraraRia.SalesQuote
                     {
                         if (resultDataSet.Tables[0].Rows[i]["XLWBBJDANXX_ANXX"].ToString().Trim().Equals("1"))
                         {
-                            this.ExtractNumericSpec(ref P_DataSet);
+                            ExtractNumericSpec(ref P_DataSet);
                         }
                         else if (resultDataSet.Tables[0].Rows[i]["XLWBBJDANXX_ANXX"].ToString().Trim().Equals("2"))
                         {
-                            this.PrefixUnitFactors(ref P_DataSet);
+                            PrefixUnitFactors(ref P_DataSet);
                         }
                         else if (resultDataSet.Tables[0].Rows[i]["XLWBBJDANXX_ANXX"].ToString().Trim().Equals("3"))
                         {
-                            this.ReplaceLetterXWithAsterisk(ref P_DataSet);
+                            ReplaceLetterXWithAsterisk(ref P_DataSet);
                         }
                         else if (resultDataSet.Tables[0].Rows[i]["XLWBBJDANXX_ANXX"].ToString().Trim().Equals("4"))
                         {
-                            this.RemoveTrailingZeroDecimal(ref P_DataSet);
+                            RemoveTrailingZeroDecimal(ref P_DataSet);
                         }
                         else if (resultDataSet.Tables[0].Rows[i]["XLWBBJDANXX_ANXX"].ToString().Trim().Equals("6"))
                         {
-                            this.TZGG_6(ref P_DataSet);
+                            ReplaceLetterXWithTimes(ref P_DataSet);
                         }
                         else if (resultDataSet.Tables[0].Rows[i]["XLWBBJDANXX_ANXX"].ToString().Trim().Equals("7"))
                         {
-                            this.RemoveMillimeterUnits2(ref P_DataSet);
+                            RemoveMillimeterUnits2(ref P_DataSet);
                         }
                         else if (resultDataSet.Tables[0].Rows[i]["XLWBBJDANXX_ANXX"].ToString().Trim().Equals("8"))
                         {
-                            this.NormalizeSpecifications(ref P_DataSet);
+                            NormalizeSpecifications(ref P_DataSet);
                         }
                         else if (resultDataSet.Tables[0].Rows[i]["XLWBBJDANXX_ANXX"].ToString().Trim().Equals("9"))
                         {
-                            this.RemoveSpecificationSpaces(ref P_DataSet);
+                            RemoveSpecificationSpaces(ref P_DataSet);
                         }
                         else if (resultDataSet.Tables[0].Rows[i]["XLWBBJDANXX_ANXX"].ToString().Trim().Equals("A"))
                         {
-                            this.FullWidthBracketsToAscii(ref P_DataSet);
+                            FullWidthBracketsToAscii(ref P_DataSet);
                         }
                         else if (resultDataSet.Tables[0].Rows[i]["XLWBBJDANXX_ANXX"].ToString().Trim().Equals("B"))
                         {
-                            this.ReplaceXinWithMultiplier(ref P_DataSet);
+                            ReplaceXinWithMultiplier(ref P_DataSet);
                         }
                     }
                 }
@@ -458,29 +458,29 @@ namespace BraraRia.SalesQuote
                     // Default spec clean-up when no rules are configured. Units and spaces are
                     // stripped before the separators are normalised and the numbers reshaped, so
                     // later steps see simpler text.
-                    this.RemoveMillimeterUnits2(ref P_DataSet);
-                    this.RemoveSpecificationSpaces(ref P_DataSet);
-                    this.NormalizeSpecifications(ref P_DataSet);
-                    this.ReplaceLetterXWithAsterisk(ref P_DataSet);
-                    this.TZGG_6(ref P_DataSet);
-                    this.ExtractNumericSpec(ref P_DataSet);
-                    this.PrefixUnitFactors(ref P_DataSet);
-                    this.RemoveTrailingZeroDecimal(ref P_DataSet);
+                    RemoveMillimeterUnits2(ref P_DataSet);
+                    RemoveSpecificationSpaces(ref P_DataSet);
+                    NormalizeSpecifications(ref P_DataSet);
+                    ReplaceLetterXWithAsterisk(ref P_DataSet);
+                    ReplaceLetterXWithTimes(ref P_DataSet);
+                    ExtractNumericSpec(ref P_DataSet);
+                    PrefixUnitFactors(ref P_DataSet);
+                    RemoveTrailingZeroDecimal(ref P_DataSet);
                 }
                 // XLJGU007 decides the final multiplication sign. "B" turns times signs into
                 // asterisks; any other value turns asterisks into times signs. Because this runs
                 // after all rules, it overrides whatever sign rule 3 produced.
                 if (JLGZ_007Val.Equals("B"))
                 {
-                    this.ReplaceTimesWithAsterisk(ref P_DataSet);
+                    ReplaceTimesWithAsterisk(ref P_DataSet);
                 }
                 else
                 {
-                    this.ReplaceAsteriskWithTimes(ref P_DataSet);
+                    ReplaceAsteriskWithTimes(ref P_DataSet);
                 }
                 //替换完校验同步
                 if (szModel.MeasureConvertProduct.Equals("Y"))
-                    this.UpdateXDBZ(ref P_DataSet);
+                    UpdateXDBZ(ref P_DataSet);
 
                 this.UpdateData(DB, SQL, wbbjdid, bjdid, P_DataSet);
 

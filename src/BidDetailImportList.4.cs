@@ -20,7 +20,7 @@ namespace BraraRia.SalesQuote
 		{
 			// When the quote config flag is "Y", unit prices are never filled. The unique-marking
 			// step leaves DYDJID untouched, and the whole unit-price stage is skipped.
-			Boolean vIsBZDPPDY = XLBJDUtils.GetQuoteConfigByMdId(100860043).XLXSBJPZ_BZDPPDY.Trim().Equals("Y");
+			Boolean vIsBZDPPDY = XLBJDUtils.GetQuoteConfigByMdId(100860043).CopyBrandMatchRule.Trim().Equals("Y");
             // The quote-date price list is appended to the selected lists, so every following step
             // searches both. Only the emptiness of either string is checked here.
             string vFirstJGBID = XLBJDUtils.GetJGFID(PageParam.GetRTrimString("BJRQ")); //保价日期对应的价格表

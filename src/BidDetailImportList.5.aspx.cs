@@ -101,7 +101,7 @@ namespace BraraRia.SalesQuote
 
             string sJGBID = PageParam.GetRTrimString("JGBID").Trim();
             string sJGFID = XLBJDUtils.GetJGFID(PageParam.GetRTrimString("BJRQ"));
-            string sJGCIDS = this.GetJGCIDS(sJGBID, "JGB");
+            string sJGCIDS = GetJGCIDS(sJGBID, "JGB");
 
             //特殊判断：鉴于XSTHJGE是集团小组情况，该小组中清单名称是空档的材料也应该视为物料，要查询出其他组的价格表
             if (XLBJDUtils.IsJGEJGB(sJGBID))

@@ -765,6 +765,9 @@ namespace BraraRia.SalesQuote
             return retValid;
         }
 
+        /// <summary>
+        /// 获取解析系统参数设置表设定是否使用定型替换等效规则
+        /// </summary>
         private bool UseDxthEquivalentRules
         {
             // The quote config is read again on every access to this property, and it is not

@@ -32,7 +32,7 @@ namespace BraraRia.SalesQuote
 		{
 			get{return (BraraRia.N_MODEL.Page.MasterSingleCard)this.Page.Master;}
 		}
-		DRWLJCPEntity entity=new DRWLJCPEntity();
+		DetailRecord entity=new DetailRecord();
 
 		protected void Page_Load(object sender, EventArgs e)
 		{

@@ -156,7 +156,7 @@ namespace BraraRia.SalesQuote
             string XLGGID = PageParam.GetRTrimString("XLGGID");
             string XLBZID = PageParam.GetRTrimString("XLBZID");
             string DYDJID = PageParam.GetRTrimString("DYDJID");
-            string TJYS = XLBJDUtils.GetCatalogItemById(JGBID).XLXSJGB_TJYS;
+            string TJYS = XLBJDUtils.GetCatalogItemById(JGBID).Expression;
             string l_BJTJLX = XLBJDUtils.GetCPLJGS();
             bool existedCLQD = HasCLQD(XLXHID, XLGGID, XLBZID, DYDJID);
             string curXLXHID = XLXHID;
@@ -251,7 +251,7 @@ namespace BraraRia.SalesQuote
             DataSet dsclhq = null;
             string vj1 = "";
             string ij = "";
-            string Price_BLFS = XLBJDUtils.GetCatalogItemById(JGBID).XLXSJGB_JSBLFS;
+            string Price_BLFS = XLBJDUtils.GetCatalogItemById(JGBID).CalcRatioMethod;
 
             // The option value is the number of cost decimal places; when it is not set, the
             // calculation uses 5.
@@ -720,7 +720,7 @@ namespace BraraRia.SalesQuote
                 this.MaterialCostBox.Value += CMISproConvert.StrToFloat(ds.Tables[0].Rows[i]["CLCB"].ToString());
             }
 
-            string curBJTJLX = XLBJDUtils.GetCatalogItemById(JGBID).XLXSJGB_TJYS;
+            string curBJTJLX = XLBJDUtils.GetCatalogItemById(JGBID).Expression;
 
             // The total is rounded up at JSXSWS decimals for "C1", or for "C2" when TJYS is "3".
             // For example, 12.341 with 2 decimals becomes 12.35.
@@ -874,7 +874,7 @@ namespace BraraRia.SalesQuote
         protected void btnTZJG_Click(object sender, EventArgs e)
         {
             TPageParams vPageParams = new TPageParams();              // 创建参数发送者vPageParams,即创建接收参数的对象
-            vPageParams.UrlPath = "XLBJD_CLHQTZList.aspx";            // Url路径名称
+            vPageParams.UrlPath = "MaterialQuoteAdjustList.aspx";            // Url路径名称
             vPageParams.Title = "调整材料行情：" + this.txtBJCLID.Value.Trim() + "|" + this.MaterialNameField.Value.Trim() + (MaterialInfoField.Value.Trim().Equals("") ? "" : "【" + MaterialInfoField.Value.Trim() + "】");
             vPageParams.AddString("BJFLID", PageParam.GetRTrimString("BJFLID"));
             vPageParams.AddString("BJDID", PageParam.GetRTrimString("BJDID"));

@@ -240,8 +240,8 @@ using System;using System.Collections;using System.Configuration;using System.Da
                         this.GetOption(100860000,"BJU002"),this.GetOption(100860000,"BJU003"),this.GetOption(100860000,"BJU018"),
                         CurSession.UserId,CurSession.UserName,ref sErrStep);
 
-                    string sJJLY=XLBJDUtils.GetCatalogItemById(PageParam.GetRTrimString("JGBID")).XLXSJGB_JJLY;
-                    string sABJDHQJSBJ=XLBJDUtils.GetBJFLXX(PageParam.GetRTrimString("BJFLID")).XLXSBJFL_ABJDHQJSBJ;
+                    string sJJLY=XLBJDUtils.GetCatalogItemById(PageParam.GetRTrimString("JGBID")).SettlementSource;
+                    string sABJDHQJSBJ=XLBJDUtils.GetBJFLXX(PageParam.GetRTrimString("BJFLID")).QuoteAcquireCalcFlag;
                     // When the category has ABJDHQJSBJ set and the catalog's JJLY is "A", the
                     // quote's settings are reread from the database instead of taken from page
                     // parameters. The cost and line amounts are then rebuilt with

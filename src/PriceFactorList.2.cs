@@ -3,7 +3,7 @@ namespace BraraRia.SalesQuote
     using BraraRia.N_MISPRO;
     using BraraRia.N_MISPRO.Data;
     using BraraRia.N_MISPRO.Utility;
-    using Mac;
+    using global::Mac;
     using System;
     using System.Collections.Generic;
 

@@ -114,7 +114,7 @@ namespace BraraRia.SalesQuote
             // Reads quote configuration for a fixed id; the answer comes entirely from that
             // configuration's NeedJGBJJFP result.
             var sxx = XLBJDUtils.GetQuoteConfigByMdId(100860018);
-            return sxx.NeedJGBJJFP();
+            return sxx.NeedOrgQuoteAllocation();
         }
 
         /// <summary>

@@ -985,7 +985,7 @@ namespace BraraRia.SalesQuote
                     // JGBBJ, scaled by ConversionCoefficient. For example, with JGBBJ 100, a
                     // coefficient of 1, a factor of 5 and quantity 10, the amount is 100 × 5/100 ×
                     // 10 = 50.
-                    if (XLBJDUtils.GetYZXXByYZID(S_sYZBHList[i].Trim()).XLXSTZYZ_JJFS == "JJ")
+                    if (XLBJDUtils.GetYZXXByYZID(S_sYZBHList[i].Trim()).SettleMode == "JJ")
                     {
                         sql.Add(" RoundFix(TZYZ_" + S_sYZBHList[i] + " * XLXSBJDMX_BJSL,2) as TZYZJE_" + S_sYZBHList[i] + ",");
                     }

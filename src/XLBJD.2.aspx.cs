@@ -303,7 +303,7 @@ namespace BraraRia.SalesQuote
             SQL.Add(" where XLXSBJD_BJDID=:pBJDID ");
             // Optionally adds PJZJE into the displayed total. This happens after the percentages
             // were computed, so they never include it.
-            if (XLBJDUtils.GetQuoteConfigByMdId(100860000).XLXSBJPZ_PFBJRBJ  == "Y")
+            if (XLBJDUtils.GetQuoteConfigByMdId(100860000).WholesaleQuotePrice  == "Y")
                 TotalAmount.Value += PJZJE;
             // Shipping is added only to the stored total. TotalAmount on the page excludes it.
             if (bjflxx.QuoteShippingFee.Equals("Y"))

@@ -247,7 +247,7 @@ namespace BraraRia.SalesQuote
                         Dictionary<string, double> E5D = new Dictionary<string, double>();
                         if (txtTJYSList.Text.Trim().Contains(",5,"))
                         {
-                            string SY = XLBJDUtils.GetZXJMByXLGGID(GG, HXH);
+                            string SY = XLBJDUtils.GetXXJGIDByXLGGID(GG, HXH)["ZXJM"];
                             // This factor depends on the sales area selected, and the area combo
                             // was just reloaded above. Its current selection after the reload is
                             // the value used here.

@@ -126,7 +126,7 @@ namespace BraraRia.SalesQuote
                     /*********** 1  重设 QuoteDetailGrid 表头显示,并让被选中的 投资要素显示可见 ***********/
 
                     string yzMode = sBJDYZList[i].Split('|')[0].Trim();
-                    string tzyzTjtype = XLBJDUtils.GetYZXXByYZID(yzMode).XLXSTZYZ_TJLX;
+                    string tzyzTjtype = XLBJDUtils.GetYZXXByYZID(yzMode).ConditionType;
                     if (tzyzTjtype == "1") //单价差
                     {
                         this.QuoteDetailGrid.FindColumnByFieldName("TZYZ_" + sBJDYZList[i].Split('|')[0].Trim()).HeaderText = sBJDYZList[i].Split('|')[1].Trim().Replace("()", "").Replace("(JD)", "(%)").Replace("(JJ)", "(元)").Replace("(KD)", "(%)").Replace("(DD)", "(%)").Replace("(MD)", "(%)").Replace("(MX)", "").Replace("(DX)", "").Replace("(SX)", "(%)").Replace("(MP)", "(%)");

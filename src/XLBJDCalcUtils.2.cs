@@ -96,11 +96,11 @@ namespace BraraRia.SalesQuote
                 // and the adjusted subtotal TZZDXJ are zeroed only when configuration 100860000
                 // does not allow keeping them.
                 SQL.Add("update XLXSBJDMX set XLXSBJDMX_CLCBJCLSDBZ='N' ");
-                if (XLBJDUtils.GetQuoteConfigByMdId(100860000).XLXSBJPZ_BQKTZBJ != "Y")
+                if (XLBJDUtils.GetQuoteConfigByMdId(100860000).CurrentPeriodDebtLimit != "Y")
                 {
                     SQL.Add(" ,XLXSBJDMX_TZCPBJ=0");
                 }
-                if (XLBJDUtils.GetQuoteConfigByMdId(100860000).XLXSBJPZ_BQKTZZDXJ != "Y")
+                if (XLBJDUtils.GetQuoteConfigByMdId(100860000).CurrentPeriodDebtMinAmount != "Y")
                 {
                     SQL.Add(" ,XLXSBJDMX_TZZDXJ=0");
                 }

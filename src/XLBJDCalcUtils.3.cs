@@ -61,12 +61,12 @@ namespace BraraRia.SalesQuote
                     stcplb = dsJGB.Tables[0].Rows[0]["XLXSBJD_BJFLID"].ToString().Trim();
                 }
                 //取客户参数控制
-                string sJGBJJLY = XLBJDUtils.GetCatalogItemById(sJGBID).XLXSJGB_JJLY;
+                string sJGBJJLY = XLBJDUtils.GetCatalogItemById(sJGBID).SettlementSource;
                 // Both flags come from the quotation's category, and an empty category still gives
                 // a lookup. Together with the price table's source "A", they decide whether
                 // product-table prices are computed and written back.
-                string ssfyhqbj = XLBJDUtils.GetBJFLXX(stcplb).XLXSBJFL_ABJDHQJSBJ;
-                string sfyhqcj = XLBJDUtils.GetBJFLXX(stcplb).XLXSBJFL_FJGBCPBJSBJ;
+                string ssfyhqbj = XLBJDUtils.GetBJFLXX(stcplb).QuoteAcquireCalcFlag;
+                string sfyhqcj = XLBJDUtils.GetBJFLXX(stcplb).SubPriceBookProductFlag;
 
                 //初始化核算单价
                 SQL.Clear();

@@ -29,8 +29,8 @@ namespace BraraRia.SalesQuote
 				}
 
                 string sJGBJSGS = XLBJDUtils.GetJGBJSGS(sJGBID);
-                string sJGBJJLY = XLBJDUtils.GetCatalogItemById(sJGBID).XLXSJGB_JJLY; 
-                string sSFJSBJDHQ = XLBJDUtils.GetBJFLXX(sBJFLID).XLXSBJFL_ABJDHQJSBJ;
+                string sJGBJJLY = XLBJDUtils.GetCatalogItemById(sJGBID).SettlementSource; 
+                string sSFJSBJDHQ = XLBJDUtils.GetBJFLXX(sBJFLID).QuoteAcquireCalcFlag;
                 string sJDYZLX = "";
                 string sJDYZLXAD = "";
                 string sKDYZLX = "";

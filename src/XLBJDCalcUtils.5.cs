@@ -8,7 +8,7 @@ using BraraRia.N_MISPRO.Utility;
 
 namespace BraraRia.SalesQuote
 {
-    public class XLBJDCalcUtils
+    public partial class XLBJDCalcUtils
     {
 
         /// <summary>

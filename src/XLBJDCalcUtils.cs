@@ -29,7 +29,7 @@ namespace BraraRia.SalesQuote
     /// sources change. Every public method reports failure both by filling sErrMsg and by throwing,
     /// so callers must handle the exception even when they check the message.
     /// </summary>
-    public class XLBJDCalcUtils
+    public partial class XLBJDCalcUtils
     {
         /// <summary>
         /// 报价单明细增加后的计算

@@ -48,7 +48,7 @@ namespace BraraRia.SalesQuote
 			string strYSID = GetYSIDXX("BK");
 			string strJLDW = base.GetOption(100860000, "BJU003");
 			string strBJSL = "0";
-			if(XLBJDUtils.GetQuoteConfigByMdId(100860000).XLXSBJPZ_BJSLMRYZ == "Y")
+			if(XLBJDUtils.GetQuoteConfigByMdId(100860000).QuoteQtyDefaultFlag == "Y")
 			{
 				//首次新增的加载一次
 				if(e.MasterDataSet["txtFirstJLDW"].Trim().Equals("") && e.MasterDataSet["txtFirstBJSL"].ToString().Trim().Equals(""))

@@ -753,22 +753,22 @@ namespace BraraRia.SalesQuote
                 // The type code chooses how the margin is measured. "1" and "4" take the quote
                 // amount less base times quantity, "2" takes the reverse, and any other code
                 // leaves it at 0. The base amount is rounded to two decimals here.
-                if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                     dLRE = dBJJE - BraraRia.N_MISPRO.Utility.NumberUtils.RoundX(BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0) * BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0), 2);
-                else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                     dLRE = BraraRia.N_MISPRO.Utility.NumberUtils.RoundX(BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0) * BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0), 2) - dBJJE;
-                else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                     dLRE = dBJJE - BraraRia.N_MISPRO.Utility.NumberUtils.RoundX(BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0) * BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0), 2);
 
 
                 // This is the same margin without rounding the base amount. It feeds the margin
                 // rate so the rate is not distorted by rounding.
                 dtmpLRE = 0;
-                if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                     dtmpLRE = dBJJE - BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0) * BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0);
-                else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                     dtmpLRE = BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0) * BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0) - dBJJE;
-                else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                     dtmpLRE = dBJJE - BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0) * BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0);
                 
                 
@@ -781,23 +781,23 @@ namespace BraraRia.SalesQuote
                 // "4". Code "3" is the base amount as a percentage of the quote amount. Every zero
                 // divisor leaves 0. Example: quote 120, base 100 under "1" gives 20*100/120 =
                 // 16.67.
-                if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                 {
                     if (dBJJE != 0)
                         dLRL = BraraRia.N_MISPRO.Utility.NumberUtils.RoundX(dtmpLRE * 100 / dBJJE, 2);
 
                 }
-                else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                 {
                     if (dtmpCPJE != 0)
                         dLRL = BraraRia.N_MISPRO.Utility.NumberUtils.RoundX(dtmpLRE * 100 / dtmpCPJE, 2);
                 }
-                else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("3"))
+                else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("3"))
                 {
                     if (dBJJE != 0)
                         dLRL = BraraRia.N_MISPRO.Utility.NumberUtils.RoundX(dtmpCPJE * 100 / dBJJE, 2);
                 }
-                else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                 {
                     if (dtmpCPJE != 0)
                         dLRL = BraraRia.N_MISPRO.Utility.NumberUtils.RoundX(dtmpLRE * 100 / dtmpCPJE, 2);
@@ -807,25 +807,25 @@ namespace BraraRia.SalesQuote
                 // The cost rate type uses a separate code. "1" uses the cost column, while "2" to
                 // "4" use the cost at quote time. Only "3" divides by the cost amount; the others
                 // divide by the quote amount.
-                if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("1"))
+                if (bidCategory.AccessoryMaterialType.Trim().Equals("1"))
                 {
                     double dTmp = dBJJE - BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_CLCB"].ToString().Trim(), 0) * BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0);
                     if (dBJJE != 0)
                         dCLCBLRL = BraraRia.N_MISPRO.Utility.NumberUtils.RoundX(dTmp * 100 / dBJJE, 2);
                 }
-                else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("2"))
+                else if (bidCategory.AccessoryMaterialType.Trim().Equals("2"))
                 {
                     double dTmp = dBJJE - BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0) * BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0);
                     if (dBJJE != 0)
                         dCLCBLRL = BraraRia.N_MISPRO.Utility.NumberUtils.RoundX(dTmp * 100 / dBJJE, 2);
                 }
-                else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("3"))
+                else if (bidCategory.AccessoryMaterialType.Trim().Equals("3"))
                 {
                     double dTmp = dBJJE - BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0) * BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0);
                     if(BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0) * BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0)!=0)
                         dCLCBLRL = BraraRia.N_MISPRO.Utility.NumberUtils.RoundX(dTmp * 100 / (BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0) * BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0)), 2);
                 }
-                else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("4"))
+                else if (bidCategory.AccessoryMaterialType.Trim().Equals("4"))
                 {
                     double dTmp = BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0) * BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0);
                     if (dBJJE != 0)
@@ -835,7 +835,7 @@ namespace BraraRia.SalesQuote
                 dJGBBJLJJCL = 0;
                 // Only type "1" computes this rate, as (base amount - quantity*cost)/base
                 // amount*100. Any other code leaves 0.
-                if (bidCategory.XLXSBJFL_BJLJJCLLX.Trim().Equals("1"))
+                if (bidCategory.QuoteAccessoryMaterialType.Trim().Equals("1"))
                 {
                     if (dCPJE != 0)
                     {

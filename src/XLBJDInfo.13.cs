@@ -55,15 +55,15 @@ namespace BraraRia.SalesQuote
                         // reference amount rounded to 2 decimals. Type 1 and type 4 give total
                         // minus reference, type 2 gives reference minus total, and type 3 leaves
                         // it 0.
-                        if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                         {
                             dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(dJGBBJ * quoteQuantity), 2);
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                         {
                             dJGBBJJCE = NumberUtils.RoundX((double)(dJGBBJ * quoteQuantity), 2) - dBJJE;
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                         {
                             dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(dJGBBJ * quoteQuantity), 2);
                         }
@@ -71,15 +71,15 @@ namespace BraraRia.SalesQuote
                         // JGBBJJCJ is the same difference computed from the unrounded reference
                         // amount, and the rate below uses it.
                         dJGBBJJCJ = 0.0;
-                        if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                         {
                             dJGBBJJCJ = dBJJE - dJGBBJ * quoteQuantity;
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                         {
                             dJGBBJJCJ = dJGBBJ * quoteQuantity - dBJJE;
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                         {
                             dJGBBJJCJ = dBJJE - dJGBBJ * quoteQuantity;
                         }
@@ -90,28 +90,28 @@ namespace BraraRia.SalesQuote
                         // amount. 3: reference / total. Example for type 1: total 120 and
                         // reference 100 give 16.67. A zero divisor leaves the rate at 0.
                         dJGBBJJCL = 0.0;
-                        if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                         {
                             if (dBJJE != 0)
                             {
                                 dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dBJJE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                         {
                             if (dJGBBJ_JE != 0)
                             {
                                 dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dJGBBJ_JE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("3"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("3"))
                         {
                             if (dBJJE != 0)
                             {
                                 dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJ_JE * 100 / dBJJE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                         {
                             if (dJGBBJ_JE != 0)
                             {
@@ -132,7 +132,7 @@ namespace BraraRia.SalesQuote
                         // BJDHQCLCB. 3: (total − BJDHQCLCB×qty)/cost amount. 4: cost amount /
                         // total. Example for type 1: total 100 and cost 80 give 20.
                         dCLCBJCL = 0.0;
-                        if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.AccessoryMaterialType.Trim().Equals("1"))
                         {
                             CLCBJCLHZ = dBJJE - dCLCB * quoteQuantity;
                             if (dBJJE != 0)
@@ -140,7 +140,7 @@ namespace BraraRia.SalesQuote
                                 dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("2"))
+                        else if (bidCategory.AccessoryMaterialType.Trim().Equals("2"))
                         {
                             CLCBJCLHZ = dBJJE - dBJDHQCLCB * quoteQuantity;
                             if (dBJJE != 0)
@@ -148,7 +148,7 @@ namespace BraraRia.SalesQuote
                                 dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("3"))
+                        else if (bidCategory.AccessoryMaterialType.Trim().Equals("3"))
                         {
                             CLCBJCLHZ = dBJJE - dBJDHQCLCB * quoteQuantity;
                             if (dBJDHQCLCB * quoteQuantity != 0)
@@ -156,7 +156,7 @@ namespace BraraRia.SalesQuote
                                 dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / (dBJDHQCLCB * quoteQuantity)), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("4"))
+                        else if (bidCategory.AccessoryMaterialType.Trim().Equals("4"))
                         {
                             CLCBJCLHZ = dBJDHQCLCB * quoteQuantity;
                             if (dBJJE != 0)
@@ -255,14 +255,14 @@ namespace BraraRia.SalesQuote
 
                 // Factors flagged BCYTJ "Y" set IsYZBFX. This keeps a direct edit from triggering
                 // the price rebuild below, although the factor's amount is still written.
-                if (XLBJDUtils.GetYZXXByYZID(priceItemId).XLXSTZYZ_BCYTJ == "Y")
+                if (XLBJDUtils.GetYZXXByYZID(priceItemId).ExtraCondition == "Y")
                 {
                     IsYZBFX = true;
                 }
 
                 if (amountColumnKeys.Contains(priceItemId))
                 {
-                    if (XLBJDUtils.GetYZXXByYZID(priceItemId.Trim()).XLXSTZYZ_JJFS == "JJ")
+                    if (XLBJDUtils.GetYZXXByYZID(priceItemId.Trim()).SettleMode == "JJ")
                     {
                         // A JJ factor's amount is value × quantity: 2.5 × 4 = 10.00.
                         e.ResultPairs.Add("TZYZJE_" + priceItemId, NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.EventFieldValue) * quoteQuantity), 2).ToString().Trim());
@@ -350,7 +350,7 @@ namespace BraraRia.SalesQuote
 
                     // A "B" factor takes its limits from a master-data key. cbxKHID is checked
                     // after cbxSYDWID, so when both are present the cbxKHID limits win.
-                    if (XLBJDUtils.GetYZXXByYZID(sJMBGSYZID).XLXSTZYZ_TJYS == "B")
+                    if (XLBJDUtils.GetYZXXByYZID(sJMBGSYZID).Expression == "B")
                     {
                         if (e.MasterDataSet.ContainsKey("cbxSYDWID"))
                         {
@@ -412,7 +412,7 @@ namespace BraraRia.SalesQuote
                     strMinYZZ = XLBJDUtils.GetMinYZZ(e.EventFieldName.Replace("TZYZ_",""), dHSBL);
                     strMaxYZZ = XLBJDUtils.GetMaxYZZ(e.EventFieldName.Replace("TZYZ_", ""), dHSBL);
 
-                    if (XLBJDUtils.GetYZXXByYZID(e.EventFieldName.Replace("TZYZ_", "")).XLXSTZYZ_TJYS == "B")
+                    if (XLBJDUtils.GetYZXXByYZID(e.EventFieldName.Replace("TZYZ_", "")).Expression == "B")
                     {
                         if (e.MasterDataSet.ContainsKey("cbxSYDWID"))
                         {
@@ -476,7 +476,7 @@ namespace BraraRia.SalesQuote
 
                 // Unless configuration BQKTZZDXJ is "Y", any other event resets the floor-price
                 // adjustment to 0 before the price formula reads adjustmentFormula.
-                if (XLBJDUtils.GetQuoteConfigByMdId(100860000).XLXSBJPZ_BQKTZZDXJ != "Y" && !e.EventFieldName.Equals("XLXSBJDMX_TZZDXJ") && !e.EventFieldName.Equals("XLXSBJDMX_ZDXJ"))
+                if (XLBJDUtils.GetQuoteConfigByMdId(100860000).CurrentPeriodDebtMinAmount != "Y" && !e.EventFieldName.Equals("XLXSBJDMX_TZZDXJ") && !e.EventFieldName.Equals("XLXSBJDMX_ZDXJ"))
                 {
                     e.ResultPairs.Add("XLXSBJDMX_TZZDXJ", "0");
                     AddChangedField(dicChangedField, "XLXSBJDMX_TZZDXJ", "0");
@@ -491,7 +491,7 @@ namespace BraraRia.SalesQuote
                 {
                     // Uses LSJGBBJ as the base only when the category enables it and the value is
                     // non-zero. Otherwise the base is JGBBJ.
-                    if (bidCategory.XLXSBJFL_XSLSBJ == "Y" && CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_LSJGBBJ"].ToString().Trim()) != 0)
+                    if (bidCategory.ShowHistoryQuote == "Y" && CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_LSJGBBJ"].ToString().Trim()) != 0)
                     {
                         dBJJCPBJ = XLBJDUtils.EvaluateAdjustedPrice(e.RowData["XLXSBJDMX_LSJGBBJ"].ToString().Trim(), priceFactor01, priceFactor02, priceFactor03, priceFactor04, priceFactor05,
                         priceFactor06, priceFactor07, priceFactor08, priceFactor09, priceFactor10, priceFactor11, priceFactor12, priceFactor13, priceFactor14, priceFactor15,
@@ -627,7 +627,7 @@ namespace BraraRia.SalesQuote
                             }
                         }
 
-                        if (bidCategory.XLXSBJFL_XSLSBJ == "Y" && CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_LSJGBBJ"].ToString().Trim()) != 0)
+                        if (bidCategory.ShowHistoryQuote == "Y" && CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_LSJGBBJ"].ToString().Trim()) != 0)
                         {
                             dBJJCPBJ = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_LSJGBBJ"].ToString().Trim(), 0.0);
                         }
@@ -807,7 +807,7 @@ namespace BraraRia.SalesQuote
                 // The price is rebuilt from the factors only when the quote is not blocked and
                 // either TZBJBJBB is not "Y" or the line has no price yet. Otherwise the existing
                 // XLXSBJDMX_CPBJ is kept and only the adjustment percentage is derived from it.
-                if (!isQuoteBlocked && (!bidCategory.XLXSBJFL_TZBJBJBB.Equals("Y") || CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_CPBJ"].ToString().Trim()) == 0))
+                if (!isQuoteBlocked && (!bidCategory.InvestQuoteVersion.Equals("Y") || CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_CPBJ"].ToString().Trim()) == 0))
                 {
                     e.ResultPairs.Add("XLXSBJDMX_TZQCPBJ", dBJJCPBJ.ToString().Trim());
                     AddChangedField(dicChangedField, "XLXSBJDMX_TZQCPBJ", dBJJCPBJ.ToString().Trim());
@@ -817,7 +817,7 @@ namespace BraraRia.SalesQuote
                     // edits reset it to 0 unless configuration BQKTZBJ is "Y".
                     if (!e.EventFieldName.Equals("XLXSBJDMX_JGBBJ") && !e.EventFieldName.Equals("XLXSBJDMX_TZZDXJ") && !e.EventFieldName.Equals("XLXSBJDMX_ZDXJ"))
                     {
-                        if (XLBJDUtils.GetQuoteConfigByMdId(100860000).XLXSBJPZ_BQKTZBJ != "Y")
+                        if (XLBJDUtils.GetQuoteConfigByMdId(100860000).CurrentPeriodDebtLimit != "Y")
                         {
                             dTZBL = 0.0;
                             e.ResultPairs.Add("XLXSBJDMX_TZCPBJ", "0");
@@ -832,29 +832,29 @@ namespace BraraRia.SalesQuote
                     dBJJE = dTZQBJJE + dTZBJJE;
 
                     dJGBBJJCE = 0.0;
-                    if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                     {
                         dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                     {
                         dJGBBJJCE = NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2) - dBJJE;
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                     {
                         dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
                     }
 
                     dJGBBJJCJ = 0.0;
-                    if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                     {
                         dJGBBJJCJ = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                     {
                         dJGBBJJCJ = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0) - dBJJE;
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                     {
                         dJGBBJJCJ = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                     }
@@ -862,28 +862,28 @@ namespace BraraRia.SalesQuote
                     dJGBBJ_JE1 = NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
 
                     dJGBBJJCL = 0.0;
-                    if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                     {
                         if (dBJJE != 0)
                         {
                             dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                     {
                         if (dJGBBJ_JE != 0)
                         {
                             dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dJGBBJ_JE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("3"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("3"))
                     {
                         if (dBJJE != 0)
                         {
                             dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJ_JE * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                     {
                         if (dJGBBJ_JE != 0)
                         {
@@ -894,7 +894,7 @@ namespace BraraRia.SalesQuote
                     dCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_CLCB"].ToString().Trim(), 0.0);
                     dBJDHQCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0.0);
                     dCLCBJCL = 0.0;
-                    if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.AccessoryMaterialType.Trim().Equals("1"))
                     {
                         CLCBJCLHZ = dBJJE - dCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJJE != 0)
@@ -902,7 +902,7 @@ namespace BraraRia.SalesQuote
                             dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.AccessoryMaterialType.Trim().Equals("2"))
                     {
                         CLCBJCLHZ = dBJJE - dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJJE != 0)
@@ -910,7 +910,7 @@ namespace BraraRia.SalesQuote
                             dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("3"))
+                    else if (bidCategory.AccessoryMaterialType.Trim().Equals("3"))
                     {
                         CLCBJCLHZ = dBJJE - dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0) != 0)
@@ -918,7 +918,7 @@ namespace BraraRia.SalesQuote
                             dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / (dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0))), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.AccessoryMaterialType.Trim().Equals("4"))
                     {
                         CLCBJCLHZ = dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJJE != 0)
@@ -931,7 +931,7 @@ namespace BraraRia.SalesQuote
                     // amount × 100. With 100 and 70 this gives 30. It is 0 when the reference
                     // amount is 0 or the type is not "1".
                     dBJLJJCL = 0.0;
-                    if (bidCategory.XLXSBJFL_BJLJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.QuoteAccessoryMaterialType.Trim().Equals("1"))
                     {
                         if (dJGBBJ_JE1 != 0)
                         {
@@ -991,29 +991,29 @@ namespace BraraRia.SalesQuote
                     dBJJE = dTZQBJJE + dTZBJJE;
 
                     dJGBBJJCE = 0.0;
-                    if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                     {
                         dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                     {
                         dJGBBJJCE = NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2) - dBJJE;
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                     {
                         dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
                     }
 
                     dJGBBJJCJ = 0.0;
-                    if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                     {
                         dJGBBJJCJ = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                     {
                         dJGBBJJCJ = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0) - dBJJE;
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                     {
                         dJGBBJJCJ = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                     }
@@ -1021,28 +1021,28 @@ namespace BraraRia.SalesQuote
                     dJGBBJ_JE1 = NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
 
                     dJGBBJJCL = 0.0;
-                    if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                     {
                         if (dBJJE != 0)
                         {
                             dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dBJJE), 2);
                         }
                     }
-                    else if(bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                    else if(bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                     {
                         if (dJGBBJ_JE != 0)
                         {
                             dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dJGBBJ_JE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("3"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("3"))
                     {
                         if (dBJJE != 0)
                         {
                             dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJ_JE * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                     {
                         if (dJGBBJ_JE != 0)
                         {
@@ -1053,7 +1053,7 @@ namespace BraraRia.SalesQuote
                     dCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_CLCB"].ToString().Trim(), 0.0);
                     dBJDHQCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0.0);
                     dCLCBJCL = 0.0;
-                    if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.AccessoryMaterialType.Trim().Equals("1"))
                     {
                         CLCBJCLHZ = dBJJE - dCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJJE != 0)
@@ -1061,7 +1061,7 @@ namespace BraraRia.SalesQuote
                             dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.AccessoryMaterialType.Trim().Equals("2"))
                     {
                         CLCBJCLHZ = dBJJE - dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJJE != 0)
@@ -1069,7 +1069,7 @@ namespace BraraRia.SalesQuote
                             dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("3"))
+                    else if (bidCategory.AccessoryMaterialType.Trim().Equals("3"))
                     {
                         CLCBJCLHZ = dBJJE - dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0) != 0)
@@ -1077,7 +1077,7 @@ namespace BraraRia.SalesQuote
                             dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / (dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0))), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.AccessoryMaterialType.Trim().Equals("4"))
                     {
                         CLCBJCLHZ = dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJJE != 0)
@@ -1087,7 +1087,7 @@ namespace BraraRia.SalesQuote
                     }
 
                     dBJLJJCL = 0.0;
-                    if (bidCategory.XLXSBJFL_BJLJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.QuoteAccessoryMaterialType.Trim().Equals("1"))
                     {
                         if (dJGBBJ_JE1 != 0)
                         {
@@ -1132,29 +1132,29 @@ namespace BraraRia.SalesQuote
                     dBJJE = dTZQBJJE + dTZBJJE;
 
                     dJGBBJJCE = 0.0;
-                    if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                     {
                         dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                     {
                         dJGBBJJCE = NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2) - dBJJE;
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                     {
                         dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
                     }
 
                     dJGBBJJCJ = 0.0;
-                    if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                     {
                         dJGBBJJCJ = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                     {
                         dJGBBJJCJ = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0) - dBJJE;
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                     {
                         dJGBBJJCJ = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                     }
@@ -1162,28 +1162,28 @@ namespace BraraRia.SalesQuote
                     dJGBBJ_JE1 = NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
 
                     dJGBBJJCL = 0.0;
-                    if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                     {
                         if (dBJJE != 0)
                         {
                             dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                     {
                         if (dJGBBJ_JE != 0)
                         {
                             dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dJGBBJ_JE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("3"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("3"))
                     {
                         if (dBJJE != 0)
                         {
                             dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJ_JE * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                     {
                         if (dJGBBJ_JE != 0)
                         {
@@ -1194,7 +1194,7 @@ namespace BraraRia.SalesQuote
                     dCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_CLCB"].ToString().Trim(), 0.0);
                     dBJDHQCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0.0);
                     dCLCBJCL = 0.0;
-                    if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.AccessoryMaterialType.Trim().Equals("1"))
                     {
                         CLCBJCLHZ = dBJJE - dCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJJE != 0)
@@ -1202,7 +1202,7 @@ namespace BraraRia.SalesQuote
                             dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.AccessoryMaterialType.Trim().Equals("2"))
                     {
                         CLCBJCLHZ = dBJJE - dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJJE != 0)
@@ -1210,7 +1210,7 @@ namespace BraraRia.SalesQuote
                             dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("3"))
+                    else if (bidCategory.AccessoryMaterialType.Trim().Equals("3"))
                     {
                         CLCBJCLHZ = dBJJE - dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0) != 0)
@@ -1218,7 +1218,7 @@ namespace BraraRia.SalesQuote
                             dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / (dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0))), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.AccessoryMaterialType.Trim().Equals("4"))
                     {
                         CLCBJCLHZ = dBJDHQCLCB * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJJE != 0)
@@ -1275,29 +1275,29 @@ namespace BraraRia.SalesQuote
                 dBJJE = dTZQBJJE + dTZBJJE;
 
                 dJGBBJJCE = 0.0;
-                if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                 {
                     dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
                 }
-                else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                 {
                     dJGBBJJCE = NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2) - dBJJE;
                 }
-                else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                 {
                     dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
                 }
 
                 dJGBBJJCJ = 0.0;
-                if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                 {
                     dJGBBJJCJ = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                 }
-                else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                 {
                     dJGBBJJCJ = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0) - dBJJE;
                 }
-                else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                 {
                     dJGBBJJCJ = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                 }
@@ -1305,28 +1305,28 @@ namespace BraraRia.SalesQuote
                 dJGBBJ_JE1 = NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
 
                 dJGBBJJCL = 0.0;
-                if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                 {
                     if (dBJJE != 0)
                     {
                         dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dBJJE), 2);
                     }
                 }
-                else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                 {
                     if (dJGBBJ_JE != 0)
                     {
                         dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dJGBBJ_JE), 2);
                     }
                 }
-                else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("3"))
+                else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("3"))
                 {
                     if (dBJJE != 0)
                     {
                         dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJ_JE * 100 / dBJJE), 2);
                     }
                 }
-                else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                 {
                     if (dJGBBJ_JE != 0)
                     {
@@ -1334,7 +1334,7 @@ namespace BraraRia.SalesQuote
                     }
                 }
                 dCLCBJCL = 0.0;
-                if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("1"))
+                if (bidCategory.AccessoryMaterialType.Trim().Equals("1"))
                 {
                     dCLCBLRE = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_CLCB"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                     if (dBJJE != 0)
@@ -1342,7 +1342,7 @@ namespace BraraRia.SalesQuote
                         dCLCBJCL = NumberUtils.RoundX((double)(dCLCBLRE * 100 / dBJJE), 2);
                     }
                 }
-                else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("2"))
+                else if (bidCategory.AccessoryMaterialType.Trim().Equals("2"))
                 {
                     CLCBJCLHZ = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                     if (dBJJE != 0)
@@ -1350,7 +1350,7 @@ namespace BraraRia.SalesQuote
                         dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                     }
                 }
-                else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("3"))
+                else if (bidCategory.AccessoryMaterialType.Trim().Equals("3"))
                 {
                     CLCBJCLHZ = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                     if (CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0) != 0)
@@ -1358,7 +1358,7 @@ namespace BraraRia.SalesQuote
                         dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / (CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0))), 2);
                     }
                 }
-                else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("4"))
+                else if (bidCategory.AccessoryMaterialType.Trim().Equals("4"))
                 {
                     CLCBJCLHZ = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0.0) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                     if (dBJJE != 0)
@@ -1387,7 +1387,7 @@ namespace BraraRia.SalesQuote
                 if (!isQuoteBlocked)
                 {
                     // Marks the cost rate as entered by the user, so it is treated as locked.
-                    if (bidCategory.XSBJDHQLJ())
+                    if (bidCategory.HasQuoteAcquirePath())
                     {
                         e.ResultPairs.Add("XLXSBJDMX_CLCBJCLSDBZ", "Y");
                         AddChangedField(dicChangedField, "XLXSBJDMX_CLCBJCLSDBZ", "Y");
@@ -1400,7 +1400,7 @@ namespace BraraRia.SalesQuote
                     if (quoteQuantity != 0)
                     {
                         dBJJE = 0.0;
-                        if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.AccessoryMaterialType.Trim().Equals("1"))
                         {
                             dCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_CLCB"].ToString().Trim(), 0.0);
                             if (dCLCBJCL != 100)
@@ -1411,7 +1411,7 @@ namespace BraraRia.SalesQuote
                                 dBJJE = NumberUtils.RoundX((double)(quoteQuantity * dCLCB / (1 - dCLCBJCL / 100)), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("2"))
+                        else if (bidCategory.AccessoryMaterialType.Trim().Equals("2"))
                         {
                             dBJDHQCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0.0);
                             if (dCLCBJCL != 100)
@@ -1419,13 +1419,13 @@ namespace BraraRia.SalesQuote
                                 dBJJE = NumberUtils.RoundX((double)(quoteQuantity * dBJDHQCLCB / (1 - dCLCBJCL / 100)), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("3"))
+                        else if (bidCategory.AccessoryMaterialType.Trim().Equals("3"))
                         {
                             dBJDHQCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0.0);
                             // Inverse of type 3 is a markup on cost: 10 × 8 × 1.2 = 96.00.
                             dBJJE = NumberUtils.RoundX((double)(quoteQuantity * dBJDHQCLCB * (1 + dCLCBJCL / 100)), 2);
                         }
-                        else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("4"))
+                        else if (bidCategory.AccessoryMaterialType.Trim().Equals("4"))
                         {
                             dBJDHQCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0.0);
                             if (dCLCBJCL != 0)
@@ -1446,7 +1446,7 @@ namespace BraraRia.SalesQuote
                         dTZQBJJE = NumberUtils.RoundX((double)(dBJJCPBJ * quoteQuantity), 2);
                         dBJJE = dTZQBJJE + dTZBJJE;
 
-                        if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.AccessoryMaterialType.Trim().Equals("1"))
                         {
                             dCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_CLCB"].ToString().Trim(), 0.0);
                             CLCBJCLHZ = dBJJE - dCLCB * quoteQuantity;
@@ -1455,7 +1455,7 @@ namespace BraraRia.SalesQuote
                                 dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("2"))
+                        else if (bidCategory.AccessoryMaterialType.Trim().Equals("2"))
                         {
                             dBJDHQCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0.0);
                             CLCBJCLHZ = dBJJE - dBJDHQCLCB * quoteQuantity;
@@ -1464,7 +1464,7 @@ namespace BraraRia.SalesQuote
                                 dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("3"))
+                        else if (bidCategory.AccessoryMaterialType.Trim().Equals("3"))
                         {
                             dBJDHQCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0.0);
                             CLCBJCLHZ = dBJJE - dBJDHQCLCB * quoteQuantity;
@@ -1473,7 +1473,7 @@ namespace BraraRia.SalesQuote
                                 dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / (dBJDHQCLCB * quoteQuantity)), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("4"))
+                        else if (bidCategory.AccessoryMaterialType.Trim().Equals("4"))
                         {
                             dBJDHQCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim(), 0.0);
                             CLCBJCLHZ = dBJDHQCLCB * quoteQuantity;
@@ -1492,29 +1492,29 @@ namespace BraraRia.SalesQuote
                         }
 
                         dJGBBJJCE = 0.0;
-                        if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                         {
                             dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(dJGBBJ * quoteQuantity), 2);
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                         {
                             dJGBBJJCE = NumberUtils.RoundX((double)(dJGBBJ * quoteQuantity), 2) - dBJJE;
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                         {
                             dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(dJGBBJ * quoteQuantity), 2);
                         }
 
                         dJGBBJJCJ = 0.0;
-                        if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                         {
                             dJGBBJJCJ = dBJJE - dJGBBJ * quoteQuantity;
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                         {
                             dJGBBJJCJ = dJGBBJ * quoteQuantity - dBJJE;
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                         {
                             dJGBBJJCJ = dBJJE - dJGBBJ * quoteQuantity;
                         }
@@ -1522,28 +1522,28 @@ namespace BraraRia.SalesQuote
                         dJGBBJ_JE1 = NumberUtils.RoundX((double)(dJGBBJ * quoteQuantity), 2);
 
                         dJGBBJJCL = 0.0;
-                        if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                         {
                             if (dBJJE != 0)
                             {
                                 dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dBJJE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                         {
                             if (dJGBBJ_JE != 0)
                             {
                                 dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dJGBBJ_JE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("3"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("3"))
                         {
                             if (dBJJE != 0)
                             {
                                 dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJ_JE * 100 / dBJJE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                         {
                             if (dJGBBJ_JE != 0)
                             {
@@ -1556,7 +1556,7 @@ namespace BraraRia.SalesQuote
                         e.ResultPairs.Add("XLXSBJDMX_TZQBJJE", dTZQBJJE.ToString());
                         e.ResultPairs.Add("XLXSBJDMX_CPBJ", dBJJCPBJ.ToString());
                         // Cost type 1 records source JGBHQLJ. All other types record BJDHQLJ.
-                        if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.AccessoryMaterialType.Trim().Equals("1"))
                         {
                             e.ResultPairs.Add("XLXSBJDMX_BJLY", "JGBHQLJ");
                             AddChangedField(dicChangedField, "XLXSBJDMX_BJLY", "JGBHQLJ");
@@ -1595,7 +1595,7 @@ namespace BraraRia.SalesQuote
                     // taken from the edit.
                     dBJJE = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJJE"].ToString().Trim(), 0.0);
                     dCLCBJCL = 0.0;
-                    if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.AccessoryMaterialType.Trim().Equals("1"))
                     {
                         CLCBJCLHZ = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_CLCB"].ToString().Trim()) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJJE != 0)
@@ -1603,7 +1603,7 @@ namespace BraraRia.SalesQuote
                             dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.AccessoryMaterialType.Trim().Equals("2"))
                     {
                         CLCBJCLHZ = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim()) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJJE != 0)
@@ -1611,7 +1611,7 @@ namespace BraraRia.SalesQuote
                             dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("3"))
+                    else if (bidCategory.AccessoryMaterialType.Trim().Equals("3"))
                     {
                         dBJDHQCLCB = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim()) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         CLCBJCLHZ = dBJJE - dBJDHQCLCB;
@@ -1620,7 +1620,7 @@ namespace BraraRia.SalesQuote
                             dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJDHQCLCB), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.AccessoryMaterialType.Trim().Equals("4"))
                     {
                         CLCBJCLHZ = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJDHQCLCB"].ToString().Trim()) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                         if (dBJJE != 0)
@@ -1649,7 +1649,7 @@ namespace BraraRia.SalesQuote
                         
                         dBJJE = 0.0;
                         dJGBBJJCE = 0.0;
-                        if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                         {
                             if (dJGBBJJCL != 100)
                             {
@@ -1659,7 +1659,7 @@ namespace BraraRia.SalesQuote
                             }
                             dJGBBJJCE = NumberUtils.RoundX((double)(dJGBBJJCL * dBJJE / 100), 2);
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                         {
                             if (dJGBBJJCL != 100)
                             {
@@ -1669,7 +1669,7 @@ namespace BraraRia.SalesQuote
                             }
                             dJGBBJJCE = NumberUtils.RoundX((double)(dJGBBJJCL * quoteQuantity * dJGBBJ / 100), 2);
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("3"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("3"))
                         {
                             if (dJGBBJJCL != 0)
                             {
@@ -1679,7 +1679,7 @@ namespace BraraRia.SalesQuote
                             }
                             dJGBBJJCE = 0.0;
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                         {
                             if (dJGBBJJCL != 100)
                             {
@@ -1699,29 +1699,29 @@ namespace BraraRia.SalesQuote
                         dBJJE = dTZQBJJE + dTZBJJE;
 
                         dJGBBJJCE = 0.0;
-                        if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                         {
                             dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(dJGBBJ * quoteQuantity), 2);
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                         {
                             dJGBBJJCE = NumberUtils.RoundX((double)(dJGBBJ * quoteQuantity), 2) - dBJJE;
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                         {
                             dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(dJGBBJ * quoteQuantity), 2);
                         }
 
                         dJGBBJJCJ = 0.0;
-                        if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                         {
                             dJGBBJJCJ = dBJJE - dJGBBJ * quoteQuantity;
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                         {
                             dJGBBJJCJ = dJGBBJ * quoteQuantity - dBJJE;
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                         {
                             dJGBBJJCJ = dBJJE - dJGBBJ * quoteQuantity;
                         }
@@ -1729,28 +1729,28 @@ namespace BraraRia.SalesQuote
                         dJGBBJ_JE1 = NumberUtils.RoundX((double)(dJGBBJ * quoteQuantity), 2);
 
                         dJGBBJJCL = 0.0;
-                        if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                         {
                             if (dBJJE != 0)
                             {
                                 dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dBJJE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                         {
                             if (dJGBBJ_JE != 0)
                             {
                                 dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dJGBBJ_JE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("3"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("3"))
                         {
                             if (dBJJE != 0)
                             {
                                 dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJ_JE * 100 / dBJJE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                        else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                         {
                             if (dJGBBJ_JE != 0)
                             {
@@ -1766,7 +1766,7 @@ namespace BraraRia.SalesQuote
                             dTZBL = (100.0 * (dBJJCPBJ - dTZQJ) / dTZQJ);
                         }
                         dCLCBJCL = 0.0;
-                        if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("1"))
+                        if (bidCategory.AccessoryMaterialType.Trim().Equals("1"))
                         {
                             CLCBJCLHZ = dBJJE - dCLCB * quoteQuantity;
                             if (dBJJE != 0)
@@ -1774,7 +1774,7 @@ namespace BraraRia.SalesQuote
                                 dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("2"))
+                        else if (bidCategory.AccessoryMaterialType.Trim().Equals("2"))
                         {
                             CLCBJCLHZ = dBJJE - dBJDHQCLCB * quoteQuantity;
                             if (dBJJE != 0)
@@ -1782,7 +1782,7 @@ namespace BraraRia.SalesQuote
                                 dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / dBJJE), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("3"))
+                        else if (bidCategory.AccessoryMaterialType.Trim().Equals("3"))
                         {
                             CLCBJCLHZ = dBJJE - dBJDHQCLCB * quoteQuantity;
                             if (dBJDHQCLCB * quoteQuantity != 0)
@@ -1790,7 +1790,7 @@ namespace BraraRia.SalesQuote
                                 dCLCBJCL = NumberUtils.RoundX((double)(CLCBJCLHZ * 100 / (dBJDHQCLCB * quoteQuantity)), 2);
                             }
                         }
-                        else if (bidCategory.XLXSBJFL_LJJCLLX.Trim().Equals("4"))
+                        else if (bidCategory.AccessoryMaterialType.Trim().Equals("4"))
                         {
                             CLCBJCLHZ = dBJDHQCLCB * quoteQuantity;
                             if (dBJJE != 0)
@@ -1833,29 +1833,29 @@ namespace BraraRia.SalesQuote
                     // total. The typed rate is discarded.
                     dBJJE = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJJE"].ToString().Trim(), 0.0);
                     dJGBBJJCE = 0.0;
-                    if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                     {
                         dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim()) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                     {
                         dJGBBJJCE = NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim()) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2) - dBJJE;
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                     {
                         dJGBBJJCE = dBJJE - NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim()) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
                     }
 
                     dJGBBJJCJ = 0.0;
-                    if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                     {
                         dJGBBJJCJ = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim()) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                     {
                         dJGBBJJCJ = CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim()) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0) - dBJJE;
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                     {
                         dJGBBJJCJ = dBJJE - CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim()) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0);
                     }
@@ -1863,28 +1863,28 @@ namespace BraraRia.SalesQuote
                     dJGBBJ_JE1 = NumberUtils.RoundX((double)(CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_JGBBJ"].ToString().Trim()) * CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_BJSL"].ToString().Trim(), 0.0)), 2);
 
                     dJGBBJJCL = 0.0;
-                    if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("1"))
+                    if (bidCategory.QuoteBaseMaterialType.Trim().Equals("1"))
                     {
                         if (dBJJE != 0)
                         {
                             dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("2"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("2"))
                     {
                         if (dJGBBJ_JE != 0)
                         {
                             dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJJCJ * 100 / dJGBBJ_JE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("3"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("3"))
                     {
                         if (dBJJE != 0)
                         {
                             dJGBBJJCL = NumberUtils.RoundX((double)(dJGBBJ_JE * 100 / dBJJE), 2);
                         }
                     }
-                    else if (bidCategory.XLXSBJFL_BJJCLLX.Trim().Equals("4"))
+                    else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                     {
                         if (dJGBBJ_JE != 0)
                         {

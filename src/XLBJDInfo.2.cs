@@ -445,30 +445,30 @@ namespace BraraRia.SalesQuote
 
             // Page index and size 0 make the detail query return every filtered row rather than
             // the current grid page. The filters mirror InitQueryString.
-            entity.XLXSBJDMX.curPageIndex = 0;
-            entity.XLXSBJDMX.curPageSize = 0;
+            entity.DetailItems.curPageIndex = 0;
+            entity.DetailItems.curPageSize = 0;
 
-            entity.XLXSBJDMX.sXSSXFilter = txtXSSXFilter.Value;
-            entity.XLXSBJDMX.sXLXHIDFilter = txtXLXHIDFilter.Value;
-            entity.XLXSBJDMX.sXLGGIDFilter = txtXLGGIDFilter.Value;
-            entity.XLXSBJDMX.sXLBZIDFilter = txtXLBZIDFilter.Value;
-            entity.XLXSBJDMX.sDYDJIDFilter = txtDYDJIDFilter.Value;
-            entity.XLXSBJDMX.sXLYSIDFilter = txtXLYSIDFilter.Value;
-            entity.XLXSBJDMX.sBJCPFilter = txtBJCPFilter.Value;
-            entity.XLXSBJDMX.sCPMLFilter = txtCPMLFilter.Value;
-            entity.XLXSBJDMX.sZHCPMLFilter = ParentCategoryFilter.Value;
-            entity.XLXSBJDMX.sJGBBJFilter = txtJGBBJFilter.Value;
-            entity.XLXSBJDMX.sZDXJJCLFilter = MinPriceFilter.Value;
-            entity.XLXSBJDMX.sBZFilter = txtBZFilter.Value;
-            entity.XLXSBJDMX.sBZBJDIDFilter = PageParam.GetRTrimString("BZBJDID");
-            entity.XLXSBJDMX.sCPCFXLBZ = PageParam.GetRTrimString("CPCFXLBZ");
-            entity.XLXSBJDMX.BJDID = txtBJDID.Text.Trim();
+            entity.DetailItems.sXSSXFilter = txtXSSXFilter.Value;
+            entity.DetailItems.sXLXHIDFilter = txtXLXHIDFilter.Value;
+            entity.DetailItems.sXLGGIDFilter = txtXLGGIDFilter.Value;
+            entity.DetailItems.sXLBZIDFilter = txtXLBZIDFilter.Value;
+            entity.DetailItems.sDYDJIDFilter = txtDYDJIDFilter.Value;
+            entity.DetailItems.sXLYSIDFilter = txtXLYSIDFilter.Value;
+            entity.DetailItems.sBJCPFilter = txtBJCPFilter.Value;
+            entity.DetailItems.sCPMLFilter = txtCPMLFilter.Value;
+            entity.DetailItems.sZHCPMLFilter = ParentCategoryFilter.Value;
+            entity.DetailItems.sJGBBJFilter = txtJGBBJFilter.Value;
+            entity.DetailItems.sZDXJJCLFilter = MinPriceFilter.Value;
+            entity.DetailItems.sBZFilter = txtBZFilter.Value;
+            entity.DetailItems.sBZBJDIDFilter = PageParam.GetRTrimString("BZBJDID");
+            entity.DetailItems.sCPCFXLBZ = PageParam.GetRTrimString("CPCFXLBZ");
+            entity.DetailItems.BJDID = txtBJDID.Text.Trim();
 
-            entity.XLXSBJDMX.sXSYZJEFilter = SalesAmountBox.Text.Trim();
+            entity.DetailItems.sXSYZJEFilter = SalesAmountBox.Text.Trim();
 
             TDatabase TD = TContextDatabases.GetDatabase("DBERP");
             SqlBuilder TSelect = new SqlBuilder(TD);
-            TSelect = entity.XLXSBJDMX.SetQuerySql();
+            TSelect = entity.DetailItems.SetQuerySql();
 
             DataSet Ds = TD.OpenDataSet(TSelect);
             if (Ds.Tables.Count > 0)
@@ -753,24 +753,24 @@ namespace BraraRia.SalesQuote
             // later requests.
             if (sReportTag.Equals("N"))
             {
-                entity.XLXSBJDMX.curPageIndex = pgBar.CurrentPageIndex;
-                entity.XLXSBJDMX.curPageSize = pgBar.PageSize;
+                entity.DetailItems.curPageIndex = pgBar.CurrentPageIndex;
+                entity.DetailItems.curPageSize = pgBar.PageSize;
 
-                entity.XLXSBJDMX.sXSSXFilter = txtXSSXFilter.Value;
-                entity.XLXSBJDMX.sXLXHIDFilter = txtXLXHIDFilter.Value;
-                entity.XLXSBJDMX.sXLGGIDFilter = txtXLGGIDFilter.Value;
-                entity.XLXSBJDMX.sXLBZIDFilter = txtXLBZIDFilter.Value;
-                entity.XLXSBJDMX.sDYDJIDFilter = txtDYDJIDFilter.Value;
-                entity.XLXSBJDMX.sXLYSIDFilter = txtXLYSIDFilter.Value;
-                entity.XLXSBJDMX.sBJCPFilter = txtBJCPFilter.Value;
-                entity.XLXSBJDMX.sCPMLFilter = txtCPMLFilter.Value;
-                entity.XLXSBJDMX.sZHCPMLFilter = ParentCategoryFilter.Value;
-                entity.XLXSBJDMX.sJGBBJFilter = txtJGBBJFilter.Value;
-                entity.XLXSBJDMX.sZDXJJCLFilter = MinPriceFilter.Value;
-                entity.XLXSBJDMX.sBZFilter = txtBZFilter.Value;
-                entity.XLXSBJDMX.sBZBJDIDFilter = PageParam.GetRTrimString("BZBJDID");
-                entity.XLXSBJDMX.sCPCFXLBZ = PageParam.GetRTrimString("CPCFXLBZ");
-                entity.XLXSBJDMX.sXSYZJEFilter = SalesAmountBox.Text.Trim();
+                entity.DetailItems.sXSSXFilter = txtXSSXFilter.Value;
+                entity.DetailItems.sXLXHIDFilter = txtXLXHIDFilter.Value;
+                entity.DetailItems.sXLGGIDFilter = txtXLGGIDFilter.Value;
+                entity.DetailItems.sXLBZIDFilter = txtXLBZIDFilter.Value;
+                entity.DetailItems.sDYDJIDFilter = txtDYDJIDFilter.Value;
+                entity.DetailItems.sXLYSIDFilter = txtXLYSIDFilter.Value;
+                entity.DetailItems.sBJCPFilter = txtBJCPFilter.Value;
+                entity.DetailItems.sCPMLFilter = txtCPMLFilter.Value;
+                entity.DetailItems.sZHCPMLFilter = ParentCategoryFilter.Value;
+                entity.DetailItems.sJGBBJFilter = txtJGBBJFilter.Value;
+                entity.DetailItems.sZDXJJCLFilter = MinPriceFilter.Value;
+                entity.DetailItems.sBZFilter = txtBZFilter.Value;
+                entity.DetailItems.sBZBJDIDFilter = PageParam.GetRTrimString("BZBJDID");
+                entity.DetailItems.sCPCFXLBZ = PageParam.GetRTrimString("CPCFXLBZ");
+                entity.DetailItems.sXSYZJEFilter = SalesAmountBox.Text.Trim();
             }
             sReportTag = "N";
 

@@ -405,6 +405,70 @@ namespace BraraRia.SalesQuote
             return false;
         }
 
+        /// <summary>
+        /// 颜色的表格显示值 "颜色ID|颜色名称"(XLYSB)，没有该颜色时为空
+        /// </summary>
+        private string GetYSIDXX(string sXLYSID)
+        {
+            TDatabase dberp = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder sql = new SqlBuilder(dberp);
+            sql.Add(" select rtrim(XLYSB_XLYSID)||'|'||rtrim(XLYSB_XLYSMC) as YSXX from XLYSB where XLYSB_XLYSID=:pXLYSID ");
+            sql.ParamByName("pXLYSID").Value = sXLYSID;
+            DataSet ds = dberp.OpenDataSet(sql);
+            if (ds.Tables[0].Rows.Count > 0) return ds.Tables[0].Rows[0]["YSXX"].ToString().Trim(); else return "";
+        }
+
+        /// <summary>
+        /// 标准的表格显示值 "标准ID|标准类型名称"(XLBZ)，没有该标准时为空
+        /// </summary>
+        private string GetXLBZXX(string sXLBZID)
+        {
+            TDatabase dberp = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder sql = new SqlBuilder(dberp);
+            sql.Add(" select rtrim(XLBZ_XLBZID)||'|'||rtrim(XLBZ_XLBZLXMC) as BZXX from XLBZ where XLBZ_XLBZID=:pXLBZID ");
+            sql.ParamByName("pXLBZID").Value = sXLBZID;
+            DataSet ds = dberp.OpenDataSet(sql);
+            if (ds.Tables[0].Rows.Count > 0) return ds.Tables[0].Rows[0]["BZXX"].ToString().Trim(); else return "";
+        }
+
+        /// <summary>
+        /// 标准描述 XLBZ_XLBZMS，没有该标准时为空
+        /// </summary>
+        private string GetXLBZMS(string sXLBZID)
+        {
+            TDatabase dberp = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder sql = new SqlBuilder(dberp);
+            sql.Add(" select XLBZ_XLBZMS from XLBZ where XLBZ_XLBZID=:pXLBZID ");
+            sql.ParamByName("pXLBZID").Value = sXLBZID;
+            DataSet ds = dberp.OpenDataSet(sql);
+            if (ds.Tables[0].Rows.Count > 0) return ds.Tables[0].Rows[0]["XLBZ_XLBZMS"].ToString().Trim(); else return "";
+        }
+
+        /// <summary>
+        /// 报价材料的增值税率 XLXSBJCL_ZZSL(%)，没有该材料时为 0
+        /// </summary>
+        private double GetZZSLByBJCLID(string sBJCLID)
+        {
+            TDatabase dberp = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder sql = new SqlBuilder(dberp);
+            sql.Add(" select XLXSBJCL_ZZSL from XLXSBJCL where XLXSBJCL_BJCLID=:pBJCLID ");
+            sql.ParamByName("pBJCLID").Value = sBJCLID;
+            DataSet ds = dberp.OpenDataSet(sql);
+            if (ds.Tables[0].Rows.Count > 0) return CMISproConvert.StrToFloat(ds.Tables[0].Rows[0]["XLXSBJCL_ZZSL"].ToString()); else return 0;
+        }
+
+        /// <summary>
+        /// 报价单的全部明细，列与明细表格相同(明细业务对象的查询，不分页)
+        /// </summary>
+        private DataSet GetBJDMX(string sBJDID)
+        {
+            entity.DetailItems.curPageIndex = 0;
+            entity.DetailItems.curPageSize = 0;
+            entity.DetailItems.BJDID = sBJDID;
+            TDatabase TD = TContextDatabases.GetDatabase("DBERP");
+            return TD.OpenDataSet(entity.DetailItems.SetQuerySql());
+        }
+
         #region 获取特殊因子
         /// <summary>
         /// 获取特殊因子

@@ -236,7 +236,7 @@ namespace BraraRia.SalesQuote
               }
 
               //突出显示平均价格对比
-              if (XLBJDUtils.GetQuoteConfigByMdId(100860000).XLXSBJPZ_PFBJRBJ == "Y")
+              if (XLBJDUtils.GetQuoteConfigByMdId(100860000).WholesaleQuotePrice == "Y")
               {
                   if (QuoteDetailGrid.GetCellByFieldName("HasFDJL", e.Row).Text.Trim().Equals("Y"))
                   {

@@ -201,7 +201,7 @@ namespace BraraRia.SalesQuote
                 // note that the factor takes no part in price adjustment. Every other factor drops
                 // JJ entirely and keeps a percent suffix only for JD, KD and MP. For example,
                 // "运费(JJ)" becomes "运费(元)" for type 1 and "运费" otherwise.
-                if (XLBJDUtils.GetYZXXByYZID(strBJDYZTextList[i].Split('|')[0].Trim()).XLXSTZYZ_TJLX == "1")
+                if (XLBJDUtils.GetYZXXByYZID(strBJDYZTextList[i].Split('|')[0].Trim()).ConditionType == "1")
                     gColumn.HeaderText = strBJDYZTextList[i].Split('|')[1].Trim().Replace("()", "").Replace("(JD)", "(%)").Replace("(JJ)", "(元)").Replace("(KD)", "(%)").Replace("(DD)", "(%)").Replace("(MD)", "(%)")
                     .Replace("(XX)", "不参与调价").Replace("(MX)", "").Replace("(DX)", "").Replace("(SX)", "(%)").Replace("(MP)","(%)");
                 else

@@ -27,7 +27,7 @@ namespace BraraRia.SalesQuote
             switch (value)
             {
                 case "CLHQTZ":
-                    OpenDialogPage("XLBJD_CLHQTZList.aspx", new string[]
+                    OpenDialogPage("MaterialQuoteAdjustList.aspx", new string[]
                        { "BJFLID=" + CategoryCombo.SelectedValue.Trim(),  
                             "JGBBJBM=" + tBJFLXX.PriceBookQuoteCode,
                             "BJDHQLJBM=" + tBJFLXX.QuoteAcquirePathCode,
@@ -280,7 +280,7 @@ namespace BraraRia.SalesQuote
             }
             if (XLBJDUtils.GetBJFLXX(CategoryCombo.SelectedValue.Trim()).XSCPBJXJChecked())
                 quoteToolButton.Nodes.Add(new gtTreeNode("BJXJ", "产品报价限价"));
-            if (XLBJDUtils.GetQuoteConfigByMdId(100860000).XLXSBJPZ_PFBJRBJ == "Y")
+            if (XLBJDUtils.GetQuoteConfigByMdId(100860000).WholesaleQuotePrice == "Y")
             {
                 quoteToolButton.Nodes.Add(new gtTreeNode("PFJE", "盘具金额"));
             }
@@ -329,7 +329,7 @@ namespace BraraRia.SalesQuote
             commDset = dbInfo.OpenDataSet(commInfo);
 
             int i = 0;
-            TZYZXX tTZYZ = null;
+            AdjustmentRuleInfo tTZYZ = null;
             // Unlike the category query above, commDset is not null-checked here, so a failed
             // query throws instead of leaving the menu partly built.
             for (; i < commDset.Tables[0].Rows.Count; i++)
@@ -364,7 +364,7 @@ namespace BraraRia.SalesQuote
                         // amount is shown in yuan; the JD, KD, DD and MD methods are shown as
                         // percentages.
                         tTZYZ = XLBJDUtils.GetYZXXByYZID(sYZID);
-                        if (tTZYZ.XLXSTZYZ_TJLX == "1")
+                        if (tTZYZ.ConditionType == "1")
                             sMenuText += "(元)";
                     }
 

@@ -171,7 +171,7 @@ namespace BraraRia.SalesQuote {
                     // is then capped at that maximum.
                     string maxpagecount = "200";
                     if (this.PageParam.ContainsKey("XLXSBJD_BJDID")) {
-                        string bjflid = this.GetBJFLID(this.PageParam.GetRTrimString("XLXSBJD_BJDID"));
+                        string bjflid = XLBJDUtils.GetBJFLXXByBJDID(this.PageParam.GetRTrimString("XLXSBJD_BJDID")).XLXSBJFL_BJFLID;
                         maxpagecount = XLBJDUtils.GetBJFLXX(bjflid).MonthlyCheckSort;
                     }
                     //-------分页设置--------

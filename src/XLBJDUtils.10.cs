@@ -9,7 +9,7 @@ using BraraRia.N_MISPRO.Data;
 
 namespace BraraRia.SalesQuote
 {
-    public class XLBJDUtils
+    public partial class XLBJDUtils
     {
         public static Dictionary<string, double> GetMaterialCostByDate( string sBJRQ, string sXLXHID, string sXLGGID, string sXLBZID, string sDYDJID )
         {

@@ -14,7 +14,7 @@ using BraraRia.N_MISPRO.Utility;
 
 namespace BraraRia.SalesQuote
 {
-    public class XLBJDUtils
+    public partial class XLBJDUtils
     {
         /// <summary>
         /// Returns two entries: "CLCB" is the material cost (standard columns plus actual-price

@@ -6,11 +6,6 @@ namespace BraraRia.SalesQuote
     public partial class XLBJDUtils
     {
         /// <summary>
-        /// 成交系数
-        /// </summary>
-        public static double ConversionCoefficient;
-
-        /// <summary>
         /// 按产品目录汇总报价单的最低销价金额及价差率，写入汇总表
         /// </summary>
         /// <param name="dberp">库的连接</param>
@@ -18,10 +13,10 @@ namespace BraraRia.SalesQuote
         /// <param name="sBJDID">报价单ID</param>
         public static void UpdateCategoryDiscountSummary(BraraRia.N_MISPRO.Data.TDatabase dberp, BraraRia.N_MISPRO.Data.SqlBuilder SQL, string sBJDID)
         {
-            XLBJPZXX tPZ = GetQuoteConfigByMdId(100860008);
+            QuoteSettings tPZ = GetQuoteConfigByMdId(100860008);
             // Only summary mode "4" of the quote configuration produces this summary. Any other
             // mode returns before anything is deleted, so an existing summary is left as it is.
-            if (tPZ.XLXSBJPZ_JLXJXXHZFS != "4")
+            if (tPZ.MeasureSubtotalSumMode != "4")
             {
                 return;
             }

@@ -177,7 +177,7 @@ namespace BraraRia.SalesQuote
                     SQL.Add(" , XLXSBJDMX_JSJJE=" + qh_jsjje);
 
                     //计算节约差率-计算规则判断
-                    string strSectionRule = GetBJFLXX(sBJFLID).XLXSBJFL_JSJJCLLX;
+                    string strSectionRule = GetBJFLXX(sBJFLID).CalcMaterialType;
                     // The savings rate is a percentage with 2 decimals. With quote amount 200 and
                     // settlement amount 150: rule 1 gives 25.00, rule 2 gives 33.33 and rule 3
                     // gives 75.00. A zero divisor yields 0. Any other rule value leaves

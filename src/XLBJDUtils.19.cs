@@ -36,7 +36,7 @@ namespace BraraRia.SalesQuote
                 // adjusted, and the last one wins for the index variables.
                 for (int i = 1; i <= 20; i++)
                 {
-                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).XLXSTZYZ_YZMC == "其他损耗")
+                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).RuleName == "其他损耗")
                     {
                         //2.产出其他损耗 
                         XLBJDCalcUtils.UpdateCLSH(dberp, SQL, sJGBID, sBJDID, "QTCLSH");
@@ -59,7 +59,7 @@ namespace BraraRia.SalesQuote
                         dberp.ExecSQL(SQL);
                     }
 
-                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).XLXSTZYZ_YZMC == "包装费")
+                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).RuleName == "包装费")
                     {
                         string strTypeTDTG = "";
                         string strTypeLDTG = "";
@@ -126,7 +126,7 @@ namespace BraraRia.SalesQuote
                         dberp.ExecSQL(SQL);
                     }
 
-                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).XLXSTZYZ_YZMC == "风险余量")
+                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).RuleName == "风险余量")
                     {
                         //1.产出电铜损耗
                         XLBJDCalcUtils.UpdateCLSH(dberp, SQL, sJGBID, sBJDID, "DTCLSH");
@@ -148,8 +148,8 @@ namespace BraraRia.SalesQuote
 
                     // These two names are only recorded here. They are merged once, after the
                     // loop.
-                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).XLXSTZYZ_YZMC == "销售毛利") intSMML = i;
-                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).XLXSTZYZ_YZMC == "附加属性") intZZSCB = i;
+                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).RuleName == "销售毛利") intSMML = i;
+                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).RuleName == "附加属性") intZZSCB = i;
                 }
 
                 // The additional-attribute value is added to sales margin before the formula, so
@@ -267,12 +267,12 @@ namespace BraraRia.SalesQuote
                 // becomes 3 * 200 / 100 = 6.
                 for (int i = 1; i <= 20; i++)
                 {
-                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).XLXSTZYZ_YZMC == "工价") intGJ = i;
-                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).XLXSTZYZ_YZMC == "生产电费") intSCDF = i;
-                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).XLXSTZYZ_YZMC == "其他损耗") intQTSH = i;
-                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).XLXSTZYZ_YZMC == "风险余量") intFXYL = i;
-                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).XLXSTZYZ_YZMC == "增值税成本") intZXSYL = i;
-                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).XLXSTZYZ_YZMC == "折旧费")  //折旧费
+                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).RuleName == "工价") intGJ = i;
+                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).RuleName == "生产电费") intSCDF = i;
+                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).RuleName == "其他损耗") intQTSH = i;
+                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).RuleName == "风险余量") intFXYL = i;
+                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).RuleName == "增值税成本") intZXSYL = i;
+                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).RuleName == "折旧费")  //折旧费
                     {
                         intZHF = i;
                         SQL.Clear();
@@ -287,7 +287,7 @@ namespace BraraRia.SalesQuote
                         SQL.ParamByName("pID").Value = VnewID;
                         dberp.ExecSQL(SQL);
                     }
-                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).XLXSTZYZ_YZMC == "配套费") //配套费
+                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).RuleName == "配套费") //配套费
                     {
                         intJTJZF = i;
                         SQL.Clear();
@@ -303,7 +303,7 @@ namespace BraraRia.SalesQuote
                         SQL.ParamByName("pID").Value = VnewID;
                         dberp.ExecSQL(SQL);
                     }
-                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).XLXSTZYZ_YZMC == "销售毛利")
+                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).RuleName == "销售毛利")
                     {
                         SQL.Clear();
                         SQL.Add("merge into XLXSBJDJJYZ tar  ");
@@ -317,7 +317,7 @@ namespace BraraRia.SalesQuote
                         SQL.ParamByName("pID").Value = VnewID;
                         dberp.ExecSQL(SQL);
                     }
-                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).XLXSTZYZ_YZMC == "认证费")//认证费比例 
+                    if (GetYZXXByYZID("JZ" + i.ToString().PadLeft(2, '0')).RuleName == "认证费")//认证费比例 
                     {
                         SQL.Clear();
                         SQL.Add("merge into XLXSBJDJJYZ tar  ");

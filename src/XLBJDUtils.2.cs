@@ -631,6 +631,89 @@ namespace BraraRia.SalesQuote
             #endregion
             return dic;
         }
+            /// <summary>
+        /// 取报价单因子处理0(无条件因子：价格表设定的默认值 XLXSBJDYZZ_YZZ)
+        /// </summary>
+        public static Dictionary<string, double> GetBJDYZZ0(string sBJFLID, bool bWGCP, bool bWGCPBZChanged, string sBJDJLDW, string sBJU003, string sXLXHID, string sXLGGID, string sXLBZID, string sDYDJID, string sBJDID)
+        {
+            TDatabase DB = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder SQL = new SqlBuilder(DB);
+            SQL.Add("select XLXSBJDYZZ_YZZ as YZZ,XLXSBJDYZZ_YZID as YZID,XLXSTZYZ_JJFS from XLXSBJDYZZ,XLXSTZYZ");
+            SQL.Add(" where XLXSTZYZ_JGBID=XLXSBJDYZZ_JGBID and XLXSTZYZ_YZID=XLXSBJDYZZ_YZID and XLXSTZYZ_MXBH='BJD' and isnull(XLXSTZYZ_TJYS,' ')=' '");
+            SQL.Add("   and exists(select 1 from XLXSBJFLYZ where XLXSBJFLYZ_BJFLID=:pBJFLID and XLXSBJFLYZ_YZID=XLXSTZYZ_YZID)");
+            SQL.Add(" order by XLXSBJDYZZ_YZID");
+            SQL.ParamByName("pBJFLID").Value = sBJFLID.Trim();
+            return FillBJDYZZ(DB.OpenDataSet(SQL), InitdicYZZ(sBJFLID, ""), sBJDJLDW, sBJU003, sXLXHID, sXLGGID, sXLBZID, sDYDJID, sBJDID);
+        }
+
+        /// <summary>
+        /// 取报价单因子处理1(按票据类型 XLXSBJDYZZ1_PJLX)
+        /// </summary>
+        public static Dictionary<string, double> GetBJDYZZ1(string sBJFLID, string sPJLX, string sBJDJLDW, string sBJU003, string sXLXHID, string sXLGGID, string sXLBZID, string sDYDJID, string sBJDID)
+        {
+            TDatabase DB = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder SQL = new SqlBuilder(DB);
+            SQL.Add("select XLXSBJDYZZ1_YZZ as YZZ,XLXSBJDYZZ1_YZID as YZID,XLXSTZYZ_JJFS from XLXSBJDYZZ1,XLXSTZYZ");
+            SQL.Add(" where XLXSTZYZ_JGBID=XLXSBJDYZZ1_JGBID and XLXSTZYZ_YZID=XLXSBJDYZZ1_YZID and XLXSTZYZ_MXBH='BJD'");
+            SQL.Add("   and exists(select 1 from XLXSBJFLYZ where XLXSBJFLYZ_BJFLID=:pBJFLID and XLXSBJFLYZ_YZID=XLXSTZYZ_YZID)");
+            SQL.Add("   and XLXSBJDYZZ1_PJLX=:pPJLX");
+            SQL.Add(" order by XLXSBJDYZZ1_YZID");
+            SQL.ParamByName("pBJFLID").Value = sBJFLID.Trim();
+            SQL.ParamByName("pPJLX").Value = sPJLX.Trim();
+            return FillBJDYZZ(DB.OpenDataSet(SQL), InitdicYZZ(sBJFLID, "1"), sBJDJLDW, sBJU003, sXLXHID, sXLGGID, sXLBZID, sDYDJID, sBJDID);
+        }
+
+        /// <summary>
+        /// 取报价单因子处理2(按电压档、导体材料、报价数量档；XLXSBJDYZZ2BSY1 中的产品用途不适用)
+        /// </summary>
+        public static Dictionary<string, double> GetBJDYZZ2(string sBJFLID, string sDYDJID, double fBJSL, string sXLXHID, string sBJDJLDW, string sBJU003, string sXLGGID, string sXLBZID, string sBJDID)
+        {
+            Dictionary<string, double> dic = InitdicYZZ(sBJFLID, "2");
+            if (CMISproDataBase.ExistsRecord("DBERP", string.Format("select XLXHB_CPYT from XLXHB where XLXHB_XLXHID ='{0}' and XLXHB_CPYT in (select XLXSBJDYZZ2BSY1_CPYT from XLXSBJDYZZ2BSY1)", QuoteSqlLiteral(sXLXHID))))
+                return dic;
+            TDatabase DB = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder SQL = new SqlBuilder(DB);
+            // Rules for the model's conductor material sort ahead of the blank (any material) rules, so they win.
+            SQL.Add("select XLXSBJDYZZ2_YZZ as YZZ,XLXSBJDYZZ2_YZID as YZID,XLXSTZYZ_JJFS,case when XLXSBJDYZZ2_DTCLID=' ' then 2 else 1 end as PX");
+            SQL.Add("  from XLXSBJDYZZ2,XLXSTZYZ,");
+            SQL.Add("       (select (case when XLDYDJB_XXLXDY>XLDYDJB_XXXXDY then XLDYDJB_XXLXDY else XLDYDJB_XXXXDY end)*(case XLDYDJB_DYJLDW when 'V' then 1 else 1000 end) as DY");
+            SQL.Add("          from XLDYDJB where XLDYDJB_DYDJID=:pDYDJID) DYDJB");
+            SQL.Add(" where XLXSTZYZ_JGBID=XLXSBJDYZZ2_JGBID and XLXSTZYZ_YZID=XLXSBJDYZZ2_YZID and XLXSTZYZ_MXBH='BJD'");
+            SQL.Add("   and exists(select 1 from XLXSBJFLYZ where XLXSBJFLYZ_BJFLID=:pBJFLID and XLXSBJFLYZ_YZID=XLXSTZYZ_YZID)");
+            SQL.Add("   and XLXSBJDYZZ2_DYXX<=DY and ((XLXSBJDYZZ2_DYSX<>0 and XLXSBJDYZZ2_DYSX>DY) or XLXSBJDYZZ2_DYSX=0)");
+            SQL.Add("   and XLXSBJDYZZ2_BJSLXX<=:pBJSL and ((XLXSBJDYZZ2_BJSLSX<>0 and XLXSBJDYZZ2_BJSLSX>:pBJSL) or XLXSBJDYZZ2_BJSLSX=0)");
+            SQL.Add("   and (XLXSBJDYZZ2_DTCLID=' ' or XLXSBJDYZZ2_DTCLID=(select XLXHB_DTCLID from XLXHB where XLXHB_XLXHID=:pXLXHID))");
+            SQL.Add(" order by PX desc,XLXSBJDYZZ2_YZID");
+            SQL.ParamByName("pBJFLID").Value = sBJFLID.Trim();
+            SQL.ParamByName("pDYDJID").Value = sDYDJID;
+            SQL.ParamByName("pBJSL").Value = fBJSL;
+            SQL.ParamByName("pXLXHID").Value = sXLXHID;
+            return FillBJDYZZ(DB.OpenDataSet(SQL), dic, sBJDJLDW, sBJU003, sXLXHID, sXLGGID, sXLBZID, sDYDJID, sBJDID);
+        }
+
+        /// <summary>
+        /// 把查询出的因子值(列 YZID、YZZ、XLXSTZYZ_JJFS)写入因子字典，后出现的行覆盖前面的行；
+        /// 加价(JJ)因子按计量单位换算，报价单不含税时去掉销项税，同 GetBJDYZZ4。
+        /// </summary>
+        private static Dictionary<string, double> FillBJDYZZ(DataSet ds, Dictionary<string, double> dic, string sBJDJLDW, string sBJU003, string sXLXHID, string sXLGGID, string sXLBZID, string sDYDJID, string sBJDID)
+        {
+            CMISproSession session = CMISproSessionManager.GetCurrentSession();
+            double fXXSL = string.IsNullOrEmpty(session.GetOption(100860000, "BJU055")) ? 0 : double.Parse(session.GetOption(100860000, "BJU055")) / 100;
+            bool IsFS = fXXSL == 0;
+            bool blHS = IsQuoteRecalcFlagged(sBJDID);
+            for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
+            {
+                double fYZZ = CMISproConvert.StrToFloat(ds.Tables[0].Rows[i]["YZZ"].ToString());
+                if (ds.Tables[0].Rows[i]["XLXSTZYZ_JJFS"].ToString().Trim() == "JJ")
+                {
+                    fYZZ = fYZZ * GetHSBL(sBJDJLDW, sBJU003, sXLXHID, sXLGGID, sXLBZID, sDYDJID);
+                    if (!blHS && !IsFS)
+                        fYZZ = NumberUtils.RoundX(fYZZ / (1 + fXXSL), 6);
+                }
+                dic[ds.Tables[0].Rows[i]["YZID"].ToString().Trim()] = fYZZ;
+            }
+            return dic;
+        }
     }
 
 }

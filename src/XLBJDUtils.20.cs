@@ -83,7 +83,7 @@ namespace BraraRia.SalesQuote
             SQL.Add(" , XLXSBJDMX_JSJJE=" + sJSJJE);
             // The category's JSJJCLLX chooses the rate formula. With any value other than 1, 2 or
             // 3, JSJJCL is left unchanged.
-            string sTYPE = GetBJFLXX(sBJFLID).XLXSBJFL_JSJJCLLX;
+            string sTYPE = GetBJFLXX(sBJFLID).CalcMaterialType;
             if (sTYPE.Equals("1"))
             {
                 // Type 1 is the discount measured against the quoted amount. For example, BJJE 200
@@ -127,7 +127,7 @@ namespace BraraRia.SalesQuote
             string sBJDXHList, int minBJDXH, bool bYBJ,
             bool bWBJ, bool bWG, bool bFWG, string sTLcpList, DateTime tWHSJCondition)
         {
-            string sYXJJCLJGQZSF = GetBJFLXX(sBJFLID).XLXSBJFL_YXJJCLLX;
+            string sYXJJCLJGQZSF = GetBJFLXX(sBJFLID).UsefulMaterialType;
             // When the category has no YXJJCL type set, the original-price discount is not
             // maintained and nothing is updated.
             if (sYXJJCLJGQZSF.Equals("")) return;
@@ -430,7 +430,7 @@ namespace BraraRia.SalesQuote
 
             // When the quote configuration sets PFBJRBJ to Y, the approved-price amount is added
             // into the stored total.
-            if ( GetQuoteConfigByMdId(100860000).XLXSBJPZ_PFBJRBJ == "Y") //批复价入报价
+            if ( GetQuoteConfigByMdId(100860000).WholesaleQuotePrice == "Y") //批复价入报价
             {
                 dZJE = dZJE + dJGBPJJE;
             }

@@ -459,6 +459,25 @@ namespace BraraRia.SalesQuote
         }
 
         /// <summary>
+        /// 长度计量单位替代：系统参数自定义计量单位(XLXSBJPZ_ZDYJLDWS，分号分隔)中以米数命名的单位，
+        /// 如“100米”“500M”，键为单位，值为每个该单位的米数
+        /// </summary>
+        /// <returns></returns>
+        public static Dictionary<string, double> GetLenJLDWTD()
+        {
+            Dictionary<string, double> dic = new Dictionary<string, double>();
+            string sZDYJLDWS = GetQuoteConfigByMdId(100860000).CustomMeasureUnits;
+            if (string.IsNullOrEmpty(sZDYJLDWS)) return dic;
+            foreach (string sJLDW in sZDYJLDWS.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(sJLDW.Trim(), @"^(\d+(\.\d+)?)\s*(米|M|m)$");
+                if (m.Success && !dic.ContainsKey(sJLDW.Trim()))
+                    dic.Add(sJLDW.Trim(), CMISproConvert.StrToFloat(m.Groups[1].Value));
+            }
+            return dic;
+        }
+
+        /// <summary>
         /// 将1KM按照计量单位的不同进行换算成系数
         /// </summary>
         /// <param name="sSource"></param>
@@ -792,6 +811,29 @@ namespace BraraRia.SalesQuote
             }
             return dBlankHS;
         }
+        /// <summary>
+        /// 产品每千米材料重量：审核完成(WPID='ZZZZ')的材料清单 XLXSCLQD_CLZL，没有时为 0。
+        /// 清单只按型号、规格、标准、电压等级对应，第五个参数不参与取值
+        /// </summary>
+        public static double GetCLZL(string sXLXHID, string sXLGGID, string sXLBZID, string sDYDJID, bool bHS)
+        {
+            return GetCLZL(sXLXHID, sXLGGID, sXLBZID, sDYDJID, "");
+        }
+
+        public static double GetCLZL(string sXLXHID, string sXLGGID, string sXLBZID, string sDYDJID, string sJGBID)
+        {
+            TDatabase dberp = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder SQL = new SqlBuilder(dberp);
+            SQL.Add(" select XLXSCLQD_CLZL from XLXSCLQD ");
+            SQL.Add(" where XLXSCLQD_XLXHID=:pXLXHID and XLXSCLQD_XLGGID=:pXLGGID and XLXSCLQD_XLBZID=:pXLBZID and XLXSCLQD_DYDJID=:pDYDJID and XLXSCLQD_WPID='ZZZZ' ");
+            SQL.ParamByName("pXLXHID").Value = sXLXHID;
+            SQL.ParamByName("pXLGGID").Value = sXLGGID;
+            SQL.ParamByName("pXLBZID").Value = sXLBZID;
+            SQL.ParamByName("pDYDJID").Value = sDYDJID.Trim().Equals("") ? " " : sDYDJID;
+            DataSet ds = dberp.OpenDataSet(SQL);
+            if (ds.Tables[0].Rows.Count > 0) return CMISproConvert.StrToFloat(ds.Tables[0].Rows[0]["XLXSCLQD_CLZL"].ToString()); else return 0;
+        }
+
         /// <summary>
         /// 计量单位为kg、吨时重量操作方式
         /// </summary>

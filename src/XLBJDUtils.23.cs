@@ -143,7 +143,7 @@ namespace BraraRia.SalesQuote
             string sCPJGDW = LoadItemUnit(sJGBID, sXLXHID, sXLGGID, sXLBZID, sDYDJID, sBJU003, sBJU018);//产品价格单位
             string sJGBJLDW = NormalizeUnit(sCPJGDW, sBJU003);//基价单位
             PricingCategoryInfo tXLXSBJFL = GetBJFLXX(sBJFLID);
-            string sJGBYZLY = GetCatalogItemById(sJGBID).XLXSJGB_JJLY;
+            string sJGBYZLY = GetCatalogItemById(sJGBID).SettlementSource;
             string sXLXHID_Following = "",
                     sXLGGID_Following = "",
                     sXLBZID_Following = "",

@@ -579,6 +579,30 @@ namespace BraraRia.SalesQuote
         }
 
         /// <summary>
+        /// 初始化报价分类的某类条件因子(XLXSTZYZ_TJYS=sTJYS，空串为无条件因子)，因子值都为0
+        /// </summary>
+        /// <param name="sBJFLID">报价分类ID</param>
+        /// <param name="sTJYS">条件因素</param>
+        /// <returns></returns>
+        public static Dictionary<string, double> InitdicYZZ(string sBJFLID, string sTJYS)
+        {
+            Dictionary<string, double> dic = new Dictionary<string, double>();
+            TDatabase dberp = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder SQL = new SqlBuilder(dberp);
+            SQL.Add(" SELECT XLXSBJFLYZ_YZID FROM XLXSBJFLYZ ");
+            SQL.Add("  LEFT JOIN XLXSTZYZ on XLXSTZYZ_YZID = XLXSBJFLYZ_YZID and XLXSTZYZ_MXBH = 'BJD' ");
+            SQL.Add(" where XLXSBJFLYZ_BJFLID = :pBJFLID and isnull(XLXSTZYZ_TJYS,' ') = :pTJYS ");
+            SQL.ParamByName("pBJFLID").Value = sBJFLID.Trim();
+            SQL.ParamByName("pTJYS").Value = sTJYS.Trim().Equals("") ? " " : sTJYS.Trim();
+            DataSet ds = dberp.OpenDataSet(SQL);
+            for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
+            {
+                dic[ds.Tables[0].Rows[i]["XLXSBJFLYZ_YZID"].ToString().Trim()] = 0;
+            }
+            return dic;
+        }
+
+        /// <summary>
         /// 组装头载器阶梯价的参数
         /// </summary>
         /// <param name="dberp"></param>

@@ -27,11 +27,11 @@ namespace BraraRia.SalesQuote
             string tsBJDHQCLCB = "";
             double js = 1;
 
-            string sJGBIDs = GetCatalogItemById(sJGBID).XLXSJGB_JGBIDS;
-            string sJSBLFS = GetCatalogItemById(sJGBID).XLXSJGB_JSBLFS;
-            string sTJYS = GetCatalogItemById(sJGBID).XLXSJGB_TJYS;
+            string sJGBIDs = GetCatalogItemById(sJGBID).ParentOrgIds;
+            string sJSBLFS = GetCatalogItemById(sJGBID).CalcRatioMethod;
+            string sTJYS = GetCatalogItemById(sJGBID).Expression;
             PricingCategoryInfo sBJFLXX = GetBJFLXX(sBJFLID);
-            string sJJLY = GetCatalogItemById(sJGBID).XLXSJGB_JJLY;
+            string sJJLY = GetCatalogItemById(sJGBID).SettlementSource;
             bool isHaveFlCLHQ = ExistsRecordByParams("select top 1 XLXSBJFLBJRHQCL_BJCLID from XLXSBJFLBJRHQCL where XLXSBJFLBJRHQCL_BJFLID=:p0", sBJFLID);
             bool JgIsZero = false;//交个是否是不计价
             bool isBJJGE = IsJGEJGB(sJGBID.Trim());

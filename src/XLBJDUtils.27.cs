@@ -752,6 +752,50 @@ namespace BraraRia.SalesQuote
         }
 
         /// <summary>
+        /// 按规格(及型号的规格解读规则)取线芯结构：XXJGID 线芯结构ID、ZXJM 主线截面(单体截面组合的第一截面)、GGZXS 规格总芯数；
+        /// 没有该规格时 XXJGID 为空，ZXJM、GGZXS 为 0
+        /// </summary>
+        /// <param name="sXLGGID">规格</param>
+        /// <param name="sXLXHID">型号</param>
+        /// <returns></returns>
+        public static Dictionary<string, string> GetXXJGIDByXLGGID(string sXLGGID, string sXLXHID)
+        {
+            Dictionary<string, string> dic = new Dictionary<string, string>();
+            dic.Add("XXJGID", "");
+            dic.Add("ZXJM", "0");
+            dic.Add("GGZXS", "0");
+            TDatabase dberp = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder SQL = new SqlBuilder(dberp);
+            SQL.Add(" select XLGGB_XXJGID,isnull(XLGGB_GGZXS,0) as GGZXS,isnull(XLDTJMZHB_DTJM1,0) as ZXJM from XLGGB ");
+            SQL.Add("  left join XLDTJMZHB on XLDTJMZHB_DTJMZHID=XLGGB_DTJMZHID ");
+            SQL.Add(" where XLGGB_XLGGID=:pXLGGID ");
+            SQL.Add("   and XLGGB_XLGGJDGZ=isnull((select XLXHB_XLGGJDGZ from XLXHB where XLXHB_XLXHID=:pXLXHID),'0') ");
+            SQL.ParamByName("pXLGGID").Value = sXLGGID.Trim().Replace("*", "×");
+            SQL.ParamByName("pXLXHID").Value = sXLXHID.Trim();
+            DataSet ds = dberp.OpenDataSet(SQL);
+            if (ds.Tables[0].Rows.Count > 0)
+            {
+                dic["XXJGID"] = ds.Tables[0].Rows[0]["XLGGB_XXJGID"].ToString().Trim();
+                dic["ZXJM"] = ds.Tables[0].Rows[0]["ZXJM"].ToString().Trim();
+                dic["GGZXS"] = ds.Tables[0].Rows[0]["GGZXS"].ToString().Trim();
+            }
+            return dic;
+        }
+
+        /// <summary>
+        /// 取型号的导体材料ID(XLXHB_DTCLID)，没有该型号时为空
+        /// </summary>
+        public static string GetDTCLIDByXLXHID(string sXLXHID)
+        {
+            TDatabase dberp = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder SQL = new SqlBuilder(dberp);
+            SQL.Add(" select XLXHB_DTCLID from XLXHB where XLXHB_XLXHID=:pXLXHID ");
+            SQL.ParamByName("pXLXHID").Value = sXLXHID.Trim();
+            DataSet ds = dberp.OpenDataSet(SQL);
+            if (ds.Tables[0].Rows.Count > 0) return ds.Tables[0].Rows[0]["XLXHB_DTCLID"].ToString().Trim(); else return "";
+        }
+
+        /// <summary>
         /// 获取对应下面标准标签（本标签无效多级取）
         /// </summary>
         /// <param name="sXLXHID"></param>

@@ -6,7 +6,7 @@ using BraraRia.N_MISPRO.Data;
 
 namespace BraraRia.SalesQuote 
 {
-    public class XLBJDUtils
+    public partial class XLBJDUtils
     {
         /// <summary>
         /// Copies one XLXSBJFL row into a PricingCategoryInfo. Every field is kept as a trimmed
@@ -392,6 +392,14 @@ namespace BraraRia.SalesQuote
         {
             QuoteSettings obj = GetQuoteConfigByMdId(100860061);
             return obj.GetAttDocFilter();
+        }
+
+        /// <summary>
+        /// 报价材料价格小数位数：系统参数 XLXSBJPZ_CLJGXSWS
+        /// </summary>
+        public static int BJCLPriceDecimal
+        {
+            get { return BraraRia.N_MISPRO.Utility.CMISproConvert.StrToInt(GetQuoteConfigByMdId(100860000).MaterialProcessDecimalPlaces); }
         }
 
         public static string GetQuoteStatMode()

@@ -21,6 +21,9 @@ namespace BraraRia.SalesQuote
         public static string MeterEquivalentUnits = "M、KM、米、千米";
         public static int CalcDecimalPlaces = 6;//计长系数小数位数
 
+        /// <summary>
+        /// 成交系数
+        /// </summary>
         public static double ConversionCoefficient = 0.8;
 
         public static int JGBYZZDecimal = 3;
@@ -353,6 +356,15 @@ namespace BraraRia.SalesQuote
         }
 
         public static readonly Dictionary<string, string> CableCodeDict = CreateDictionary();
+
+        /// <summary>
+        /// 产品目录名称 -> 工艺分类编码，只供系统 0574000503/0574000504 使用。
+        /// 对照内容不在本模块的代码和数据里，这里给出空表：目录名称都查不到，工艺分类为空，该因子取 0。
+        /// </summary>
+        private static Dictionary<string, string> CreateDictionary()
+        {
+            return new Dictionary<string, string>();
+        }
     }
 
     /// <summary>

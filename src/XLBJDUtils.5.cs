@@ -410,6 +410,87 @@ namespace BraraRia.SalesQuote
       return Arrjgbyzz;
     }
 
+    /// <summary>
+    /// 计价表因子A：型号所属产品目录(先取同电压等级，再取空电压等级)在规则目录之下，且规则规格(数值)等于规格主线截面
+    /// </summary>
+    public static Dictionary<string, double> GetJGBYZZA(string sJGEJGBID, string sXLXHID, string sXLGGID, string sDYDJID)
+    {
+      Dictionary<string, double> Arrjgbyzz = new Dictionary<string, double>();
+      TDatabase DB = TContextDatabases.GetDatabase("DBERP");
+      SqlBuilder SQL = new SqlBuilder(DB);
+      SQL.Add("select XLXSBJTJXHML_CPMLID from XLXSBJTJXHML where XLXSBJTJXHML_XLXHID=:pXLXHID and XLXSBJTJXHML_DYDJID in (:pDYDJID,' ') order by XLXSBJTJXHML_DYDJID desc");
+      SQL.ParamByName("pXLXHID").Value = sXLXHID;
+      SQL.ParamByName("pDYDJID").Value = sDYDJID;
+      DataSet dsML = DB.OpenDataSet(SQL);
+      if (dsML.Tables[0].Rows.Count == 0) return Arrjgbyzz;
+      double fZXJM = CMISproConvert.StrToFloat(GetXXJGIDByXLGGID(sXLGGID, sXLXHID)["ZXJM"]);
+
+      SQL.Clear();
+      SQL.Add("select XLXSJGBYZZA_YZID,XLXSJGBYZZA_YZZ,XLXSJGBYZZA_XLGGID from XLXSJGBYZZA,XLXSTZYZ,XLXSCPML ");
+      SQL.Add(" where XLXSTZYZ_JGBID=XLXSJGBYZZA_JGBID and XLXSTZYZ_YZID=XLXSJGBYZZA_YZID and XLXSTZYZ_MXBH='JZJ' and XLXSTZYZ_TJYS='A'");
+      SQL.Add("   and exists(select 1 from XLXSJGBYZ where XLXSJGBYZ_JGBID =:pJGEJGBID and XLXSJGBYZ_YZID = XLXSTZYZ_YZID)");
+      SQL.Add("   and XLXSCPML_CPMLID=XLXSJGBYZZA_CPMLID and XLXSCPML_CPMLIDS like '%'||:pCPMLID||'%'");
+      SQL.Add(" order by XLXSJGBYZZA_YZID");
+      SQL.ParamByName("pJGEJGBID").Value = sJGEJGBID;
+      SQL.ParamByName("pCPMLID").Value = dsML.Tables[0].Rows[0]["XLXSBJTJXHML_CPMLID"].ToString().Trim();
+      DataSet Query = DB.OpenDataSet(SQL);
+      for (int i = 0; i < Query.Tables[0].Rows.Count; i++)
+      {
+        if (CMISproConvert.StrToFloat(Query.Tables[0].Rows[i]["XLXSJGBYZZA_XLGGID"].ToString().Trim()) == fZXJM
+            && !Arrjgbyzz.ContainsKey(Query.Tables[0].Rows[i]["XLXSJGBYZZA_YZID"].ToString().Trim()))
+          Arrjgbyzz.Add(Query.Tables[0].Rows[i]["XLXSJGBYZZA_YZID"].ToString().Trim(), CMISproConvert.StrToFloat(Query.Tables[0].Rows[i]["XLXSJGBYZZA_YZZ"].ToString()));
+      }
+      return Arrjgbyzz;
+    }
+
+    /// <summary>
+    /// 计价表因子B：主线截面落在规则截面区间[ZXJMS, ZXJMZ]内，ZXJMZ 为 0 表示无上限
+    /// </summary>
+    public static Dictionary<string, double> GetJGBYZZB(string sJGEJGBID, string sZXJM)
+    {
+      Dictionary<string, double> Arrjgbyzz = new Dictionary<string, double>();
+      TDatabase DB = TContextDatabases.GetDatabase("DBERP");
+      SqlBuilder SQL = new SqlBuilder(DB);
+      SQL.Add("select XLXSJGBYZZB_YZID,XLXSJGBYZZB_YZZ from XLXSJGBYZZB,XLXSTZYZ ");
+      SQL.Add(" where XLXSTZYZ_JGBID=XLXSJGBYZZB_JGBID and XLXSTZYZ_YZID=XLXSJGBYZZB_YZID and XLXSTZYZ_MXBH='JZJ' and XLXSTZYZ_TJYS='B'");
+      SQL.Add("   and exists(select 1 from XLXSJGBYZ where XLXSJGBYZ_JGBID =:pJGEJGBID and XLXSJGBYZ_YZID = XLXSTZYZ_YZID)");
+      SQL.Add("   and XLXSJGBYZZB_ZXJMS<=:pZXJM and ((XLXSJGBYZZB_ZXJMZ<>0 and XLXSJGBYZZB_ZXJMZ>=:pZXJM) or XLXSJGBYZZB_ZXJMZ=0)");
+      SQL.Add(" order by XLXSJGBYZZB_YZID");
+      SQL.ParamByName("pJGEJGBID").Value = sJGEJGBID;
+      SQL.ParamByName("pZXJM").Value = CMISproConvert.StrToFloat(sZXJM);
+      DataSet Query = DB.OpenDataSet(SQL);
+      for (int i = 0; i < Query.Tables[0].Rows.Count; i++)
+      {
+        if (!Arrjgbyzz.ContainsKey(Query.Tables[0].Rows[i]["XLXSJGBYZZB_YZID"].ToString().Trim()))
+          Arrjgbyzz.Add(Query.Tables[0].Rows[i]["XLXSJGBYZZB_YZID"].ToString().Trim(), CMISproConvert.StrToFloat(Query.Tables[0].Rows[i]["XLXSJGBYZZB_YZZ"].ToString()));
+      }
+      return Arrjgbyzz;
+    }
+
+    /// <summary>
+    /// 计价表因子C：主线截面等于规则截面，且规则产品体系是该型号、电压等级的产品预算线芯结构，同一因子的值相加
+    /// </summary>
+    public static Dictionary<string, double> GetJGBYZZC(string sJGEJGBID, string sXLXHID, string sDYDJID, string sZXJM)
+    {
+      Dictionary<string, double> Arrjgbyzz = new Dictionary<string, double>();
+      TDatabase DB = TContextDatabases.GetDatabase("DBERP");
+      SqlBuilder SQL = new SqlBuilder(DB);
+      SQL.Add("select XLXSJGBYZZC_YZID,sum(XLXSJGBYZZC_YZZ) as YZZ from XLXSJGBYZZC,XLXSTZYZ ");
+      SQL.Add(" where XLXSTZYZ_JGBID=XLXSJGBYZZC_JGBID and XLXSTZYZ_YZID=XLXSJGBYZZC_YZID and XLXSTZYZ_MXBH='JZJ' and XLXSTZYZ_TJYS='C'");
+      SQL.Add("   and exists(select 1 from XLXSJGBYZ where XLXSJGBYZ_JGBID =:pJGEJGBID and XLXSJGBYZ_YZID = XLXSTZYZ_YZID)");
+      SQL.Add("   and XLXSJGBYZZC_ZXJM=:pZXJM");
+      SQL.Add("   and XLXSJGBYZZC_CPTX in (select XLXSBJCPYS_XXJGID from XLXSBJCPYS where XLXSBJCPYS_XLJBXHID=:pXLXHID and XLXSBJCPYS_DYDJID=:pDYDJID)");
+      SQL.Add(" group by XLXSJGBYZZC_YZID");
+      SQL.ParamByName("pJGEJGBID").Value = sJGEJGBID;
+      SQL.ParamByName("pZXJM").Value = CMISproConvert.StrToFloat(sZXJM);
+      SQL.ParamByName("pXLXHID").Value = sXLXHID;
+      SQL.ParamByName("pDYDJID").Value = sDYDJID;
+      DataSet Query = DB.OpenDataSet(SQL);
+      for (int i = 0; i < Query.Tables[0].Rows.Count; i++)
+        Arrjgbyzz.Add(Query.Tables[0].Rows[i]["XLXSJGBYZZC_YZID"].ToString().Trim(), CMISproConvert.StrToFloat(Query.Tables[0].Rows[i]["YZZ"].ToString()));
+      return Arrjgbyzz;
+    }
+
     //【按型号批量干涉参数】 = 型号+系列规格+壁厚级别+玻璃代替级别(隔热铝条)
     public static Dictionary<string, double> GetPriceItemsWithWeight(string sJGEJGBID, string sXLXHID, string sXLGGID, string sXLBZID, string sDYDJID)
     {

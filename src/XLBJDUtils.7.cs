@@ -220,11 +220,11 @@ namespace BraraRia.SalesQuote
                         var relatedIds = factorData.Tables[0].Rows[0]["XLXSTZYZ_TYZZYZID"].ToString().Trim().Split(',');
                         for (var index = 0; index < relatedIds.Length; ++index)
                         {
-                            if (GetYZXXByYZID(relatedIds[index]).XLXSTZYZ_JJFS == "JD")
+                            if (GetYZXXByYZID(relatedIds[index]).SettleMode == "JD")
                                 firstFactorExpr += string.Format("*(1+XLXSBJDYZZ0_YZZ{0}/100.0)", relatedIds[index].Replace("BJ", ""));
-                            else if (GetYZXXByYZID(relatedIds[index]).XLXSTZYZ_JJFS == "KD")
+                            else if (GetYZXXByYZID(relatedIds[index]).SettleMode == "KD")
                                 firstFactorExpr += string.Format("/(case when (1-XLXSBJDYZZ0_YZZ{0}/100.0)=0 then 1 else (1-XLXSBJDYZZ0_YZZ{0}/100.0) end)", relatedIds[index].Replace("BJ", ""));
-                            else if (GetYZXXByYZID(relatedIds[index]).XLXSTZYZ_JJFS == "JJ" && !bjdhsbz && !noTaxRate)
+                            else if (GetYZXXByYZID(relatedIds[index]).SettleMode == "JJ" && !bjdhsbz && !noTaxRate)
                                 firstFactorExpr += string.Format("+ XLXSBJDYZZ0_YZZ{0}/ (1+" + taxRate.ToString() + ")", relatedIds[index].Replace("BJ", ""));
                             else
                                 firstFactorExpr = "(" + firstFactorExpr + string.Format("+XLXSBJDYZZ0_YZZ{0} )", relatedIds[index].Replace("BJ", ""));
@@ -246,11 +246,11 @@ namespace BraraRia.SalesQuote
                                 var relatedIds = factorData.Tables[0].Rows[index]["XLXSTZYZ_TYZZYZID"].ToString().Trim().Split(',');
                                 for (var relatedIndex = 0; relatedIndex < relatedIds.Length; ++relatedIndex)
                                 {
-                                    if (GetYZXXByYZID(relatedIds[relatedIndex]).XLXSTZYZ_JJFS == "JD")
+                                    if (GetYZXXByYZID(relatedIds[relatedIndex]).SettleMode == "JD")
                                         factorExpr += string.Format("*(1+XLXSBJDYZZ0_YZZ{0}/100.0)", relatedIds[relatedIndex].Replace("BJ", ""));
-                                    else if (GetYZXXByYZID(relatedIds[relatedIndex]).XLXSTZYZ_JJFS == "KD")
+                                    else if (GetYZXXByYZID(relatedIds[relatedIndex]).SettleMode == "KD")
                                         factorExpr += string.Format("/(case when (1-XLXSBJDYZZ0_YZZ{0}/100.0)=0 then 1 else (1-XLXSBJDYZZ0_YZZ{0}/100.0) end)", relatedIds[relatedIndex].Replace("BJ", ""));
-                                    else if (GetYZXXByYZID(relatedIds[relatedIndex]).XLXSTZYZ_JJFS == "JJ" && !bjdhsbz && !noTaxRate)
+                                    else if (GetYZXXByYZID(relatedIds[relatedIndex]).SettleMode == "JJ" && !bjdhsbz && !noTaxRate)
                                         factorExpr += string.Format("+ XLXSBJDYZZ0_YZZ{0}/ (1+" + taxRate.ToString() + ")", relatedIds[relatedIndex].Replace("BJ", ""));
                                     else
                                         factorExpr = "(" + factorExpr + string.Format("+XLXSBJDYZZ0_YZZ{0} )", relatedIds[relatedIndex].Replace("BJ", ""));
@@ -293,11 +293,11 @@ namespace BraraRia.SalesQuote
                                 var relatedIds = factorData.Tables[0].Rows[index]["XLXSTZYZ_TYZZYZID"].ToString().Trim().Split(',');
                                 for (var relatedIndex = 0; relatedIndex < relatedIds.Length; ++relatedIndex)
                                 {
-                                    if (GetYZXXByYZID(relatedIds[relatedIndex]).XLXSTZYZ_JJFS == "JD")
+                                    if (GetYZXXByYZID(relatedIds[relatedIndex]).SettleMode == "JD")
                                         factorExpr += string.Format("*(1+XLXSBJDYZZ0_YZZ{0}/100.0)", relatedIds[relatedIndex].Replace("BJ", ""));
-                                    else if (GetYZXXByYZID(relatedIds[relatedIndex]).XLXSTZYZ_JJFS == "KD")
+                                    else if (GetYZXXByYZID(relatedIds[relatedIndex]).SettleMode == "KD")
                                         factorExpr += string.Format("/(case when (1-XLXSBJDYZZ0_YZZ{0}/100.0)=0 then 1 else (1-XLXSBJDYZZ0_YZZ{0}/100.0) end)", relatedIds[relatedIndex].Replace("BJ", ""));
-                                    else if (GetYZXXByYZID(relatedIds[relatedIndex]).XLXSTZYZ_JJFS == "JJ" && !bjdhsbz && !noTaxRate)
+                                    else if (GetYZXXByYZID(relatedIds[relatedIndex]).SettleMode == "JJ" && !bjdhsbz && !noTaxRate)
                                         factorExpr += string.Format("+ XLXSBJDYZZ0_YZZ{0}/ (1+" + taxRate.ToString() + ")", relatedIds[relatedIndex].Replace("BJ", ""));
                                     else
                                         factorExpr = "(" + factorExpr + string.Format("+XLXSBJDYZZ0_YZZ{0} )", relatedIds[relatedIndex].Replace("BJ", ""));
@@ -522,9 +522,9 @@ namespace BraraRia.SalesQuote
                         var relatedIds = factorData.Tables[0].Rows[0]["XLXSTZYZ_TYZZYZID"].ToString().Trim().Split(',');
                         for (var index = 0; index < relatedIds.Length; ++index)
                         {
-                            if (GetYZXXByYZID(relatedIds[index]).XLXSTZYZ_JJFS == "JD")
+                            if (GetYZXXByYZID(relatedIds[index]).SettleMode == "JD")
                                 lockedFirstFactorExpr += string.Format("*(1+XLXSBJDYZZ0_YZZ{0}/100.0)", relatedIds[index].Replace("BJ", ""));
-                            else if (GetYZXXByYZID(relatedIds[index]).XLXSTZYZ_JJFS == "KD")
+                            else if (GetYZXXByYZID(relatedIds[index]).SettleMode == "KD")
                                 lockedFirstFactorExpr += string.Format("/(case when (1-XLXSBJDYZZ0_YZZ{0}/100.0)=0 then 1 else (1-XLXSBJDYZZ0_YZZ{0}/100.0) end)", relatedIds[index].Replace("BJ", ""));
                             else
                                 lockedFirstFactorExpr = "(" + lockedFirstFactorExpr + string.Format("+XLXSBJDYZZ0_YZZ{0} )", relatedIds[index].Replace("BJ", ""));
@@ -545,9 +545,9 @@ namespace BraraRia.SalesQuote
                                 var relatedIds = factorData.Tables[0].Rows[index]["XLXSTZYZ_TYZZYZID"].ToString().Trim().Split(',');
                                 for (var relatedIndex = 0; relatedIndex < relatedIds.Length; ++relatedIndex)
                                 {
-                                    if (GetYZXXByYZID(relatedIds[relatedIndex]).XLXSTZYZ_JJFS == "JD")
+                                    if (GetYZXXByYZID(relatedIds[relatedIndex]).SettleMode == "JD")
                                         factorExpr += string.Format("*(1+XLXSBJDYZZ0_YZZ{0}/100.0)", relatedIds[relatedIndex].Replace("BJ", ""));
-                                    else if (GetYZXXByYZID(relatedIds[relatedIndex]).XLXSTZYZ_JJFS == "KD")
+                                    else if (GetYZXXByYZID(relatedIds[relatedIndex]).SettleMode == "KD")
                                         factorExpr += string.Format("/(case when (1-XLXSBJDYZZ0_YZZ{0}/100.0)=0 then 1 else (1-XLXSBJDYZZ0_YZZ{0}/100.0) end)", relatedIds[relatedIndex].Replace("BJ", ""));
                                     else
                                         factorExpr = "(" + factorExpr + string.Format("+XLXSBJDYZZ0_YZZ{0} )", relatedIds[relatedIndex].Replace("BJ", ""));
@@ -584,9 +584,9 @@ namespace BraraRia.SalesQuote
                                 var relatedIds = factorData.Tables[0].Rows[index]["XLXSTZYZ_TYZZYZID"].ToString().Trim().Split(',');
                                 for (var relatedIndex = 0; relatedIndex < relatedIds.Length; ++relatedIndex)
                                 {
-                                    if (GetYZXXByYZID(relatedIds[relatedIndex]).XLXSTZYZ_JJFS == "JD")
+                                    if (GetYZXXByYZID(relatedIds[relatedIndex]).SettleMode == "JD")
                                         factorExpr += string.Format("*(1+XLXSBJDYZZ0_YZZ{0}/100.0)", relatedIds[relatedIndex].Replace("BJ", ""));
-                                    else if (GetYZXXByYZID(relatedIds[relatedIndex]).XLXSTZYZ_JJFS == "KD")
+                                    else if (GetYZXXByYZID(relatedIds[relatedIndex]).SettleMode == "KD")
                                         factorExpr += string.Format("/(case when (1-XLXSBJDYZZ0_YZZ{0}/100.0)=0 then 1 else (1-XLXSBJDYZZ0_YZZ{0}/100.0) end)", relatedIds[relatedIndex].Replace("BJ", ""));
                                     else
                                         factorExpr = "(" + factorExpr + string.Format("+XLXSBJDYZZ0_YZZ{0} )", relatedIds[relatedIndex].Replace("BJ", ""));

@@ -117,11 +117,11 @@ namespace BraraRia.SalesQuote
                     trXJBJ.Visible = true;
                 // An empty XLXSBJFL_JMBGSYZID means the category has no cross-section ratio
                 // formula, so the JMBGS row is only shown when one is set.
-                if (!XLBJDUtils.GetBJFLXX(PageParam.GetRTrimString("BJFLID")).XLXSBJFL_JMBGSYZID.Equals(""))
+                if (!XLBJDUtils.GetBJFLXX(PageParam.GetRTrimString("BJFLID")).SimplifiedReportUserId.Equals(""))
                     trJMBGS.Visible = true;
                 // The historical quote range is only offered when the category's XLXSBJFL_XSLSBJ
                 // flag is exactly "Y"; both bound rows are toggled together.
-                if (XLBJDUtils.GetBJFLXX(PageParam.GetRTrimString("BJFLID")).XLXSBJFL_XSLSBJ.Equals("Y"))
+                if (XLBJDUtils.GetBJFLXX(PageParam.GetRTrimString("BJFLID")).ShowHistoryQuote.Equals("Y"))
                 {
                     trLSBJS.Visible = true;
                     trLSBJZ.Visible = true;

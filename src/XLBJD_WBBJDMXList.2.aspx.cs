@@ -331,7 +331,7 @@ namespace BraraRia.SalesQuote
         /// </summary>
         private bool ShouldRunPageTzxhTzggPreDxth()
         {
-            return !UseDxthEquivalentRules || !TableCache.DSActiveModule.IsActiveModule(DxthModuleUmid);
+            return !UseDxthEquivalentRules || !N_MISPRO.TableCache.DSActiveModule.IsActiveModule(DxthModuleUmid);
         }
 
         /// <summary>
@@ -343,7 +343,7 @@ namespace BraraRia.SalesQuote
         {
             if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
                 return false;
-            if (!TableCache.DSActiveModule.IsActiveModule(DxthModuleUmid))
+            if (!N_MISPRO.TableCache.DSActiveModule.IsActiveModule(DxthModuleUmid))
                 return false;
 
             try

@@ -192,7 +192,7 @@ namespace BraraRia.SalesQuote
         {
             if (!XLBJDUtils.IsJGEJGB(sJGBID))
             {
-                sJGBID = base.GetJGCIDS(sJGBID, "JGB");
+                sJGBID = GetJGCIDS(sJGBID, "JGB");
             }
             string sDRHHList="";
             // sDRHHList holds the checked DRHH values as a comma-separated list. It is empty when

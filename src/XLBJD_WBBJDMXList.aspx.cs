@@ -30,9 +30,15 @@ namespace BraraRia.SalesQuote
         protected Table ButtonTable;
         protected gtToolButton ProductItemButton;
         protected gtToolButton SpecFormatRuleButton;
+        /// <summary>
+        /// 型号调整
+        /// </summary>
         protected gtToolButton ModelAdjustButton;
         protected gtToolButton SpecAdjustButton;
         protected gtToolButton btnXHGG;
+        /// <summary>
+        /// 系统自动等效对照补单品型号
+        /// </summary>
         protected gtToolButton EquivalentReplaceButton;
         protected gtToolButton StandardDefineButton;
         protected gtToolButton BrandSeriesButton;

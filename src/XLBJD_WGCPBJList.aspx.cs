@@ -324,7 +324,7 @@ namespace BraraRia.SalesQuote
                             // Factors whose JJFS is "JJ" are scaled by the unit conversion ratio;
                             // all others keep ratio 1. Example: value 12.5 with ratio 0.001 writes
                             // 0.0125.
-                            if (XLBJDUtils.GetYZXXByYZID(sTJYZZList[yzz].Split(new char[] { '|' })[0].Trim()).XLXSTZYZ_JJFS == "JJ")
+                            if (XLBJDUtils.GetYZXXByYZID(sTJYZZList[yzz].Split(new char[] { '|' })[0].Trim()).SettleMode == "JJ")
                                 rHSBL = rSWGCPHSBL;
                             // The factor id, minus "BJ", is spliced into the column name, so only
                             // ids that passed the pattern check reach here; other entries are
@@ -375,7 +375,7 @@ namespace BraraRia.SalesQuote
                             if (!System.Text.RegularExpressions.Regex.IsMatch(sYZH, "^[A-Za-z0-9_]+$"))
                                 continue;
                             double rHSBL = 1;
-                            if (XLBJDUtils.GetYZXXByYZID(sTJYZZList[yzz].Split(new char[] { '|' })[0].Trim()).XLXSTZYZ_JJFS == "JJ")
+                            if (XLBJDUtils.GetYZXXByYZID(sTJYZZList[yzz].Split(new char[] { '|' })[0].Trim()).SettleMode == "JJ")
                                 rHSBL = rSWGCPHSBL;
                             sql.Add(string.Format(",XLXSBJDYZZ0_YZZ{0}={1} ",
                                 sTJYZZList[yzz].Split(new char[] { '|' })[0].Trim().Replace("BJ", ""),

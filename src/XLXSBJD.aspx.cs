@@ -65,7 +65,7 @@ namespace BraraRia.SalesQuote
                         // This branch needs three things: the category's ZDXJQZBJDFL setting is
                         // non-empty, it equals the source quotation's category, and this is not a
                         // bWQFZ copy. Otherwise the plain copy in the else branch runs.
-                        if (!bidCategory.XLXSBJFL_ZDXJQZBJDFL.Equals("") && bidCategory.XLXSBJFL_ZDXJQZBJDFL.Equals(dsOLDBJD.Tables[0].Rows[0]["XLXSBJD_BJFLID"].ToString().Trim()) && !bWQFZ)
+                        if (!bidCategory.MinSubWeightDivision.Equals("") && bidCategory.MinSubWeightDivision.Equals(dsOLDBJD.Tables[0].Rows[0]["XLXSBJD_BJFLID"].ToString().Trim()) && !bWQFZ)
                         {
                             //基本报价单明细
                             SQL.Clear();
@@ -142,7 +142,7 @@ namespace BraraRia.SalesQuote
                         }
 
                         //基本报价单明细,如果表价保留方式 代入时清空，不需复制明细的表价信息
-                        if (pzxx.XLXSBJPZ_TJGBFZBLBJ.Contains("3"))
+                        if (pzxx.StatOrgAuxRatioFlag.Contains("3"))
                         {
                             SQL.Clear();
                             // When the setting contains "3", lines whose price source is 'SSJGBBJ'
@@ -153,7 +153,7 @@ namespace BraraRia.SalesQuote
                             SQL.ParamByName("pBJDID").Value = ((TextBox)txtBJDID).Text.Trim();
                             dberp.ExecSQL(SQL);
                         }
-                        else if (pzxx.XLXSBJPZ_TJGBFZBLBJ.Contains("4"))
+                        else if (pzxx.StatOrgAuxRatioFlag.Contains("4"))
                         {
                             // Setting "4" clears the same marker only when the price list was
                             // changed from the source's. If both "3" and "4" are present, the "3"
@@ -264,7 +264,7 @@ namespace BraraRia.SalesQuote
                         dberp.ExecSQL(SQL);
 
                         //产品良率表
-                        if (bidCategory.XLXSBJFL_TZYLBL.Equals("Y"))
+                        if (bidCategory.InvestProfitRatio.Equals("Y"))
                         {
                             SQL.Clear();
                             SQL.Add(" insert into BJDCLYLBL( ");
@@ -332,7 +332,7 @@ namespace BraraRia.SalesQuote
                         string sYZZList = "";
                         // A null setting is treated like an empty one, so a missing configuration
                         // falls through to the else branch.
-                        if (!string.IsNullOrEmpty(pzxx.XLXSBJPZ_FZCHYZZ)) sYZZList = pzxx.XLXSBJPZ_FZCHYZZ;
+                        if (!string.IsNullOrEmpty(pzxx.AuxChangeRule)) sYZZList = pzxx.AuxChangeRule;
                         if (sYZZList.Equals("") == false && bWQFZ == false)
                         {
                             //先复制印章组
@@ -644,7 +644,7 @@ namespace BraraRia.SalesQuote
                                         // the current user id. Otherwise it stays empty and the
                                         // marking step below is skipped.
                                         if (dsOLDBJD.Tables[0].Rows[0]["XLXSBJD_SQRGH"].ToString().Trim().Equals(CurSession.UserId))
-                                            sErrTZBZ = pzxx.XLXSBJPZ_TJGBFZBLBJ;
+                                            sErrTZBZ = pzxx.StatOrgAuxRatioFlag;
                                     }
                                 }
                             }
@@ -678,8 +678,8 @@ namespace BraraRia.SalesQuote
                             }
                             // Category labels fall back to the default words when JGBBJBM or BJBM
                             // is empty.
-                            ShowMessage(string.Format("复制完成，并已重新完成{0}、{1}报价计算！", bidCategory.XLXSBJFL_JGBBJBM.Equals("") ? "表价" : bidCategory.XLXSBJFL_JGBBJBM,
-                                bidCategory.XLXSBJFL_BJBM.Equals("") ? "报价" : bidCategory.XLXSBJFL_BJBM) + "\r\n");
+                            ShowMessage(string.Format("复制完成，并已重新完成{0}、{1}报价计算！", bidCategory.PriceBookQuoteCode.Equals("") ? "表价" : bidCategory.PriceBookQuoteCode,
+                                bidCategory.QuoteCode.Equals("") ? "报价" : bidCategory.QuoteCode) + "\r\n");
                         }
                         else
                         {
@@ -762,7 +762,7 @@ namespace BraraRia.SalesQuote
                                 XLBJDCalcUtils.CalcAfterBJDYZZChange(dberp, SQL, ((TextBox)txtBJDID).Text.Trim(), 1, "", false, false, false, "", DateTime.MinValue,
                                     GetOption(100860000, "BJU002"), GetOption(100860000, "BJU003"), CurSession.UserId, CurSession.UserName, ref sErrMsg);
 
-                                ShowMessage(string.Format("复制完成，并已重新完成{0}计算！", bidCategory.XLXSBJFL_BJBM.Equals("") ? "报价" : bidCategory.XLXSBJFL_BJBM) + "\r\n");
+                                ShowMessage(string.Format("复制完成，并已重新完成{0}计算！", bidCategory.QuoteCode.Equals("") ? "报价" : bidCategory.QuoteCode) + "\r\n");
                             }
                             else
                             {
@@ -771,8 +771,8 @@ namespace BraraRia.SalesQuote
                                 if (!bWQFZ)
                                 {
                                     //重新计算主体成本
-                                    XLBJDUtils.UpdateXLXSBJD(dberp, SQL, ((TextBox)txtBJDID).Text.Trim(), bidCategory.XLXSBJFL_BJJCLLX, bidCategory.XLXSBJFL_LJJCLLX,
-                                                            bidCategory.XLXSBJFL_ZDXJJCLLX, bidCategory.XLXSBJFL_JYF, "", "", bidCategory.XLXSBJFL_YFWLID,bidCategory.XLXSBJFL_BJHYF);
+                                    XLBJDUtils.UpdateXLXSBJD(dberp, SQL, ((TextBox)txtBJDID).Text.Trim(), bidCategory.QuoteBaseMaterialType, bidCategory.AccessoryMaterialType,
+                                                            bidCategory.MinSubMaterialType, bidCategory.ProcessingFee, "", "", bidCategory.OutsourcedItemId,bidCategory.QuoteShippingFee);
                                 }
                             }
                         }                       

@@ -21,9 +21,9 @@ namespace BraraRia.SalesQuote
             // dlenDict supplies the packaged length units and their lengths. These entries drive
             // every HSBL table below.
             System.Collections.Generic.Dictionary<string, double> dlenDict = XLBJDUtils.GetLenJLDWTD();
-            string sJGJLY = XLBJDUtils.GetCatalogItemById(sJGBID).XLXSJGB_JJLY;
-            string sSFJLMXBLFMJXJGEBLBJ = XLBJDUtils.GetBJFLXX(sBJFLID).XLXSBJFL_ABJDHQJSBJ;
-            string sSFJSFMCLCBFJGBDMXLJSBJ = XLBJDUtils.GetBJFLXX(sBJFLID).XLXSBJFL_FJGBCPBJSBJ;
+            string sJGJLY = XLBJDUtils.GetCatalogItemById(sJGBID).SettlementSource;
+            string sSFJLMXBLFMJXJGEBLBJ = XLBJDUtils.GetBJFLXX(sBJFLID).QuoteAcquireCalcFlag;
+            string sSFJSFMCLCBFJGBDMXLJSBJ = XLBJDUtils.GetBJFLXX(sBJFLID).SubPriceBookProductFlag;
 
             try
             {

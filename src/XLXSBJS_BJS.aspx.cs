@@ -174,7 +174,7 @@ namespace BraraRia.SalesQuote
                 CategoryCombo.Enabled = false;
                 InstitutionCombo.Enabled = false;
                 // The sales area is locked only when the category's setting list contains "2".
-                if (XLBJDUtils.GetBJFLXX(CategoryCombo.SelectedValue.Trim()).XLXSBJFL_JGBTJYSS.Contains("2"))
+                if (XLBJDUtils.GetBJFLXX(CategoryCombo.SelectedValue.Trim()).PriceBookAdjustRule.Contains("2"))
                     SalesAreaCombo.Enabled = false;
                 QuoteDate.Enabled = false;
 
@@ -226,7 +226,7 @@ namespace BraraRia.SalesQuote
             System.Data.DataSet dsCheck;
             #region 项目名称
             //项目名称
-            if (TableCache.DSActiveModule.IsActiveModule(100956005))
+            if (N_MISPRO.TableCache.DSActiveModule.IsActiveModule(100956005))
             {
                 // The widths keep the row aligned: 354 px with no region combos, 234 px with
                 // province and city, and 174 px when the county combo also takes 60 px.
@@ -556,7 +556,7 @@ namespace BraraRia.SalesQuote
             }
 
             //AI智能按钮
-            TUser XTHGZ = TableCache.OpRightUtils.GetUserRight(CurSession.UserId, 102849000);
+            N_MISPRO.TableCache.UserRight XTHGZ = N_MISPRO.TableCache.OpRightUtils.GetUserRight(CurSession.UserId, 102849000);
             // The AI area follows the user's open right on that function, independent of the form
             // state.
             if (XTHGZ.Open)

@@ -293,7 +293,7 @@ namespace BraraRia.SalesQuote
         /// <returns></returns>
         private void GetXLBZID_DYDJID(string sXLXHID, string sXLGGID, Dictionary<string, string> dicXLXX, string sBJCPFZJS, string sJGBIDS)
         {
-            XLBJDInfo.GetXLBZID_DYDJID(sXLXHID, sXLGGID, dicXLXX, sBJCPFZJS, sJGBIDS, "", true);
+            XLBJDInfo.GetXLBZID_DYDJID(sXLXHID, sXLGGID, dicXLXX, sBJCPFZJS, sJGBIDS, "", "", true);
 
         }
 

@@ -1,5 +1,5 @@
 -- Stands in for the missing framework: SQL Server built-ins and the framework's SQL functions for PostgreSQL.
--- Safe to load again into the same database (create or replace / if not exists).
+-- Loaded into a fresh database by scripts/test and scripts/start.
 
 -- isnull(a, b): coalesce, typed as its first argument as on SQL Server. The general form covers
 -- isnull(numeric_col, 0), isnull(max(n), 0) and typed parameters. A text first argument (rtrim(...),
