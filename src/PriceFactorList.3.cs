@@ -109,7 +109,7 @@ namespace BraraRia.SalesQuote {
 
             if (bSCXL)
             {
-                XLBJDCalcUtils.UpdateQuoteCosts(dberp, qryTemp, sJGBID, iXSWS, sJSBLFS, sWHRID, sWHR, sJGBID1, "", 0);
+                UpdateCLCB(dberp, qryTemp, sJGBID, "", "", iXSWS, sJSBLFS, sWHRID, sWHR, 0.0, sJGBID1, "", "", 0.0, 0.0, "", 0, sBJU003);
             }
 			else
 			{

@@ -477,7 +477,7 @@ namespace BraraRia.SalesQuote {
                         XLBJDUtils.UpdateXDXLBZID(tDB, tsqlBJDMX, BJDID, "", MaxXH - 1,ref CLGZ);
                         XLBJDUtils.SyncSpecGroupsFromQuoteDetails(tDB, tSession, BJDID, "", MaxXH - 1);
                         
-                        WXXLCJDMXList.CalcBJDMXAfterIns(tDB, tsqlBJDMX, BJDID, MaxXH, GetOption(100860000,"BJU002"), MRJLDW, GetOption(100860000,"BJU018"), tSession.UserId, tSession.UserName,ref CLGZ);
+                        XLBJDCalcUtils.CalcBJDMXAfterIns(tDB, tsqlBJDMX, BJDID, MaxXH, GetOption(100860000,"BJU002"), MRJLDW, GetOption(100860000,"BJU018"), tSession.UserId, tSession.UserName,ref CLGZ);
 
                         tsqlBJDMX.Clear();
 						// The sheet is marked imported inside the same transaction, so it shows as

@@ -46,6 +46,40 @@ namespace BraraRia.SalesQuote
             }
 
         }
+
+        /// <summary>
+        /// 按报价产品校验的数量因子：同一产品(型号、规格、标准、电压等级)在报价单中的合计数量决定档次，
+        /// 对各类型(2、3、6、E、F、G、H)列出的因子，把按合计数量重算出的因子值(XLBJD_YZZCheck 的 selectBJDXH 查询)
+        /// 写回各明细行的 XLXSBJDYZZ0。唯一的调用方传 bReCalc=false，之后自行重算明细价格，这里不再重算。
+        /// </summary>
+        public static void CalcWithBJSLYZZCheck(TDatabase dberp, SqlBuilder SQL, string sBJDID, string sTJYSList2, string sTJYSList3, string sTJYSList6,
+            string sTJYSListE, string sTJYSListF, string sTJYSListG, string sTJYSListH, string sBJU002, string sBJU003, bool bReCalc)
+        {
+            string sBJFLID = XLBJDUtils.GetBJFLXXByBJDID(sBJDID).XLXSBJFL_BJFLID;
+            Dictionary<string, string> dicList = new Dictionary<string, string>();
+            dicList.Add("2", sTJYSList2); dicList.Add("3", sTJYSList3); dicList.Add("6", sTJYSList6); dicList.Add("E", sTJYSListE);
+            dicList.Add("F", sTJYSListF); dicList.Add("G", sTJYSListG); dicList.Add("H", sTJYSListH);
+            foreach (string sTJYS in dicList.Keys)
+            {
+                foreach (string sYZID in dicList[sTJYS].Split(','))
+                {
+                    string sCol = sYZID.Trim().Replace("BJ", "");
+                    if (!sYZID.Trim().StartsWith("BJ") || N_MISPRO.Utility.CMISproConvert.StrToInt(sCol) < 1 || N_MISPRO.Utility.CMISproConvert.StrToInt(sCol) > 20) continue;
+                    SQL.Clear();
+                    XLBJD_YZZCheck.GetBJSLTJYS_SQL(SQL, sBJDID, sBJFLID, sTJYS, sYZID.Trim(), sBJU003, "selectBJDXH");
+                    DataSet ds = dberp.OpenDataSet(SQL);
+                    for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
+                    {
+                        SQL.Clear();
+                        SQL.Add("update XLXSBJDYZZ0 set XLXSBJDYZZ0_YZZ" + sCol + "=:pYZZ where XLXSBJDYZZ0_BJDID=:pBJDID and XLXSBJDYZZ0_XH=:pXH");
+                        SQL.ParamByName("pYZZ").Value = N_MISPRO.Utility.CMISproConvert.StrToFloat(ds.Tables[0].Rows[i]["YZZ"].ToString());
+                        SQL.ParamByName("pBJDID").Value = sBJDID;
+                        SQL.ParamByName("pXH").Value = N_MISPRO.Utility.CMISproConvert.StrToInt(ds.Tables[0].Rows[i]["BJDXH"].ToString());
+                        dberp.ExecSQL(SQL);
+                    }
+                }
+            }
+        }
         /// <summary>
         /// Returns, for each condition type, a comma-separated list of condition IDs that are both
         /// flagged for product validation in this category and currently matched by the quote.

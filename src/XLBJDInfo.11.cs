@@ -17,6 +17,20 @@ namespace BraraRia.SalesQuote
 {
     public partial class XLBJDInfo : BDOBillBase
     {
+        /// <summary>
+        /// 明细表格 QuoteDetailGrid 的计算字段事件：依次交给各 CalcField_ 处理，
+        /// 每个只处理自己的 e.EventFieldName(颜色；产品报价；表价、因子、调整等其余字段)。
+        /// amountColumnKeys(有金额列的因子，表格里金额列紧跟因子列)取自 SalesAmountBox，同建表格列时(XLBJDInfo.4.aspx.cs)
+        /// </summary>
+        protected void QuoteDetailGrid_CalculateField(object sender, BraraRia.N_CONTROL.CalculateFieldEventArgs e)
+        {
+            dicChangedField = new Dictionary<string, string>();
+            amountColumnKeys = SalesAmountBox.Text.Trim();
+            CalcField_XLYSID(e);
+            CalcField_BJSL_CPBJ(e);
+            CalcField_JGBBJ_TZCL(e);
+        }
+
         private void CalcField_XLYSID(BraraRia.N_CONTROL.CalculateFieldEventArgs e)
         {
             if (e.EventFieldName.Equals("XLXSBJDMX_XLYSID"))

@@ -469,6 +469,123 @@ namespace BraraRia.SalesQuote
             return TD.OpenDataSet(entity.DetailItems.SetQuerySql());
         }
 
+        /// <summary>
+        /// 按明细行当前的表价和因子列重算报价，算法同明细表格计算字段修改表价时(CalcField_JGBBJ_TZCL)：
+        /// 有报价计算公式时按公式，否则按表格的因子列(txtBJDYZ 中的计价方式 JJ/JD/KD/DD/MD/MP/MX/DX/SX)逐个计算；
+        /// 必填因子(BomFactorBox)有为 0 的报价为 0；保留调整比例 XLXSBJDMX_TZCPBJ。
+        /// 返回 XLXSBJDMX_TZQCPBJ、XLXSBJDMX_TZCPBJ、XLXSBJDMX_CPBJ、XLXSBJDMX_BJXJKD、XLXSBJDMX_BJXJJJ、XJBJCE
+        /// </summary>
+        private Dictionary<string, double> CalcRow(System.Web.UI.WebControls.GridViewRow row, Dictionary<string, string> dicTJYZIDXX, Dictionary<string, string> dicTYYZIDXX, string sCPBJMRXSWS)
+        {
+            return CalcRow(delegate (string f) { return QuoteDetailGrid.GetValueByFieldName(f, row).ToString().Trim(); }, dicTJYZIDXX, dicTYYZIDXX, sCPBJMRXSWS);
+        }
+
+        private Dictionary<string, double> CalcRow(DataRow row, Dictionary<string, string> dicTJYZIDXX, Dictionary<string, string> dicTYYZIDXX, string sCPBJMRXSWS)
+        {
+            return CalcRow(delegate (string f) { return row.Table.Columns.Contains(f) ? row[f].ToString().Trim() : ""; }, dicTJYZIDXX, dicTYYZIDXX, sCPBJMRXSWS);
+        }
+
+        private Dictionary<string, double> CalcRow(Func<string, string> v, Dictionary<string, string> dicTJYZIDXX, Dictionary<string, string> dicTYYZIDXX, string sCPBJMRXSWS)
+        {
+            string sBJFLID = CategoryCombo.SelectedValue.Trim();
+            string sBJDYZ = BjdFactorBox.Text;
+            string sAmountKeys = SalesAmountBox.Text.Trim();
+            double dJGBBJ = CMISproConvert.StrToFloat(v("XLXSBJDMX_JGBBJ"), 0.0);
+            double dLSJGBBJ = CMISproConvert.StrToFloat(v("XLXSBJDMX_LSJGBBJ"), 0.0);
+            bool bLS = bidCategory.ShowHistoryQuote == "Y" && dLSJGBBJ != 0;
+            string sTZZDXJ = XLBJDUtils.GetQuoteConfigByMdId(100860000).CurrentPeriodDebtMinAmount == "Y" ? v("XLXSBJDMX_TZZDXJ") : "0";
+            double dBJJCPBJ = 0.0;
+            string strTJYZGS = XLBJDUtils.GetQuoteCalcRule(sBJFLID);
+            if (!strTJYZGS.Equals(""))
+            {
+                dBJJCPBJ = XLBJDUtils.EvaluateAdjustedPrice(bLS ? v("XLXSBJDMX_LSJGBBJ") : v("XLXSBJDMX_JGBBJ"), v("TZYZ_BJ01"), v("TZYZ_BJ02"), v("TZYZ_BJ03"), v("TZYZ_BJ04"), v("TZYZ_BJ05"),
+                    v("TZYZ_BJ06"), v("TZYZ_BJ07"), v("TZYZ_BJ08"), v("TZYZ_BJ09"), v("TZYZ_BJ10"), v("TZYZ_BJ11"), v("TZYZ_BJ12"), v("TZYZ_BJ13"), v("TZYZ_BJ14"), v("TZYZ_BJ15"),
+                    v("TZYZ_BJ16"), v("TZYZ_BJ17"), v("TZYZ_BJ18"), v("TZYZ_BJ19"), v("TZYZ_BJ20"), new Dictionary<string, string>(), strTJYZGS, sTZZDXJ);
+            }
+            else if (dJGBBJ != 0 || dLSJGBBJ != 0)
+            {
+                // 表格的因子列：因子ID、列标题(去掉单位)；有金额列的因子后面紧跟金额列，跳过
+                List<string[]> cols = new List<string[]>();
+                for (int i = sConColumnsCount; i < QuoteDetailGrid.Columns.Count - sAddColumnsCount; i++)
+                {
+                    string strYZNM = QuoteDetailGrid.Columns[i].DataField;
+                    cols.Add(new string[] { strYZNM.Substring(5), QuoteDetailGrid.Columns[i].HeaderText.Trim().Replace("()", "").Replace("(%)", "").Replace("(元)", "") });
+                    if (sAmountKeys.Contains(strYZNM.Replace("TZYZ_", ""))) i = i + 1;
+                }
+                // 替换因子先按因子ID合计，再把各因子值(经替换)按计算因子合计
+                Dictionary<string, double> dicTYYZZXS = new Dictionary<string, double>();
+                foreach (string[] c in cols)
+                {
+                    if (!dicValueContained(dicTYYZIDXX, c[0])) continue;
+                    double d = CMISproConvert.StrToFloat(v("TZYZ_" + c[0]), 0.0);
+                    if (!dicTYYZZXS.ContainsKey(c[0])) dicTYYZZXS.Add(c[0], d); else dicTYYZZXS[c[0]] += d;
+                }
+                Dictionary<string, double> dicTJYZXS = new Dictionary<string, double>();
+                foreach (string[] c in cols)
+                {
+                    string strTJYZMC = dicTJYZIDXX[c[0]];
+                    double jsValue = CMISproConvert.StrToFloat(v("TZYZ_" + c[0]), 0.0);
+                    if (!dicTYYZIDXX[c[0]].Equals("")) jsValue = GetTYZZ(dicTYYZIDXX[c[0]], jsValue, dicTYYZZXS);
+                    if (dicValueContained(dicTYYZIDXX, strTJYZMC)) continue;
+                    if (!dicTJYZXS.ContainsKey(strTJYZMC)) dicTJYZXS.Add(strTJYZMC, jsValue); else dicTJYZXS[strTJYZMC] += jsValue;
+                }
+
+                dBJJCPBJ = bLS ? dLSJGBBJ : dJGBBJ;
+                double dJJYZZ = 0.0;
+                foreach (string[] c in cols)
+                {
+                    if (sBJDYZ.Contains(c[0] + "|" + c[1] + "(JJ)") && dicTJYZXS.ContainsKey(c[0])) dJJYZZ += dicTJYZXS[c[0]];
+                }
+                bool bJJFirst = XLBJDUtils.JJFirst_BJDYZ(sBJFLID);
+                if (bJJFirst) dBJJCPBJ += dJJYZZ;
+                foreach (string[] c in cols)
+                {
+                    if (!dicTJYZXS.ContainsKey(c[0])) continue;
+                    double d = dicTJYZXS[c[0]];
+                    string sYZ = c[0] + "|" + c[1];
+                    if (sBJDYZ.Contains(sYZ + "(JD)")) dBJJCPBJ *= 1 + d / 100;
+                    else if (sBJDYZ.Contains(sYZ + "(KD)")) dBJJCPBJ /= 1 - d / 100;
+                    else if (sBJDYZ.Contains(sYZ + "(DD)")) dBJJCPBJ /= 1 + d / 100;
+                    else if (sBJDYZ.Contains(sYZ + "(MD)")) dBJJCPBJ *= 1 - d / 100;
+                    else if (sBJDYZ.Contains(sYZ + "(MP)")) dBJJCPBJ *= d / 100;
+                    else if (sBJDYZ.Contains(sYZ + "(MX)")) dBJJCPBJ *= d;
+                    else if (sBJDYZ.Contains(sYZ + "(DX)")) dBJJCPBJ = d != 0 ? dBJJCPBJ / d : dBJJCPBJ * 0;
+                    else if (sBJDYZ.Contains(sYZ + "(SX)")) dBJJCPBJ = d >= 0 ? dBJJCPBJ / (1 - d / 100) : dBJJCPBJ * (1 + d / 100);
+                }
+                if (!bJJFirst) dBJJCPBJ += dJJYZZ;
+            }
+
+            if (!BomFactorBox.Text.Trim().Equals(""))
+            {
+                foreach (string strYZIDJE in BomFactorBox.Text.Trim().Split(','))
+                {
+                    if (CMISproConvert.StrToFloat(v("TZYZ_" + strYZIDJE), 0.0) == 0.0)
+                    {
+                        dBJJCPBJ = Math.Abs(dBJJCPBJ) * 0;
+                        break;
+                    }
+                }
+            }
+
+            int iXSWS = CMISproConvert.StrToInt(sCPBJMRXSWS);
+            dBJJCPBJ = NumberUtils.RoundX(dBJJCPBJ, iXSWS > SalesDecimalPlaces ? iXSWS : SalesDecimalPlaces);
+            double dTZBL = CMISproConvert.StrToFloat(v("XLXSBJDMX_TZCPBJ"), 0.0);
+            double dCPBJ = CMISproConvert.StrToFloat(v("XLXSBJDMX_CPBJ"), 0.0);
+            if (!bidCategory.InvestQuoteVersion.Equals("Y") || dCPBJ == 0)
+                dCPBJ = XLBJDUtils.RoundSZ(dBJJCPBJ * (1 + dTZBL / 100), iXSWS);
+            else
+                dTZBL = dBJJCPBJ == 0 ? 0.0 : (100.0 * (dCPBJ - dBJJCPBJ) / dBJJCPBJ);
+
+            Dictionary<string, double> dicRes = new Dictionary<string, double>();
+            dicRes.Add("XLXSBJDMX_TZQCPBJ", dBJJCPBJ);
+            dicRes.Add("XLXSBJDMX_TZCPBJ", dTZBL);
+            dicRes.Add("XLXSBJDMX_CPBJ", dCPBJ);
+            dicRes.Add("XLXSBJDMX_BJXJKD", 0);
+            dicRes.Add("XLXSBJDMX_BJXJJJ", 0);
+            dicRes.Add("XJBJCE", CMISproConvert.StrToFloat(v("XLXSBJDMX_CPBJXJ"), 0.0) - dCPBJ);
+            return dicRes;
+        }
+
         #region 获取特殊因子
         /// <summary>
         /// 获取特殊因子

@@ -144,6 +144,14 @@ namespace BraraRia.SalesQuote
             return GetMetalPricesByDate(sRQ, sBJFLID, bHSBZ, "ZZZZZZZZ");
         }
 
+        /// <summary>
+        /// 铜价改变后刷新铜价、铝价按钮的显示(报价单是否指定铜铝价 XLXSBJD_TLJZD)
+        /// </summary>
+        protected void txtTJ_TextChanged(object sender, EventArgs e)
+        {
+            InitLable_TLJ();
+        }
+
         //初始化按钮显示内容
         private void InitLable_TLJ()
         {

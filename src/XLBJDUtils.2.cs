@@ -673,7 +673,7 @@ namespace BraraRia.SalesQuote
                 return dic;
             TDatabase DB = TContextDatabases.GetDatabase("DBERP");
             SqlBuilder SQL = new SqlBuilder(DB);
-            // Rules for the model's conductor material sort ahead of the blank (any material) rules, so they win.
+            // Rules for the model's conductor material come after the blank (any material) rules, so they overwrite them.
             SQL.Add("select XLXSBJDYZZ2_YZZ as YZZ,XLXSBJDYZZ2_YZID as YZID,XLXSTZYZ_JJFS,case when XLXSBJDYZZ2_DTCLID=' ' then 2 else 1 end as PX");
             SQL.Add("  from XLXSBJDYZZ2,XLXSTZYZ,");
             SQL.Add("       (select (case when XLDYDJB_XXLXDY>XLDYDJB_XXXXDY then XLDYDJB_XXLXDY else XLDYDJB_XXXXDY end)*(case XLDYDJB_DYJLDW when 'V' then 1 else 1000 end) as DY");

@@ -648,5 +648,174 @@ namespace BraraRia.SalesQuote
         {
             AddQuoteItemRecord(dberp, sBJDID, sBJFLID, sBJU003, dicTJYZList, bInsertXLXSBJDYZZ0, sBJDXHList, minBJDXH, 0, bYBJ, bWG, bFWG, tWHSJCondition, ref sErrorNum);
         }
+            /// <summary>
+        /// 增加新配置的点属性值：按 dicTJYZList 各组条件因子(sTJYSList_ 无条件，sTJYSListX 条件因素 X)，
+        /// 逐行计算报价单明细的因子值，写入 XLXSBJDYZZ0(因子 BJnn 写 XLXSBJDYZZ0_YZZnn)。
+        /// bInsertXLXSBJDYZZ0 为真时先给没有因子行的明细补一行。明细范围同 UpdateBJDMX：
+        /// 序号 >= minBJDXH(0 不限)、VnewID>0 时按 V_BJDXH 否则按 sBJDXHList、bYBJ 有表价、bWG/bFWG 外购/非外购、tWHSJCondition 维护时间。
+        /// </summary>
+        public static void AddQuoteItemRecord(TDatabase dberp, string sBJDID, string sBJFLID, string sBJU003, Dictionary<string, string> dicTJYZList, bool bInsertXLXSBJDYZZ0
+            , string sBJDXHList, double minBJDXH, int VnewID, bool bYBJ, bool bWG, bool bFWG, DateTime tWHSJCondition, ref string sErrorNum)
+        {
+            SqlBuilder SQL = new SqlBuilder(dberp);
+            SQL.Add("select XLXSBJD_XSQYID,XLXSBJD_PJLX,XLXSBJD_FKQXNR,XLXSBJD_SYDWID from XLXSBJD where XLXSBJD_BJDID=:pBJDID");
+            SQL.ParamByName("pBJDID").Value = sBJDID;
+            DataSet dsBJD = dberp.OpenDataSet(SQL);
+            if (dsBJD.Tables[0].Rows.Count == 0) return;
+            DataRow rBJD = dsBJD.Tables[0].Rows[0];
+
+            SQL.Clear();
+            SQL.Add("select XLXSBJDMX_XH,XLXSBJDMX_XLXHID,XLXSBJDMX_XLGGID,XLXSBJDMX_XLBZID,XLXSBJDMX_DYDJID,XLXSBJDMX_XLYSID,XLXSBJDMX_BJSL,XLXSBJDMX_JLDW,XLXSBJDMX_WGCPBZ");
+            SQL.Add("  from XLXSBJDMX where XLXSBJDMX_BJDID=:pBJDID");
+            if (minBJDXH != 0)
+            {
+                SQL.Add(" and XLXSBJDMX_XH >= :minBJDXH");
+                SQL.ParamByName("minBJDXH").Value = minBJDXH;
+            }
+            if (VnewID > 0)
+            {
+                SQL.Add(" and exists(select 1 from V_BJDXH where V_BJDXH_ID = :pID and V_BJDXH_BJDID = XLXSBJDMX_BJDID and V_BJDXH_BJDXH = XLXSBJDMX_XH) ");
+                SQL.ParamByName("pID").Value = VnewID;
+            }
+            else if (!sBJDXHList.Trim().Equals(""))
+            {
+                SQL.Add(" and " + GetWhereEqual("XLXSBJDMX_XH", sBJDXHList));
+            }
+            if (bYBJ) SQL.Add(" and XLXSBJDMX_JGBBJ<>0.0");
+            if (bWG) SQL.Add(" and XLXSBJDMX_WGCPBZ='Y'");
+            if (bFWG) SQL.Add(" and XLXSBJDMX_WGCPBZ<>'Y'");
+            if (tWHSJCondition != DateTime.MinValue)
+            {
+                SQL.Add(" and XLXSBJDMX_WHSJ=:pWHSJ");
+                SQL.ParamByName("pWHSJ").Value = tWHSJCondition;
+            }
+            SQL.Add(" order by XLXSBJDMX_XH");
+            SQL.ParamByName("pBJDID").Value = sBJDID;
+            DataSet dsMX = dberp.OpenDataSet(SQL);
+
+            for (int i = 0; i < dsMX.Tables[0].Rows.Count; i++)
+            {
+                DataRow r = dsMX.Tables[0].Rows[i];
+                int iXH = CMISproConvert.StrToInt(r["XLXSBJDMX_XH"].ToString().Trim());
+                if (bInsertXLXSBJDYZZ0)
+                {
+                    SQL.Clear();
+                    SQL.Add("insert into XLXSBJDYZZ0(XLXSBJDYZZ0_BJDID,XLXSBJDYZZ0_XH) select :pBJDID,:pXH where not exists(select 1 from XLXSBJDYZZ0 where XLXSBJDYZZ0_BJDID=:pBJDID and XLXSBJDYZZ0_XH=:pXH)");
+                    SQL.ParamByName("pBJDID").Value = sBJDID;
+                    SQL.ParamByName("pXH").Value = iXH;
+                    dberp.ExecSQL(SQL);
+                }
+                Dictionary<string, double> dicYZZ = new Dictionary<string, double>();
+                foreach (string sKey in dicTJYZList.Keys)
+                {
+                    Dictionary<string, double> dic = GetLineYZZ(sKey.Replace("sTJYSList", ""), sBJFLID, sBJDID, sBJU003, r, rBJD);
+                    foreach (string sYZID in dicTJYZList[sKey].Split(','))
+                    {
+                        if (!sYZID.Trim().Equals("") && dic.ContainsKey(sYZID.Trim())) dicYZZ[sYZID.Trim()] = dic[sYZID.Trim()];
+                    }
+                }
+                UpdateXLXSBJDYZZ0(dberp, SQL, sBJDID, iXH, dicYZZ);
+            }
+        }
+
+        /// <summary>
+        /// 新增一行报价单明细的因子值：按报价分类的全部条件因子计算，重写该行的 XLXSBJDYZZ0
+        /// </summary>
+        public static void InsertXLXSBJDYZZ0(TDatabase dberp, SqlBuilder SQL, string sBJFLID, string sBJDID, int iXH, double fBJSL,
+            string sXLXHID, string sXLGGID, string sXLBZID, string sDYDJID, string sXSQYID, string sPJLX, string sFKQXNR, string sSYDWID,
+            string sJLDW, string sBJU003, string sWGCPBZ, string sXLYSID)
+        {
+            DataTable tMX = new DataTable();
+            foreach (string c in new string[] { "XLXSBJDMX_XLXHID", "XLXSBJDMX_XLGGID", "XLXSBJDMX_XLBZID", "XLXSBJDMX_DYDJID", "XLXSBJDMX_XLYSID", "XLXSBJDMX_BJSL", "XLXSBJDMX_JLDW", "XLXSBJDMX_WGCPBZ" })
+                tMX.Columns.Add(c);
+            DataRow r = tMX.Rows.Add(sXLXHID, sXLGGID, sXLBZID, sDYDJID, sXLYSID, fBJSL.ToString(), sJLDW, sWGCPBZ);
+            DataTable tBJD = new DataTable();
+            foreach (string c in new string[] { "XLXSBJD_XSQYID", "XLXSBJD_PJLX", "XLXSBJD_FKQXNR", "XLXSBJD_SYDWID" })
+                tBJD.Columns.Add(c);
+            DataRow rBJD = tBJD.Rows.Add(sXSQYID, sPJLX, sFKQXNR, sSYDWID);
+
+            Dictionary<string, string> dicTJYZList = new Dictionary<string, string>();
+            GetDicTJYZList(dberp, SQL, sBJFLID, ref dicTJYZList);
+            Dictionary<string, double> dicYZZ = new Dictionary<string, double>();
+            foreach (string sKey in dicTJYZList.Keys)
+            {
+                Dictionary<string, double> dic = GetLineYZZ(sKey.Replace("sTJYSList", ""), sBJFLID, sBJDID, sBJU003, r, rBJD);
+                foreach (string sYZID in dic.Keys) dicYZZ[sYZID] = dic[sYZID];
+            }
+            SQL.Clear();
+            SQL.Add("delete from XLXSBJDYZZ0 where XLXSBJDYZZ0_BJDID=:pBJDID and XLXSBJDYZZ0_XH=:pXH");
+            SQL.ParamByName("pBJDID").Value = sBJDID;
+            SQL.ParamByName("pXH").Value = iXH;
+            dberp.ExecSQL(SQL);
+            SQL.Clear();
+            SQL.Add("insert into XLXSBJDYZZ0(XLXSBJDYZZ0_BJDID,XLXSBJDYZZ0_XH) values(:pBJDID,:pXH)");
+            SQL.ParamByName("pBJDID").Value = sBJDID;
+            SQL.ParamByName("pXH").Value = iXH;
+            dberp.ExecSQL(SQL);
+            UpdateXLXSBJDYZZ0(dberp, SQL, sBJDID, iXH, dicYZZ);
+        }
+
+        /// <summary>
+        /// 把因子值写入一行 XLXSBJDYZZ0：因子 BJnn 对应列 XLXSBJDYZZ0_YZZnn(01-20)，其他因子不写
+        /// </summary>
+        private static void UpdateXLXSBJDYZZ0(TDatabase dberp, SqlBuilder SQL, string sBJDID, int iXH, Dictionary<string, double> dicYZZ)
+        {
+            Dictionary<string, double> dicCol = new Dictionary<string, double>();
+            foreach (string sYZID in dicYZZ.Keys)
+            {
+                int iCol = CMISproConvert.StrToInt(sYZID.Replace("BJ", ""));
+                if (sYZID.StartsWith("BJ") && iCol >= 1 && iCol <= 20) dicCol[iCol.ToString().PadLeft(2, '0')] = dicYZZ[sYZID];
+            }
+            if (dicCol.Count == 0) return;
+            string sSet = "";
+            foreach (string sCol in dicCol.Keys) sSet = sSet + (sSet.Equals("") ? "" : ",") + "XLXSBJDYZZ0_YZZ" + sCol + "=:pYZZ" + sCol;
+            SQL.Clear();
+            SQL.Add("update XLXSBJDYZZ0 set " + sSet + " where XLXSBJDYZZ0_BJDID=:pBJDID and XLXSBJDYZZ0_XH=:pXH");
+            foreach (string sCol in dicCol.Keys) SQL.ParamByName("pYZZ" + sCol).Value = dicCol[sCol];
+            SQL.ParamByName("pBJDID").Value = sBJDID;
+            SQL.ParamByName("pXH").Value = iXH;
+            dberp.ExecSQL(SQL);
+        }
+
+        /// <summary>
+        /// 按条件因素 sTJYS(空/"_" 为无条件)取一行明细的因子值，调用对应的 GetBJDYZZ 取值方法
+        /// </summary>
+        private static Dictionary<string, double> GetLineYZZ(string sTJYS, string sBJFLID, string sBJDID, string sBJU003, DataRow r, DataRow rBJD)
+        {
+            string sXLXHID = r["XLXSBJDMX_XLXHID"].ToString().Trim();
+            string sXLGGID = r["XLXSBJDMX_XLGGID"].ToString().Trim();
+            string sXLBZID = r["XLXSBJDMX_XLBZID"].ToString().Trim().Split('|')[0].Trim();
+            string sDYDJID = r["XLXSBJDMX_DYDJID"].ToString().Trim().Split('|')[0].Trim();
+            string sXLYSID = r["XLXSBJDMX_XLYSID"].ToString().Trim().Split('|')[0].Trim();
+            double fBJSL = CMISproConvert.StrToFloat(r["XLXSBJDMX_BJSL"].ToString().Trim());
+            string sJLDW = r["XLXSBJDMX_JLDW"].ToString().Trim();
+            Dictionary<string, string> dicXXJG = GetXXJGIDByXLGGID(sXLGGID, sXLXHID);
+            double fZXJM = CMISproConvert.StrToFloat(dicXXJG["ZXJM"]);
+            string sXXJGID = dicXXJG["XXJGID"];
+            switch (sTJYS)
+            {
+                case "_": case "": return GetBJDYZZ0(sBJFLID, r["XLXSBJDMX_WGCPBZ"].ToString().Trim().Equals("Y"), false, sJLDW, sBJU003, sXLXHID, sXLGGID, sXLBZID, sDYDJID, sBJDID);
+                case "1": return GetBJDYZZ1(sBJFLID, rBJD["XLXSBJD_PJLX"].ToString().Trim(), sJLDW, sBJU003, sXLXHID, sXLGGID, sXLBZID, sDYDJID, sBJDID);
+                case "2": return fBJSL == 0 ? InitdicYZZ(sBJFLID, "2") : GetBJDYZZ2(sBJFLID, sDYDJID, fBJSL, sXLXHID, sJLDW, sBJU003, sXLGGID, sXLBZID, sBJDID);
+                case "3": return fBJSL == 0 ? InitdicYZZ(sBJFLID, "3") : GetBJDYZZ3(sBJFLID, fBJSL, sXLXHID, sXLGGID, sXLBZID, sDYDJID, sJLDW, sBJU003, sBJDID);
+                case "4": return GetBJDYZZ4(sBJFLID, sXLXHID, sJLDW, sBJU003, sXLGGID, sXLBZID, sDYDJID, sBJDID);
+                case "5": return GetBJDYZZ5(sBJFLID, rBJD["XLXSBJD_XSQYID"].ToString().Trim(), sXLXHID, sXLBZID, sDYDJID, fZXJM, sJLDW, sBJU003, sXLGGID, sBJDID);
+                case "6": return GetBJDYZZ6(sBJFLID, fBJSL, sJLDW, sBJU003, sBJDID);
+                case "7": return GetBJDYZZ7(sBJFLID, sXLXHID, sDYDJID, sXXJGID, fZXJM, sJLDW, sBJU003, sXLGGID, sXLBZID, sBJDID);
+                case "8": return GetBJDYZZ8(sBJFLID, rBJD["XLXSBJD_FKQXNR"].ToString().Trim(), sJLDW, sBJU003, sXLXHID, sXLGGID, sXLBZID, sDYDJID, sBJDID);
+                case "9": return GetBJDYZZ9(sBJFLID, sXLXHID, sDYDJID, sJLDW, sBJU003, sXLGGID, sXLBZID, sBJDID);
+                case "A": return GetBJDYZZA(sBJFLID, sXLXHID, sXLGGID, sXLBZID, sDYDJID, sJLDW, sBJU003, sBJDID);
+                case "B": return GetBudgetAmountsTypeB(sBJFLID, rBJD["XLXSBJD_SYDWID"].ToString().Trim(), sJLDW, sBJU003, sXLXHID, sXLGGID, sXLBZID, sDYDJID, sBJDID);
+                case "C": return GetBJDYZZC(sBJDID, sBJFLID, sXLXHID, sDYDJID, fZXJM, sJLDW, sBJU003, sXLGGID, sXLBZID);
+                case "D": return GetBJDYZZD(sBJFLID, sXLYSID, sJLDW, sBJU003, sXLXHID, sXLGGID, sXLBZID, sDYDJID, sBJDID);
+                case "E": return fBJSL == 0 ? InitdicYZZ(sBJFLID, "E") : GetBJDYZZE(sBJFLID, sXLXHID, sDYDJID, fZXJM, fBJSL, sJLDW, sBJU003, sXLGGID, sXLBZID, sBJDID);
+                case "F": return GetQuoteTypeFValues(sBJFLID, sXLXHID, sDYDJID, sXXJGID, fBJSL, sJLDW, sBJU003, sBJDID);
+                case "G": return GetBJDYZZG(sBJFLID, sXLXHID, sDYDJID, sXXJGID, fZXJM, fBJSL, sJLDW, sBJU003, sBJDID);
+                case "H": return GetBJDYZZH(sBJFLID, sXLXHID, sDYDJID, sXLYSID, fZXJM, fBJSL, sJLDW, sBJU003, sBJDID);
+                case "K": return GetBJDYZZK(sBJFLID, fBJSL, sJLDW, sBJU003, sXLXHID, sXLGGID, sXLBZID, sDYDJID, sBJDID);
+                case "L": return GetBJDYZZL(sBJFLID, sXLBZID, fBJSL, sJLDW, sBJU003, sXLXHID, sXLGGID, sDYDJID, sBJDID);
+                default: return InitdicYZZ(sBJFLID, sTJYS);
+            }
+        }
     }
 }
