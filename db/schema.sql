@@ -1309,6 +1309,8 @@ create table xlxsbjdjjyz (
   xlxsbjdjjyz_yzz20 numeric
 );
 
+-- The line inserts of BidDetailImportList, XLBJD_PLDR_List and WXXLCJDList leave out TZBJJE, JSJG and TZZDXJ, and the
+-- recalculation adds them unguarded (BJJE = RoundFix(CPBJ*BJSL,2)+TZBJJE): they default to 0.
 create table xlxsbjdmx (
   xlxsbjdmx_bjcp bpchar,
   xlxsbjdmx_bjcpsd bpchar,
@@ -1348,7 +1350,7 @@ create table xlxsbjdmx (
   xlxsbjdmx_jgfbz bpchar,
   xlxsbjdmx_jldw bpchar,
   xlxsbjdmx_jmbgs bpchar,
-  xlxsbjdmx_jsjg numeric,
+  xlxsbjdmx_jsjg numeric default 0,
   xlxsbjdmx_jsjjcl numeric,
   xlxsbjdmx_jsjje numeric,
   xlxsbjdmx_jsycbz bpchar,
@@ -1359,13 +1361,13 @@ create table xlxsbjdmx (
   xlxsbjdmx_pwqdid bpchar,
   xlxsbjdmx_pwqdms bpchar,
   xlxsbjdmx_pwqdwlmc bpchar,
-  xlxsbjdmx_tzbjje numeric,
+  xlxsbjdmx_tzbjje numeric default 0,
   xlxsbjdmx_tzcpbj numeric,
   xlxsbjdmx_tzl numeric,
   xlxsbjdmx_tzqbjje numeric,
   xlxsbjdmx_tzqcpbj numeric,
   xlxsbjdmx_tzqzdxj numeric,
-  xlxsbjdmx_tzzdxj numeric,
+  xlxsbjdmx_tzzdxj numeric default 0,
   xlxsbjdmx_wbbjdid bpchar,
   xlxsbjdmx_wgcpbz bpchar,
   xlxsbjdmx_whr bpchar,

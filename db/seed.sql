@@ -11,3 +11,7 @@ insert into ACTIVEMODULE (AMID, AMNAME, AMSTDMD) values (100860174, '线缆销�
 -- The configured user as staff (TRYXX.GetRYXXByGH reads RSRYJBXX; table from db/schema.sql).
 insert into RSRYJBXX (RSRYJBXX_RYID, RSRYJBXX_GH, RSRYJBXX_RYMC, RSRYJBXX_PYBM, RSRYJBXX_TYBZ, RSRYJBXX_USER)
   values ('1001', '1001', 'Admin', 'ADMIN', 'N', 'Y');
+-- Rows per sheet of a pasted or Excel bid (BJU069, module 100860043): XLBJD_WBBJDXDRInfo.btnQD_Click and
+-- XLBJD_WBBJDDR_List split a bid into sheets every BJU069 rows, and with no value (0) the paste writes an extra empty
+-- sheet and the Excel import starts a sheet at every row.
+insert into MODULEOPTION (MOMDID, MOCODE, MOVALUE) values (100860043, 'BJU069', '50');

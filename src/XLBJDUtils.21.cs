@@ -459,13 +459,14 @@ namespace BraraRia.SalesQuote
         }
 
         /// <summary>
-        /// 长度计量单位替代：系统参数自定义计量单位(XLXSBJPZ_ZDYJLDWS，分号分隔)中以米数命名的单位，
-        /// 如“100米”“500M”，键为单位，值为每个该单位的米数
+        /// 长度计量单位替代：M、Km以外的长度单位，键为单位，值为每个该单位的米数。
+        /// 总有“卷”(100米，见XLXSBJD_Edit的长度单位列表与GetBJDCPWJPFYZZ的×100)，调用方据此拼出的in(...)列表不会为空；
+        /// 另加系统参数自定义计量单位(XLXSBJPZ_ZDYJLDWS，分号分隔)中以米数命名的单位，如“100米”“500M”
         /// </summary>
         /// <returns></returns>
         public static Dictionary<string, double> GetLenJLDWTD()
         {
-            Dictionary<string, double> dic = new Dictionary<string, double>();
+            Dictionary<string, double> dic = new Dictionary<string, double> { { "卷", 100 } };
             string sZDYJLDWS = GetQuoteConfigByMdId(100860000).CustomMeasureUnits;
             if (string.IsNullOrEmpty(sZDYJLDWS)) return dic;
             foreach (string sJLDW in sZDYJLDWS.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))

@@ -92,6 +92,8 @@ namespace BraraRia.N_CONTROL
     }
 
     /// <summary>A tab container: each gtPagePanel child is a tab, its ToolTip (or ID) the tab's caption.</summary>
+    [ParseChildren(false)]
+    [PersistChildren(true)]
     public class gtPageControl : WebControl
     {
         public gtPageControl() : base(HtmlTextWriterTag.Div) { }

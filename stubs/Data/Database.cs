@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
+using System.Linq;
 using System.Web;
 using Npgsql;
 using NpgsqlTypes;
@@ -198,10 +199,47 @@ namespace BraraRia.N_MISPRO.Data
             }, true);
         }
 
-        /// <summary>Runs one command; inside a transaction a failed statement rolls back only itself, as on SQL Server.</summary>
+        /// <summary>Runs one command; inside a transaction a failed statement rolls back only itself, as on SQL Server.
+        /// Blank text where the statement wants a date or a number fails on PostgreSQL; SQL Server reads it as
+        /// 1900-01-01 or 0, so the command runs once more with those values (BlankAsSqlServer).</summary>
         private T Run<T>(string sql, IEnumerable<TSqlParam> ps, Func<NpgsqlCommand, T> body, bool translated = false)
         {
             string text = translated ? sql : SqlDialect.Translate(sql);
+            try { return RunOnce(text, ps, body); }
+            catch (PostgresException e) when ((e.SqlState == "22007" || e.SqlState == "22P02") && ps != null
+                                             && ps.Any(p => p.Value is string && ((string)p.Value).Trim() == ""))
+            {
+                return RunOnce(text, ps, cmd => { if (!BlankAsSqlServer(cmd)) throw e; return body(cmd); });
+            }
+        }
+
+        /// <summary>Gives each blank text parameter that the statement compares with or stores into a date
+        /// '1900-01-01', into a number '0'; false when there was none (or the types could not be read).</summary>
+        private static bool BlankAsSqlServer(NpgsqlCommand cmd)
+        {
+            var typed = new NpgsqlCommand(cmd.CommandText, cmd.Connection, cmd.Transaction);
+            try { NpgsqlCommandBuilder.DeriveParameters(typed); }
+            catch (PostgresException) { return false; }
+            bool changed = false;
+            foreach (NpgsqlParameter t in typed.Parameters)
+            {
+                if (!cmd.Parameters.Contains(t.ParameterName)) continue;
+                NpgsqlParameter p = cmd.Parameters[t.ParameterName];
+                if (!(p.Value is string) || ((string)p.Value).Trim() != "") continue;
+                switch (t.NpgsqlDbType)
+                {
+                    case NpgsqlDbType.Timestamp: case NpgsqlDbType.TimestampTz: case NpgsqlDbType.Date:
+                        p.Value = "1900-01-01"; changed = true; break;
+                    case NpgsqlDbType.Numeric: case NpgsqlDbType.Integer: case NpgsqlDbType.Smallint:
+                    case NpgsqlDbType.Bigint: case NpgsqlDbType.Double: case NpgsqlDbType.Real: case NpgsqlDbType.Money:
+                        p.Value = "0"; changed = true; break;
+                }
+            }
+            return changed;
+        }
+
+        private T RunOnce<T>(string text, IEnumerable<TSqlParam> ps, Func<NpgsqlCommand, T> body)
+        {
             if (trans == null)
             {
                 using (var c = Open())

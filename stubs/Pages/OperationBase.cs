@@ -226,16 +226,25 @@ namespace BraraRia.N_MODEL.Page
         protected virtual void OnReportUnknownFunction(string Name, string Params, ref string ValueType, ref string Value, TDatabase db) { }
         protected virtual void Grid_RowDataBound(object sender, GridViewRowEventArgs e) { }
 
-        /// <summary>Binds ModuleGV from CurEntity.</summary>
+        /// <summary>Binds ModuleGV from CurEntity, and each registered ListSet grid from its EntityObject's Query().</summary>
         protected virtual void GridDataBind()
         {
             if (CurEntity != null && ModuleGV != null) CurEntity.GridDataBind(ModuleGV, CurSession);
+            foreach (ListSet set in listSetMap.Values)
+            {
+                EntityObject entity = set.Entity as EntityObject;
+                if (entity == null || set.Grid == null) continue;
+                entity.Query();
+                set.Grid.DataSource = entity.Entites;
+                set.Grid.DataBind();
+            }
         }
 
+        /// <summary>Called by the module with (null, null) to rebind on the current page.</summary>
         protected virtual void moduleGV_PageIndexChanging(object sender, GridViewPageEventArgs e)
         {
             if (ModuleGV == null) return;
-            ModuleGV.PageIndex = e.NewPageIndex;
+            if (e != null) ModuleGV.PageIndex = e.NewPageIndex;
             GridDataBind();
         }
 
@@ -347,7 +356,14 @@ namespace BraraRia.N_MODEL.Page
 
         private readonly Dictionary<int, ListSet> listSetMap = new Dictionary<int, ListSet>();
         public Dictionary<int, ListSet> CurListSetMap { get { return listSetMap; } }
-        public void AddListSetMap(ListSet set) { listSetMap[listSetMap.Count] = set; }
+        /// <summary>Registers a detail grid; its RowDataBound runs the page's Grid_RowDataBound (once, also when the markup wires it).</summary>
+        public void AddListSetMap(ListSet set)
+        {
+            listSetMap[listSetMap.Count] = set;
+            if (set.Grid == null) return;
+            set.Grid.RowDataBound -= Grid_RowDataBound;
+            set.Grid.RowDataBound += Grid_RowDataBound;
+        }
 
         protected override void OnPreRender(EventArgs e)
         {
