@@ -42,6 +42,7 @@ namespace BraraRia.N_MISPRO.Data
             QuoteDateParts(t);
             RewriteTop(t);
             StripSetAliases(t);
+            DropUpdateTargetFromFrom(t);
             var sb = new StringBuilder();
             foreach (Tok x in t) sb.Append(x.Text);
             return sb.ToString();
@@ -272,6 +273,57 @@ namespace BraraRia.N_MISPRO.Data
                     if (!more) break;
                 }
                 i = j - 1;
+            }
+        }
+
+        /// <summary>
+        /// update T set ... from T where ... -> update T set ... where ...; and from T, U -> from U.
+        /// SQL Server reads a FROM item naming the target as the target itself; PostgreSQL takes
+        /// it as a second table (42712, or a cross join under another alias).
+        /// </summary>
+        private static void DropUpdateTargetFromFrom(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!t[i].Is("update")) continue;
+                int ti = NextSig(t, i + 1);
+                if (ti >= t.Count || t[ti].Kind != K.Word || t[ti].Is("set")) continue;
+                string target = t[ti].Text;
+                // The FROM of this UPDATE: the first "from" at its own level after SET, before WHERE.
+                int from = -1, depth = 0;
+                for (int j = ti + 1; j < t.Count && from < 0; j++)
+                {
+                    if (t[j].IsOp("(")) depth++;
+                    else if (t[j].IsOp(")")) { if (--depth < 0) break; }
+                    else if (depth == 0 && (t[j].Is("where") || t[j].IsOp(";") || t[j].Is("update"))) break;
+                    else if (depth == 0 && t[j].Is("from")) from = j;
+                }
+                if (from < 0) continue;
+                // Items of the comma list; drop the one that is the target, unaliased.
+                int start = NextSig(t, from + 1);
+                while (start < t.Count)
+                {
+                    int end = start;
+                    depth = 0;
+                    while (end < t.Count)
+                    {
+                        if (t[end].IsOp("(")) depth++;
+                        else if (t[end].IsOp(")")) { if (--depth < 0) break; }
+                        else if (depth == 0 && (t[end].IsOp(",") || t[end].Is("where") || t[end].IsOp(";"))) break;
+                        end++;
+                    }
+                    bool comma = end < t.Count && t[end].IsOp(",");
+                    int last = PrevSig(t, end - 1);
+                    if (last == start && t[start].Kind == K.Word && string.Equals(t[start].Text, target, StringComparison.OrdinalIgnoreCase))
+                    {
+                        if (comma) t.RemoveRange(start, NextSig(t, end + 1) - start);               // "T, U" -> "U"
+                        else if (PrevSig(t, start - 1) == from) { t.RemoveRange(from, end - from); t.Insert(from, new Tok(K.Space, " ")); } // "from T" -> ""
+                        else t.RemoveRange(PrevSig(t, start - 1), last - PrevSig(t, start - 1) + 1); // "U, T" -> "U"
+                        break;
+                    }
+                    if (!comma) break;
+                    start = NextSig(t, end + 1);
+                }
             }
         }
 

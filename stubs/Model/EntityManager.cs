@@ -8,7 +8,8 @@
 //   Filter                 extra condition ANDed to the list query (with EntityTable.DefaultFilter);
 //                          OrderBy overrides the grid's sort; both blank = the SQL as written.
 //   Select()               runs the list query (QuerySelSql + filters + sort) with Param -> DataTable.
-//   GridDataBind(grid, s)  Select() and bind it to the grid (paging by the grid's PageIndex/PageSize).
+//   GridDataBind(grid, s)  Select() and bind it to the grid (paging by the grid's PageIndex/PageSize);
+//                          a bound column the query lacks is bound to an empty column.
 //   Select(values)         runs EntitySelSql (one record) with values (null = Param).
 //   Insert/Update/Delete(values[, db])  run InsertSql/UpdateSql/DeleteSql with values (null = Param)
 //                          on db (default: the DB of the attribute; pass the page's db to join its
@@ -107,8 +108,21 @@ namespace BraraRia.N_MODEL.Page
                 if (grid.PageIndex >= pages) grid.PageIndex = pages - 1;
                 if (grid.PageIndex < 0) grid.PageIndex = 0;
             }
+            AddMissingColumns(grid, table);
             grid.DataSource = table;
             grid.DataBind();
+        }
+
+        /// <summary>A bound column whose field the query does not return gets an empty column (the grid binds by name).</summary>
+        private static void AddMissingColumns(gtGridView grid, DataTable table)
+        {
+            if (table == null) return;
+            foreach (System.Web.UI.WebControls.DataControlField f in grid.Columns)
+            {
+                var b = f as System.Web.UI.WebControls.BoundField;
+                if (b != null && !string.IsNullOrEmpty(b.DataField) && !table.Columns.Contains(b.DataField))
+                    table.Columns.Add(b.DataField);
+            }
         }
 
         /// <summary>OrderBy when set, else the grid's current sort column and direction.</summary>

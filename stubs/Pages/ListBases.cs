@@ -93,6 +93,13 @@ namespace BraraRia.N_MODEL.Page
             if (done) Master_AfterDeleteAction(sender, e);
         }
 
+        /// <summary>The attachments belong to the selected row: with none selected the user is asked for one.</summary>
+        protected override void OnAttach()
+        {
+            if (!AddSelectedKeys(new TPageParams())) return;
+            base.OnAttach();
+        }
+
         /// <summary>Submits the selected document to its next workflow step, or sends it back.</summary>
         protected virtual void RunWorkflow(TWFAction action)
         {
@@ -152,12 +159,13 @@ namespace BraraRia.N_MODEL.Page
             get { return CurMaster == null ? null : CurMaster.FindControl("DefaultCondition") as HiddenField; }
         }
 
-        /// <summary>On first load the condition the list passed fills the hidden field and the controls.</summary>
+        /// <summary>On first load the page fills its combo boxes, then the condition the list passed fills the hidden field and the controls.</summary>
         public new void InitPage()
         {
             base.InitPage();
             if (RightDenied) return;
             if (IsPostBack) return;
+            SetComboxItems();
             HiddenField h = DefaultCondition;
             string condition = Convert.ToString(PageParam.GetExtRawString("DefaultCondition"));
             if (h != null) h.Value = condition;
@@ -172,16 +180,45 @@ namespace BraraRia.N_MODEL.Page
 
         private static readonly string[] Prefixes = { "txt", "cbx", "dat", "dt", "chk", "num", "" };
 
-        /// <summary>The control a query field is entered in: its ID is a prefix (txt, cbx, dat, dt, chk, num) and the field name.</summary>
+        /// <summary>
+        /// The control a query field is entered in: the one whose QueryField attribute names the field,
+        /// else the one whose ID is a prefix (txt, cbx, dat, dt, chk, num) and the field name and that
+        /// names no other field.
+        /// </summary>
         protected Control FindQueryControl(string field)
         {
             Control root = (Control)CurQueryTable ?? (CurMaster == null ? (Control)this : CurMaster.ContentFormControl);
+            if (root == null) return null;
+            Control named = FindByQueryField(root, field);
+            if (named != null) return named;
             foreach (string p in Prefixes)
             {
-                Control c = root == null ? null : root.FindControl(p + field);
-                if (c != null && (c is ITextControl || c is ICheckBoxControl || c is ListControl || c is HiddenField)) return c;
+                Control c = root.FindControl(p + field);
+                if (IsValueControl(c) && QueryFieldOf(c) == "") return c;
             }
             return null;
+        }
+
+        private static Control FindByQueryField(Control parent, string field)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (IsValueControl(c) && string.Equals(QueryFieldOf(c), field, StringComparison.OrdinalIgnoreCase)) return c;
+                Control inner = FindByQueryField(c, field);
+                if (inner != null) return inner;
+            }
+            return null;
+        }
+
+        private static string QueryFieldOf(Control c)
+        {
+            IAttributeAccessor a = c as IAttributeAccessor;
+            return a == null ? "" : (a.GetAttribute("QueryField") ?? "").Trim();
+        }
+
+        private static bool IsValueControl(Control c)
+        {
+            return c is ITextControl || c is ICheckBoxControl || c is ListControl || c is HiddenField;
         }
 
         internal static string GetControlValue(Control c)

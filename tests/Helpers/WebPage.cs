@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Net;
 using System.Net.Http;
+using System.Text;
 using System.Text.RegularExpressions;
 
 namespace SalesQuote.Tests.Helpers
@@ -18,7 +19,9 @@ namespace SalesQuote.Tests.Helpers
         readonly HttpClient client;
         public string Url { get; private set; }
         public string Html { get; private set; }
+        /// <summary>The form's fields; a multiple select's chosen values are joined with ",".</summary>
         public Dictionary<string, string> Fields { get; } = new Dictionary<string, string>();
+        readonly HashSet<string> multiSelects = new HashSet<string>();
 
         public WebPage()
         {
@@ -40,7 +43,19 @@ namespace SalesQuote.Tests.Helpers
             form["__EVENTTARGET"] = eventTarget;
             form["__EVENTARGUMENT"] = eventArgument;
             if (button != null) form[FieldName(button)] = "x";
-            Read(client.PostAsync(Url, new FormUrlEncodedContent(form)).Result);
+            // A multiple select posts one pair per chosen value, and none when nothing is chosen.
+            var pairs = new List<KeyValuePair<string, string>>();
+            foreach (var f in form)
+            {
+                if (!multiSelects.Contains(f.Key)) { pairs.Add(f); continue; }
+                foreach (string v in (f.Value ?? "").Split(','))
+                    if (v != "") pairs.Add(new KeyValuePair<string, string>(f.Key, v));
+            }
+            // Encoded by hand: FormUrlEncodedContent refuses a long view state ("The Uri string is too long").
+            var body = new StringBuilder();
+            foreach (var p in pairs)
+                body.Append(body.Length == 0 ? "" : "&").Append(WebUtility.UrlEncode(p.Key)).Append('=').Append(WebUtility.UrlEncode(p.Value ?? ""));
+            Read(client.PostAsync(Url, new StringContent(body.ToString(), Encoding.UTF8, "application/x-www-form-urlencoded")).Result);
             return this;
         }
 
@@ -66,6 +81,7 @@ namespace SalesQuote.Tests.Helpers
                 throw new Exception(Url + " answered " + (int)response.StatusCode + ":\n" + Html);
             Url = response.RequestMessage.RequestUri.ToString();
             Fields.Clear();
+            multiSelects.Clear();
             foreach (Match m in Regex.Matches(Html, "<input\\b[^>]*>", RegexOptions.IgnoreCase))
             {
                 string tag = m.Value, name = Attr(tag, "name"), type = (Attr(tag, "type") ?? "text").ToLower();
@@ -78,10 +94,18 @@ namespace SalesQuote.Tests.Helpers
                 string name = Attr(m.Groups[1].Value, "name");
                 if (name == null) continue;
                 var options = Regex.Matches(m.Groups[2].Value, "<option\\b([^>]*)>", RegexOptions.IgnoreCase);
-                string value = options.Count > 0 ? Attr(options[0].Groups[1].Value, "value") : "";
+                var chosen = new List<string>();
                 foreach (Match o in options)
-                    if (Regex.IsMatch(o.Groups[1].Value, "\\bselected\\b", RegexOptions.IgnoreCase)) value = Attr(o.Groups[1].Value, "value");
-                Fields[name] = WebUtility.HtmlDecode(value ?? "");
+                    if (Regex.IsMatch(o.Groups[1].Value, "\\bselected\\b", RegexOptions.IgnoreCase)) chosen.Add(WebUtility.HtmlDecode(Attr(o.Groups[1].Value, "value") ?? ""));
+                // As a browser: a multiple select posts its chosen options (none when nothing is chosen),
+                // a single select its chosen option or else its first, and nothing when it has no options.
+                if (Regex.IsMatch(m.Groups[1].Value, "\\bmultiple\\b", RegexOptions.IgnoreCase))
+                {
+                    multiSelects.Add(name);
+                    if (chosen.Count > 0) Fields[name] = string.Join(",", chosen);
+                }
+                else if (options.Count > 0)
+                    Fields[name] = chosen.Count > 0 ? chosen[chosen.Count - 1] : WebUtility.HtmlDecode(Attr(options[0].Groups[1].Value, "value") ?? "");
             }
             foreach (Match m in Regex.Matches(Html, "<textarea\\b([^>]*)>(.*?)</textarea>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
             {
