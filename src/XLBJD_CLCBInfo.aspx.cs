@@ -152,7 +152,7 @@ namespace BraraRia.SalesQuote
             InitDic();
             if (e.Row.RowType == DataControlRowType.DataRow)
             {
-                int iColumn = grdXLBJDMX.Columns.IndexOf(grdXLBJDMX.FindColumnByFieldName("XLXSBJDMX_JSYCBZ")) + 1;
+                int iColumn = grdXLBJDMX.Columns.IndexOf(grdXLBJDMX.FindColumnByFieldName("XLXSBJDMX_JSYCBZ"));
                 if (iColumn >= 0)
                 {
                     // A blank cell renders as "&nbsp;". Only real codes are expanded into readable
