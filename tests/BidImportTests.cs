@@ -1,0 +1,684 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Text.RegularExpressions;
+using BraraRia.N_MISPRO.Data;
+using BraraRia.SalesQuote;
+using SalesQuote.Tests.Helpers;
+using Xunit;
+
+namespace SalesQuote.Tests
+{
+    /// <summary>
+    /// External bid import (issue 12): the sheet list (XLBJD_WBBJDDRList), the paste dialog (XLBJD_WBBJDXDRInfo),
+    /// a sheet's lines (XLBJD_WBBJDMXList, class BidDetailImportList) and the import into a quote; then the
+    /// parse, matching and replacement rules through the module's own static methods.
+    /// Each test makes its own quote id, sheet id and master rows with a unique suffix.
+    /// </summary>
+    public class BidImportTests
+    {
+        #region data helpers
+        static TDatabase Db { get { return TContextDatabases.GetDatabase("DBERP"); } }
+
+        static string Uid(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant(); }
+
+        static SqlBuilder Sql(string text, object[] kv)
+        {
+            SqlBuilder q = new SqlBuilder(Db);
+            q.Add(text);
+            for (int i = 0; i + 1 < kv.Length; i += 2) q.ParamByName((string)kv[i]).Value = kv[i + 1];
+            return q;
+        }
+
+        static void Exec(string text, params object[] kv) { Db.ExecSQL(Sql(text, kv)); }
+
+        static DataTable Rows(string text, params object[] kv) { return Db.OpenDataSet(Sql(text, kv)).Tables[0]; }
+
+        static string Cell(DataTable t, int row, string col) { return t.Rows[row][col].ToString().Trim(); }
+
+        /// <summary>A module option (MODULEOPTION), set only where no test set it yet.</summary>
+        static void Option(int umid, string code, string value)
+        {
+            Exec("insert into MODULEOPTION (MOMDID, MOCODE, MOVALUE) select :m, :c, :v where not exists (select 1 from MODULEOPTION where MOMDID = :m2 and MOCODE = :c2)",
+                "m", umid, "c", code, "v", value, "m2", umid, "c2", code);
+        }
+
+        /// <summary>A cable model, spec, voltage and standard in the master tables.</summary>
+        static void Model(string xlxhid) { Exec("insert into XLXHB (XLXHB_XLXHID, XLXHB_TYBZ, XLXHB_XLGGJDGZ) values (:x, 'N', '0')", "x", xlxhid); }
+        static void Spec(string xlggid)
+        {
+            Exec("insert into XLGGB (XLGGB_XLGGID, XLGGB_TYBZ, XLGGB_XLGGJDGZ) select :g, 'N', '0' where not exists (select 1 from XLGGB where XLGGB_XLGGID = :g2)", "g", xlggid, "g2", xlggid);
+            Exec("insert into XLXSBJXLGGTHB (XLXSBJXLGGTHB_XLGGID, XLXSBJXLGGTHB_XLGGIDCH) select :g, :g3 where not exists (select 1 from XLXSBJXLGGTHB where XLXSBJXLGGTHB_XLGGID = :g2)", "g", xlggid, "g2", xlggid, "g3", xlggid);
+        }
+        static void Voltage(string dydjid)
+        {
+            Exec("insert into XLDYDJB (XLDYDJB_DYDJID, XLDYDJB_TYBZ, XLDYDJB_XH) select :d, 'N', 1 where not exists (select 1 from XLDYDJB where XLDYDJB_DYDJID = :d2)", "d", dydjid, "d2", dydjid);
+        }
+
+        /// <summary>A sheet of quote bjdid: its header (XLWBBJDML) and its one column description (XLWBBJDLM).</summary>
+        static void Sheet(string bjdid, string wbbjdid, string ycl = "Y")
+        {
+            Exec("insert into XLWBBJDML (XLWBBJDML_BJDID, XLWBBJDML_WBBJDID, XLWBBJDML_SJLY, XLWBBJDML_WBBJDMC, XLWBBJDML_DRSJ, XLWBBJDML_YCL, " +
+                 " XLWBBJDML_MLFZH, XLWBBJDML_FS, XLWBBJDML_FSXH, XLWBBJDML_EXCEL, XLWBBJDML_SHEET, XLWBBJDML_WHR, XLWBBJDML_WHRID, XLWBBJDML_WHSJ) " +
+                 "values (:b, :w, 'BJCP', :mc, :t, :y, 0, 0, 0, ' ', ' ', 'Admin', '1001', :t)",
+                "b", bjdid, "w", wbbjdid, "mc", "test sheet " + wbbjdid, "t", DateTime.Now, "y", ycl);
+            Exec("insert into XLWBBJDLM (XLWBBJDLM_BJDID, XLWBBJDLM_WBBJDID, XLWBBJDLM_LMBH, XLWBBJDLM_LMMC, XLWBBJDLM_ZDLMLX) values (:b, :w, '01', '报价产品', '1')",
+                "b", bjdid, "w", wbbjdid);
+        }
+
+        static void Line(string bjdid, string wbbjdid, int drhh, string bjcp, string xlxhid = " ", string xlggid = " ", string dydjid = " ",
+            string xlbzid = " ", string jldw = " ", double bjsl = 1, double cpbj = 0)
+        {
+            Exec("insert into XLWBBJDMX (XLWBBJDMX_BJDID, XLWBBJDMX_WBBJDID, XLWBBJDMX_DRHH, XLWBBJDMX_BJCP, XLWBBJDMX_XLXHID, XLWBBJDMX_XLGGID, " +
+                 " XLWBBJDMX_DYDJID, XLWBBJDMX_XLBZID, XLWBBJDMX_XLYSID, XLWBBJDMX_JLDW, XLWBBJDMX_BJSL, XLWBBJDMX_CPBJ, XLWBBJDMX_BZ, XLWBBJDMX_XDBZ, XLWBBJDMX_WGCPBZ) " +
+                 "values (:b, :w, :h, :cp, :xh, :gg, :dy, :bz, ' ', :dw, :sl, :bj, ' ', 'N', 'N')",
+                "b", bjdid, "w", wbbjdid, "h", drhh, "cp", bjcp, "xh", xlxhid, "gg", xlggid, "dy", dydjid, "bz", xlbzid, "dw", jldw, "sl", bjsl, "bj", cpbj);
+        }
+
+        static DataTable Lines(string bjdid, string wbbjdid)
+        {
+            return Rows("select * from XLWBBJDMX where XLWBBJDMX_BJDID = :b and XLWBBJDMX_WBBJDID = :w order by XLWBBJDMX_DRHH", "b", bjdid, "w", wbbjdid);
+        }
+
+        static void Ensure()
+        {
+            Option(100860043, "BJU069", "50");   // rows per sheet
+        }
+        #endregion
+
+        #region page helpers
+        static string ListUrl(string bjdid) { return "/src/XLBJD_WBBJDDRList.aspx?BJDID=" + Uri.EscapeDataString(bjdid) + "&BJRQ=2024-06-01"; }
+
+        static string LinesUrl(string bjdid, string wbbjdid)
+        {
+            return "/src/XLBJD_WBBJDMXList.aspx?BJDID=" + Uri.EscapeDataString(bjdid) + "&SELBJDID=" + Uri.EscapeDataString(bjdid) +
+                   "&WBBJDID=" + Uri.EscapeDataString(wbbjdid) + "&BJRQ=2024-06-01&MLFZH=0&txtOpen=txtOpen";
+        }
+
+        /// <summary>The page a gtOpen(...) script of the response opens, resolved against the page's folder.</summary>
+        static string OpenedUrl(WebPage page, string pageName)
+        {
+            Match m = Regex.Match(page.Html, "gtOpen\\(\"([^\"]*" + Regex.Escape(pageName) + "[^\"]*)\"");
+            Assert.True(m.Success, "no window opened for " + pageName + ":\n" + Message(page));
+            string url = Regex.Unescape(m.Groups[1].Value);
+            return url.StartsWith("/") ? url : new Uri(new Uri(page.Url), url).PathAndQuery;
+        }
+
+        /// <summary>The alert texts of the response (ShowMessage).</summary>
+        static string Message(WebPage page)
+        {
+            List<string> all = new List<string>();
+            foreach (Match m in Regex.Matches(page.Html, "alert\\((\"(?:[^\"\\\\]|\\\\.)*\")\\)")) all.Add(Regex.Unescape(m.Groups[1].Value.Trim('"')));
+            return string.Join(" | ", all);
+        }
+
+        static Dictionary<string, string> Tick(params int[] rows)
+        {
+            return new Dictionary<string, string> { { "ctl00$MainContent$QueryGrid$chk", string.Join(",", rows) } };
+        }
+        #endregion
+
+        #region 1. sheets: list, open, delete, paste
+        [Fact]
+        public void SheetListShowsTheQuotesSheets()
+        {
+            Ensure();
+            string q = Uid("QB"), w1 = Uid("W"), w2 = Uid("W"), other = Uid("QB");
+            Sheet(q, w1); Sheet(q, w2); Sheet(other, Uid("W"));
+            WebPage page = new WebPage().Get(ListUrl(q));
+            Assert.Contains(w1, page.Html);
+            Assert.Contains(w2, page.Html);
+            Assert.DoesNotContain(other, page.Html.Replace(q, ""));
+        }
+
+        [Fact]
+        public void OpeningASheetOpensItsLines()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W");
+            Sheet(q, w);
+            Line(q, w, 1, "LINE-A");
+            WebPage page = new WebPage().Get(ListUrl(q));
+            page.Post(new Dictionary<string, string> { { "ctl00$MainContent$ContentGrid$sel", "0" } }, button: "btnWBBJDMX");
+            string url = OpenedUrl(page, "XLBJD_WBBJDMXList.aspx");
+            Assert.Contains("WBBJDID=" + w, url);
+            WebPage lines = new WebPage().Get(url);
+            Assert.Contains("LINE-A", lines.Html);
+        }
+
+        [Fact]
+        public void DeletingASheetRemovesItsContent()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W");
+            Sheet(q, w);
+            Line(q, w, 1, "LINE-DEL");
+            WebPage page = new WebPage().Get(ListUrl(q));
+            page.Post(new Dictionary<string, string> { { "ctl00$MainContent$ContentGrid$sel", "0" }, { "__GTCONFIRM", "IsQD=Y" } }, button: "btnSCDRNR");
+            Assert.Equal(0, Rows("select 1 from XLWBBJDML where XLWBBJDML_WBBJDID = :w", "w", w).Rows.Count);
+            Assert.Equal(0, Lines(q, w).Rows.Count);
+            Assert.DoesNotContain(w, page.Html);
+        }
+
+        /// <summary>The grid JSON of the paste dialog: element 0 names the columns, then one object a row.</summary>
+        static string PasteJson(int cols, params string[][] rows)
+        {
+            var head = new Newtonsoft.Json.Linq.JObject { ["c0"] = "序号" };
+            for (int j = 1; j < cols; j++) head["c" + j] = "C" + j;
+            var arr = new Newtonsoft.Json.Linq.JArray { head };
+            for (int i = 0; i < rows.Length; i++)
+            {
+                var o = new Newtonsoft.Json.Linq.JObject { ["c0"] = (i + 1).ToString() };
+                for (int j = 1; j < cols; j++) o["C" + j] = j - 1 < rows[i].Length ? rows[i][j - 1] : "";
+                arr.Add(o);
+            }
+            return arr.ToString(Newtonsoft.Json.Formatting.None);
+        }
+
+        [Fact]
+        public void PastingAGridMakesASheetWithItsRows()
+        {
+            Ensure();
+            string q = Uid("QB");
+            // The list opens the paste dialog with a time stamp that names the new sheets.
+            WebPage list = new WebPage().Get(ListUrl(q));
+            list.Post(button: "btnFZNRDR");
+            string url = OpenedUrl(list, "XLBJD_WBBJDXDRInfo.aspx");
+            WebPage paste = new WebPage().Get(url);
+            int cols = int.Parse(paste.Value("txtCols"));
+            Assert.True(cols >= 10, "columns: " + cols);
+            // Default columns: 报价产品, 型号, 规格, 标准, 电压等级, 颜色, 计量单位, 报价数量, 报价, 备注, 外购.
+            string json = PasteJson(cols,
+                new[] { "YJV-0.6/1kV 3*95", "", "", "", "", "", "米", "120", "35.5", "first" },
+                new[] { "", "", "", "", "", "", "", "", "", "" },
+                new[] { "VV 2*4", "", "", "", "", "", "米", "10", "3", "" });
+            paste.Post(new Dictionary<string, string> { { "txttabledata", json } }, button: "ConfirmButton");
+            Assert.Contains("window.close()", paste.Html);
+            DataTable ml = Rows("select * from XLWBBJDML where XLWBBJDML_BJDID = :b", "b", q);
+            Assert.Equal(1, ml.Rows.Count);
+            string w = Cell(ml, 0, "XLWBBJDML_WBBJDID");
+            DataTable nr = Rows("select * from XLWBBJDNR where XLWBBJDNR_BJDID = :b and XLWBBJDNR_WBBJDID = :w order by XLWBBJDNR_DRHH", "b", q, "w", w);
+            Assert.Equal(3, nr.Rows.Count);   // the blank middle row stays, trailing blanks go
+            Assert.Equal("YJV-0.6/1kV 3*95", Cell(nr, 0, "XLWBBJDNR_LMNR01"));
+            Assert.Equal("120", Cell(nr, 0, "XLWBBJDNR_LMNR08"));
+            DataTable mx = Lines(q, w);
+            Assert.True(mx.Rows.Count >= 2, "lines: " + mx.Rows.Count);
+            Assert.Equal("YJV-0.6/1kV 3*95", Cell(mx, 0, "XLWBBJDMX_BJCP"));
+            // The new sheet is listed.
+            list = new WebPage().Get(ListUrl(q));
+            Assert.Contains(w, list.Html);
+        }
+        #endregion
+
+        #region 2. a sheet's lines
+        [Fact]
+        public void LinesAreQueriedAndFiltered()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W");
+            Sheet(q, w);
+            Line(q, w, 1, "ALPHA 1*10");
+            Line(q, w, 2, "BETA 2*20");
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            Assert.Contains("ALPHA 1*10", page.Html);
+            Assert.Contains("BETA 2*20", page.Html);
+            page.Post(new Dictionary<string, string> { { "ProductNameBox", "BETA" } }, button: "btnCallBack");
+            Assert.DoesNotContain("ALPHA 1*10", page.Html);
+            Assert.Contains("BETA 2*20", page.Html);
+        }
+
+        [Fact]
+        public void AnEditedCellIsSaved()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W");
+            Sheet(q, w);
+            Line(q, w, 1, "EDIT 1*1", bjsl: 5);
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            page.Post(new Dictionary<string, string>
+            {
+                { "ctl00$MainContent$QueryGrid$0$XLWBBJDMX_BJSL", "42" },
+                { "ctl00$MainContent$QueryGrid$0$XLWBBJDMX_BZ", "changed" },
+            });
+            DataTable mx = Lines(q, w);
+            Assert.Equal(42.0, Convert.ToDouble(mx.Rows[0]["XLWBBJDMX_BJSL"]));
+            Assert.Equal("changed", Cell(mx, 0, "XLWBBJDMX_BZ"));
+        }
+
+        [Fact]
+        public void ParsingTheProductTextSetsModelAndSpec()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W"), xh = Uid("XH");
+            Model(xh); Spec("3*95");
+            Sheet(q, w);
+            Line(q, w, 1, xh + " 3*95");
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            page.Post(Tick(0), button: "ProductItemButton");
+            DataTable mx = Lines(q, w);
+            Assert.Equal(xh, Cell(mx, 0, "XLWBBJDMX_XLXHID"));
+            Assert.Equal("3*95", Cell(mx, 0, "XLWBBJDMX_XLGGID"));
+        }
+
+        [Fact]
+        public void ParsingByAChosenFormatSplitsModelAndSpec()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W"), xh = Uid("XH");
+            Model(xh); Spec("4*25");
+            Sheet(q, w);
+            Line(q, w, 1, xh + "-4*25");
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            page.Post(eventTarget: "ctl00$MainContent$ProductItemButton", eventArgument: "$DropDown$");
+            Assert.Contains("型号-规格", page.Html);
+            // Format 0: "model-spec".
+            page.Post(Tick(0), eventTarget: "ctl00$MainContent$ProductItemButton", eventArgument: "0");
+            DataTable mx = Lines(q, w);
+            Assert.Equal(xh, Cell(mx, 0, "XLWBBJDMX_XLXHID"));
+            Assert.Equal("4*25", Cell(mx, 0, "XLWBBJDMX_XLGGID"));
+        }
+
+        [Fact]
+        public void ParsingWithNothingTickedAsksForATick()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W");
+            Sheet(q, w);
+            Line(q, w, 1, "NOTICK 1*1");
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            page.Post(button: "ProductItemButton");
+            Assert.Contains("请先勾选记录", Message(page));
+            Assert.Equal("", Cell(Lines(q, w), 0, "XLWBBJDMX_XLXHID"));
+        }
+
+        [Fact]
+        public void EquivalenceRulesReplaceTheParsedModel()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W"), alias = Uid("AL"), xh = Uid("XH");
+            Model(xh);
+            // A model regex rule (XHZZTH) maps the bid's alias to our model.
+            Exec("insert into XLXSBJDXTHDZQD (XLXSBJDXTHDZQD_THLX, XLXSBJDXTHDZQD_THQGGZF, XLXSBJDXTHDZQD_THHGGZF, XLXSBJDXTHDZQD_TYBZ, XLXSBJDXTHDZQD_XH) values ('XHZZTH', :a, :b, 'N', 1)",
+                "a", "^" + alias + "$", "b", xh);
+            Sheet(q, w);
+            Line(q, w, 1, alias + " 4*25");
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            page.Post(Tick(0), button: "ProductItemButton");
+            Assert.Equal(xh, Cell(Lines(q, w), 0, "XLWBBJDMX_XLXHID"));
+        }
+
+        [Fact]
+        public void ModelAdjustmentRunsTheChosenRule()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W");
+            Sheet(q, w);
+            Line(q, w, 1, "X", xlxhid: "YJ V");
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            // Rule 5 removes the spaces of the model code.
+            page.Post(Tick(0), eventTarget: "ctl00$MainContent$ModelAdjustButton", eventArgument: "5");
+            Assert.Equal("YJV", Cell(Lines(q, w), 0, "XLWBBJDMX_XLXHID"));
+        }
+
+        [Fact]
+        public void SpecAdjustmentRunsTheChosenRule()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W");
+            Sheet(q, w);
+            Line(q, w, 1, "X", xlggid: "3x95");
+            Line(q, w, 2, "X", xlggid: "4x25");
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            // The menu lists the rules; rule 3 turns the letter x into '*' on the ticked lines.
+            page.Post(eventTarget: "ctl00$MainContent$SpecAdjustButton", eventArgument: "$DropDown$");
+            Assert.Contains("ctl00_MainContent_SpecAdjustButton_menu", page.Html);
+            page.Post(Tick(0), eventTarget: "ctl00$MainContent$SpecAdjustButton", eventArgument: "3");
+            DataTable mx = Lines(q, w);
+            Assert.Equal("3*95", Cell(mx, 0, "XLWBBJDMX_XLGGID"));
+            Assert.Equal("4x25", Cell(mx, 1, "XLWBBJDMX_XLGGID"));
+        }
+
+        [Fact]
+        public void MatchingModelAndSpecFlagsOnlyUnknownValues()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W"), xh = Uid("XH"), gg = Uid("G");
+            Model(xh); Spec(gg); Voltage("0.6/1kV");
+            Sheet(q, w);
+            Line(q, w, 1, "KNOWN", xlxhid: xh, xlggid: gg, dydjid: "0.6/1kV");
+            Line(q, w, 2, "UNKNOWN", xlxhid: Uid("NO"), xlggid: Uid("NO"), dydjid: "0.6/1kV");
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            page.Post(button: "btnXHGG");
+            // Filter 4: lines whose model, spec or voltage is not in the master tables.
+            page.Post(new Dictionary<string, string> { { "ResultFilterCombo", "4" } }, button: "btnCallBack");
+            Assert.Contains("UNKNOWN", page.Html);
+            Assert.DoesNotContain("KNOWN</", page.Html.Replace("UNKNOWN", ""));
+        }
+
+        [Fact]
+        public void BatchSettingTheModelChangesOnlyTickedLines()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W"), xh = Uid("XH");
+            Sheet(q, w);
+            Line(q, w, 1, "ONE", xlxhid: "OLD");
+            Line(q, w, 2, "TWO", xlxhid: "OLD");
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            var values = Tick(1);
+            values["txtRetXLXHID"] = xh;
+            page.Post(values, button: "btnRefreshXLXHID");
+            DataTable mx = Lines(q, w);
+            Assert.Equal("OLD", Cell(mx, 0, "XLWBBJDMX_XLXHID"));
+            Assert.Equal(xh, Cell(mx, 1, "XLWBBJDMX_XLXHID"));
+            Assert.Equal("Y", Cell(mx, 1, "XLWBBJDMX_XDBZ"));
+        }
+
+        [Fact]
+        public void BatchSettingTheUnitChangesTickedLines()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W"), jgb = Uid("JGB"), unit = Uid("U");
+            // The unit list offers the units of the quote's price table.
+            Exec("insert into XLXSJGBMX (XLXSJGBMX_JGBID, XLXSJGBMX_XH, XLXSJGBMX_JLDW) values (:j, 1, :u)", "j", jgb, "u", unit);
+            Sheet(q, w);
+            Line(q, w, 1, "ONE", jldw: "米");
+            Line(q, w, 2, "TWO", jldw: "米");
+            WebPage page = new WebPage().Get(LinesUrl(q, w) + "&JGBID=" + jgb);
+            Assert.Contains(unit, page.Html);
+            var values = Tick(0);
+            values["UnitCombo"] = unit;
+            page.Post(values, eventTarget: "ctl00$MainContent$linkJLDW");
+            DataTable mx = Lines(q, w);
+            Assert.Equal(unit, Cell(mx, 0, "XLWBBJDMX_JLDW"));
+            Assert.Equal("米", Cell(mx, 1, "XLWBBJDMX_JLDW"));
+        }
+
+        [Fact]
+        public void TextReplaceChangesTheChosenColumnOfTickedLines()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W");
+            Sheet(q, w);
+            Line(q, w, 1, "AAA-1 3*95");
+            Line(q, w, 2, "AAA-2 3*95");
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            var values = Tick(0);
+            values["cbxReplaceLM"] = "XLWBBJDMX_BJCP";
+            values["txtReplaceBef"] = "AAA";
+            values["txtReplaceAft"] = "BBB";
+            page.Post(values, button: "btnReplace");
+            DataTable mx = Lines(q, w);
+            Assert.Equal("BBB-1 3*95", Cell(mx, 0, "XLWBBJDMX_BJCP"));
+            Assert.Equal("AAA-2 3*95", Cell(mx, 1, "XLWBBJDMX_BJCP"));
+        }
+
+        [Fact]
+        public void TextReplaceWithAnchorsMatchesWholeValuesOnly()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W");
+            Sheet(q, w);
+            Line(q, w, 1, "X", xlxhid: "YJV");
+            Line(q, w, 2, "X", xlxhid: "YJV22");
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            var values = Tick(0, 1);
+            values["cbxReplaceLM"] = "XLWBBJDMX_XLXHID";
+            values["txtReplaceBef"] = "!YJV!";
+            values["txtReplaceAft"] = "YJLV";
+            page.Post(values, button: "btnReplace");
+            DataTable mx = Lines(q, w);
+            Assert.Equal("YJLV", Cell(mx, 0, "XLWBBJDMX_XLXHID"));
+            Assert.Equal("YJV22", Cell(mx, 1, "XLWBBJDMX_XLXHID"));
+        }
+
+        [Fact]
+        public void DeletingLinesRemovesOnlyTickedOnes()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W");
+            Sheet(q, w);
+            Line(q, w, 1, "KEEP");
+            Line(q, w, 2, "DROP");
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            page.Post(Tick(1), button: "btnDELETE");
+            DataTable mx = Lines(q, w);
+            Assert.Equal(1, mx.Rows.Count);
+            Assert.Equal("KEEP", Cell(mx, 0, "XLWBBJDMX_BJCP"));
+            Assert.DoesNotContain("DROP", page.Html);
+        }
+        #endregion
+
+        #region 3. import into the quote
+        [Fact]
+        public void ImportWithUnknownModelAsksFirst()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W");
+            Sheet(q, w);
+            Line(q, w, 1, "UNKNOWN 3*95", xlxhid: Uid("NO"), xlggid: "3*95");
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            page.Post(button: "ImportDetailButton");
+            string url = OpenedUrl(page, "DRASKInfo.aspx");
+            Assert.Contains("sign1=1", url);
+            Assert.Equal(0, Rows("select 1 from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", q).Rows.Count);
+        }
+
+        [Fact]
+        public void ImportWritesTheLinesIntoTheQuote()
+        {
+            Ensure();
+            string q = Uid("QB"), w = Uid("W"), xh = Uid("XH"), gg = Uid("G");
+            Model(xh); Spec(gg); Voltage("0.6/1kV");
+            Exec("insert into XLXSBJD (XLXSBJD_BJDID, XLXSBJD_BJRQ, XLXSBJD_BJFLID, XLXSBJD_JGBID) values (:b, :d, ' ', ' ')", "b", q, "d", new DateTime(2024, 6, 1));
+            Sheet(q, w);
+            Line(q, w, 1, xh + " " + gg, xlxhid: xh, xlggid: gg, dydjid: "0.6/1kV", jldw: "米", bjsl: 120, cpbj: 3.5);
+            Line(q, w, 2, xh + " " + gg, xlxhid: xh, xlggid: gg, dydjid: "0.6/1kV", jldw: "米", bjsl: 10, cpbj: 2);
+            WebPage page = new WebPage().Get(LinesUrl(q, w));
+            // ImportButton is the callback of the confirmation dialog; with the close flag set it imports.
+            page.Post(new Dictionary<string, string> { { "txtCloseFlag", "Y" } }, button: "ImportButton");
+            DataTable mx = Rows("select * from XLXSBJDMX where XLXSBJDMX_BJDID = :b order by XLXSBJDMX_XH", "b", q);
+            Assert.True(mx.Rows.Count == 2, Message(page));
+            Assert.Equal(xh, Cell(mx, 0, "XLXSBJDMX_XLXHID"));
+            Assert.Equal(gg, Cell(mx, 0, "XLXSBJDMX_XLGGID"));
+            Assert.Equal(w, Cell(mx, 0, "XLXSBJDMX_WBBJDID"));
+            Assert.Equal(120.0, Convert.ToDouble(mx.Rows[0]["XLXSBJDMX_BJSL"]));
+            Assert.Equal(1, Convert.ToInt32(mx.Rows[0]["XLXSBJDMX_DRHH"]));
+            Assert.Contains("导入成功", Message(page));
+            // The sheet now belongs to the quote it was imported into.
+            Assert.Equal(q, Cell(Rows("select XLWBBJDML_BJDID from XLWBBJDML where XLWBBJDML_WBBJDID = :w", "w", w), 0, "XLWBBJDML_BJDID"));
+            // The sheet now counts as imported: the list can no longer delete it.
+            WebPage list = new WebPage().Get(ListUrl(q));
+            list.Post(new Dictionary<string, string> { { "ctl00$MainContent$ContentGrid$sel", "0" }, { "__GTCONFIRM", "IsQD=Y" } }, button: "btnSCDRNR");
+            Assert.Contains("已经导入报价单", Message(list));
+        }
+        #endregion
+
+        #region the whole way: paste, match, import
+        [Fact]
+        public void APastedBidIsMatchedAndImportedIntoTheQuote()
+        {
+            Ensure();
+            string q = Uid("QB"), xh = Uid("XH");
+            Model(xh); Spec("3*95"); Voltage("0.6/1kV");
+            Exec("insert into XLXSBJD (XLXSBJD_BJDID, XLXSBJD_BJRQ, XLXSBJD_BJFLID, XLXSBJD_JGBID) values (:b, :d, ' ', ' ')", "b", q, "d", new DateTime(2024, 6, 1));
+            WebPage page = new WebPage().Get(ListUrl(q));
+            page.Post(button: "btnFZNRDR");
+            string pasteUrl = OpenedUrl(page, "XLBJD_WBBJDXDRInfo.aspx");
+            string timeSpan = Uri.UnescapeDataString(Regex.Match(pasteUrl, "txtTimeSpan=([^&]*)").Groups[1].Value.Replace("+", " "));
+            string listUrl = page.Url;
+            page.Get(pasteUrl);
+            int cols = int.Parse(page.Value("txtCols"));
+            page.Post(new Dictionary<string, string> { { "txttabledata", PasteJson(cols,
+                new[] { xh + " 3*95", "", "", "", "0.6/1kV", "", "米", "100", "12.5", "" }) } }, button: "ConfirmButton");
+            // Back in the list, the dialog's close clicks btnOpenFZR, which opens the new sheet's lines.
+            page.Get(listUrl);
+            page.Post(new Dictionary<string, string> { { "txtTimeSpan", timeSpan } }, button: "btnOpenFZR");
+            string linesUrl = OpenedUrl(page, "XLBJD_WBBJDMXList.aspx");
+            page.Get(linesUrl);   // first open: the product text is parsed and matched
+            string w = Cell(Rows("select XLWBBJDML_WBBJDID from XLWBBJDML where XLWBBJDML_BJDID = :b", "b", q), 0, "XLWBBJDML_WBBJDID");
+            DataTable mx = Lines(q, w);
+            Assert.Equal(xh, Cell(mx, 0, "XLWBBJDMX_XLXHID"));
+            // With option XLJGU007 not "B" the parse writes the multiply sign as '×'.
+            Assert.Equal("3×95", Cell(mx, 0, "XLWBBJDMX_XLGGID"));
+            Assert.Equal("0.6/1kV", Cell(mx, 0, "XLWBBJDMX_DYDJID"));
+            // No price table line: the import asks first (DRASKInfo), whose OK sets the close flag and clicks ImportButton.
+            page.Post(button: "ImportDetailButton");
+            Assert.Contains("sign4=1", OpenedUrl(page, "DRASKInfo.aspx"));
+            page.Post(new Dictionary<string, string> { { "txtCloseFlag", "Y" } }, button: "ImportButton");
+            DataTable bj = Rows("select * from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", q);
+            Assert.True(bj.Rows.Count == 1, Message(page));
+            Assert.Equal(xh, Cell(bj, 0, "XLXSBJDMX_XLXHID"));
+            Assert.Equal(100.0, Convert.ToDouble(bj.Rows[0]["XLXSBJDMX_BJSL"]));
+        }
+        #endregion
+
+        #region rules (module statics)
+        static DataSet Bjcp(params string[] values)
+        {
+            DataTable t = new DataTable();
+            foreach (string c in new[] { "XLWBBJDMX_BJCP", "XLWBBJDMX_XLXHID", "XLWBBJDMX_XLGGID", "XLWBBJDMX_DYDJID", "XLWBBJDMX_XLYSID", "XLWBBJDMX_XDBZ", "XLWBBJDMX_BZ",
+                                         "BZ_DYDJID", "OLD_XLXHID", "OLD_XLGGID", "OLD_DYDJID" })
+                t.Columns.Add(c, typeof(string));
+            foreach (string v in values)
+            {
+                DataRow r = t.NewRow();
+                foreach (DataColumn c in t.Columns) r[c] = "";
+                r["XLWBBJDMX_BJCP"] = v;
+                r["XLWBBJDMX_XLGGID"] = v;
+                t.Rows.Add(r);
+            }
+            DataSet ds = new DataSet();
+            ds.Tables.Add(t);
+            return ds;
+        }
+
+        static string First(DataSet ds, string col) { return ds.Tables[0].Rows[0][col].ToString(); }
+
+        [Fact]
+        public void MillimetreUnitsGoWithTheirSquareMark()
+        {
+            DataSet ds = Bjcp("YJV 3*16mm2");
+            BidDetailImportList.RemoveMillimeterUnits(ref ds);
+            Assert.Equal("YJV 3*16", First(ds, "XLWBBJDMX_BJCP"));
+        }
+
+        [Fact]
+        public void DashRunsCollapseAndColonsGo()
+        {
+            DataSet ds = Bjcp("YJV---0.6/1kV：3*95");
+            BidDetailImportList.CollapseDashes(ref ds);
+            Assert.Equal("YJV-0.6/1kV3*95", First(ds, "XLWBBJDMX_BJCP"));
+        }
+
+        [Fact]
+        public void CoreCountBecomesAMultiplier()
+        {
+            DataSet ds = Bjcp("YJV 4芯");
+            BidDetailImportList.ReplaceCoreWithOne(ref ds);
+            Assert.Equal("YJV 4*1", First(ds, "XLWBBJDMX_BJCP"));
+        }
+
+        [Fact]
+        public void ChineseWordsAroundACodeAreRemoved()
+        {
+            DataSet ds = Bjcp("电力电缆YJV 3*95");
+            BidDetailImportList.RemoveChineseText(ref ds);
+            Assert.Equal("YJV 3*95", First(ds, "XLWBBJDMX_BJCP"));
+        }
+
+        [Fact]
+        public void NumericSpecKeepsOnlyTheAreaParts()
+        {
+            DataSet ds = Bjcp("3×95+1×50mm2");
+            BidDetailImportList.ExtractNumericSpec(ref ds);
+            Assert.Equal("3*95+1*50", First(ds, "XLWBBJDMX_XLGGID"));
+        }
+
+        [Fact]
+        public void NumericSpecKeepsTheShieldSuffix()
+        {
+            DataSet ds = Bjcp("2×1.5（B）");
+            BidDetailImportList.ExtractNumericSpec(ref ds);
+            Assert.Equal("2*1.5(B)", First(ds, "XLWBBJDMX_XLGGID"));
+        }
+
+        [Fact]
+        public void BareAreasGetACountOfOne()
+        {
+            DataSet ds = Bjcp("3*95+50", "95", "3*95");
+            BidDetailImportList.PrefixUnitFactors(ref ds);
+            Assert.Equal("3*95+1*50", ds.Tables[0].Rows[0]["XLWBBJDMX_XLGGID"]);
+            Assert.Equal("1*95", ds.Tables[0].Rows[1]["XLWBBJDMX_XLGGID"]);
+            Assert.Equal("3*95", ds.Tables[0].Rows[2]["XLWBBJDMX_XLGGID"]);
+        }
+
+        [Fact]
+        public void LetterXAndTimesSignBecomeTheChosenMultiplySign()
+        {
+            DataSet ds = Bjcp("3x95+1X50");
+            BidDetailImportList.ReplaceLetterXWithAsterisk(ref ds);
+            Assert.Equal("3*95+1*50", First(ds, "XLWBBJDMX_XLGGID"));
+            BidDetailImportList.ReplaceAsteriskWithTimes(ref ds);
+            Assert.Equal("3×95+1×50", First(ds, "XLWBBJDMX_XLGGID"));
+            BidDetailImportList.ReplaceTimesWithAsterisk(ref ds);
+            Assert.Equal("3*95+1*50", First(ds, "XLWBBJDMX_XLGGID"));
+        }
+
+        [Fact]
+        public void TrailingZeroDecimalIsDropped()
+        {
+            DataSet ds = Bjcp("3*95.0", "2*2.5");
+            BidDetailImportList.RemoveTrailingZeroDecimal(ref ds);
+            Assert.Equal("3*95", ds.Tables[0].Rows[0]["XLWBBJDMX_XLGGID"]);
+            Assert.Equal("2*2.5", ds.Tables[0].Rows[1]["XLWBBJDMX_XLGGID"]);
+        }
+
+        [Fact]
+        public void VoltageGradeIsTakenOutOfTheProductText()
+        {
+            string grade = Uid("V").ToLowerInvariant() + "kv";
+            Exec("insert into XLWBBJDDYDZB (XLWBBJDDYDZB_WBDYDJID, XLWBBJDDYDZB_DYDJID) values (:a, :b)", "a", grade, "b", "GRADE-" + grade);
+            DataSet ds = Bjcp("YJV-" + grade.ToUpperInvariant() + "-3*95");
+            BidDetailImportList.ExtractVoltageGrade(ref ds);
+            Assert.Equal("YJV 3*95", First(ds, "XLWBBJDMX_BJCP"));
+            Assert.Equal("GRADE-" + grade, First(ds, "BZ_DYDJID"));
+            BidDetailImportList.ApplyVoltageGradeMap(ref ds);
+            Assert.Equal("GRADE-" + grade, First(ds, "XLWBBJDMX_DYDJID"));
+        }
+
+        [Fact]
+        public void RevisionFlagIsSetOnlyWhenAValueChanged()
+        {
+            DataSet ds = Bjcp("A", "B");
+            foreach (DataRow r in ds.Tables[0].Rows) { r["XLWBBJDMX_XLXHID"] = "YJV"; r["XLWBBJDMX_XDBZ"] = "N"; }
+            BidDetailImportList.JLYXHGGDY(ref ds);
+            ds.Tables[0].Rows[1]["XLWBBJDMX_XLXHID"] = "YJLV";
+            BidDetailImportList.UpdateXDBZ(ref ds);
+            Assert.Equal("N", ds.Tables[0].Rows[0]["XLWBBJDMX_XDBZ"]);
+            Assert.Equal("Y", ds.Tables[0].Rows[1]["XLWBBJDMX_XDBZ"]);
+        }
+
+        [Fact]
+        public void FactorColumnKeysAndFields()
+        {
+            Assert.Equal("a", XLWBBJDUtils.GetWBBJDYZZLMKey(0));
+            Assert.Equal(25, XLWBBJDUtils.GetWBBJDYZZIndexByLMKey("z"));
+            Assert.Equal(-1, XLWBBJDUtils.GetWBBJDYZZIndexByLMKey("A"));
+            Assert.False(XLWBBJDUtils.IsWBBJDYZZLM("5"));
+            Assert.True(XLWBBJDUtils.IsWBBJDMXYZZField("XLWBBJDMXYZZ_YZZ07"));
+            Assert.False(XLWBBJDUtils.IsWBBJDMXYZZField("XLWBBJDMXYZZ_YZZ7"));
+            Assert.False(XLWBBJDUtils.IsWBBJDMXYZZField("XLWBBJDMXYZZ_YZZ21"));
+        }
+
+        [Fact]
+        public void PastedJsonBecomesRowsKeyedByTheHeaderElement()
+        {
+            DataTable t = new XLBJD_WBBJDXDRInfo().ConvertJsonToDataTable(PasteJson(3, new[] { "a", "b" }, new[] { "c", "" }));
+            Assert.Equal(2, t.Columns.Count);
+            Assert.Equal(2, t.Rows.Count);
+            Assert.Equal("b", t.Rows[0][1]);
+            Assert.Equal("c", t.Rows[1][0]);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,290 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data;
+using System.Globalization;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using BraraRia.N_MISPRO.Data;
+using SalesQuote.Tests.Helpers;
+using Xunit;
+
+namespace SalesQuote.Tests
+{
+    /// <summary>
+    /// The material cost, cost trace, price adjustment and exception pages opened from the quote card
+    /// (XLBJD_CLCBInfo, XLBJD_JGECBZSList, MaterialQuoteAdjustList, XLBJD_JGFLDInfo, XLBJD_WLHQTZList, XLBJD_FBJXQList,
+    /// XLBJD_CXQSCLList, XLBJD_WGCPBJList) and the download handler of their exports. Each test makes its own quote:
+    /// line 1 costs 0.2 Kg of copper at 50 and 0.1 Kg of compound at 10; line 2 has no copper price (cause "A").
+    /// </summary>
+    public class CostTests
+    {
+        static readonly string BaseUrl = ConfigurationManager.AppSettings["BaseUrl"] ?? "http://127.0.0.1:8080";
+
+        // ---- job 1: material cost per line, cost trace, export ----
+
+        [Fact]
+        public void MaterialCostPageListsLinesOpensTraceAndExportsCostData()
+        {
+            var q = NewQuote();
+            var page = new WebPage().Get("/src/XLBJD_CLCBInfo.aspx?BJDID=" + q.Id + "&JGBID=" + q.Id);
+            Assert.Contains(q.Product(1), page.Html);
+            Assert.Contains("材料价缺失/有用量栏目未指定材料", page.Html);       // line 2's cause, read out
+
+            page.Post(new Dictionary<string, string> { { "grdXLBJDMX$sel", "0" } }, button: "btnHSJJ");
+            Assert.Matches("gtOpen\\(\"[^\"]*XLBJD_CBZSList\\.aspx[^\"]*XH=1", page.Html);
+
+            page.Post(button: "btnSJDC");                                         // a line lacks a price: asks first
+            Assert.DoesNotContain("TempFileDownload.ashx", page.Html);
+            page.Post(new Dictionary<string, string> { { "__GTCONFIRM", "IsQD=Y" } }, button: "btnSJDC");
+            byte[] file = Download(page.Html);
+            Assert.Equal((byte)'P', file[0]);                                     // an xlsx (zip) file
+            Assert.Equal((byte)'K', file[1]);
+        }
+
+        // ---- job 2: cost trace of one product ----
+
+        [Fact]
+        public void CostTraceAddsUpTheLineCostsAndOpensThePriceAdjustment()
+        {
+            var q = NewQuote();
+            var page = new WebPage().Get("/src/XLBJD_JGECBZSList.aspx?BJDID=" + q.Id + "&XH=1&XLXHID=" + q.Id + "&XLGGID=3*10&XLBZID=GB"
+                + "&JGBID=" + q.Id + "&TZCLHQ=Y&CANEDIT=Y");
+            Assert.Equal(11.0, Num(page.Value("txtCLCB")));                       // 0.2*50 + 0.1*10
+            Assert.Contains("CellClick('" + q.Copper + "'", page.Html);            // price cell links to the adjustment
+
+            page.Post(new Dictionary<string, string> { { "txtBJCLID", q.Copper } }, button: "btnTZJG");
+            Assert.Matches("gtOpen\\(\"[^\"]*MaterialQuoteAdjustList\\.aspx[^\"]*BJCLID=" + q.Copper, page.Html);
+        }
+
+        // ---- job 3: price adjustment ----
+
+        [Fact]
+        public void PriceAdjustmentSavesTheEditedPriceBackIntoTheQuote()
+        {
+            var q = NewQuote();
+            var page = new WebPage().Get(AdjustUrl(q));
+            Assert.Contains(q.Copper, page.Html);
+            int row = GridRow(page, "DetailGrid", q.Copper);
+
+            page.Post(new Dictionary<string, string> { { "DetailGrid$" + row + "$CLJG", "100" } });
+            Assert.Equal(113.0, Num(page.Value("DetailGrid$" + row + "$HSJG")), 4);  // 100 * 1.13, through CalculateField
+
+            page.Post(button: "btnOK");                                            // asks before recalculating
+            Assert.Equal(50.0, Num(Row("select XLXSBJDCLHQ_WSJG from XLXSBJDCLHQ where XLXSBJDCLHQ_BJDID=:p", "p", q.Id)[0]), 4);
+            page.Post(new Dictionary<string, string> { { "__GTCONFIRM", "IsQD=Y" } }, button: "btnOK");
+            Assert.DoesNotContain("gtMessage", page.Html);
+
+            DataRow saved = Row("select XLXSBJDCLHQ_WSJG,XLXSBJDCLHQ_HSJG from XLXSBJDCLHQ where XLXSBJDCLHQ_BJDID=:p and XLXSBJDCLHQ_BJCLID=:c",
+                "p", q.Id, "c", q.Copper);
+            Assert.Equal(100.0, Num(saved[0]), 4);
+            Assert.Equal(113.0, Num(saved[1]), 4);
+            Assert.Equal(100.0, Num(Row("select XLXSBJD_TJ from XLXSBJD where XLXSBJD_BJDID=:p", "p", q.Id)[0]), 4);
+        }
+
+        [Fact]
+        public void PriceAdjustmentConvertsATaxIncludedPriceBack()
+        {
+            var q = NewQuote();
+            var page = new WebPage().Get(AdjustUrl(q));
+            int row = GridRow(page, "DetailGrid", q.Copper);
+            page.Post(new Dictionary<string, string> { { "DetailGrid$" + row + "$HSJG", "226" } });
+            Assert.Equal(200.0, Num(page.Value("DetailGrid$" + row + "$CLJG")), 4);  // 226 / 1.13
+        }
+
+        [Fact]
+        public void ProcessedMaterialBreakdownConvertsTheFeeBothWays()
+        {
+            var q = NewQuote();
+            string url = "/src/XLBJD_JGFLDInfo.aspx?BJCLID=" + q.Processed + "&BJDID=" + q.Id + "&ZZSL=13&CLJG=0&HSJG=0&WSJGF=0&HSJGF=0"
+                + "&JCCLJG=50&JCHSJG=56&JGBL1=1&JGYBJCLID1=" + q.Copper;
+            var page = new WebPage().Get(url);
+            page.Post(new Dictionary<string, string> { { "txtJGLWSJGF", "100" } }, eventTarget: page.FieldName("txtJGLWSJGF"));
+            Assert.Equal(113.0, Num(page.Value("txtJGLHSJGF")), 4);               // fee with tax: 100 * 1.13
+            Assert.Equal(150.0, Num(page.Value("txtJGLCLJG")), 4);                // 100 + 50*1
+            Assert.Equal(169.0, Num(page.Value("txtJGLHSJG")), 4);                // 113 + 56*1
+
+            page.Post(new Dictionary<string, string> { { "txtJGLHSJGF", "226" } }, eventTarget: page.FieldName("txtJGLHSJGF"));
+            Assert.Equal(200.0, Num(page.Value("txtJGLWSJGF")), 4);               // 226 / 1.13
+            Assert.Equal(250.0, Num(page.Value("txtJGLCLJG")), 4);
+        }
+
+        [Fact]
+        public void GoodsPricesOfTheQuoteConvertAndListOneMaterial()
+        {
+            var q = NewQuote();
+            var page = new WebPage().Get("/src/XLBJD_WLHQTZList.aspx?BJDID=" + q.Id + "&BJRQ=2024-05-01");
+            int row = GridRow(page, "GridQuoteItems", q.Goods);
+            page.Post(new Dictionary<string, string> { { "GridQuoteItems$" + row + "$WSJG", "100" } });
+            Assert.Equal(113.0, Num(page.Value("GridQuoteItems$" + row + "$HSJG")), 4);
+
+            var list = new WebPage().Get("/src/XLBJD_WLHQList.aspx?BJCLID=" + q.Compound + "&BJRQ=2024-05-01");
+            Assert.Contains(q.Goods, list.Html);
+            Assert.Matches(">8(\\.0+)?<", RowOf(list.Html, q.Goods));               // the list price on the quote date
+        }
+
+        // ---- job 4: exceptions ----
+
+        [Fact]
+        public void ExceptionPagesShowTheLineWithAMissingCostAndItsUnpricedMaterial()
+        {
+            var q = NewQuote();
+            var page = new WebPage().Get("/src/XLBJD_FBJXQList.aspx?BJDID=" + q.Id);
+            Assert.Contains(q.Product(2), page.Html);
+            Assert.DoesNotContain(q.Product(1), page.Html);                        // line 1 is costed
+            Assert.Contains("材料价缺失/有用量栏目未指定材料", page.Html);
+
+            var missing = new WebPage().Get("/src/XLBJD_CXQSCLList.aspx?BJDID=" + q.Id + "&XH=2&XLXHID=" + q.Id + "&XLGGID=3*16&XLBZID=GB");
+            string copperRow = RowOf(missing.Html, q.Copper);
+            Assert.Matches(">0(\\.0+)?<", copperRow);                             // no price, no cost
+        }
+
+        [Fact]
+        public void PurchasedProductsAreFlaggedAndExported()
+        {
+            var q = NewQuote();
+            var page = new WebPage().Get("/src/XLBJD_WGCPBJList.aspx?BJDID=" + q.Id + "&WGCPTZBZ=Y&BJRQ=2024-05-01");
+            Assert.Contains(q.Product(2), page.Html);                               // no list price
+            Assert.DoesNotContain(q.Product(1), page.Html);
+
+            string box = Regex.Match(page.Html, "name=\"([^\"]*chkWGCP)\"").Groups[1].Value;
+            page.Post(new Dictionary<string, string> { { "grdGrid$sel", "0" }, { box, "on" } }, eventTarget: box);
+            Assert.Equal("Y", Text("select XLXSBJDMX_WGCPBZ from XLXSBJDMX where XLXSBJDMX_BJDID=:p and XLXSBJDMX_XH=2", "p", q.Id));
+
+            page.Post(button: "btnDCWGCP");
+            Assert.NotEmpty(Download(page.Html));
+        }
+
+        [Fact]
+        public void DownloadHandlerRefusesPathsAndServesOnlyTheTempFolder()
+        {
+            using (var http = new HttpClient())
+            {
+                var bad = http.GetAsync(BaseUrl + "/N_MODEL/Dialog/TempFileDownload.ashx?TempFileName=..%2FWeb.config").Result;
+                Assert.Equal(400, (int)bad.StatusCode);
+                var none = http.GetAsync(BaseUrl + "/N_MODEL/Dialog/TempFileDownload.ashx?TempFileName=no-such-" + Guid.NewGuid().ToString("N") + ".xlsx").Result;
+                Assert.Equal(404, (int)none.StatusCode);
+            }
+        }
+
+        #region quote set-up and helpers
+
+        class Quote
+        {
+            public string Id, Copper, Compound, Processed, Goods;
+            public string Product(int xh) { return "CP" + Id + "-" + xh; }
+        }
+
+        /// <summary>A quote with two lines, its materials, their list prices and the lines' material costs.</summary>
+        static Quote NewQuote()
+        {
+            string id = "Q" + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpperInvariant();
+            var q = new Quote { Id = id, Copper = id + "T", Compound = id + "J", Processed = id + "P", Goods = id + "W" };
+            Exec("insert into XLXSBJCL(XLXSBJCL_BJCLID,XLXSBJCL_BJCLMC,XLXSBJCL_BJHQ,XLXSBJCL_ZZSL,XLXSBJCL_JGYBJCLID,XLXSBJCL_TYBZ)"
+                + " values (:t,'铜','1',13,' ','N'),(:j,'绝缘料','2',13,' ','N'),(:p,'铜杆','1',13,:t,'N')",
+                "t", q.Copper, "j", q.Compound, "p", q.Processed);
+            Exec("insert into XLXSCLHQ(XLXSCLHQ_BJCLID,XLXSCLHQ_JGBID,XLXSCLHQ_WSJG,XLXSCLHQ_HSJG,XLXSCLHQ_WSJGF,XLXSCLHQ_HSJGF,XLXSCLHQ_YXQS)"
+                + " values (:t,'ZZZZZZZZ',50,56.5,0,0,'2024-01-01')", "t", q.Copper);
+            Exec("insert into XLXSBJCLWL(XLXSBJCLWL_BJCLID,XLXSBJCLWL_WLID,XLXSBJCLWL_JGYWLID) values (:j,:w,'-')", "j", q.Compound, "w", q.Goods);
+            Exec("insert into WL(WL_WLID,WL_MC,WL_GG,WL_CL) values (:w,'绝缘料','JY','PVC')", "w", q.Goods);
+            Exec("insert into XLXSWLHQ(XLXSWLHQ_WLID,XLXSWLHQ_JGBID,XLXSWLHQ_WSJG,XLXSWLHQ_HSJG,XLXSWLHQ_WSJGF,XLXSWLHQ_HSJGF,XLXSWLHQ_YXQS)"
+                + " values (:w,' ',8,9.04,0,0,'2024-01-01')", "w", q.Goods);
+            Exec("insert into XLXSBJD(XLXSBJD_BJDID,XLXSBJD_JGBID,XLXSBJD_BJRQ) values (:p,:p,'2024-05-01')", "p", id);
+            // the quote's own market prices, as saving the quote stores them
+            Exec("insert into XLXSBJDCLHQ(XLXSBJDCLHQ_BJDID,XLXSBJDCLHQ_BJCLID,XLXSBJDCLHQ_WSJG,XLXSBJDCLHQ_HSJG,XLXSBJDCLHQ_WSJGF,XLXSBJDCLHQ_HSJGF)"
+                + " values (:p,:t,50,56.5,0,0)", "p", id, "t", q.Copper);
+            Exec("insert into XLXSBJDWLHQ(XLXSBJDWLHQ_BJDID,XLXSBJDWLHQ_WLID,XLXSBJDWLHQ_WSJG,XLXSBJDWLHQ_HSJG,XLXSBJDWLHQ_WSJGF,XLXSBJDWLHQ_HSJGF)"
+                + " values (:p,:w,8,9.04,0,0)", "p", id, "w", q.Goods);
+            Exec("insert into XLXSBJDMX(XLXSBJDMX_BJDID,XLXSBJDMX_XH,XLXSBJDMX_XSSX,XLXSBJDMX_XLXHID,XLXSBJDMX_XLGGID,XLXSBJDMX_XLBZID,"
+                + "XLXSBJDMX_DYDJID,XLXSBJDMX_XLYSID,XLXSBJDMX_BJCP,XLXSBJDMX_JLDW,XLXSBJDMX_BJSL,XLXSBJDMX_JGBBJ,XLXSBJDMX_JGBJJ,"
+                + "XLXSBJDMX_BJDHQCLCB,XLXSBJDMX_CLCB,XLXSBJDMX_JSYCBZ,XLXSBJDMX_WGCPBZ) values"
+                + " (:p,1,1,:p,'3*10','GB',' ',' ',:c1,'m',100,12.5,10,11,11,' ','N'),"
+                + " (:p,2,2,:p,'3*16','GB',' ',' ',:c2,'m',50,0,0,0,0,'A','N')",
+                "p", id, "c1", q.Product(1), "c2", q.Product(2));
+            Exec("insert into XLXSBJDCLCB(XLXSBJDCLCB_BJDID,XLXSBJDCLCB_XH,XLXSBJDCLCB_CLID01,XLXSBJDCLCB_CLSL01,XLXSBJDCLCB_CLDJ01,"
+                + "XLXSBJDCLCB_CLID02,XLXSBJDCLCB_CLSL02,XLXSBJDCLCB_CLDJ02) values (:p,1,:t,0.2,50,:j,0.1,10),(:p,2,:t,0.3,0,:j,0.1,10)",
+                "p", id, "t", q.Copper, "j", q.Compound);
+            // line 1's material list: column 01 is 0.2 Kg of copper, column 02 the compound, supplied by the goods item
+            Exec("insert into XLXSCLQD(XLXSCLQD_XLXHID,XLXSCLQD_XLGGID,XLXSCLQD_XLBZID,XLXSCLQD_DYDJID,XLXSCLQD_JGCZBID,XLXSCLQD_JGCZBBBID,"
+                + "XLXSCLQD_JGCZBXH,XLXSCLQD_DRHH,XLXSCLQD_WPID,XLXSCLQD_SL01,XLXSCLQD_SHL01,XLXSCLQD_CLJGBL01,XLXSCLQD_SL02,XLXSCLQD_SHL02,XLXSCLQD_CLJGBL02)"
+                + " values (:p,'3*10','GB',' ',:p,'1',1,1,'ZZZZ',0.2,0,1,0.1,0,1)", "p", id);
+            Exec("insert into XLJGCZBLM(XLJGCZBLM_JGCZBID,XLJGCZBLM_JGCZBBBID,XLJGCZBLM_CLQDL,XLJGCZBLM_BJCLID) values (:p,'1','第01列',:t),(:p,'1','第02列',:j)",
+                "p", id, "t", q.Copper, "j", q.Compound);
+            Exec("insert into XLXSCLQDWL(XLXSCLQDWL_JGCZBID,XLXSCLQDWL_JGCZBBBID,XLXSCLQDWL_JGCZBXH,XLXSCLQDWL_DRHH,XLXSCLQDWL_WLID02)"
+                + " values (:p,'1',1,1,:w)", "p", id, "w", q.Goods);
+            return q;
+        }
+
+        static string AdjustUrl(Quote q)
+        {
+            return "/src/MaterialQuoteAdjustList.aspx?BJDID=" + q.Id + "&BJRQ=2024-05-01&JGBID=" + q.Id + "&BJDHQLY=1&HSBZ=N"
+                + "&TBJCLID=" + q.Copper + "&BJCLID=" + q.Copper;
+        }
+
+        /// <summary>The row index of the editable grid whose material id input holds the value.</summary>
+        static int GridRow(WebPage page, string grid, string value)
+        {
+            foreach (var kv in page.Fields)
+            {
+                Match m = Regex.Match(kv.Key, "\\$" + grid + "\\$(\\d+)\\$");
+                if (m.Success && kv.Value.Trim() == value) return int.Parse(m.Groups[1].Value);
+            }
+            Match r = Regex.Match(page.Html, "<tr[^>]*data-row=\"(\\d+)\"[^>]*>(?:(?!</tr>).)*" + Regex.Escape(value), RegexOptions.Singleline);
+            Assert.True(r.Success, value + " is not in " + grid);
+            return int.Parse(r.Groups[1].Value);
+        }
+
+        /// <summary>Follows the download a page's script starts (an iframe on TempFileDownload.ashx) and returns the file.</summary>
+        static byte[] Download(string html)
+        {
+            Match m = Regex.Match(html, "[^'\"]*N_MODEL/Dialog/TempFileDownload\\.ashx\\?TempFileName=[^'\"&]*");
+            Assert.True(m.Success, "no download started");
+            string name = Regex.Match(m.Value, "TempFileName=(.*)$").Groups[1].Value;
+            using (var http = new HttpClient())
+            {
+                var r = http.GetAsync(BaseUrl + "/N_MODEL/Dialog/TempFileDownload.ashx?TempFileName=" + Uri.EscapeDataString(name)).Result;
+                Assert.Equal(200, (int)r.StatusCode);
+                Assert.Contains("attachment", string.Join(";", r.Content.Headers.GetValues("Content-Disposition")));
+                return r.Content.ReadAsByteArrayAsync().Result;
+            }
+        }
+
+        static string RowOf(string html, string key)
+        {
+            foreach (Match tr in Regex.Matches(html, "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline))
+                if (tr.Value.Contains(key)) return tr.Value;
+            return "";
+        }
+
+        static double Num(object v) { return Convert.ToDouble(Convert.ToString(v, CultureInfo.InvariantCulture).Trim(), CultureInfo.InvariantCulture); }
+
+        static TDatabase Db { get { return TContextDatabases.GetDatabase("DBERP"); } }
+
+        static SqlBuilder Sql(string text, params object[] nameValues)
+        {
+            var sql = new SqlBuilder(Db);
+            sql.Add(text);
+            for (int i = 0; i < nameValues.Length; i += 2) sql.ParamByName((string)nameValues[i]).Value = nameValues[i + 1];
+            return sql;
+        }
+
+        static void Exec(string text, params object[] nameValues) { Db.ExecSQL(Sql(text, nameValues)); }
+
+        static DataRow Row(string text, params object[] nameValues)
+        {
+            DataTable t = Db.OpenDataSet(Sql(text, nameValues)).Tables[0];
+            Assert.True(t.Rows.Count > 0, "no row for " + text);
+            return t.Rows[0];
+        }
+
+        static string Text(string text, params object[] nameValues)
+        {
+            DataTable t = Db.OpenDataSet(Sql(text, nameValues)).Tables[0];
+            return t.Rows.Count == 0 ? "" : Convert.ToString(t.Rows[0][0]).Trim();
+        }
+
+        static int Count(string text, params object[] nameValues) { return Convert.ToInt32(Row(text, nameValues)[0]); }
+
+        #endregion
+    }
+}

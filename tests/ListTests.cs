@@ -1,0 +1,474 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data;
+using System.Text.RegularExpressions;
+using BraraRia.N_MISPRO.Data;
+using SalesQuote.Tests.Helpers;
+using Xunit;
+
+namespace SalesQuote.Tests
+{
+    /// <summary>
+    /// The quote list (XLBJDList.aspx) and its query page (XLBJDQuery.aspx) through the host, from the start page.
+    /// Each test makes its own quotes (ids with a unique prefix) straight in XLXSBJD and removes them afterwards.
+    /// </summary>
+    public class ListTests : IDisposable
+    {
+        const string ListPath = "/src/XLBJDList.aspx";
+        const string QueryPath = "/src/XLBJDQuery.aspx";
+        const int ListUmid = 100860174;
+        const int MarginUmid = 100860008;
+        static readonly string UserId = ConfigurationManager.AppSettings["UserId"] ?? "1001";
+
+        /// <summary>A prefix no other test uses, so that each test sees only its own quotes.</summary>
+        readonly string P = "LT" + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpper();
+
+        public ListTests()
+        {
+            AllowModule(ListUmid);
+        }
+
+        public void Dispose()
+        {
+            foreach (string t in new[] { "XLXSBJYLZD", "BJD", "XLXSBJDMX", "XLXSBJKZXX" })
+                Exec("delete from " + t + " where " + t + "_BJDID like :p", "p", P + "%");
+            Exec("delete from XLXSBJD where XLXSBJD_BJDID like :p", "p", P + "%");
+        }
+
+        #region jobs
+
+        [Fact]
+        public void StartPageOpensTheListOnQuotesAwaitingTheUserByDate()
+        {
+            AddQuote(P + "B", new DateTime(1990, 1, 2), 20, awaiting: true);
+            AddQuote(P + "A", new DateTime(1990, 1, 1), 10, awaiting: true);
+            AddQuote(P + "C", new DateTime(1990, 1, 1), 30, awaiting: false);
+
+            var page = new WebPage().Get("/");
+            var link = Regex.Match(page.Html, "href=\"([^\"]*XLBJDList\\.aspx[^\"]*)\"");
+            Assert.True(link.Success, "the start page lists no link to XLBJDList.aspx:\n" + page.Html);
+            page.Get(Absolute(System.Net.WebUtility.HtmlDecode(link.Groups[1].Value)));
+
+            AssertNoError(page);
+            int a = page.Html.IndexOf(P + "A"), b = page.Html.IndexOf(P + "B");
+            Assert.True(a > 0 && b > 0, "the quotes awaiting the user are not listed");
+            Assert.True(a < b, "the list is not sorted by quote date");
+            Assert.DoesNotContain(P + "C", page.Html);
+        }
+
+        [Fact]
+        public void QueryPageConditionsFilterAndSortTheList()
+        {
+            AddQuote(P + "1", new DateTime(2020, 3, 1), 100, kh: "Alpha cables " + P);
+            AddQuote(P + "2", new DateTime(2020, 3, 2), 500, kh: "Alpha cables " + P);
+            AddQuote(P + "3", new DateTime(2020, 3, 3), 900, kh: "Beta wires " + P);
+
+            // The query page: choose "all" (its auto-postback sets this month's dates), clear the dates, fill the
+            // other conditions and press OK; it hands the condition to the list's field.
+            var query = new WebPage().Get(QueryPath + "?QueryField=ctl00_txtQueryResult&btnRefreshCID=ctl00_btnQueryResult");
+            AssertNoError(query);
+            query.Post(new Dictionary<string, string> { { "cbxSW", "A" } }, eventTarget: query.FieldName("cbxSW"));
+            AssertNoError(query);
+            query.Post(new Dictionary<string, string>
+            {
+                { "datBJRQS", "" }, { "datBJRQZ", "" }, { "txtKH", "Alpha" }, { "txtBJDID", P }, { "txtBJZJES", "200" },
+                { "cbxPXFS", "报价单号倒序↓" }
+            }, button: "btnOK");
+            AssertNoError(query);
+            var set = Regex.Match(query.Html, "gtOwnerSet\\(\"((?:[^\"\\\\]|\\\\.)*)\",\"((?:[^\"\\\\]|\\\\.)*)\"\\)");
+            Assert.True(set.Success, "the query page wrote no condition back:\n" + query.Html);
+            Assert.Equal("ctl00_txtQueryResult", Regex.Unescape(set.Groups[1].Value));
+            string condition = Regex.Unescape(set.Groups[2].Value);
+            Assert.Contains("ctl00_btnQueryResult", Scripts(query));
+
+            var list = ListWith(condition);
+            Assert.Contains(P + "2", list.Html);
+            Assert.DoesNotContain(P + "1", list.Html);   // below the amount
+            Assert.DoesNotContain(P + "3", list.Html);   // another customer
+
+            // Without the amount bound both of the customer's quotes come, highest quote number first.
+            list = ListWith(Cond("SW", "A", "KH", "Alpha", "BJDID", P, "PXFS", "报价单号倒序↓"));
+            int one = list.Html.IndexOf(P + "1"), two = list.Html.IndexOf(P + "2");
+            Assert.True(one > 0 && two > 0 && two < one, "sort by quote number descending failed");
+            Assert.DoesNotContain(P + "3", list.Html);
+        }
+
+        [Fact]
+        public void QueryPageWorkUnitAllSetsThisMonthsDateRange()
+        {
+            AddQuote(P + "NOW", DateTime.Today, 10);
+            AddQuote(P + "OLD", DateTime.Today.AddYears(-1), 10);
+
+            var query = new WebPage().Get(QueryPath + "?QueryField=ctl00_txtQueryResult&btnRefreshCID=ctl00_btnQueryResult");
+            AssertNoError(query);
+            query.Post(new Dictionary<string, string> { { "cbxSW", "A" } }, eventTarget: query.FieldName("cbxSW"));
+            AssertNoError(query);
+            Assert.Equal(DateTime.Now.ToString("yyyy-MM") + "-01", query.Value("datBJRQS"));
+            Assert.NotEqual("", query.Value("datBJRQZ"));
+
+            query.Post(new Dictionary<string, string> { { "txtBJDID", P } }, button: "btnOK");
+            var set = Regex.Match(query.Html, "gtOwnerSet\\(\"(?:[^\"\\\\]|\\\\.)*\",\"((?:[^\"\\\\]|\\\\.)*)\"\\)");
+            Assert.True(set.Success, "the query page wrote no condition back:\n" + query.Html);
+            var list = ListWith(Regex.Unescape(set.Groups[1].Value));
+            Assert.Contains(P + "NOW", list.Html);
+            Assert.DoesNotContain(P + "OLD", list.Html);
+        }
+
+        [Fact]
+        public void QueryPageStateAndAwaiterFilterTheList()
+        {
+            // Two quotes in the quote process: one at the review step awaiting the user, one at the first step.
+            string wf = QuoteWorkflowId();
+            AddQuote(P + "R", new DateTime(2020, 2, 1), 10);
+            AddQuote(P + "E", new DateTime(2020, 2, 1), 10);
+            Exec("update XLXSBJD set XLXSBJD_WFID=:wf, XLXSBJD_WPID=:wp, XLXSBJD_WFAWAITER=:aw where XLXSBJD_BJDID=:id",
+                "wf", wf, "wp", "1020", "aw", "," + UserId + ",", "id", P + "R");
+            Exec("update XLXSBJD set XLXSBJD_WFID=:wf, XLXSBJD_WPID=:wp, XLXSBJD_WFAWAITER=:aw where XLXSBJD_BJDID=:id",
+                "wf", wf, "wp", "1010", "aw", ",OTHER,", "id", P + "E");
+
+            var query = new WebPage().Get(QueryPath + "?QueryField=ctl00_txtQueryResult&btnRefreshCID=ctl00_btnQueryResult");
+            AssertNoError(query);
+            query.Post(new Dictionary<string, string> { { "cbxSW", "A" } }, eventTarget: query.FieldName("cbxSW"));
+            query.Post(new Dictionary<string, string>
+            {
+                { "datBJRQS", "" }, { "datBJRQZ", "" }, { "txtBJDID", P }, { "cbxWFState", "1020" }, { "cbxDCLR", UserId }
+            }, button: "btnOK");
+            var set = Regex.Match(query.Html, "gtOwnerSet\\(\"(?:[^\"\\\\]|\\\\.)*\",\"((?:[^\"\\\\]|\\\\.)*)\"\\)");
+            Assert.True(set.Success, "the query page wrote no condition back:\n" + query.Html);
+            string condition = Regex.Unescape(set.Groups[1].Value);
+            Assert.Contains("\"STATE\":\"1020\"", condition);
+            Assert.Contains("\"WFAWAITER\":\"" + UserId + "\"", condition);
+
+            var list = ListWith(condition);
+            Assert.Contains(P + "R", list.Html);
+            Assert.DoesNotContain(P + "E", list.Html);
+        }
+
+        [Fact]
+        public void DateRangeAndCategoryExcludeOtherQuotes()
+        {
+            AddQuote(P + "1", new DateTime(2019, 5, 10), 10, bjflid: P.Substring(2, 8));
+            AddQuote(P + "2", new DateTime(2019, 6, 10), 10, bjflid: P.Substring(2, 8));
+            AddQuote(P + "3", new DateTime(2019, 5, 11), 10, bjflid: "OTHER");
+
+            var list = ListWith(Cond("SW", "A", "BJDID", P, "BJRQS", "2019-05-01", "BJRQZ", "2019-05-31", "BJFLID", P.Substring(2, 8)));
+            Assert.Contains(P + "1", list.Html);
+            Assert.DoesNotContain(P + "2", list.Html);
+            Assert.DoesNotContain(P + "3", list.Html);
+        }
+
+        [Fact]
+        public void ListPagesThroughTheQuotesKeepingTheCondition()
+        {
+            for (int i = 0; i < 25; i++) AddQuote(P + i.ToString("00"), new DateTime(1991, 1, 1).AddDays(i), 1);
+
+            var list = ListWith(Cond("SW", "A", "BJDID", P, "PXFS", "报价单号正序↑"));
+            Assert.Contains(P + "19", list.Html);
+            Assert.DoesNotContain(P + "20", list.Html);
+
+            list.Post(eventTarget: GridName(list), eventArgument: "Page$2");
+            AssertNoError(list);
+            Assert.Contains(P + "24", list.Html);
+            Assert.DoesNotContain(P + "19", list.Html);
+        }
+
+        [Fact]
+        public void ToolbarOpensTheCardWithTheSelectedQuote()
+        {
+            AddQuote(P + "V", new DateTime(2020, 1, 1), 10);
+            var list = ListWith(Cond("SW", "A", "BJDID", P + "V"));
+
+            string view = OpenedUrl(list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnView"));
+            Assert.Contains("XLBJDInfo.aspx", view);
+            Assert.Contains("XLXSBJD_BJDID=" + P + "V", view);
+            Assert.Contains("_CA=0", view);
+
+            string edit = OpenedUrl(list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnEdit"));
+            Assert.Contains("XLXSBJD_BJDID=" + P + "V", edit);
+            Assert.Contains("_CA=2", edit);
+
+            string add = OpenedUrl(list.Post(button: "btnNew"));
+            Assert.Contains("XLBJDInfo.aspx", add);
+            Assert.Contains("_CA=1", add);
+
+            // A double click opens the row's own link, with the quote and its workflow keys.
+            var row = Regex.Match(list.Html, "data-link=\"([^\"]*" + P + "V[^\"]*)\"");
+            Assert.True(row.Success, "the row carries no link");
+            Assert.Contains("XLBJDInfo.aspx", row.Groups[1].Value);
+            Assert.Contains("WFID=", row.Groups[1].Value);
+        }
+
+        [Fact]
+        public void ViewWithoutASelectionAsksForOne()
+        {
+            AddQuote(P + "V", new DateTime(2020, 1, 1), 10);
+            var list = ListWith(Cond("SW", "A", "BJDID", P + "V"));
+            list.Post(button: "btnView");
+            Assert.Contains("请先选择一条记录", Message(list));
+            Assert.DoesNotContain("XLBJDInfo.aspx?", Scripts(list));
+        }
+
+        [Fact]
+        public void CopyOpensTheCardToCopyTheSelectedQuote()
+        {
+            AddQuote(P + "K", new DateTime(2020, 1, 1), 10);
+            var list = ListWith(Cond("SW", "A", "BJDID", P + "K"));
+
+            list.Post(button: "btnCopy");
+            Assert.Contains("请选择处理记录", Message(list));
+
+            string url = OpenedUrl(list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnCopy"));
+            Assert.Contains("XLBJDInfo.aspx", url);
+            Assert.Contains("CopyFromList=Y", url);
+            Assert.Contains("XLXSBJD_BJDID=" + P + "K", url);
+            Assert.Contains("_CA=3", url);
+        }
+
+        [Fact]
+        public void DeleteRemovesTheSelectedQuote()
+        {
+            AddQuote(P + "D", new DateTime(2020, 1, 1), 10);
+            var list = ListWith(Cond("SW", "A", "BJDID", P + "D"));
+            list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnDelete");
+            AssertNoError(list);
+            Assert.Equal(0, Count("select count(*) from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "D"));
+            Assert.DoesNotContain(P + "D", GridHtml(list));
+        }
+
+        [Fact]
+        public void DeleteIsRefusedOnceMaterialUsageWasRequested()
+        {
+            AddQuote(P + "Y", new DateTime(2020, 1, 1), 10);
+            Exec("insert into XLXSBJYLZD (XLXSBJYLZD_BJDID) values (:p)", "p", P + "Y");
+            var list = ListWith(Cond("SW", "A", "BJDID", P + "Y"));
+            list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnDelete");
+            Assert.Contains("已申请材料用量制定，不允许删除", Message(list));
+            Assert.Equal(1, Count("select count(*) from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "Y"));
+        }
+
+        [Fact]
+        public void DeleteIsRefusedForAQuoteWithFeedback()
+        {
+            AddQuote(P + "F", new DateTime(2020, 1, 1), 10);
+            Exec("insert into BJD (BJD_BJDID) values (:p)", "p", P + "F");
+            var list = ListWith(Cond("SW", "A", "BJDID", P + "F"));
+            list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnDelete");
+            Assert.Contains("报价单已反馈，不允许删除", Message(list));
+            Assert.Equal(1, Count("select count(*) from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "F"));
+        }
+
+        [Fact]
+        public void SubmitMovesTheQuoteToTheNextStep()
+        {
+            AddQuote(P + "S", new DateTime(2020, 1, 1), 0, awaiting: false);
+            var list = ListWith(Cond("SW", "A", "BJDID", P + "S"));
+            list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnWorkflow");
+            AssertNoError(list);
+            Assert.Equal("", Message(list));
+            DataRow r = Row("select XLXSBJD_WFID, XLXSBJD_WPID, XLXSBJD_WFHANDLER, XLXSBJD_ACTNAME from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "S");
+            Assert.NotEqual("", r["XLXSBJD_WFID"].ToString().Trim());
+            Assert.NotEqual("", r["XLXSBJD_WPID"].ToString().Trim());
+            Assert.Contains("," + UserId + ",", r["XLXSBJD_WFHANDLER"].ToString());
+            Assert.NotEqual("", r["XLXSBJD_ACTNAME"].ToString().Trim());
+        }
+
+        [Fact]
+        public void SubmitIsRefusedWhenTheTotalDiffersFromTheLines()
+        {
+            AddQuote(P + "T", new DateTime(2020, 1, 1), 100, awaiting: false);
+            var list = ListWith(Cond("SW", "A", "BJDID", P + "T"));
+            list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnWorkflow");
+            Assert.Contains("当前记录报价总金额和明细总金额不一致，差值为：100", Message(list));
+            DataRow r = Row("select XLXSBJD_WPID, XLXSBJD_ACTNAME from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "T");
+            Assert.Equal("", r["XLXSBJD_ACTNAME"].ToString().Trim());
+        }
+
+        [Fact]
+        public void MarginColumnsShowOnlyWithTheRightToModule100860008()
+        {
+            AddQuote(P + "M", new DateTime(2020, 1, 1), 10);
+            bool had = Count("select count(*) from USERRIGHT where URUSERID=:u and URMDID=:m", "u", UserId, "m", MarginUmid) > 0;
+            try
+            {
+                ForbidModule(MarginUmid);
+                var list = ListWith(Cond("SW", "A", "BJDID", P + "M"));
+                Assert.Contains(P + "M", list.Html);
+                Assert.DoesNotContain(">利润率<", list.Html);
+                Assert.DoesNotContain(">最低限价加成率<", list.Html);
+
+                AllowModule(MarginUmid);
+                list = ListWith(Cond("SW", "A", "BJDID", P + "M"));
+                Assert.Contains(">利润率<", list.Html);
+                Assert.Contains(">最低限价加成率<", list.Html);
+            }
+            finally { if (had) AllowModule(MarginUmid); else ForbidModule(MarginUmid); }
+        }
+
+        [Fact]
+        public void ListShowsTheAttachmentCountAndTakesTheAttachButton()
+        {
+            AddQuote(P + "J", new DateTime(2020, 1, 1), 10, fjs: 3);
+            var list = ListWith(Cond("SW", "A", "BJDID", P + "J"));
+            int col = HeaderIndex(list.Html, "附件数");
+            Assert.True(col >= 0, "no attachment-count column");
+            Assert.Equal("3", Cell(list.Html, P + "J", col));
+
+            list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnAttach");
+            AssertNoError(list);
+        }
+
+        [Fact]
+        public void AttachWithoutASelectionAsksForOne()
+        {
+            AddQuote(P + "J", new DateTime(2020, 1, 1), 10);
+            var list = ListWith(Cond("SW", "A", "BJDID", P + "J"));
+            list.Post(button: "btnAttach");
+            AssertNoError(list);
+            Assert.Contains("请先选择一条记录", Message(list));
+        }
+
+        #endregion
+
+        #region helpers
+
+        /// <summary>The list opened from the start page's address, then given a condition as the query page gives it.</summary>
+        static WebPage ListWith(string condition)
+        {
+            var page = new WebPage().Get(ListPath);
+            AssertNoError(page);
+            page.Post(new Dictionary<string, string> { { "txtQueryResult", condition } }, button: "btnQueryResult");
+            AssertNoError(page);
+            return page;
+        }
+
+        /// <summary>A condition as the query entity serializes it: {"NAME":"value",...}.</summary>
+        static string Cond(params string[] pairs)
+        {
+            var parts = new List<string>();
+            for (int i = 0; i < pairs.Length; i += 2)
+                parts.Add("\"" + pairs[i] + "\":\"" + pairs[i + 1].Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
+            return "{" + string.Join(",", parts) + "}";
+        }
+
+        static string Absolute(string href)
+        {
+            if (href.StartsWith("http") || href.StartsWith("/")) return href;
+            return "/" + href.TrimStart('~', '/');
+        }
+
+        static void AssertNoError(WebPage page)
+        {
+            Assert.False(page.Html.Contains("Server Error in") || page.Html.Contains("<title>Error"), "the page failed:\n" + page.Html);
+        }
+
+        static string Scripts(WebPage page)
+        {
+            var sb = new System.Text.StringBuilder();
+            foreach (Match m in Regex.Matches(page.Html, "<script[^>]*>(.*?)</script>", RegexOptions.Singleline)) sb.Append(m.Groups[1].Value).Append('\n');
+            return sb.ToString();
+        }
+
+        /// <summary>The page's messages (the gtMessage element), "" when none.</summary>
+        static string Message(WebPage page)
+        {
+            var m = Regex.Match(page.Html, "<div id=\"gtMessage\"[^>]*>(.*?)</div>", RegexOptions.Singleline);
+            return m.Success ? System.Net.WebUtility.HtmlDecode(m.Groups[1].Value) : "";
+        }
+
+        /// <summary>The URL the page opens in a new window (gtOpen in its start-up script).</summary>
+        static string OpenedUrl(WebPage page)
+        {
+            AssertNoError(page);
+            var m = Regex.Match(Scripts(page), "gtOpen\\(\"((?:[^\"\\\\]|\\\\.)*)\"");
+            Assert.True(m.Success, "the page opened no window; message: " + Message(page));
+            return Regex.Unescape(m.Groups[1].Value);
+        }
+
+        static string GridName(WebPage page)
+        {
+            var m = Regex.Match(page.Html, "name=\"([^\"]*ContentGrid)\\$sel\"");
+            Assert.True(m.Success, "no grid on the page");
+            return m.Groups[1].Value;
+        }
+
+        static string GridHtml(WebPage page)
+        {
+            var m = Regex.Match(page.Html, "<table[^>]*id=\"[^\"]*ContentGrid\".*?</table>", RegexOptions.Singleline);
+            return m.Success ? m.Value : "";
+        }
+
+        static int HeaderIndex(string html, string header)
+        {
+            var head = Regex.Match(html, "<tr[^>]*>\\s*(<th.*?)</tr>", RegexOptions.Singleline);
+            if (!head.Success) return -1;
+            var cells = Regex.Matches(head.Groups[1].Value, "<th[^>]*>(.*?)</th>", RegexOptions.Singleline);
+            for (int i = 0; i < cells.Count; i++) if (cells[i].Groups[1].Value.Trim() == header) return i;
+            return -1;
+        }
+
+        static string Cell(string html, string rowKey, int col)
+        {
+            foreach (Match tr in Regex.Matches(html, "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline))
+            {
+                if (!tr.Value.Contains(rowKey)) continue;
+                var cells = Regex.Matches(tr.Groups[1].Value, "<td[^>]*>(.*?)</td>", RegexOptions.Singleline);
+                return col < cells.Count ? System.Net.WebUtility.HtmlDecode(cells[col].Groups[1].Value).Trim() : null;
+            }
+            return null;
+        }
+
+        static TDatabase Db { get { return TContextDatabases.GetDatabase("DBERP"); } }
+
+        static SqlBuilder Sql(string text, params object[] nameValues)
+        {
+            var sql = new SqlBuilder(Db);
+            sql.Add(text);
+            for (int i = 0; i < nameValues.Length; i += 2) sql.ParamByName((string)nameValues[i]).Value = nameValues[i + 1];
+            return sql;
+        }
+
+        static void Exec(string text, params object[] nameValues) { Db.ExecSQL(Sql(text, nameValues)); }
+
+        static DataRow Row(string text, params object[] nameValues)
+        {
+            DataTable t = Db.OpenDataSet(Sql(text, nameValues)).Tables[0];
+            Assert.True(t.Rows.Count > 0, "no row for " + text);
+            return t.Rows[0];
+        }
+
+        static int Count(string text, params object[] nameValues) { return Convert.ToInt32(Row(text, nameValues)[0]); }
+
+        /// <summary>The module is active and the test user holds its open right.</summary>
+        static void AllowModule(int umid)
+        {
+            Exec("insert into ACTIVEMODULE (AMID) values (:p) on conflict do nothing", "p", umid);
+            Exec("insert into USERRIGHT (URUSERID, URMDID) values (:u, :m) on conflict do nothing", "u", UserId, "m", umid);
+        }
+
+        static void ForbidModule(int umid)
+        {
+            Exec("delete from USERRIGHT where URUSERID=:u and URMDID=:m", "u", UserId, "m", umid);
+        }
+
+        /// <summary>The workflow id of the quote process (XLXSBJ_BJD), as the list's "awaiting me" filter names it.</summary>
+        static string QuoteWorkflowId()
+        {
+            DataTable t = Db.OpenDataSet(Sql("select WF_ID from WFPROC where WF_CODE=:c or WF_ID=:c", "c", "XLXSBJ_BJD")).Tables[0];
+            return t.Rows.Count > 0 ? t.Rows[0][0].ToString().Trim() : "XLXSBJ_BJD";
+        }
+
+        /// <summary>A quote row; awaiting = in the quote process at its first step, awaiting the test user.</summary>
+        static void AddQuote(string id, DateTime date, double total, bool awaiting = false, string kh = "", string bjflid = "", int fjs = 0)
+        {
+            Exec("insert into XLXSBJD (XLXSBJD_BJDID, XLXSBJD_BJRQ, XLXSBJD_ZJE, XLXSBJD_KH, XLXSBJD_BJFLID, XLXSBJD_XMMC, XLXSBJD_LRL, XLXSBJD_ZDXJJCL, "
+                + " XLXSBJD_FJS, XLXSBJD_YWLX, XLXSBJD_WFID, XLXSBJD_WFINST, XLXSBJD_WPID, XLXSBJD_WFAWAITER, XLXSBJD_WFHANDLER, XLXSBJD_ACTNAME, XLXSBJD_WHSJ) "
+                + " values (:id, :rq, :zje, :kh, :fl, :xm, 0.12, 0.05, :fjs, ' ', :wfid, 0, :wpid, :awaiter, ' ', ' ', :whsj)",
+                "id", id, "rq", date, "zje", total, "kh", kh == "" ? " " : kh, "fl", bjflid == "" ? " " : bjflid, "xm", "Project " + id,
+                "fjs", fjs, "wfid", awaiting ? QuoteWorkflowId() : " ", "wpid", " ",
+                "awaiter", awaiting ? "," + UserId + "," : " ", "whsj", DateTime.Now);
+        }
+
+        #endregion
+    }
+}
