@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Text.RegularExpressions;
-using BraraRia.N_MISPRO.Data;
 using BraraRia.SalesQuote;
 using SalesQuote.Tests.Helpers;
 using Xunit;
@@ -18,58 +17,42 @@ namespace SalesQuote.Tests
     public class BidImportTests
     {
         #region data helpers
-        static TDatabase Db { get { return TContextDatabases.GetDatabase("DBERP"); } }
-
-        static string Uid(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant(); }
-
-        static SqlBuilder Sql(string text, object[] kv)
-        {
-            SqlBuilder q = new SqlBuilder(Db);
-            q.Add(text);
-            for (int i = 0; i + 1 < kv.Length; i += 2) q.ParamByName((string)kv[i]).Value = kv[i + 1];
-            return q;
-        }
-
-        static void Exec(string text, params object[] kv) { Db.ExecSQL(Sql(text, kv)); }
-
-        static DataTable Rows(string text, params object[] kv) { return Db.OpenDataSet(Sql(text, kv)).Tables[0]; }
-
         static string Cell(DataTable t, int row, string col) { return t.Rows[row][col].ToString().Trim(); }
 
         /// <summary>A module option (MODULEOPTION), set only where no test set it yet.</summary>
         static void Option(int umid, string code, string value)
         {
-            Exec("insert into MODULEOPTION (MOMDID, MOCODE, MOVALUE) select :m, :c, :v where not exists (select 1 from MODULEOPTION where MOMDID = :m2 and MOCODE = :c2)",
+            Db.Exec("insert into MODULEOPTION (MOMDID, MOCODE, MOVALUE) select :m, :c, :v where not exists (select 1 from MODULEOPTION where MOMDID = :m2 and MOCODE = :c2)",
                 "m", umid, "c", code, "v", value, "m2", umid, "c2", code);
         }
 
         /// <summary>A cable model, spec, voltage and standard in the master tables.</summary>
-        static void Model(string xlxhid) { Exec("insert into XLXHB (XLXHB_XLXHID, XLXHB_TYBZ, XLXHB_XLGGJDGZ) values (:x, 'N', '0')", "x", xlxhid); }
+        static void Model(string xlxhid) { Db.Exec("insert into XLXHB (XLXHB_XLXHID, XLXHB_TYBZ, XLXHB_XLGGJDGZ) values (:x, 'N', '0')", "x", xlxhid); }
         static void Spec(string xlggid)
         {
-            Exec("insert into XLGGB (XLGGB_XLGGID, XLGGB_TYBZ, XLGGB_XLGGJDGZ) select :g, 'N', '0' where not exists (select 1 from XLGGB where XLGGB_XLGGID = :g2)", "g", xlggid, "g2", xlggid);
-            Exec("insert into XLXSBJXLGGTHB (XLXSBJXLGGTHB_XLGGID, XLXSBJXLGGTHB_XLGGIDCH) select :g, :g3 where not exists (select 1 from XLXSBJXLGGTHB where XLXSBJXLGGTHB_XLGGID = :g2)", "g", xlggid, "g2", xlggid, "g3", xlggid);
+            Db.Exec("insert into XLGGB (XLGGB_XLGGID, XLGGB_TYBZ, XLGGB_XLGGJDGZ) select :g, 'N', '0' where not exists (select 1 from XLGGB where XLGGB_XLGGID = :g2)", "g", xlggid, "g2", xlggid);
+            Db.Exec("insert into XLXSBJXLGGTHB (XLXSBJXLGGTHB_XLGGID, XLXSBJXLGGTHB_XLGGIDCH) select :g, :g3 where not exists (select 1 from XLXSBJXLGGTHB where XLXSBJXLGGTHB_XLGGID = :g2)", "g", xlggid, "g2", xlggid, "g3", xlggid);
         }
         static void Voltage(string dydjid)
         {
-            Exec("insert into XLDYDJB (XLDYDJB_DYDJID, XLDYDJB_TYBZ, XLDYDJB_XH) select :d, 'N', 1 where not exists (select 1 from XLDYDJB where XLDYDJB_DYDJID = :d2)", "d", dydjid, "d2", dydjid);
+            Db.Exec("insert into XLDYDJB (XLDYDJB_DYDJID, XLDYDJB_TYBZ, XLDYDJB_XH) select :d, 'N', 1 where not exists (select 1 from XLDYDJB where XLDYDJB_DYDJID = :d2)", "d", dydjid, "d2", dydjid);
         }
 
         /// <summary>A sheet of quote bjdid: its header (XLWBBJDML) and its one column description (XLWBBJDLM).</summary>
         static void Sheet(string bjdid, string wbbjdid, string ycl = "Y")
         {
-            Exec("insert into XLWBBJDML (XLWBBJDML_BJDID, XLWBBJDML_WBBJDID, XLWBBJDML_SJLY, XLWBBJDML_WBBJDMC, XLWBBJDML_DRSJ, XLWBBJDML_YCL, " +
+            Db.Exec("insert into XLWBBJDML (XLWBBJDML_BJDID, XLWBBJDML_WBBJDID, XLWBBJDML_SJLY, XLWBBJDML_WBBJDMC, XLWBBJDML_DRSJ, XLWBBJDML_YCL, " +
                  " XLWBBJDML_MLFZH, XLWBBJDML_FS, XLWBBJDML_FSXH, XLWBBJDML_EXCEL, XLWBBJDML_SHEET, XLWBBJDML_WHR, XLWBBJDML_WHRID, XLWBBJDML_WHSJ) " +
                  "values (:b, :w, 'BJCP', :mc, :t, :y, 0, 0, 0, ' ', ' ', 'Admin', '1001', :t)",
                 "b", bjdid, "w", wbbjdid, "mc", "test sheet " + wbbjdid, "t", DateTime.Now, "y", ycl);
-            Exec("insert into XLWBBJDLM (XLWBBJDLM_BJDID, XLWBBJDLM_WBBJDID, XLWBBJDLM_LMBH, XLWBBJDLM_LMMC, XLWBBJDLM_ZDLMLX) values (:b, :w, '01', '报价产品', '1')",
+            Db.Exec("insert into XLWBBJDLM (XLWBBJDLM_BJDID, XLWBBJDLM_WBBJDID, XLWBBJDLM_LMBH, XLWBBJDLM_LMMC, XLWBBJDLM_ZDLMLX) values (:b, :w, '01', '报价产品', '1')",
                 "b", bjdid, "w", wbbjdid);
         }
 
         static void Line(string bjdid, string wbbjdid, int drhh, string bjcp, string xlxhid = " ", string xlggid = " ", string dydjid = " ",
             string xlbzid = " ", string jldw = " ", double bjsl = 1, double cpbj = 0)
         {
-            Exec("insert into XLWBBJDMX (XLWBBJDMX_BJDID, XLWBBJDMX_WBBJDID, XLWBBJDMX_DRHH, XLWBBJDMX_BJCP, XLWBBJDMX_XLXHID, XLWBBJDMX_XLGGID, " +
+            Db.Exec("insert into XLWBBJDMX (XLWBBJDMX_BJDID, XLWBBJDMX_WBBJDID, XLWBBJDMX_DRHH, XLWBBJDMX_BJCP, XLWBBJDMX_XLXHID, XLWBBJDMX_XLGGID, " +
                  " XLWBBJDMX_DYDJID, XLWBBJDMX_XLBZID, XLWBBJDMX_XLYSID, XLWBBJDMX_JLDW, XLWBBJDMX_BJSL, XLWBBJDMX_CPBJ, XLWBBJDMX_BZ, XLWBBJDMX_XDBZ, XLWBBJDMX_WGCPBZ) " +
                  "values (:b, :w, :h, :cp, :xh, :gg, :dy, :bz, ' ', :dw, :sl, :bj, ' ', 'N', 'N')",
                 "b", bjdid, "w", wbbjdid, "h", drhh, "cp", bjcp, "xh", xlxhid, "gg", xlggid, "dy", dydjid, "bz", xlbzid, "dw", jldw, "sl", bjsl, "bj", cpbj);
@@ -77,7 +60,7 @@ namespace SalesQuote.Tests
 
         static DataTable Lines(string bjdid, string wbbjdid)
         {
-            return Rows("select * from XLWBBJDMX where XLWBBJDMX_BJDID = :b and XLWBBJDMX_WBBJDID = :w order by XLWBBJDMX_DRHH", "b", bjdid, "w", wbbjdid);
+            return Db.Table("select * from XLWBBJDMX where XLWBBJDMX_BJDID = :b and XLWBBJDMX_WBBJDID = :w order by XLWBBJDMX_DRHH", "b", bjdid, "w", wbbjdid);
         }
 
         static void Ensure()
@@ -95,23 +78,6 @@ namespace SalesQuote.Tests
                    "&WBBJDID=" + Uri.EscapeDataString(wbbjdid) + "&BJRQ=2024-06-01&MLFZH=0&txtOpen=txtOpen";
         }
 
-        /// <summary>The page a gtOpen(...) script of the response opens, resolved against the page's folder.</summary>
-        static string OpenedUrl(WebPage page, string pageName)
-        {
-            Match m = Regex.Match(page.Html, "gtOpen\\(\"([^\"]*" + Regex.Escape(pageName) + "[^\"]*)\"");
-            Assert.True(m.Success, "no window opened for " + pageName + ":\n" + Message(page));
-            string url = Regex.Unescape(m.Groups[1].Value);
-            return url.StartsWith("/") ? url : new Uri(new Uri(page.Url), url).PathAndQuery;
-        }
-
-        /// <summary>The alert texts of the response (ShowMessage).</summary>
-        static string Message(WebPage page)
-        {
-            List<string> all = new List<string>();
-            foreach (Match m in Regex.Matches(page.Html, "alert\\((\"(?:[^\"\\\\]|\\\\.)*\")\\)")) all.Add(Regex.Unescape(m.Groups[1].Value.Trim('"')));
-            return string.Join(" | ", all);
-        }
-
         static Dictionary<string, string> Tick(params int[] rows)
         {
             return new Dictionary<string, string> { { "ctl00$MainContent$QueryGrid$chk", string.Join(",", rows) } };
@@ -123,8 +89,8 @@ namespace SalesQuote.Tests
         public void SheetListShowsTheQuotesSheets()
         {
             Ensure();
-            string q = Uid("QB"), w1 = Uid("W"), w2 = Uid("W"), other = Uid("QB");
-            Sheet(q, w1); Sheet(q, w2); Sheet(other, Uid("W"));
+            string q = Db.UniquePrefix("QB"), w1 = Db.UniquePrefix("W"), w2 = Db.UniquePrefix("W"), other = Db.UniquePrefix("QB");
+            Sheet(q, w1); Sheet(q, w2); Sheet(other, Db.UniquePrefix("W"));
             WebPage page = new WebPage().Get(ListUrl(q));
             Assert.Contains(w1, page.Html);
             Assert.Contains(w2, page.Html);
@@ -135,12 +101,12 @@ namespace SalesQuote.Tests
         public void OpeningASheetOpensItsLines()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W");
             Sheet(q, w);
             Line(q, w, 1, "LINE-A");
             WebPage page = new WebPage().Get(ListUrl(q));
             page.Post(new Dictionary<string, string> { { "ctl00$MainContent$ContentGrid$sel", "0" } }, button: "btnWBBJDMX");
-            string url = OpenedUrl(page, "XLBJD_WBBJDMXList.aspx");
+            string url = page.OpenedUrl("XLBJD_WBBJDMXList.aspx");
             Assert.Contains("WBBJDID=" + w, url);
             WebPage lines = new WebPage().Get(url);
             Assert.Contains("LINE-A", lines.Html);
@@ -150,12 +116,12 @@ namespace SalesQuote.Tests
         public void DeletingASheetRemovesItsContent()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W");
             Sheet(q, w);
             Line(q, w, 1, "LINE-DEL");
             WebPage page = new WebPage().Get(ListUrl(q));
             page.Post(new Dictionary<string, string> { { "ctl00$MainContent$ContentGrid$sel", "0" }, { "__GTCONFIRM", "IsQD=Y" } }, button: "btnSCDRNR");
-            Assert.Equal(0, Rows("select 1 from XLWBBJDML where XLWBBJDML_WBBJDID = :w", "w", w).Rows.Count);
+            Assert.Equal(0, Db.Table("select 1 from XLWBBJDML where XLWBBJDML_WBBJDID = :w", "w", w).Rows.Count);
             Assert.Equal(0, Lines(q, w).Rows.Count);
             Assert.DoesNotContain(w, page.Html);
         }
@@ -179,11 +145,11 @@ namespace SalesQuote.Tests
         public void PastingAGridMakesASheetWithItsRows()
         {
             Ensure();
-            string q = Uid("QB");
+            string q = Db.UniquePrefix("QB");
             // The list opens the paste dialog with a time stamp that names the new sheets.
             WebPage list = new WebPage().Get(ListUrl(q));
             list.Post(button: "btnFZNRDR");
-            string url = OpenedUrl(list, "XLBJD_WBBJDXDRInfo.aspx");
+            string url = list.OpenedUrl("XLBJD_WBBJDXDRInfo.aspx");
             WebPage paste = new WebPage().Get(url);
             int cols = int.Parse(paste.Value("txtCols"));
             Assert.True(cols >= 10, "columns: " + cols);
@@ -194,10 +160,10 @@ namespace SalesQuote.Tests
                 new[] { "VV 2*4", "", "", "", "", "", "米", "10", "3", "" });
             paste.Post(new Dictionary<string, string> { { "txttabledata", json } }, button: "ConfirmButton");
             Assert.Contains("window.close()", paste.Html);
-            DataTable ml = Rows("select * from XLWBBJDML where XLWBBJDML_BJDID = :b", "b", q);
+            DataTable ml = Db.Table("select * from XLWBBJDML where XLWBBJDML_BJDID = :b", "b", q);
             Assert.Equal(1, ml.Rows.Count);
             string w = Cell(ml, 0, "XLWBBJDML_WBBJDID");
-            DataTable nr = Rows("select * from XLWBBJDNR where XLWBBJDNR_BJDID = :b and XLWBBJDNR_WBBJDID = :w order by XLWBBJDNR_DRHH", "b", q, "w", w);
+            DataTable nr = Db.Table("select * from XLWBBJDNR where XLWBBJDNR_BJDID = :b and XLWBBJDNR_WBBJDID = :w order by XLWBBJDNR_DRHH", "b", q, "w", w);
             Assert.Equal(3, nr.Rows.Count);   // the blank middle row stays, trailing blanks go
             Assert.Equal("YJV-0.6/1kV 3*95", Cell(nr, 0, "XLWBBJDNR_LMNR01"));
             Assert.Equal("120", Cell(nr, 0, "XLWBBJDNR_LMNR08"));
@@ -215,7 +181,7 @@ namespace SalesQuote.Tests
         public void LinesAreQueriedAndFiltered()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W");
             Sheet(q, w);
             Line(q, w, 1, "ALPHA 1*10");
             Line(q, w, 2, "BETA 2*20");
@@ -231,7 +197,7 @@ namespace SalesQuote.Tests
         public void AnEditedCellIsSaved()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W");
             Sheet(q, w);
             Line(q, w, 1, "EDIT 1*1", bjsl: 5);
             WebPage page = new WebPage().Get(LinesUrl(q, w));
@@ -249,7 +215,7 @@ namespace SalesQuote.Tests
         public void ParsingTheProductTextSetsModelAndSpec()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W"), xh = Uid("XH");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W"), xh = Db.UniquePrefix("XH");
             Model(xh); Spec("3*95");
             Sheet(q, w);
             Line(q, w, 1, xh + " 3*95");
@@ -264,7 +230,7 @@ namespace SalesQuote.Tests
         public void ParsingByAChosenFormatSplitsModelAndSpec()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W"), xh = Uid("XH");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W"), xh = Db.UniquePrefix("XH");
             Model(xh); Spec("4*25");
             Sheet(q, w);
             Line(q, w, 1, xh + "-4*25");
@@ -282,12 +248,12 @@ namespace SalesQuote.Tests
         public void ParsingWithNothingTickedAsksForATick()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W");
             Sheet(q, w);
             Line(q, w, 1, "NOTICK 1*1");
             WebPage page = new WebPage().Get(LinesUrl(q, w));
             page.Post(button: "ProductItemButton");
-            Assert.Contains("请先勾选记录", Message(page));
+            Assert.Contains("请先勾选记录", page.Message());
             Assert.Equal("", Cell(Lines(q, w), 0, "XLWBBJDMX_XLXHID"));
         }
 
@@ -295,10 +261,10 @@ namespace SalesQuote.Tests
         public void EquivalenceRulesReplaceTheParsedModel()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W"), alias = Uid("AL"), xh = Uid("XH");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W"), alias = Db.UniquePrefix("AL"), xh = Db.UniquePrefix("XH");
             Model(xh);
             // A model regex rule (XHZZTH) maps the bid's alias to our model.
-            Exec("insert into XLXSBJDXTHDZQD (XLXSBJDXTHDZQD_THLX, XLXSBJDXTHDZQD_THQGGZF, XLXSBJDXTHDZQD_THHGGZF, XLXSBJDXTHDZQD_TYBZ, XLXSBJDXTHDZQD_XH) values ('XHZZTH', :a, :b, 'N', 1)",
+            Db.Exec("insert into XLXSBJDXTHDZQD (XLXSBJDXTHDZQD_THLX, XLXSBJDXTHDZQD_THQGGZF, XLXSBJDXTHDZQD_THHGGZF, XLXSBJDXTHDZQD_TYBZ, XLXSBJDXTHDZQD_XH) values ('XHZZTH', :a, :b, 'N', 1)",
                 "a", "^" + alias + "$", "b", xh);
             Sheet(q, w);
             Line(q, w, 1, alias + " 4*25");
@@ -311,7 +277,7 @@ namespace SalesQuote.Tests
         public void ModelAdjustmentRunsTheChosenRule()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W");
             Sheet(q, w);
             Line(q, w, 1, "X", xlxhid: "YJ V");
             WebPage page = new WebPage().Get(LinesUrl(q, w));
@@ -324,7 +290,7 @@ namespace SalesQuote.Tests
         public void SpecAdjustmentRunsTheChosenRule()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W");
             Sheet(q, w);
             Line(q, w, 1, "X", xlggid: "3x95");
             Line(q, w, 2, "X", xlggid: "4x25");
@@ -342,11 +308,11 @@ namespace SalesQuote.Tests
         public void MatchingModelAndSpecFlagsOnlyUnknownValues()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W"), xh = Uid("XH"), gg = Uid("G");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W"), xh = Db.UniquePrefix("XH"), gg = Db.UniquePrefix("G");
             Model(xh); Spec(gg); Voltage("0.6/1kV");
             Sheet(q, w);
             Line(q, w, 1, "KNOWN", xlxhid: xh, xlggid: gg, dydjid: "0.6/1kV");
-            Line(q, w, 2, "UNKNOWN", xlxhid: Uid("NO"), xlggid: Uid("NO"), dydjid: "0.6/1kV");
+            Line(q, w, 2, "UNKNOWN", xlxhid: Db.UniquePrefix("NO"), xlggid: Db.UniquePrefix("NO"), dydjid: "0.6/1kV");
             WebPage page = new WebPage().Get(LinesUrl(q, w));
             page.Post(button: "btnXHGG");
             // Filter 4: lines whose model, spec or voltage is not in the master tables.
@@ -359,7 +325,7 @@ namespace SalesQuote.Tests
         public void BatchSettingTheModelChangesOnlyTickedLines()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W"), xh = Uid("XH");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W"), xh = Db.UniquePrefix("XH");
             Sheet(q, w);
             Line(q, w, 1, "ONE", xlxhid: "OLD");
             Line(q, w, 2, "TWO", xlxhid: "OLD");
@@ -377,9 +343,9 @@ namespace SalesQuote.Tests
         public void BatchSettingTheUnitChangesTickedLines()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W"), jgb = Uid("JGB"), unit = Uid("U");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W"), jgb = Db.UniquePrefix("JGB"), unit = Db.UniquePrefix("U");
             // The unit list offers the units of the quote's price table.
-            Exec("insert into XLXSJGBMX (XLXSJGBMX_JGBID, XLXSJGBMX_XH, XLXSJGBMX_JLDW) values (:j, 1, :u)", "j", jgb, "u", unit);
+            Db.Exec("insert into XLXSJGBMX (XLXSJGBMX_JGBID, XLXSJGBMX_XH, XLXSJGBMX_JLDW) values (:j, 1, :u)", "j", jgb, "u", unit);
             Sheet(q, w);
             Line(q, w, 1, "ONE", jldw: "米");
             Line(q, w, 2, "TWO", jldw: "米");
@@ -397,7 +363,7 @@ namespace SalesQuote.Tests
         public void TextReplaceChangesTheChosenColumnOfTickedLines()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W");
             Sheet(q, w);
             Line(q, w, 1, "AAA-1 3*95");
             Line(q, w, 2, "AAA-2 3*95");
@@ -416,7 +382,7 @@ namespace SalesQuote.Tests
         public void TextReplaceWithAnchorsMatchesWholeValuesOnly()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W");
             Sheet(q, w);
             Line(q, w, 1, "X", xlxhid: "YJV");
             Line(q, w, 2, "X", xlxhid: "YJV22");
@@ -435,7 +401,7 @@ namespace SalesQuote.Tests
         public void DeletingLinesRemovesOnlyTickedOnes()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W");
             Sheet(q, w);
             Line(q, w, 1, "KEEP");
             Line(q, w, 2, "DROP");
@@ -453,43 +419,43 @@ namespace SalesQuote.Tests
         public void ImportWithUnknownModelAsksFirst()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W");
             Sheet(q, w);
-            Line(q, w, 1, "UNKNOWN 3*95", xlxhid: Uid("NO"), xlggid: "3*95");
+            Line(q, w, 1, "UNKNOWN 3*95", xlxhid: Db.UniquePrefix("NO"), xlggid: "3*95");
             WebPage page = new WebPage().Get(LinesUrl(q, w));
             page.Post(button: "ImportDetailButton");
-            string url = OpenedUrl(page, "DRASKInfo.aspx");
+            string url = page.OpenedUrl("DRASKInfo.aspx");
             Assert.Contains("sign1=1", url);
-            Assert.Equal(0, Rows("select 1 from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", q).Rows.Count);
+            Assert.Equal(0, Db.Table("select 1 from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", q).Rows.Count);
         }
 
         [Fact]
         public void ImportWritesTheLinesIntoTheQuote()
         {
             Ensure();
-            string q = Uid("QB"), w = Uid("W"), xh = Uid("XH"), gg = Uid("G");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W"), xh = Db.UniquePrefix("XH"), gg = Db.UniquePrefix("G");
             Model(xh); Spec(gg); Voltage("0.6/1kV");
-            Exec("insert into XLXSBJD (XLXSBJD_BJDID, XLXSBJD_BJRQ, XLXSBJD_BJFLID, XLXSBJD_JGBID) values (:b, :d, ' ', ' ')", "b", q, "d", new DateTime(2024, 6, 1));
+            Db.Exec("insert into XLXSBJD (XLXSBJD_BJDID, XLXSBJD_BJRQ, XLXSBJD_BJFLID, XLXSBJD_JGBID) values (:b, :d, ' ', ' ')", "b", q, "d", new DateTime(2024, 6, 1));
             Sheet(q, w);
             Line(q, w, 1, xh + " " + gg, xlxhid: xh, xlggid: gg, dydjid: "0.6/1kV", jldw: "米", bjsl: 120, cpbj: 3.5);
             Line(q, w, 2, xh + " " + gg, xlxhid: xh, xlggid: gg, dydjid: "0.6/1kV", jldw: "米", bjsl: 10, cpbj: 2);
             WebPage page = new WebPage().Get(LinesUrl(q, w));
             // ImportButton is the callback of the confirmation dialog; with the close flag set it imports.
             page.Post(new Dictionary<string, string> { { "txtCloseFlag", "Y" } }, button: "ImportButton");
-            DataTable mx = Rows("select * from XLXSBJDMX where XLXSBJDMX_BJDID = :b order by XLXSBJDMX_XH", "b", q);
-            Assert.True(mx.Rows.Count == 2, Message(page));
+            DataTable mx = Db.Table("select * from XLXSBJDMX where XLXSBJDMX_BJDID = :b order by XLXSBJDMX_XH", "b", q);
+            Assert.True(mx.Rows.Count == 2, page.Message());
             Assert.Equal(xh, Cell(mx, 0, "XLXSBJDMX_XLXHID"));
             Assert.Equal(gg, Cell(mx, 0, "XLXSBJDMX_XLGGID"));
             Assert.Equal(w, Cell(mx, 0, "XLXSBJDMX_WBBJDID"));
             Assert.Equal(120.0, Convert.ToDouble(mx.Rows[0]["XLXSBJDMX_BJSL"]));
             Assert.Equal(1, Convert.ToInt32(mx.Rows[0]["XLXSBJDMX_DRHH"]));
-            Assert.Contains("导入成功", Message(page));
+            Assert.Contains("导入成功", page.Message());
             // The sheet now belongs to the quote it was imported into.
-            Assert.Equal(q, Cell(Rows("select XLWBBJDML_BJDID from XLWBBJDML where XLWBBJDML_WBBJDID = :w", "w", w), 0, "XLWBBJDML_BJDID"));
+            Assert.Equal(q, Cell(Db.Table("select XLWBBJDML_BJDID from XLWBBJDML where XLWBBJDML_WBBJDID = :w", "w", w), 0, "XLWBBJDML_BJDID"));
             // The sheet now counts as imported: the list can no longer delete it.
             WebPage list = new WebPage().Get(ListUrl(q));
             list.Post(new Dictionary<string, string> { { "ctl00$MainContent$ContentGrid$sel", "0" }, { "__GTCONFIRM", "IsQD=Y" } }, button: "btnSCDRNR");
-            Assert.Contains("已经导入报价单", Message(list));
+            Assert.Contains("已经导入报价单", list.Message());
         }
         #endregion
 
@@ -498,12 +464,12 @@ namespace SalesQuote.Tests
         public void APastedBidIsMatchedAndImportedIntoTheQuote()
         {
             Ensure();
-            string q = Uid("QB"), xh = Uid("XH");
+            string q = Db.UniquePrefix("QB"), xh = Db.UniquePrefix("XH");
             Model(xh); Spec("3*95"); Voltage("0.6/1kV");
-            Exec("insert into XLXSBJD (XLXSBJD_BJDID, XLXSBJD_BJRQ, XLXSBJD_BJFLID, XLXSBJD_JGBID) values (:b, :d, ' ', ' ')", "b", q, "d", new DateTime(2024, 6, 1));
+            Db.Exec("insert into XLXSBJD (XLXSBJD_BJDID, XLXSBJD_BJRQ, XLXSBJD_BJFLID, XLXSBJD_JGBID) values (:b, :d, ' ', ' ')", "b", q, "d", new DateTime(2024, 6, 1));
             WebPage page = new WebPage().Get(ListUrl(q));
             page.Post(button: "btnFZNRDR");
-            string pasteUrl = OpenedUrl(page, "XLBJD_WBBJDXDRInfo.aspx");
+            string pasteUrl = page.OpenedUrl("XLBJD_WBBJDXDRInfo.aspx");
             string timeSpan = Uri.UnescapeDataString(Regex.Match(pasteUrl, "txtTimeSpan=([^&]*)").Groups[1].Value.Replace("+", " "));
             string listUrl = page.Url;
             page.Get(pasteUrl);
@@ -513,9 +479,9 @@ namespace SalesQuote.Tests
             // Back in the list, the dialog's close clicks btnOpenFZR, which opens the new sheet's lines.
             page.Get(listUrl);
             page.Post(new Dictionary<string, string> { { "txtTimeSpan", timeSpan } }, button: "btnOpenFZR");
-            string linesUrl = OpenedUrl(page, "XLBJD_WBBJDMXList.aspx");
+            string linesUrl = page.OpenedUrl("XLBJD_WBBJDMXList.aspx");
             page.Get(linesUrl);   // first open: the product text is parsed and matched
-            string w = Cell(Rows("select XLWBBJDML_WBBJDID from XLWBBJDML where XLWBBJDML_BJDID = :b", "b", q), 0, "XLWBBJDML_WBBJDID");
+            string w = Cell(Db.Table("select XLWBBJDML_WBBJDID from XLWBBJDML where XLWBBJDML_BJDID = :b", "b", q), 0, "XLWBBJDML_WBBJDID");
             DataTable mx = Lines(q, w);
             Assert.Equal(xh, Cell(mx, 0, "XLWBBJDMX_XLXHID"));
             // With option XLJGU007 not "B" the parse writes the multiply sign as '×'.
@@ -523,10 +489,10 @@ namespace SalesQuote.Tests
             Assert.Equal("0.6/1kV", Cell(mx, 0, "XLWBBJDMX_DYDJID"));
             // No price table line: the import asks first (DRASKInfo), whose OK sets the close flag and clicks ImportButton.
             page.Post(button: "ImportDetailButton");
-            Assert.Contains("sign4=1", OpenedUrl(page, "DRASKInfo.aspx"));
+            Assert.Contains("sign4=1", page.OpenedUrl("DRASKInfo.aspx"));
             page.Post(new Dictionary<string, string> { { "txtCloseFlag", "Y" } }, button: "ImportButton");
-            DataTable bj = Rows("select * from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", q);
-            Assert.True(bj.Rows.Count == 1, Message(page));
+            DataTable bj = Db.Table("select * from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", q);
+            Assert.True(bj.Rows.Count == 1, page.Message());
             Assert.Equal(xh, Cell(bj, 0, "XLXSBJDMX_XLXHID"));
             Assert.Equal(100.0, Convert.ToDouble(bj.Rows[0]["XLXSBJDMX_BJSL"]));
         }
@@ -636,8 +602,8 @@ namespace SalesQuote.Tests
         [Fact]
         public void VoltageGradeIsTakenOutOfTheProductText()
         {
-            string grade = Uid("V").ToLowerInvariant() + "kv";
-            Exec("insert into XLWBBJDDYDZB (XLWBBJDDYDZB_WBDYDJID, XLWBBJDDYDZB_DYDJID) values (:a, :b)", "a", grade, "b", "GRADE-" + grade);
+            string grade = Db.UniquePrefix("V").ToLowerInvariant() + "kv";
+            Db.Exec("insert into XLWBBJDDYDZB (XLWBBJDDYDZB_WBDYDJID, XLWBBJDDYDZB_DYDJID) values (:a, :b)", "a", grade, "b", "GRADE-" + grade);
             DataSet ds = Bjcp("YJV-" + grade.ToUpperInvariant() + "-3*95");
             BidDetailImportList.ExtractVoltageGrade(ref ds);
             Assert.Equal("YJV 3*95", First(ds, "XLWBBJDMX_BJCP"));

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
-using System.Globalization;
 using System.Net.Http;
 using System.Text.RegularExpressions;
-using BraraRia.N_MISPRO.Data;
 using SalesQuote.Tests.Helpers;
+using static SalesQuote.Tests.Helpers.WebPage;
 using Xunit;
 
 namespace SalesQuote.Tests
@@ -19,8 +17,6 @@ namespace SalesQuote.Tests
     /// </summary>
     public class CostTests
     {
-        static readonly string BaseUrl = ConfigurationManager.AppSettings["BaseUrl"] ?? "http://127.0.0.1:8080";
-
         // ---- job 1: material cost per line, cost trace, export ----
 
         [Fact]
@@ -50,7 +46,7 @@ namespace SalesQuote.Tests
             var q = NewQuote();
             var page = new WebPage().Get("/src/XLBJD_JGECBZSList.aspx?BJDID=" + q.Id + "&XH=1&XLXHID=" + q.Id + "&XLGGID=3*10&XLBZID=GB"
                 + "&JGBID=" + q.Id + "&TZCLHQ=Y&CANEDIT=Y");
-            Assert.Equal(11.0, Num(page.Value("txtCLCB")));                       // 0.2*50 + 0.1*10
+            Assert.Equal(11.0, Db.Num(page.Value("txtCLCB")));                    // 0.2*50 + 0.1*10
             Assert.Contains("CellClick('" + q.Copper + "'", page.Html);            // price cell links to the adjustment
 
             page.Post(new Dictionary<string, string> { { "txtBJCLID", q.Copper } }, button: "btnTZJG");
@@ -68,18 +64,18 @@ namespace SalesQuote.Tests
             int row = GridRow(page, "DetailGrid", q.Copper);
 
             page.Post(new Dictionary<string, string> { { "DetailGrid$" + row + "$CLJG", "100" } });
-            Assert.Equal(113.0, Num(page.Value("DetailGrid$" + row + "$HSJG")), 4);  // 100 * 1.13, through CalculateField
+            Assert.Equal(113.0, Db.Num(page.Value("DetailGrid$" + row + "$HSJG")), 4);  // 100 * 1.13, through CalculateField
 
             page.Post(button: "btnOK");                                            // asks before recalculating
-            Assert.Equal(50.0, Num(Row("select XLXSBJDCLHQ_WSJG from XLXSBJDCLHQ where XLXSBJDCLHQ_BJDID=:p", "p", q.Id)[0]), 4);
+            Assert.Equal(50.0, Db.Num(Db.Row("select XLXSBJDCLHQ_WSJG from XLXSBJDCLHQ where XLXSBJDCLHQ_BJDID=:p", "p", q.Id)[0]), 4);
             page.Post(new Dictionary<string, string> { { "__GTCONFIRM", "IsQD=Y" } }, button: "btnOK");
             Assert.DoesNotContain("gtMessage", page.Html);
 
-            DataRow saved = Row("select XLXSBJDCLHQ_WSJG,XLXSBJDCLHQ_HSJG from XLXSBJDCLHQ where XLXSBJDCLHQ_BJDID=:p and XLXSBJDCLHQ_BJCLID=:c",
+            DataRow saved = Db.Row("select XLXSBJDCLHQ_WSJG,XLXSBJDCLHQ_HSJG from XLXSBJDCLHQ where XLXSBJDCLHQ_BJDID=:p and XLXSBJDCLHQ_BJCLID=:c",
                 "p", q.Id, "c", q.Copper);
-            Assert.Equal(100.0, Num(saved[0]), 4);
-            Assert.Equal(113.0, Num(saved[1]), 4);
-            Assert.Equal(100.0, Num(Row("select XLXSBJD_TJ from XLXSBJD where XLXSBJD_BJDID=:p", "p", q.Id)[0]), 4);
+            Assert.Equal(100.0, Db.Num(saved[0]), 4);
+            Assert.Equal(113.0, Db.Num(saved[1]), 4);
+            Assert.Equal(100.0, Db.Num(Db.Row("select XLXSBJD_TJ from XLXSBJD where XLXSBJD_BJDID=:p", "p", q.Id)[0]), 4);
         }
 
         [Fact]
@@ -89,7 +85,7 @@ namespace SalesQuote.Tests
             var page = new WebPage().Get(AdjustUrl(q));
             int row = GridRow(page, "DetailGrid", q.Copper);
             page.Post(new Dictionary<string, string> { { "DetailGrid$" + row + "$HSJG", "226" } });
-            Assert.Equal(200.0, Num(page.Value("DetailGrid$" + row + "$CLJG")), 4);  // 226 / 1.13
+            Assert.Equal(200.0, Db.Num(page.Value("DetailGrid$" + row + "$CLJG")), 4);  // 226 / 1.13
         }
 
         [Fact]
@@ -100,13 +96,13 @@ namespace SalesQuote.Tests
                 + "&JCCLJG=50&JCHSJG=56&JGBL1=1&JGYBJCLID1=" + q.Copper;
             var page = new WebPage().Get(url);
             page.Post(new Dictionary<string, string> { { "txtJGLWSJGF", "100" } }, eventTarget: page.FieldName("txtJGLWSJGF"));
-            Assert.Equal(113.0, Num(page.Value("txtJGLHSJGF")), 4);               // fee with tax: 100 * 1.13
-            Assert.Equal(150.0, Num(page.Value("txtJGLCLJG")), 4);                // 100 + 50*1
-            Assert.Equal(169.0, Num(page.Value("txtJGLHSJG")), 4);                // 113 + 56*1
+            Assert.Equal(113.0, Db.Num(page.Value("txtJGLHSJGF")), 4);            // fee with tax: 100 * 1.13
+            Assert.Equal(150.0, Db.Num(page.Value("txtJGLCLJG")), 4);             // 100 + 50*1
+            Assert.Equal(169.0, Db.Num(page.Value("txtJGLHSJG")), 4);             // 113 + 56*1
 
             page.Post(new Dictionary<string, string> { { "txtJGLHSJGF", "226" } }, eventTarget: page.FieldName("txtJGLHSJGF"));
-            Assert.Equal(200.0, Num(page.Value("txtJGLWSJGF")), 4);               // 226 / 1.13
-            Assert.Equal(250.0, Num(page.Value("txtJGLCLJG")), 4);
+            Assert.Equal(200.0, Db.Num(page.Value("txtJGLWSJGF")), 4);            // 226 / 1.13
+            Assert.Equal(250.0, Db.Num(page.Value("txtJGLCLJG")), 4);
         }
 
         [Fact]
@@ -116,7 +112,7 @@ namespace SalesQuote.Tests
             var page = new WebPage().Get("/src/XLBJD_WLHQTZList.aspx?BJDID=" + q.Id + "&BJRQ=2024-05-01");
             int row = GridRow(page, "GridQuoteItems", q.Goods);
             page.Post(new Dictionary<string, string> { { "GridQuoteItems$" + row + "$WSJG", "100" } });
-            Assert.Equal(113.0, Num(page.Value("GridQuoteItems$" + row + "$HSJG")), 4);
+            Assert.Equal(113.0, Db.Num(page.Value("GridQuoteItems$" + row + "$HSJG")), 4);
 
             var list = new WebPage().Get("/src/XLBJD_WLHQList.aspx?BJCLID=" + q.Compound + "&BJRQ=2024-05-01");
             Assert.Contains(q.Goods, list.Html);
@@ -149,7 +145,7 @@ namespace SalesQuote.Tests
 
             string box = Regex.Match(page.Html, "name=\"([^\"]*chkWGCP)\"").Groups[1].Value;
             page.Post(new Dictionary<string, string> { { "grdGrid$sel", "0" }, { box, "on" } }, eventTarget: box);
-            Assert.Equal("Y", Text("select XLXSBJDMX_WGCPBZ from XLXSBJDMX where XLXSBJDMX_BJDID=:p and XLXSBJDMX_XH=2", "p", q.Id));
+            Assert.Equal("Y", Db.Value("select XLXSBJDMX_WGCPBZ from XLXSBJDMX where XLXSBJDMX_BJDID=:p and XLXSBJDMX_XH=2", "p", q.Id));
 
             page.Post(button: "btnDCWGCP");
             Assert.NotEmpty(Download(page.Html));
@@ -178,39 +174,39 @@ namespace SalesQuote.Tests
         /// <summary>A quote with two lines, its materials, their list prices and the lines' material costs.</summary>
         static Quote NewQuote()
         {
-            string id = "Q" + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpperInvariant();
+            string id = Db.UniquePrefix("Q");
             var q = new Quote { Id = id, Copper = id + "T", Compound = id + "J", Processed = id + "P", Goods = id + "W" };
-            Exec("insert into XLXSBJCL(XLXSBJCL_BJCLID,XLXSBJCL_BJCLMC,XLXSBJCL_BJHQ,XLXSBJCL_ZZSL,XLXSBJCL_JGYBJCLID,XLXSBJCL_TYBZ)"
+            Db.Exec("insert into XLXSBJCL(XLXSBJCL_BJCLID,XLXSBJCL_BJCLMC,XLXSBJCL_BJHQ,XLXSBJCL_ZZSL,XLXSBJCL_JGYBJCLID,XLXSBJCL_TYBZ)"
                 + " values (:t,'铜','1',13,' ','N'),(:j,'绝缘料','2',13,' ','N'),(:p,'铜杆','1',13,:t,'N')",
                 "t", q.Copper, "j", q.Compound, "p", q.Processed);
-            Exec("insert into XLXSCLHQ(XLXSCLHQ_BJCLID,XLXSCLHQ_JGBID,XLXSCLHQ_WSJG,XLXSCLHQ_HSJG,XLXSCLHQ_WSJGF,XLXSCLHQ_HSJGF,XLXSCLHQ_YXQS)"
+            Db.Exec("insert into XLXSCLHQ(XLXSCLHQ_BJCLID,XLXSCLHQ_JGBID,XLXSCLHQ_WSJG,XLXSCLHQ_HSJG,XLXSCLHQ_WSJGF,XLXSCLHQ_HSJGF,XLXSCLHQ_YXQS)"
                 + " values (:t,'ZZZZZZZZ',50,56.5,0,0,'2024-01-01')", "t", q.Copper);
-            Exec("insert into XLXSBJCLWL(XLXSBJCLWL_BJCLID,XLXSBJCLWL_WLID,XLXSBJCLWL_JGYWLID) values (:j,:w,'-')", "j", q.Compound, "w", q.Goods);
-            Exec("insert into WL(WL_WLID,WL_MC,WL_GG,WL_CL) values (:w,'绝缘料','JY','PVC')", "w", q.Goods);
-            Exec("insert into XLXSWLHQ(XLXSWLHQ_WLID,XLXSWLHQ_JGBID,XLXSWLHQ_WSJG,XLXSWLHQ_HSJG,XLXSWLHQ_WSJGF,XLXSWLHQ_HSJGF,XLXSWLHQ_YXQS)"
+            Db.Exec("insert into XLXSBJCLWL(XLXSBJCLWL_BJCLID,XLXSBJCLWL_WLID,XLXSBJCLWL_JGYWLID) values (:j,:w,'-')", "j", q.Compound, "w", q.Goods);
+            Db.Exec("insert into WL(WL_WLID,WL_MC,WL_GG,WL_CL) values (:w,'绝缘料','JY','PVC')", "w", q.Goods);
+            Db.Exec("insert into XLXSWLHQ(XLXSWLHQ_WLID,XLXSWLHQ_JGBID,XLXSWLHQ_WSJG,XLXSWLHQ_HSJG,XLXSWLHQ_WSJGF,XLXSWLHQ_HSJGF,XLXSWLHQ_YXQS)"
                 + " values (:w,' ',8,9.04,0,0,'2024-01-01')", "w", q.Goods);
-            Exec("insert into XLXSBJD(XLXSBJD_BJDID,XLXSBJD_JGBID,XLXSBJD_BJRQ) values (:p,:p,'2024-05-01')", "p", id);
+            Db.Exec("insert into XLXSBJD(XLXSBJD_BJDID,XLXSBJD_JGBID,XLXSBJD_BJRQ) values (:p,:p,'2024-05-01')", "p", id);
             // the quote's own market prices, as saving the quote stores them
-            Exec("insert into XLXSBJDCLHQ(XLXSBJDCLHQ_BJDID,XLXSBJDCLHQ_BJCLID,XLXSBJDCLHQ_WSJG,XLXSBJDCLHQ_HSJG,XLXSBJDCLHQ_WSJGF,XLXSBJDCLHQ_HSJGF)"
+            Db.Exec("insert into XLXSBJDCLHQ(XLXSBJDCLHQ_BJDID,XLXSBJDCLHQ_BJCLID,XLXSBJDCLHQ_WSJG,XLXSBJDCLHQ_HSJG,XLXSBJDCLHQ_WSJGF,XLXSBJDCLHQ_HSJGF)"
                 + " values (:p,:t,50,56.5,0,0)", "p", id, "t", q.Copper);
-            Exec("insert into XLXSBJDWLHQ(XLXSBJDWLHQ_BJDID,XLXSBJDWLHQ_WLID,XLXSBJDWLHQ_WSJG,XLXSBJDWLHQ_HSJG,XLXSBJDWLHQ_WSJGF,XLXSBJDWLHQ_HSJGF)"
+            Db.Exec("insert into XLXSBJDWLHQ(XLXSBJDWLHQ_BJDID,XLXSBJDWLHQ_WLID,XLXSBJDWLHQ_WSJG,XLXSBJDWLHQ_HSJG,XLXSBJDWLHQ_WSJGF,XLXSBJDWLHQ_HSJGF)"
                 + " values (:p,:w,8,9.04,0,0)", "p", id, "w", q.Goods);
-            Exec("insert into XLXSBJDMX(XLXSBJDMX_BJDID,XLXSBJDMX_XH,XLXSBJDMX_XSSX,XLXSBJDMX_XLXHID,XLXSBJDMX_XLGGID,XLXSBJDMX_XLBZID,"
+            Db.Exec("insert into XLXSBJDMX(XLXSBJDMX_BJDID,XLXSBJDMX_XH,XLXSBJDMX_XSSX,XLXSBJDMX_XLXHID,XLXSBJDMX_XLGGID,XLXSBJDMX_XLBZID,"
                 + "XLXSBJDMX_DYDJID,XLXSBJDMX_XLYSID,XLXSBJDMX_BJCP,XLXSBJDMX_JLDW,XLXSBJDMX_BJSL,XLXSBJDMX_JGBBJ,XLXSBJDMX_JGBJJ,"
                 + "XLXSBJDMX_BJDHQCLCB,XLXSBJDMX_CLCB,XLXSBJDMX_JSYCBZ,XLXSBJDMX_WGCPBZ) values"
                 + " (:p,1,1,:p,'3*10','GB',' ',' ',:c1,'m',100,12.5,10,11,11,' ','N'),"
                 + " (:p,2,2,:p,'3*16','GB',' ',' ',:c2,'m',50,0,0,0,0,'A','N')",
                 "p", id, "c1", q.Product(1), "c2", q.Product(2));
-            Exec("insert into XLXSBJDCLCB(XLXSBJDCLCB_BJDID,XLXSBJDCLCB_XH,XLXSBJDCLCB_CLID01,XLXSBJDCLCB_CLSL01,XLXSBJDCLCB_CLDJ01,"
+            Db.Exec("insert into XLXSBJDCLCB(XLXSBJDCLCB_BJDID,XLXSBJDCLCB_XH,XLXSBJDCLCB_CLID01,XLXSBJDCLCB_CLSL01,XLXSBJDCLCB_CLDJ01,"
                 + "XLXSBJDCLCB_CLID02,XLXSBJDCLCB_CLSL02,XLXSBJDCLCB_CLDJ02) values (:p,1,:t,0.2,50,:j,0.1,10),(:p,2,:t,0.3,0,:j,0.1,10)",
                 "p", id, "t", q.Copper, "j", q.Compound);
             // line 1's material list: column 01 is 0.2 Kg of copper, column 02 the compound, supplied by the goods item
-            Exec("insert into XLXSCLQD(XLXSCLQD_XLXHID,XLXSCLQD_XLGGID,XLXSCLQD_XLBZID,XLXSCLQD_DYDJID,XLXSCLQD_JGCZBID,XLXSCLQD_JGCZBBBID,"
+            Db.Exec("insert into XLXSCLQD(XLXSCLQD_XLXHID,XLXSCLQD_XLGGID,XLXSCLQD_XLBZID,XLXSCLQD_DYDJID,XLXSCLQD_JGCZBID,XLXSCLQD_JGCZBBBID,"
                 + "XLXSCLQD_JGCZBXH,XLXSCLQD_DRHH,XLXSCLQD_WPID,XLXSCLQD_SL01,XLXSCLQD_SHL01,XLXSCLQD_CLJGBL01,XLXSCLQD_SL02,XLXSCLQD_SHL02,XLXSCLQD_CLJGBL02)"
                 + " values (:p,'3*10','GB',' ',:p,'1',1,1,'ZZZZ',0.2,0,1,0.1,0,1)", "p", id);
-            Exec("insert into XLJGCZBLM(XLJGCZBLM_JGCZBID,XLJGCZBLM_JGCZBBBID,XLJGCZBLM_CLQDL,XLJGCZBLM_BJCLID) values (:p,'1','第01列',:t),(:p,'1','第02列',:j)",
+            Db.Exec("insert into XLJGCZBLM(XLJGCZBLM_JGCZBID,XLJGCZBLM_JGCZBBBID,XLJGCZBLM_CLQDL,XLJGCZBLM_BJCLID) values (:p,'1','第01列',:t),(:p,'1','第02列',:j)",
                 "p", id, "t", q.Copper, "j", q.Compound);
-            Exec("insert into XLXSCLQDWL(XLXSCLQDWL_JGCZBID,XLXSCLQDWL_JGCZBBBID,XLXSCLQDWL_JGCZBXH,XLXSCLQDWL_DRHH,XLXSCLQDWL_WLID02)"
+            Db.Exec("insert into XLXSCLQDWL(XLXSCLQDWL_JGCZBID,XLXSCLQDWL_JGCZBBBID,XLXSCLQDWL_JGCZBXH,XLXSCLQDWL_DRHH,XLXSCLQDWL_WLID02)"
                 + " values (:p,'1',1,1,:w)", "p", id, "w", q.Goods);
             return q;
         }
@@ -248,42 +244,6 @@ namespace SalesQuote.Tests
                 return r.Content.ReadAsByteArrayAsync().Result;
             }
         }
-
-        static string RowOf(string html, string key)
-        {
-            foreach (Match tr in Regex.Matches(html, "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline))
-                if (tr.Value.Contains(key)) return tr.Value;
-            return "";
-        }
-
-        static double Num(object v) { return Convert.ToDouble(Convert.ToString(v, CultureInfo.InvariantCulture).Trim(), CultureInfo.InvariantCulture); }
-
-        static TDatabase Db { get { return TContextDatabases.GetDatabase("DBERP"); } }
-
-        static SqlBuilder Sql(string text, params object[] nameValues)
-        {
-            var sql = new SqlBuilder(Db);
-            sql.Add(text);
-            for (int i = 0; i < nameValues.Length; i += 2) sql.ParamByName((string)nameValues[i]).Value = nameValues[i + 1];
-            return sql;
-        }
-
-        static void Exec(string text, params object[] nameValues) { Db.ExecSQL(Sql(text, nameValues)); }
-
-        static DataRow Row(string text, params object[] nameValues)
-        {
-            DataTable t = Db.OpenDataSet(Sql(text, nameValues)).Tables[0];
-            Assert.True(t.Rows.Count > 0, "no row for " + text);
-            return t.Rows[0];
-        }
-
-        static string Text(string text, params object[] nameValues)
-        {
-            DataTable t = Db.OpenDataSet(Sql(text, nameValues)).Tables[0];
-            return t.Rows.Count == 0 ? "" : Convert.ToString(t.Rows[0][0]).Trim();
-        }
-
-        static int Count(string text, params object[] nameValues) { return Convert.ToInt32(Row(text, nameValues)[0]); }
 
         #endregion
     }

@@ -24,13 +24,7 @@ namespace SalesQuote.Tests
 
         public void Dispose()
         {
-            Db.Exec("delete from XLXSBJD where XLXSBJD_BJDID like :p", "p", P + "%");
-            Db.Exec("delete from XLXSBJDMX where XLXSBJDMX_BJDID like :p", "p", P + "%");
-            Db.Exec("delete from XLXSBJDYZZ0 where XLXSBJDYZZ0_BJDID like :p", "p", P + "%");
-            Db.Exec("delete from XLXSBJCL where XLXSBJCL_BJCLID like :p", "p", P + "%");
-            Db.Exec("delete from XLXSCLHQ where XLXSCLHQ_BJCLID like :p", "p", P + "%");
-            Db.Exec("delete from XLXSBJFLBJRHQCL where XLXSBJFLBJRHQCL_BJFLID like :p", "p", P + "%");
-            Db.Exec("delete from XLXSBJFL where XLXSBJFL_BJFLID like :p", "p", P + "%");
+            Db.DeleteLike(P, "XLXSBJD_BJDID", "XLXSBJDMX_BJDID", "XLXSBJDYZZ0_BJDID", "XLXSBJCL_BJCLID", "XLXSCLHQ_BJCLID", "XLXSBJFLBJRHQCL_BJFLID", "XLXSBJFL_BJFLID");
             foreach (Action a in restore) a();
         }
 

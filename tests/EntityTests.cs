@@ -17,10 +17,7 @@ namespace SalesQuote.Tests
 
         public void Dispose()
         {
-            Db.Exec("delete from XLXSBJD where XLXSBJD_BJDID like :p", "p", P + "%");
-            Db.Exec("delete from XLXSBJDMX where XLXSBJDMX_BJDID like :p", "p", P + "%");
-            Db.Exec("delete from XLXSBJDYZZ0 where XLXSBJDYZZ0_BJDID like :p", "p", P + "%");
-            Db.Exec("delete from XLXSBJDJJYZ where XLXSBJDJJYZ_BJDID like :p", "p", P + "%");
+            Db.DeleteLike(P, "XLXSBJD_BJDID", "XLXSBJDMX_BJDID", "XLXSBJDYZZ0_BJDID", "XLXSBJDJJYZ_BJDID");
         }
 
         [Fact]

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.Text.RegularExpressions;
-using BraraRia.N_MISPRO.Data;
 using SalesQuote.Tests.Helpers;
+using static SalesQuote.Tests.Helpers.WebPage;
 using Xunit;
 
 namespace SalesQuote.Tests
@@ -19,21 +18,18 @@ namespace SalesQuote.Tests
         const string QueryPath = "/src/XLBJDQuery.aspx";
         const int ListUmid = 100860174;
         const int MarginUmid = 100860008;
-        static readonly string UserId = ConfigurationManager.AppSettings["UserId"] ?? "1001";
 
         /// <summary>A prefix no other test uses, so that each test sees only its own quotes.</summary>
-        readonly string P = "LT" + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpper();
+        readonly string P = Db.UniquePrefix("LT");
 
         public ListTests()
         {
-            AllowModule(ListUmid);
+            Db.AllowModule(ListUmid);
         }
 
         public void Dispose()
         {
-            foreach (string t in new[] { "XLXSBJYLZD", "BJD", "XLXSBJDMX", "XLXSBJKZXX" })
-                Exec("delete from " + t + " where " + t + "_BJDID like :p", "p", P + "%");
-            Exec("delete from XLXSBJD where XLXSBJD_BJDID like :p", "p", P + "%");
+            Db.DeleteLike(P, "XLXSBJYLZD_BJDID", "BJD_BJDID", "XLXSBJDMX_BJDID", "XLXSBJKZXX_BJDID", "XLXSBJD_BJDID");
         }
 
         #region jobs
@@ -50,7 +46,7 @@ namespace SalesQuote.Tests
             Assert.True(link.Success, "the start page lists no link to XLBJDList.aspx:\n" + page.Html);
             page.Get(Absolute(System.Net.WebUtility.HtmlDecode(link.Groups[1].Value)));
 
-            AssertNoError(page);
+            page.AssertNoError();
             int a = page.Html.IndexOf(P + "A"), b = page.Html.IndexOf(P + "B");
             Assert.True(a > 0 && b > 0, "the quotes awaiting the user are not listed");
             Assert.True(a < b, "the list is not sorted by quote date");
@@ -67,20 +63,16 @@ namespace SalesQuote.Tests
             // The query page: choose "all" (its auto-postback sets this month's dates), clear the dates, fill the
             // other conditions and press OK; it hands the condition to the list's field.
             var query = new WebPage().Get(QueryPath + "?QueryField=ctl00_txtQueryResult&btnRefreshCID=ctl00_btnQueryResult");
-            AssertNoError(query);
+            query.AssertNoError();
             query.Post(new Dictionary<string, string> { { "cbxSW", "A" } }, eventTarget: query.FieldName("cbxSW"));
-            AssertNoError(query);
+            query.AssertNoError();
             query.Post(new Dictionary<string, string>
             {
                 { "datBJRQS", "" }, { "datBJRQZ", "" }, { "txtKH", "Alpha" }, { "txtBJDID", P }, { "txtBJZJES", "200" },
                 { "cbxPXFS", "报价单号倒序↓" }
             }, button: "btnOK");
-            AssertNoError(query);
-            var set = Regex.Match(query.Html, "gtOwnerSet\\(\"((?:[^\"\\\\]|\\\\.)*)\",\"((?:[^\"\\\\]|\\\\.)*)\"\\)");
-            Assert.True(set.Success, "the query page wrote no condition back:\n" + query.Html);
-            Assert.Equal("ctl00_txtQueryResult", Regex.Unescape(set.Groups[1].Value));
-            string condition = Regex.Unescape(set.Groups[2].Value);
-            Assert.Contains("ctl00_btnQueryResult", Scripts(query));
+            string condition = query.QueryCondition("ctl00_txtQueryResult");
+            Assert.Contains("ctl00_btnQueryResult", query.Scripts());
 
             var list = ListWith(condition);
             Assert.Contains(P + "2", list.Html);
@@ -101,16 +93,14 @@ namespace SalesQuote.Tests
             AddQuote(P + "OLD", DateTime.Today.AddYears(-1), 10);
 
             var query = new WebPage().Get(QueryPath + "?QueryField=ctl00_txtQueryResult&btnRefreshCID=ctl00_btnQueryResult");
-            AssertNoError(query);
+            query.AssertNoError();
             query.Post(new Dictionary<string, string> { { "cbxSW", "A" } }, eventTarget: query.FieldName("cbxSW"));
-            AssertNoError(query);
+            query.AssertNoError();
             Assert.Equal(DateTime.Now.ToString("yyyy-MM") + "-01", query.Value("datBJRQS"));
             Assert.NotEqual("", query.Value("datBJRQZ"));
 
             query.Post(new Dictionary<string, string> { { "txtBJDID", P } }, button: "btnOK");
-            var set = Regex.Match(query.Html, "gtOwnerSet\\(\"(?:[^\"\\\\]|\\\\.)*\",\"((?:[^\"\\\\]|\\\\.)*)\"\\)");
-            Assert.True(set.Success, "the query page wrote no condition back:\n" + query.Html);
-            var list = ListWith(Regex.Unescape(set.Groups[1].Value));
+            var list = ListWith(query.QueryCondition());
             Assert.Contains(P + "NOW", list.Html);
             Assert.DoesNotContain(P + "OLD", list.Html);
         }
@@ -122,21 +112,19 @@ namespace SalesQuote.Tests
             string wf = QuoteWorkflowId();
             AddQuote(P + "R", new DateTime(2020, 2, 1), 10);
             AddQuote(P + "E", new DateTime(2020, 2, 1), 10);
-            Exec("update XLXSBJD set XLXSBJD_WFID=:wf, XLXSBJD_WPID=:wp, XLXSBJD_WFAWAITER=:aw where XLXSBJD_BJDID=:id",
+            Db.Exec("update XLXSBJD set XLXSBJD_WFID=:wf, XLXSBJD_WPID=:wp, XLXSBJD_WFAWAITER=:aw where XLXSBJD_BJDID=:id",
                 "wf", wf, "wp", "1020", "aw", "," + UserId + ",", "id", P + "R");
-            Exec("update XLXSBJD set XLXSBJD_WFID=:wf, XLXSBJD_WPID=:wp, XLXSBJD_WFAWAITER=:aw where XLXSBJD_BJDID=:id",
+            Db.Exec("update XLXSBJD set XLXSBJD_WFID=:wf, XLXSBJD_WPID=:wp, XLXSBJD_WFAWAITER=:aw where XLXSBJD_BJDID=:id",
                 "wf", wf, "wp", "1010", "aw", ",OTHER,", "id", P + "E");
 
             var query = new WebPage().Get(QueryPath + "?QueryField=ctl00_txtQueryResult&btnRefreshCID=ctl00_btnQueryResult");
-            AssertNoError(query);
+            query.AssertNoError();
             query.Post(new Dictionary<string, string> { { "cbxSW", "A" } }, eventTarget: query.FieldName("cbxSW"));
             query.Post(new Dictionary<string, string>
             {
                 { "datBJRQS", "" }, { "datBJRQZ", "" }, { "txtBJDID", P }, { "cbxWFState", "1020" }, { "cbxDCLR", UserId }
             }, button: "btnOK");
-            var set = Regex.Match(query.Html, "gtOwnerSet\\(\"(?:[^\"\\\\]|\\\\.)*\",\"((?:[^\"\\\\]|\\\\.)*)\"\\)");
-            Assert.True(set.Success, "the query page wrote no condition back:\n" + query.Html);
-            string condition = Regex.Unescape(set.Groups[1].Value);
+            string condition = query.QueryCondition();
             Assert.Contains("\"STATE\":\"1020\"", condition);
             Assert.Contains("\"WFAWAITER\":\"" + UserId + "\"", condition);
 
@@ -167,8 +155,8 @@ namespace SalesQuote.Tests
             Assert.Contains(P + "19", list.Html);
             Assert.DoesNotContain(P + "20", list.Html);
 
-            list.Post(eventTarget: GridName(list), eventArgument: "Page$2");
-            AssertNoError(list);
+            list.Post(eventTarget: list.GridName(), eventArgument: "Page$2");
+            list.AssertNoError();
             Assert.Contains(P + "24", list.Html);
             Assert.DoesNotContain(P + "19", list.Html);
         }
@@ -179,16 +167,16 @@ namespace SalesQuote.Tests
             AddQuote(P + "V", new DateTime(2020, 1, 1), 10);
             var list = ListWith(Cond("SW", "A", "BJDID", P + "V"));
 
-            string view = OpenedUrl(list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnView"));
+            string view = list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnView").OpenedUrl();
             Assert.Contains("XLBJDInfo.aspx", view);
             Assert.Contains("XLXSBJD_BJDID=" + P + "V", view);
             Assert.Contains("_CA=0", view);
 
-            string edit = OpenedUrl(list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnEdit"));
+            string edit = list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnEdit").OpenedUrl();
             Assert.Contains("XLXSBJD_BJDID=" + P + "V", edit);
             Assert.Contains("_CA=2", edit);
 
-            string add = OpenedUrl(list.Post(button: "btnNew"));
+            string add = list.Post(button: "btnNew").OpenedUrl();
             Assert.Contains("XLBJDInfo.aspx", add);
             Assert.Contains("_CA=1", add);
 
@@ -205,8 +193,8 @@ namespace SalesQuote.Tests
             AddQuote(P + "V", new DateTime(2020, 1, 1), 10);
             var list = ListWith(Cond("SW", "A", "BJDID", P + "V"));
             list.Post(button: "btnView");
-            Assert.Contains("请先选择一条记录", Message(list));
-            Assert.DoesNotContain("XLBJDInfo.aspx?", Scripts(list));
+            Assert.Contains("请先选择一条记录", list.Message());
+            Assert.DoesNotContain("XLBJDInfo.aspx?", list.Scripts());
         }
 
         [Fact]
@@ -216,9 +204,9 @@ namespace SalesQuote.Tests
             var list = ListWith(Cond("SW", "A", "BJDID", P + "K"));
 
             list.Post(button: "btnCopy");
-            Assert.Contains("请选择处理记录", Message(list));
+            Assert.Contains("请选择处理记录", list.Message());
 
-            string url = OpenedUrl(list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnCopy"));
+            string url = list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnCopy").OpenedUrl();
             Assert.Contains("XLBJDInfo.aspx", url);
             Assert.Contains("CopyFromList=Y", url);
             Assert.Contains("XLXSBJD_BJDID=" + P + "K", url);
@@ -231,31 +219,31 @@ namespace SalesQuote.Tests
             AddQuote(P + "D", new DateTime(2020, 1, 1), 10);
             var list = ListWith(Cond("SW", "A", "BJDID", P + "D"));
             list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnDelete");
-            AssertNoError(list);
-            Assert.Equal(0, Count("select count(*) from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "D"));
-            Assert.DoesNotContain(P + "D", GridHtml(list));
+            list.AssertNoError();
+            Assert.Equal(0, Db.Count("select count(*) from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "D"));
+            Assert.DoesNotContain(P + "D", list.GridHtml());
         }
 
         [Fact]
         public void DeleteIsRefusedOnceMaterialUsageWasRequested()
         {
             AddQuote(P + "Y", new DateTime(2020, 1, 1), 10);
-            Exec("insert into XLXSBJYLZD (XLXSBJYLZD_BJDID) values (:p)", "p", P + "Y");
+            Db.Exec("insert into XLXSBJYLZD (XLXSBJYLZD_BJDID) values (:p)", "p", P + "Y");
             var list = ListWith(Cond("SW", "A", "BJDID", P + "Y"));
             list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnDelete");
-            Assert.Contains("已申请材料用量制定，不允许删除", Message(list));
-            Assert.Equal(1, Count("select count(*) from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "Y"));
+            Assert.Contains("已申请材料用量制定，不允许删除", list.Message());
+            Assert.Equal(1, Db.Count("select count(*) from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "Y"));
         }
 
         [Fact]
         public void DeleteIsRefusedForAQuoteWithFeedback()
         {
             AddQuote(P + "F", new DateTime(2020, 1, 1), 10);
-            Exec("insert into BJD (BJD_BJDID) values (:p)", "p", P + "F");
+            Db.Exec("insert into BJD (BJD_BJDID) values (:p)", "p", P + "F");
             var list = ListWith(Cond("SW", "A", "BJDID", P + "F"));
             list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnDelete");
-            Assert.Contains("报价单已反馈，不允许删除", Message(list));
-            Assert.Equal(1, Count("select count(*) from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "F"));
+            Assert.Contains("报价单已反馈，不允许删除", list.Message());
+            Assert.Equal(1, Db.Count("select count(*) from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "F"));
         }
 
         [Fact]
@@ -264,9 +252,9 @@ namespace SalesQuote.Tests
             AddQuote(P + "S", new DateTime(2020, 1, 1), 0, awaiting: false);
             var list = ListWith(Cond("SW", "A", "BJDID", P + "S"));
             list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnWorkflow");
-            AssertNoError(list);
-            Assert.Equal("", Message(list));
-            DataRow r = Row("select XLXSBJD_WFID, XLXSBJD_WPID, XLXSBJD_WFHANDLER, XLXSBJD_ACTNAME from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "S");
+            list.AssertNoError();
+            Assert.Equal("", list.Message());
+            DataRow r = Db.Row("select XLXSBJD_WFID, XLXSBJD_WPID, XLXSBJD_WFHANDLER, XLXSBJD_ACTNAME from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "S");
             Assert.NotEqual("", r["XLXSBJD_WFID"].ToString().Trim());
             Assert.NotEqual("", r["XLXSBJD_WPID"].ToString().Trim());
             Assert.Contains("," + UserId + ",", r["XLXSBJD_WFHANDLER"].ToString());
@@ -279,8 +267,8 @@ namespace SalesQuote.Tests
             AddQuote(P + "T", new DateTime(2020, 1, 1), 100, awaiting: false);
             var list = ListWith(Cond("SW", "A", "BJDID", P + "T"));
             list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnWorkflow");
-            Assert.Contains("当前记录报价总金额和明细总金额不一致，差值为：100", Message(list));
-            DataRow r = Row("select XLXSBJD_WPID, XLXSBJD_ACTNAME from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "T");
+            Assert.Contains("当前记录报价总金额和明细总金额不一致，差值为：100", list.Message());
+            DataRow r = Db.Row("select XLXSBJD_WPID, XLXSBJD_ACTNAME from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "T");
             Assert.Equal("", r["XLXSBJD_ACTNAME"].ToString().Trim());
         }
 
@@ -288,21 +276,21 @@ namespace SalesQuote.Tests
         public void MarginColumnsShowOnlyWithTheRightToModule100860008()
         {
             AddQuote(P + "M", new DateTime(2020, 1, 1), 10);
-            bool had = Count("select count(*) from USERRIGHT where URUSERID=:u and URMDID=:m", "u", UserId, "m", MarginUmid) > 0;
+            bool had = Db.Count("select count(*) from USERRIGHT where URUSERID=:u and URMDID=:m", "u", UserId, "m", MarginUmid) > 0;
             try
             {
-                ForbidModule(MarginUmid);
+                Db.ForbidModule(MarginUmid);
                 var list = ListWith(Cond("SW", "A", "BJDID", P + "M"));
                 Assert.Contains(P + "M", list.Html);
                 Assert.DoesNotContain(">利润率<", list.Html);
                 Assert.DoesNotContain(">最低限价加成率<", list.Html);
 
-                AllowModule(MarginUmid);
+                Db.AllowModule(MarginUmid);
                 list = ListWith(Cond("SW", "A", "BJDID", P + "M"));
                 Assert.Contains(">利润率<", list.Html);
                 Assert.Contains(">最低限价加成率<", list.Html);
             }
-            finally { if (had) AllowModule(MarginUmid); else ForbidModule(MarginUmid); }
+            finally { if (had) Db.AllowModule(MarginUmid); else Db.ForbidModule(MarginUmid); }
         }
 
         [Fact]
@@ -310,12 +298,10 @@ namespace SalesQuote.Tests
         {
             AddQuote(P + "J", new DateTime(2020, 1, 1), 10, fjs: 3);
             var list = ListWith(Cond("SW", "A", "BJDID", P + "J"));
-            int col = HeaderIndex(list.Html, "附件数");
-            Assert.True(col >= 0, "no attachment-count column");
-            Assert.Equal("3", Cell(list.Html, P + "J", col));
+            Assert.Equal("3", Cell(list.Html, P + "J", HeaderIndex(list.Html, "附件数")));
 
             list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnAttach");
-            AssertNoError(list);
+            list.AssertNoError();
         }
 
         [Fact]
@@ -324,8 +310,8 @@ namespace SalesQuote.Tests
             AddQuote(P + "J", new DateTime(2020, 1, 1), 10);
             var list = ListWith(Cond("SW", "A", "BJDID", P + "J"));
             list.Post(button: "btnAttach");
-            AssertNoError(list);
-            Assert.Contains("请先选择一条记录", Message(list));
+            list.AssertNoError();
+            Assert.Contains("请先选择一条记录", list.Message());
         }
 
         #endregion
@@ -336,19 +322,10 @@ namespace SalesQuote.Tests
         static WebPage ListWith(string condition)
         {
             var page = new WebPage().Get(ListPath);
-            AssertNoError(page);
-            page.Post(new Dictionary<string, string> { { "txtQueryResult", condition } }, button: "btnQueryResult");
-            AssertNoError(page);
+            page.AssertNoError();
+            page.PostCondition(condition);
+            page.AssertNoError();
             return page;
-        }
-
-        /// <summary>A condition as the query entity serializes it: {"NAME":"value",...}.</summary>
-        static string Cond(params string[] pairs)
-        {
-            var parts = new List<string>();
-            for (int i = 0; i < pairs.Length; i += 2)
-                parts.Add("\"" + pairs[i] + "\":\"" + pairs[i + 1].Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
-            return "{" + string.Join(",", parts) + "}";
         }
 
         static string Absolute(string href)
@@ -357,111 +334,17 @@ namespace SalesQuote.Tests
             return "/" + href.TrimStart('~', '/');
         }
 
-        static void AssertNoError(WebPage page)
-        {
-            Assert.False(page.Html.Contains("Server Error in") || page.Html.Contains("<title>Error"), "the page failed:\n" + page.Html);
-        }
-
-        static string Scripts(WebPage page)
-        {
-            var sb = new System.Text.StringBuilder();
-            foreach (Match m in Regex.Matches(page.Html, "<script[^>]*>(.*?)</script>", RegexOptions.Singleline)) sb.Append(m.Groups[1].Value).Append('\n');
-            return sb.ToString();
-        }
-
-        /// <summary>The page's messages (the gtMessage element), "" when none.</summary>
-        static string Message(WebPage page)
-        {
-            var m = Regex.Match(page.Html, "<div id=\"gtMessage\"[^>]*>(.*?)</div>", RegexOptions.Singleline);
-            return m.Success ? System.Net.WebUtility.HtmlDecode(m.Groups[1].Value) : "";
-        }
-
-        /// <summary>The URL the page opens in a new window (gtOpen in its start-up script).</summary>
-        static string OpenedUrl(WebPage page)
-        {
-            AssertNoError(page);
-            var m = Regex.Match(Scripts(page), "gtOpen\\(\"((?:[^\"\\\\]|\\\\.)*)\"");
-            Assert.True(m.Success, "the page opened no window; message: " + Message(page));
-            return Regex.Unescape(m.Groups[1].Value);
-        }
-
-        static string GridName(WebPage page)
-        {
-            var m = Regex.Match(page.Html, "name=\"([^\"]*ContentGrid)\\$sel\"");
-            Assert.True(m.Success, "no grid on the page");
-            return m.Groups[1].Value;
-        }
-
-        static string GridHtml(WebPage page)
-        {
-            var m = Regex.Match(page.Html, "<table[^>]*id=\"[^\"]*ContentGrid\".*?</table>", RegexOptions.Singleline);
-            return m.Success ? m.Value : "";
-        }
-
-        static int HeaderIndex(string html, string header)
-        {
-            var head = Regex.Match(html, "<tr[^>]*>\\s*(<th.*?)</tr>", RegexOptions.Singleline);
-            if (!head.Success) return -1;
-            var cells = Regex.Matches(head.Groups[1].Value, "<th[^>]*>(.*?)</th>", RegexOptions.Singleline);
-            for (int i = 0; i < cells.Count; i++) if (cells[i].Groups[1].Value.Trim() == header) return i;
-            return -1;
-        }
-
-        static string Cell(string html, string rowKey, int col)
-        {
-            foreach (Match tr in Regex.Matches(html, "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline))
-            {
-                if (!tr.Value.Contains(rowKey)) continue;
-                var cells = Regex.Matches(tr.Groups[1].Value, "<td[^>]*>(.*?)</td>", RegexOptions.Singleline);
-                return col < cells.Count ? System.Net.WebUtility.HtmlDecode(cells[col].Groups[1].Value).Trim() : null;
-            }
-            return null;
-        }
-
-        static TDatabase Db { get { return TContextDatabases.GetDatabase("DBERP"); } }
-
-        static SqlBuilder Sql(string text, params object[] nameValues)
-        {
-            var sql = new SqlBuilder(Db);
-            sql.Add(text);
-            for (int i = 0; i < nameValues.Length; i += 2) sql.ParamByName((string)nameValues[i]).Value = nameValues[i + 1];
-            return sql;
-        }
-
-        static void Exec(string text, params object[] nameValues) { Db.ExecSQL(Sql(text, nameValues)); }
-
-        static DataRow Row(string text, params object[] nameValues)
-        {
-            DataTable t = Db.OpenDataSet(Sql(text, nameValues)).Tables[0];
-            Assert.True(t.Rows.Count > 0, "no row for " + text);
-            return t.Rows[0];
-        }
-
-        static int Count(string text, params object[] nameValues) { return Convert.ToInt32(Row(text, nameValues)[0]); }
-
-        /// <summary>The module is active and the test user holds its open right.</summary>
-        static void AllowModule(int umid)
-        {
-            Exec("insert into ACTIVEMODULE (AMID) values (:p) on conflict do nothing", "p", umid);
-            Exec("insert into USERRIGHT (URUSERID, URMDID) values (:u, :m) on conflict do nothing", "u", UserId, "m", umid);
-        }
-
-        static void ForbidModule(int umid)
-        {
-            Exec("delete from USERRIGHT where URUSERID=:u and URMDID=:m", "u", UserId, "m", umid);
-        }
-
         /// <summary>The workflow id of the quote process (XLXSBJ_BJD), as the list's "awaiting me" filter names it.</summary>
         static string QuoteWorkflowId()
         {
-            DataTable t = Db.OpenDataSet(Sql("select WF_ID from WFPROC where WF_CODE=:c or WF_ID=:c", "c", "XLXSBJ_BJD")).Tables[0];
+            DataTable t = Db.Table("select WF_ID from WFPROC where WF_CODE=:c or WF_ID=:c", "c", "XLXSBJ_BJD");
             return t.Rows.Count > 0 ? t.Rows[0][0].ToString().Trim() : "XLXSBJ_BJD";
         }
 
         /// <summary>A quote row; awaiting = in the quote process at its first step, awaiting the test user.</summary>
         static void AddQuote(string id, DateTime date, double total, bool awaiting = false, string kh = "", string bjflid = "", int fjs = 0)
         {
-            Exec("insert into XLXSBJD (XLXSBJD_BJDID, XLXSBJD_BJRQ, XLXSBJD_ZJE, XLXSBJD_KH, XLXSBJD_BJFLID, XLXSBJD_XMMC, XLXSBJD_LRL, XLXSBJD_ZDXJJCL, "
+            Db.Exec("insert into XLXSBJD (XLXSBJD_BJDID, XLXSBJD_BJRQ, XLXSBJD_ZJE, XLXSBJD_KH, XLXSBJD_BJFLID, XLXSBJD_XMMC, XLXSBJD_LRL, XLXSBJD_ZDXJJCL, "
                 + " XLXSBJD_FJS, XLXSBJD_YWLX, XLXSBJD_WFID, XLXSBJD_WFINST, XLXSBJD_WPID, XLXSBJD_WFAWAITER, XLXSBJD_WFHANDLER, XLXSBJD_ACTNAME, XLXSBJD_WHSJ) "
                 + " values (:id, :rq, :zje, :kh, :fl, :xm, 0.12, 0.05, :fjs, ' ', :wfid, 0, :wpid, :awaiter, ' ', ' ', :whsj)",
                 "id", id, "rq", date, "zje", total, "kh", kh == "" ? " " : kh, "fl", bjflid == "" ? " " : bjflid, "xm", "Project " + id,

@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using SalesQuote.Tests.Helpers;
 using Xunit;
 
@@ -8,23 +7,22 @@ namespace SalesQuote.Tests
     /// <summary>The module's start under the host: its Mac's menu entry on the start page and its Ajax service.</summary>
     public class StartTests
     {
-        static readonly string UserId = ConfigurationManager.AppSettings["UserId"] ?? "1001";
         const string MenuLink = "<a href=\"/src/XLBJDList.aspx\"[^>]*>线缆销售报价单</a>";
 
         [Fact]
         public void StartPageListsTheQuoteMenuOnlyWithTheOpenRight()
         {
-            Db.Exec("insert into USERRIGHT (URUSERID, URMDID) values (:u, 100860174) on conflict do nothing", "u", UserId);
+            Db.AllowModule(100860174);
             Assert.Matches(MenuLink, new WebPage().Get("/").Html);
 
-            Db.Exec("delete from USERRIGHT where URUSERID=:u and URMDID=100860174", "u", UserId);
+            Db.ForbidModule(100860174);
             try
             {
                 Assert.DoesNotMatch(MenuLink, new WebPage().Get("/").Html);
             }
             finally
             {
-                Db.Exec("insert into USERRIGHT (URUSERID, URMDID) values (:u, 100860174) on conflict do nothing", "u", UserId);
+                Db.AllowModule(100860174);
             }
         }
 

@@ -6,6 +6,7 @@ using BraraRia.N_MISPRO;
 using BraraRia.N_WORKFLOW;
 using BraraRia.SalesQuote;
 using SalesQuote.Tests.Helpers;
+using static SalesQuote.Tests.Helpers.WebPage;
 using Xunit;
 
 namespace SalesQuote.Tests
@@ -17,18 +18,16 @@ namespace SalesQuote.Tests
     /// </summary>
     public class WorkflowTests : IDisposable
     {
-        static readonly string UserId = System.Configuration.ConfigurationManager.AppSettings["UserId"] ?? "1001";
         readonly string P = Db.UniquePrefix("WT");
 
         public WorkflowTests()
         {
-            Db.Exec("insert into USERRIGHT (URUSERID, URMDID) values (:u, 100860174) on conflict do nothing", "u", UserId);
+            Db.AllowModule(100860174);
         }
 
         public void Dispose()
         {
-            Db.Exec("delete from XLXSBJD where XLXSBJD_BJDID like :p", "p", P + "%");
-            Db.Exec("delete from XLXSBJDMX where XLXSBJDMX_BJDID like :p", "p", P + "%");
+            Db.DeleteLike(P, "XLXSBJD_BJDID", "XLXSBJDMX_BJDID");
         }
 
         [Fact]
@@ -36,7 +35,7 @@ namespace SalesQuote.Tests
         {
             AddQuote(P + "B", 0);
             var list = new WebPage().Get("/src/XLBJDList.aspx");
-            list.Post(new Dictionary<string, string> { { "txtQueryResult", "{\"SW\":\"A\",\"BJDID\":\"" + P + "B\"}" } }, button: "btnQueryResult");
+            list.PostCondition(Cond("SW", "A", "BJDID", P + "B"));
             list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnWorkflow");
             Assert.Equal("1020", State(P + "B")["XLXSBJD_WPID"].ToString().Trim());
 

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using BraraRia.N_MISPRO.Data;
 using Xunit;
 
@@ -36,7 +37,29 @@ namespace SalesQuote.Tests.Helpers
             return t.Rows.Count == 0 ? "" : Convert.ToString(t.Rows[0][0]).Trim();
         }
 
-        public static int Count(string text, params object[] nameValues) { return Convert.ToInt32(Value(text, nameValues)); }
+        public static int Count(string text, params object[] nameValues) { return Convert.ToInt32(Row(text, nameValues)[0]); }
+
+        /// <summary>Removes a test's rows: for each column TABLE_COLUMN, the rows of TABLE whose column starts with prefix.</summary>
+        public static void DeleteLike(string prefix, params string[] columns)
+        {
+            foreach (string c in columns)
+                Exec("delete from " + c.Substring(0, c.IndexOf('_')) + " where " + c + " like :p", "p", prefix + "%");
+        }
+
+        /// <summary>A number as a row or a page gives it.</summary>
+        public static double Num(object v) { return Convert.ToDouble(Convert.ToString(v, CultureInfo.InvariantCulture).Trim(), CultureInfo.InvariantCulture); }
+
+        /// <summary>The module is active and the test user holds its open right.</summary>
+        public static void AllowModule(int umid)
+        {
+            Exec("insert into ACTIVEMODULE (AMID) values (:p) on conflict do nothing", "p", umid);
+            Exec("insert into USERRIGHT (URUSERID, URMDID) values (:u, :m) on conflict do nothing", "u", WebPage.UserId, "m", umid);
+        }
+
+        public static void ForbidModule(int umid)
+        {
+            Exec("delete from USERRIGHT where URUSERID=:u and URMDID=:m", "u", WebPage.UserId, "m", umid);
+        }
 
         /// <summary>A prefix for ids that no other test uses.</summary>
         public static string UniquePrefix(string tag) { return tag + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper(); }

@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
+using Xunit;
 
 namespace SalesQuote.Tests.Helpers
 {
@@ -15,7 +16,10 @@ namespace SalesQuote.Tests.Helpers
     /// </summary>
     public class WebPage
     {
-        static readonly string BaseUrl = ConfigurationManager.AppSettings["BaseUrl"] ?? "http://127.0.0.1:8080";
+        /// <summary>The host: SALESQUOTE_BASEURL first (Mono hides the tests' appSettings once System.Web was touched), then BaseUrl.</summary>
+        public static readonly string BaseUrl = Environment.GetEnvironmentVariable("SALESQUOTE_BASEURL") ?? ConfigurationManager.AppSettings["BaseUrl"] ?? "http://127.0.0.1:8080";
+        /// <summary>The user the host signs in (Web.config's UserId).</summary>
+        public static readonly string UserId = ConfigurationManager.AppSettings["UserId"] ?? "1001";
         readonly HttpClient client;
         public string Url { get; private set; }
         public string Html { get; private set; }
@@ -57,6 +61,12 @@ namespace SalesQuote.Tests.Helpers
                 body.Append(body.Length == 0 ? "" : "&").Append(WebUtility.UrlEncode(p.Key)).Append('=').Append(WebUtility.UrlEncode(p.Value ?? ""));
             Read(client.PostAsync(Url, new StringContent(body.ToString(), Encoding.UTF8, "application/x-www-form-urlencoded")).Result);
             return this;
+        }
+
+        /// <summary>Hands a list the condition as its query page does: into txtQueryResult, then its btnQueryResult.</summary>
+        public WebPage PostCondition(string condition)
+        {
+            return Post(new Dictionary<string, string> { { "txtQueryResult", condition } }, button: "btnQueryResult");
         }
 
         /// <summary>The posted name of a control given by its ID (or by its full name).</summary>
@@ -113,6 +123,100 @@ namespace SalesQuote.Tests.Helpers
                 if (name != null) Fields[name] = WebUtility.HtmlDecode(m.Groups[2].Value.TrimStart('\r', '\n'));
             }
         }
+
+        #region readers of the answer
+
+        public void AssertNoError()
+        {
+            Assert.False(Html.Contains("Server Error in") || Html.Contains("<title>Error"), "the page failed:\n" + Html);
+        }
+
+        /// <summary>The page's scripts, one after another.</summary>
+        public string Scripts()
+        {
+            var sb = new StringBuilder();
+            foreach (Match m in Regex.Matches(Html, "<script[^>]*>(.*?)</script>", RegexOptions.Singleline)) sb.Append(m.Groups[1].Value).Append('\n');
+            return sb.ToString();
+        }
+
+        /// <summary>The page's messages (the gtMessage element ShowMessage fills), "" when none.</summary>
+        public string Message() { return MessageIn(Html); }
+
+        public static string MessageIn(string html)
+        {
+            var m = Regex.Match(html, "<div id=\"gtMessage\"[^>]*>(.*?)</div>", RegexOptions.Singleline);
+            return m.Success ? WebUtility.HtmlDecode(m.Groups[1].Value) : "";
+        }
+
+        /// <summary>The URL the page opens in a new window (gtOpen in its start-up script; the first naming pageName when given), as a path.</summary>
+        public string OpenedUrl(string pageName = "")
+        {
+            AssertNoError();
+            var m = Regex.Match(Scripts(), "gtOpen\\(\"((?:[^\"\\\\]|\\\\.)*?" + Regex.Escape(pageName) + "(?:[^\"\\\\]|\\\\.)*)\"");
+            Assert.True(m.Success, "the page opened no window " + pageName + "; message: " + Message());
+            string url = Regex.Unescape(m.Groups[1].Value);
+            return url.StartsWith("/") ? url : new Uri(new Uri(Url), url).PathAndQuery;
+        }
+
+        /// <summary>The condition a query page's OK hands back (its gtOwnerSet(field, value)); field, when given, is where it must go.</summary>
+        public string QueryCondition(string field = null)
+        {
+            AssertNoError();
+            var set = Regex.Match(Html, "gtOwnerSet\\(\"((?:[^\"\\\\]|\\\\.)*)\",\"((?:[^\"\\\\]|\\\\.)*)\"\\)");
+            Assert.True(set.Success, "the query page wrote no condition back; message: " + Message());
+            if (field != null) Assert.Equal(field, Regex.Unescape(set.Groups[1].Value));
+            return Regex.Unescape(set.Groups[2].Value);
+        }
+
+        /// <summary>The posted name of the grid whose ID ends with id (its row selector is name$sel).</summary>
+        public string GridName(string id = "ContentGrid")
+        {
+            var m = Regex.Match(Html, "name=\"([^\"]*" + id + ")\\$sel\"");
+            Assert.True(m.Success, "no grid on the page");
+            return m.Groups[1].Value;
+        }
+
+        /// <summary>The grid's table, decoded; "" when it is not on the page.</summary>
+        public string GridHtml(string id = "ContentGrid")
+        {
+            var m = Regex.Match(Html, "<table[^>]*id=\"[^\"]*" + id + "\".*?</table>", RegexOptions.Singleline);
+            return m.Success ? WebUtility.HtmlDecode(m.Value) : "";
+        }
+
+        /// <summary>The index of the grid's column headed header.</summary>
+        public static int HeaderIndex(string gridHtml, string header)
+        {
+            var cells = Regex.Matches(Regex.Match(gridHtml, "<tr[^>]*>\\s*(<th.*?)</tr>", RegexOptions.Singleline).Value, "<th[^>]*>(.*?)</th>", RegexOptions.Singleline);
+            for (int i = 0; i < cells.Count; i++) if (cells[i].Groups[1].Value.Trim() == header) return i;
+            Assert.True(false, "no column " + header);
+            return -1;
+        }
+
+        /// <summary>The first table row holding key, "" when none.</summary>
+        public static string RowOf(string html, string key)
+        {
+            foreach (Match tr in Regex.Matches(html, "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline))
+                if (tr.Value.Contains(key)) return tr.Value;
+            return "";
+        }
+
+        /// <summary>The text of cell col of the row holding rowKey, null when there is none.</summary>
+        public static string Cell(string html, string rowKey, int col)
+        {
+            var cells = Regex.Matches(RowOf(html, rowKey), "<td[^>]*>(.*?)</td>", RegexOptions.Singleline);
+            return col < cells.Count ? WebUtility.HtmlDecode(cells[col].Groups[1].Value).Trim() : null;
+        }
+
+        /// <summary>A condition as the query entity serializes it: {"NAME":"value",...}.</summary>
+        public static string Cond(params string[] pairs)
+        {
+            var parts = new List<string>();
+            for (int i = 0; i < pairs.Length; i += 2)
+                parts.Add("\"" + pairs[i] + "\":\"" + pairs[i + 1].Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
+            return "{" + string.Join(",", parts) + "}";
+        }
+
+        #endregion
 
         static string Attr(string tag, string name)
         {
