@@ -15,3 +15,19 @@ insert into RSRYJBXX (RSRYJBXX_RYID, RSRYJBXX_GH, RSRYJBXX_RYMC, RSRYJBXX_PYBM, 
 -- XLBJD_WBBJDDR_List split a bid into sheets every BJU069 rows, and with no value (0) the paste writes an extra empty
 -- sheet and the Excel import starts a sheet at every row.
 insert into MODULEOPTION (MOMDID, MOCODE, MOVALUE) values (100860043, 'BJU069', '50');
+
+-- The quote's price factors BJ01-BJ20 (XLXSTZYZ_MXBH 'BJD'): the quote card lays out its detail grid's factor columns
+-- TZYZ_BJ01..TZYZ_BJ20 from them and reads their limits (TJBZDYZZ/TJBZXYZZ, not null) on every load
+-- (XLBJDInfo.5.cs ApplyQuoteCategoryLayout, XLBJDInfo.19.cs LoadPriceItemData); without them the card does not open. Each counts
+-- as itself in a line's price (XLXSTZYZ_TJYZID, read by CalcField_JGBBJ_TZCL) and adds its percentage ('JD').
+insert into XLXSTZYZ (XLXSTZYZ_YZID, XLXSTZYZ_YZMC, XLXSTZYZ_MXBH, XLXSTZYZ_JJFS, XLXSTZYZ_TJYZID, XLXSTZYZ_XSXH, XLXSTZYZ_TJBZDYZZ, XLXSTZYZ_TJBZXYZZ) values
+  ('BJ01', '报价因子01', 'BJD', 'JD', 'BJ01', 1, 0, 0), ('BJ02', '报价因子02', 'BJD', 'JD', 'BJ02', 2, 0, 0),
+  ('BJ03', '报价因子03', 'BJD', 'JD', 'BJ03', 3, 0, 0), ('BJ04', '报价因子04', 'BJD', 'JD', 'BJ04', 4, 0, 0),
+  ('BJ05', '报价因子05', 'BJD', 'JD', 'BJ05', 5, 0, 0), ('BJ06', '报价因子06', 'BJD', 'JD', 'BJ06', 6, 0, 0),
+  ('BJ07', '报价因子07', 'BJD', 'JD', 'BJ07', 7, 0, 0), ('BJ08', '报价因子08', 'BJD', 'JD', 'BJ08', 8, 0, 0),
+  ('BJ09', '报价因子09', 'BJD', 'JD', 'BJ09', 9, 0, 0), ('BJ10', '报价因子10', 'BJD', 'JD', 'BJ10', 10, 0, 0),
+  ('BJ11', '报价因子11', 'BJD', 'JD', 'BJ11', 11, 0, 0), ('BJ12', '报价因子12', 'BJD', 'JD', 'BJ12', 12, 0, 0),
+  ('BJ13', '报价因子13', 'BJD', 'JD', 'BJ13', 13, 0, 0), ('BJ14', '报价因子14', 'BJD', 'JD', 'BJ14', 14, 0, 0),
+  ('BJ15', '报价因子15', 'BJD', 'JD', 'BJ15', 15, 0, 0), ('BJ16', '报价因子16', 'BJD', 'JD', 'BJ16', 16, 0, 0),
+  ('BJ17', '报价因子17', 'BJD', 'JD', 'BJ17', 17, 0, 0), ('BJ18', '报价因子18', 'BJD', 'JD', 'BJ18', 18, 0, 0),
+  ('BJ19', '报价因子19', 'BJD', 'JD', 'BJ19', 19, 0, 0), ('BJ20', '报价因子20', 'BJD', 'JD', 'BJ20', 20, 0, 0);

@@ -19,32 +19,32 @@ namespace BraraRia.SalesQuote
 		protected void grdXLBJDMX_NewRecord(object sender, NewRecordEventArgs e)
 		{
 			//报价分类获得
-			PricingCategoryInfo tBJFLXX = XLBJDUtils.GetBJFLXX(e.MasterDataSet["cbxBJFLID"].Trim());
+			PricingCategoryInfo tBJFLXX = XLBJDUtils.GetBJFLXX(e.MasterDataSet["CategoryCombo"].Trim());
 			// Hidden-column list depends on the category and the three page flags; it is rebuilt
 			// on every add, unlike the cached coefficient fields below.
-			String strHidJSLMList = XLBJDUtils.GetHidJSLMList(e.MasterDataSet["cbxBJFLID"].Trim(),IsXjyFlag.Value.Equals("Y"),IsSjyFlag.Value.Equals("Y"),IsHjyFlag.Value.Equals("Y"));
+			String strHidJSLMList = XLBJDUtils.GetHidJSLMList(e.MasterDataSet["CategoryCombo"].Trim(),IsXjyFlag.Value.Equals("Y"),IsSjyFlag.Value.Equals("Y"),IsHjyFlag.Value.Equals("Y"));
 			// The category coefficients are loaded only while txtBJDYZ is empty. After the first
 			// line is added, the master fields hold them and later adds skip the lookup. If the
 			// category changes, these fields are not refreshed here.
-			if(e.MasterDataSet["txtBJDYZ"].Trim().Equals(""))
+			if(e.MasterDataSet["BjdFactorBox"].Trim().Equals(""))
 			{
-				Dictionary<String,String> dicOUT = XLBJDUtils.GetBJDYZ(e.MasterDataSet["cbxBJFLID"].Trim());
-				e.MasterDataSet["txtBJDYZ"] = dicOUT["BJDYZ"];
+				Dictionary<String,String> dicOUT = XLBJDUtils.GetBJDYZ(e.MasterDataSet["CategoryCombo"].Trim());
+				e.MasterDataSet["BjdFactorBox"] = dicOUT["BJDYZ"];
 				e.MasterDataSet["txtTJYSList"] = dicOUT["TJYSList"];
 				e.MasterDataSet["txtYZWPIDList"] = dicOUT["YZWPIDList"];
 				e.MasterDataSet["txtReadOnlyYZ"] = dicOUT["ReadOnlyYZ"];
 				e.MasterDataSet["txtZDWPIDList"] = dicOUT["ZDWPIDList"];
-				e.MasterDataSet["txtPFYZID"] = dicOUT["PFYZ"];
-				e.MasterDataSet["txtBZPFYZID"] = dicOUT["BZPFYZ"];
-				e.MasterDataSet["txtBTYZ"] = dicOUT["BTYZ"];
-				e.MasterDataSet["txtXSJEYZ"] = dicOUT["XSJEYZ"];
-				e.MasterDataSet["txtTZJGBBJ"] = tBJFLXX.InvestPriceBookQuote;
-				e.MasterDataSet["txtTZBJDHQLJ"] = tBJFLXX.InvestQuoteAcquirePath;
+				e.MasterDataSet["ApprovalFactorIdBox"] = dicOUT["PFYZ"];
+				e.MasterDataSet["BzApprovalFactorIdBox"] = dicOUT["BZPFYZ"];
+				e.MasterDataSet["BomFactorBox"] = dicOUT["BTYZ"];
+				e.MasterDataSet["SalesAmountBox"] = dicOUT["XSJEYZ"];
+				e.MasterDataSet["AdjustPriceBox"] = tBJFLXX.InvestPriceBookQuote;
+				e.MasterDataSet["AdjustBjdPathBox"] = tBJFLXX.InvestQuoteAcquirePath;
 			}
 			
 			//初始化弹出物品表格
-			InitGrid(e.MasterDataSet["cbxBJFLID"].Trim(), SalesDecimalPlaces, e.MasterDataSet["txtBJDYZ"].Trim(),e.MasterDataSet["txtYZWPIDList"].Trim(),e.MasterDataSet["txtTZJGBBJ"].Trim(),e.MasterDataSet["txtTZBJDHQLJ"].Trim(),
-			         e.MasterDataSet["txtReadOnlyYZ"].Trim(),e.MasterDataSet["txtZDWPIDList"].Trim(),e.MasterDataSet["txtPFYZID"].Trim(),strHidJSLMList);
+			InitGrid(e.MasterDataSet["CategoryCombo"].Trim(), SalesDecimalPlaces, e.MasterDataSet["BjdFactorBox"].Trim(),e.MasterDataSet["txtYZWPIDList"].Trim(),e.MasterDataSet["AdjustPriceBox"].Trim(),e.MasterDataSet["AdjustBjdPathBox"].Trim(),
+			         e.MasterDataSet["txtReadOnlyYZ"].Trim(),e.MasterDataSet["txtZDWPIDList"].Trim(),e.MasterDataSet["ApprovalFactorIdBox"].Trim(),strHidJSLMList);
 			string strYSID = GetYSIDXX("BK");
 			string strJLDW = base.GetOption(100860000, "BJU003");
 			string strBJSL = "0";
@@ -94,7 +94,7 @@ namespace BraraRia.SalesQuote
 			// Base adjustment coefficients for a new line. The same option value is passed for
 			// both unit arguments, so the lookup uses the configured default unit, not the unit
 			// chosen above from the first line.
-			Dictionary<string,double> dicTZYZ = XLBJDUtils.GetBJDYZZ0(e.MasterDataSet["cbxBJFLID"].Trim(), false, false, base.GetOption(100860000, "BJU003"), base.GetOption(100860000, "BJU003"), "", "", "", "", e.MasterDataSet["txtBJDID"].Trim());
+			Dictionary<string,double> dicTZYZ = XLBJDUtils.GetBJDYZZ0(e.MasterDataSet["CategoryCombo"].Trim(), false, false, base.GetOption(100860000, "BJU003"), base.GetOption(100860000, "BJU003"), "", "", "", "", e.MasterDataSet["txtBJDID"].Trim());
 			foreach(string strKey in dicTZYZ.Keys)
 			{
 				// Each group of coefficients goes in under a "TZYZ_" prefix. Keys shared between
@@ -104,28 +104,28 @@ namespace BraraRia.SalesQuote
 			}
 			// The bill type, payment term and unit coefficients are added only when the page
 			// carries that combo, so a category form without it adds nothing.
-			if(e.MasterDataSet.ContainsKey("cbxPJLX"))
+			if(e.MasterDataSet.ContainsKey("BillTypeComboBox"))
 			{
-				string strPJLX = e.MasterDataSet["cbxPJLX"].Trim();
-				Dictionary<string,double> dicPJLX = XLBJDUtils.GetBJDYZZ1(e.MasterDataSet["cbxBJFLID"].Trim(), strPJLX, base.GetOption(100860000, "BJU003"), base.GetOption(100860000, "BJU003"), "", "", "", "", e.MasterDataSet["txtBJDID"].Trim());
+				string strPJLX = e.MasterDataSet["BillTypeComboBox"].Trim();
+				Dictionary<string,double> dicPJLX = XLBJDUtils.GetBJDYZZ1(e.MasterDataSet["CategoryCombo"].Trim(), strPJLX, base.GetOption(100860000, "BJU003"), base.GetOption(100860000, "BJU003"), "", "", "", "", e.MasterDataSet["txtBJDID"].Trim());
 				foreach(string strKey in dicPJLX.Keys)
 				{
 					e.ResultPairs.Add("TZYZ_" + strKey, dicPJLX[strKey].ToString());
 				}
 			}
-			if(e.MasterDataSet.ContainsKey("cbxFKQXNR"))
+			if(e.MasterDataSet.ContainsKey("PaymentTermCombo"))
 			{
-				string strFKQXNR = e.MasterDataSet["cbxFKQXNR"].Trim();
-				Dictionary<string,double> dicFKQX = XLBJDUtils.GetBJDYZZ8(e.MasterDataSet["cbxBJFLID"].Trim(), strFKQXNR, base.GetOption(100860000, "BJU003"), base.GetOption(100860000, "BJU003"), "", "", "", "", e.MasterDataSet["txtBJDID"].Trim());
+				string strFKQXNR = e.MasterDataSet["PaymentTermCombo"].Trim();
+				Dictionary<string,double> dicFKQX = XLBJDUtils.GetBJDYZZ8(e.MasterDataSet["CategoryCombo"].Trim(), strFKQXNR, base.GetOption(100860000, "BJU003"), base.GetOption(100860000, "BJU003"), "", "", "", "", e.MasterDataSet["txtBJDID"].Trim());
 				foreach(string strKey in dicFKQX.Keys)
 				{
 					e.ResultPairs.Add("TZYZ_" + strKey, dicFKQX[strKey].ToString());
 				}
 			}
-			if(e.MasterDataSet.ContainsKey("cbxSYDWID"))
+			if(e.MasterDataSet.ContainsKey("SalesUnitComboBox"))
 			{
-				string strSYDWID = e.MasterDataSet["cbxSYDWID"].Trim();
-				Dictionary<string,double> dicSYDW = XLBJDUtils.GetBudgetAmountsTypeB(e.MasterDataSet["cbxBJFLID"].Trim(), strSYDWID, base.GetOption(100860000, "BJU003"), base.GetOption(100860000, "BJU003"), "", "", "", "", e.MasterDataSet["txtBJDID"].Trim());
+				string strSYDWID = e.MasterDataSet["SalesUnitComboBox"].Trim();
+				Dictionary<string,double> dicSYDW = XLBJDUtils.GetBudgetAmountsTypeB(e.MasterDataSet["CategoryCombo"].Trim(), strSYDWID, base.GetOption(100860000, "BJU003"), base.GetOption(100860000, "BJU003"), "", "", "", "", e.MasterDataSet["txtBJDID"].Trim());
 				foreach(string strKey in dicSYDW.Keys)
 				{
 					e.ResultPairs.Add("TZYZ_" + strKey, dicSYDW[strKey].ToString());
@@ -133,7 +133,7 @@ namespace BraraRia.SalesQuote
 			}
 			// The item ID is the part of strYSID before the first '|'; a value with no '|' is used
 			// whole.
-			Dictionary<string,double> dicYS = XLBJDUtils.GetBJDYZZD(e.MasterDataSet["cbxBJFLID"].Trim(), strYSID.Split(new char[]{'|'})[0].Trim(), base.GetOption(100860000, "BJU003"), base.GetOption(100860000, "BJU003"), "", "", "", "", e.MasterDataSet["txtBJDID"].Trim());
+			Dictionary<string,double> dicYS = XLBJDUtils.GetBJDYZZD(e.MasterDataSet["CategoryCombo"].Trim(), strYSID.Split(new char[]{'|'})[0].Trim(), base.GetOption(100860000, "BJU003"), base.GetOption(100860000, "BJU003"), "", "", "", "", e.MasterDataSet["txtBJDID"].Trim());
 			foreach(string strKey in dicYS.Keys)
 			{
 				e.ResultPairs.Add("TZYZ_" + strKey, dicYS[strKey].ToString());
@@ -147,27 +147,27 @@ namespace BraraRia.SalesQuote
 		protected void grdXLBJDMX_CopyRecord(object sender, CopyRecordEventArgs e)
 		{
 			//报价分类获得
-			PricingCategoryInfo tBJFLXX = XLBJDUtils.GetBJFLXX(e.MasterDataSet["cbxBJFLID"].Trim());
-			String strHidJSLMList = XLBJDUtils.GetHidJSLMList(e.MasterDataSet["cbxBJFLID"].Trim(),IsXjyFlag.Value.Equals("Y"),IsSjyFlag.Value.Equals("Y"),IsHjyFlag.Value.Equals("Y"));
-			if(e.MasterDataSet["txtBJDYZ"].Trim().Equals(""))
+			PricingCategoryInfo tBJFLXX = XLBJDUtils.GetBJFLXX(e.MasterDataSet["CategoryCombo"].Trim());
+			String strHidJSLMList = XLBJDUtils.GetHidJSLMList(e.MasterDataSet["CategoryCombo"].Trim(),IsXjyFlag.Value.Equals("Y"),IsSjyFlag.Value.Equals("Y"),IsHjyFlag.Value.Equals("Y"));
+			if(e.MasterDataSet["BjdFactorBox"].Trim().Equals(""))
 			{
-				Dictionary<String,String> dicOUT = XLBJDUtils.GetBJDYZ(e.MasterDataSet["cbxBJFLID"].Trim());
-				e.MasterDataSet["txtBJDYZ"] = dicOUT["BJDYZ"];
+				Dictionary<String,String> dicOUT = XLBJDUtils.GetBJDYZ(e.MasterDataSet["CategoryCombo"].Trim());
+				e.MasterDataSet["BjdFactorBox"] = dicOUT["BJDYZ"];
 				e.MasterDataSet["txtTJYSList"] = dicOUT["TJYSList"];
 				e.MasterDataSet["txtYZWPIDList"] = dicOUT["YZWPIDList"];
 				e.MasterDataSet["txtReadOnlyYZ"] = dicOUT["ReadOnlyYZ"];
 				e.MasterDataSet["txtZDWPIDList"] = dicOUT["ZDWPIDList"];
-				e.MasterDataSet["txtPFYZID"] = dicOUT["PFYZ"];
-				e.MasterDataSet["txtBZPFYZID"] = dicOUT["BZPFYZ"];
-				e.MasterDataSet["txtBTYZ"] = dicOUT["BTYZ"];
-				e.MasterDataSet["txtXSJEYZ"] = dicOUT["XSJEYZ"];
-				e.MasterDataSet["txtTZJGBBJ"] = tBJFLXX.InvestPriceBookQuote;
-				e.MasterDataSet["txtTZBJDHQLJ"] = tBJFLXX.InvestQuoteAcquirePath;
+				e.MasterDataSet["ApprovalFactorIdBox"] = dicOUT["PFYZ"];
+				e.MasterDataSet["BzApprovalFactorIdBox"] = dicOUT["BZPFYZ"];
+				e.MasterDataSet["BomFactorBox"] = dicOUT["BTYZ"];
+				e.MasterDataSet["SalesAmountBox"] = dicOUT["XSJEYZ"];
+				e.MasterDataSet["AdjustPriceBox"] = tBJFLXX.InvestPriceBookQuote;
+				e.MasterDataSet["AdjustBjdPathBox"] = tBJFLXX.InvestQuoteAcquirePath;
 			}
 			
 			//初始化弹出物品表格
-			InitGrid(e.MasterDataSet["cbxBJFLID"].Trim(), SalesDecimalPlaces, e.MasterDataSet["txtBJDYZ"].Trim(),e.MasterDataSet["txtYZWPIDList"].Trim(),e.MasterDataSet["txtTZJGBBJ"].Trim(),e.MasterDataSet["txtTZBJDHQLJ"].Trim(),
-			         e.MasterDataSet["txtReadOnlyYZ"].Trim(),e.MasterDataSet["txtZDWPIDList"].Trim(),e.MasterDataSet["txtPFYZID"].Trim(),strHidJSLMList);
+			InitGrid(e.MasterDataSet["CategoryCombo"].Trim(), SalesDecimalPlaces, e.MasterDataSet["BjdFactorBox"].Trim(),e.MasterDataSet["txtYZWPIDList"].Trim(),e.MasterDataSet["AdjustPriceBox"].Trim(),e.MasterDataSet["AdjustBjdPathBox"].Trim(),
+			         e.MasterDataSet["txtReadOnlyYZ"].Trim(),e.MasterDataSet["txtZDWPIDList"].Trim(),e.MasterDataSet["ApprovalFactorIdBox"].Trim(),strHidJSLMList);
 			// A copied line gets its sequence, original sequence and display order reset to "0",
 			// so it does not share them with the source line. The lock flag is set back to "N" and
 			// the maintainer and time are set to the current user and now.

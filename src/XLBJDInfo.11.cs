@@ -20,12 +20,30 @@ namespace BraraRia.SalesQuote
         /// <summary>
         /// 明细表格 QuoteDetailGrid 的计算字段事件：依次交给各 CalcField_ 处理，
         /// 每个只处理自己的 e.EventFieldName(颜色；产品报价；表价、因子、调整等其余字段)。
-        /// amountColumnKeys(有金额列的因子，表格里金额列紧跟因子列)取自 SalesAmountBox，同建表格列时(XLBJDInfo.4.aspx.cs)
+        /// amountColumnKeys(有金额列的因子，表格里金额列紧跟因子列)取自 SalesAmountBox，同建表格列时(XLBJDInfo.4.aspx.cs)；
+        /// 报价分类、选项、行的单位/数量/锁定与因子值先取好，同新增行(XLBJDInfo.10.cs)与 CalcRow(XLBJDInfo.21.cs)
         /// </summary>
         protected void QuoteDetailGrid_CalculateField(object sender, BraraRia.N_CONTROL.CalculateFieldEventArgs e)
         {
             dicChangedField = new Dictionary<string, string>();
             amountColumnKeys = SalesAmountBox.Text.Trim();
+            string sCategory = e.MasterDataSet["CategoryCombo"].Trim();
+            bidCategory = XLBJDUtils.GetBJFLXX(sCategory);
+            OptionBJU003 = GetOption(100860000, "BJU003");
+            sBJU060 = GetOption(100860000, "BJU060");
+            sFSYZ = XLBJDUtils.GetBJDYZ(sCategory)["FSYZ"];
+            priceDecimalDigits = bidCategory.ProductQuoteDecimals;
+            sJMBGSYZID = bidCategory.SimplifiedReportUserId;
+            sJMBYZJJFS = XLBJDUtils.GetYZXXByYZID(sJMBGSYZID).SettleMode;
+            Func<string, string> v = f => e.RowData.ContainsKey(f) ? e.RowData[f].Trim() : "";
+            measureUnit = v("XLXSBJDMX_JLDW");
+            quoteQuantity = tempQuoteQuantity = CMISproConvert.StrToFloat(v("XLXSBJDMX_BJSL"), 0.0);
+            isQuoteBlocked = v("XLXSBJDMX_BJSDBZ") == "Y";
+            adjustmentFormula = v("XLXSBJDMX_TZZDXJ");
+            priceFactor01 = v("TZYZ_BJ01"); priceFactor02 = v("TZYZ_BJ02"); priceFactor03 = v("TZYZ_BJ03"); priceFactor04 = v("TZYZ_BJ04"); priceFactor05 = v("TZYZ_BJ05");
+            priceFactor06 = v("TZYZ_BJ06"); priceFactor07 = v("TZYZ_BJ07"); priceFactor08 = v("TZYZ_BJ08"); priceFactor09 = v("TZYZ_BJ09"); priceFactor10 = v("TZYZ_BJ10");
+            priceFactor11 = v("TZYZ_BJ11"); priceFactor12 = v("TZYZ_BJ12"); priceFactor13 = v("TZYZ_BJ13"); priceFactor14 = v("TZYZ_BJ14"); priceFactor15 = v("TZYZ_BJ15");
+            priceFactor16 = v("TZYZ_BJ16"); priceFactor17 = v("TZYZ_BJ17"); priceFactor18 = v("TZYZ_BJ18"); priceFactor19 = v("TZYZ_BJ19"); priceFactor20 = v("TZYZ_BJ20");
             CalcField_XLYSID(e);
             CalcField_BJSL_CPBJ(e);
             CalcField_JGBBJ_TZCL(e);
@@ -41,14 +59,14 @@ namespace BraraRia.SalesQuote
                 string sXLBZID = e.RowData["XLXSBJDMX_XLBZID"].ToString().Trim().Split('|')[0].Trim();
                 string sTZFYID = e.RowData["XLXSBJDMX_XLYSID"].ToString().Trim().Split('|')[0].Trim();
                 string sDYDJID = e.RowData["XLXSBJDMX_DYDJID"].ToString().Trim().Split('|')[0].Trim();
-                string sBJFLID = e.MasterDataSet["cbxBJFLID"].Trim();
+                string sBJFLID = e.MasterDataSet["CategoryCombo"].Trim();
                 Dictionary<string, double> dic = new Dictionary<string, double>();
 
                 // txtTJYSList is a comma-wrapped list of flags. ",D," and ",H," each enable one
                 // source of factor values keyed on colour.
                 if (e.MasterDataSet["txtTJYSList"].Contains(",D,"))
                 {
-                    dic = XLBJDUtils.GetBJDYZZD(e.MasterDataSet["cbxBJFLID"].Trim(), sTZFYID, measureUnit, OptionBJU003, sXLXHID, sXLGGID, sXLBZID, sDYDJID, e.MasterDataSet["txtBJDID"].Trim());
+                    dic = XLBJDUtils.GetBJDYZZD(e.MasterDataSet["CategoryCombo"].Trim(), sTZFYID, measureUnit, OptionBJU003, sXLXHID, sXLGGID, sXLBZID, sDYDJID, e.MasterDataSet["txtBJDID"].Trim());
                 }
 
                 Dictionary<string, double> dic1 = new Dictionary<string, double>();
@@ -56,7 +74,7 @@ namespace BraraRia.SalesQuote
                 {
                     // Stored on the instance. GetBJDYZZH needs the spec's ZXJM value.
                     specInfoByGroup = XLBJDUtils.GetXXJGIDByXLGGID(sXLGGID, sXLXHID);
-                    dic1 = XLBJDUtils.GetBJDYZZH(e.MasterDataSet["cbxBJFLID"].Trim(), sXLXHID, sDYDJID, sTZFYID, CMISproConvert.StrToFloat(specInfoByGroup["ZXJM"]), tempQuoteQuantity, measureUnit, OptionBJU003, e.MasterDataSet["txtBJDID"].Trim());
+                    dic1 = XLBJDUtils.GetBJDYZZH(e.MasterDataSet["CategoryCombo"].Trim(), sXLXHID, sDYDJID, sTZFYID, CMISproConvert.StrToFloat(specInfoByGroup["ZXJM"]), tempQuoteQuantity, measureUnit, OptionBJU003, e.MasterDataSet["txtBJDID"].Trim());
                 }
 
                 bool bJJFirst = XLBJDUtils.JJFirst_BJDYZ(sBJFLID);
@@ -196,7 +214,7 @@ namespace BraraRia.SalesQuote
                                 // Each column's operator comes from a "key|header(XX)" tag in
                                 // txtBJDYZ. This is a substring match, so the header text must
                                 // match the cleaned HeaderText exactly.
-                                if (e.MasterDataSet["txtBJDYZ"].Contains(sKey.Substring(5) + "|" + sKeyText + "(JJ)"))
+                                if (e.MasterDataSet["BjdFactorBox"].Contains(sKey.Substring(5) + "|" + sKeyText + "(JJ)"))
                                 {
                                     if (dic.ContainsKey(sKey.Substring(5))) dFJJSUM = dFJJSUM + dic[sKey.Substring(5)];
                                     else if (dic1.ContainsKey(sKey.Substring(5))) dFJJSUM = dFJJSUM + dic1[sKey.Substring(5)];
@@ -220,34 +238,34 @@ namespace BraraRia.SalesQuote
                                 string sKey = QuoteDetailGrid.Columns[j].DataField;
                                 string sKeyText = QuoteDetailGrid.Columns[j].HeaderText.Trim().Replace("()", "").Replace("(%)", "").Replace("(元)", "");
 
-                                if (e.MasterDataSet["txtBJDYZ"].Contains(sKey.Substring(5) + "|" + sKeyText + "(JD)"))
+                                if (e.MasterDataSet["BjdFactorBox"].Contains(sKey.Substring(5) + "|" + sKeyText + "(JD)"))
                                 {
                                     if (dicDBYZZYZ.ContainsKey(sKey.Substring(5))) dRs = dRs * (1.0 + dicDBYZZYZ[sKey.Substring(5)] / 100.0); // 加点
                                 }
-                                else if (e.MasterDataSet["txtBJDYZ"].Contains(sKey.Substring(5) + "|" + sKeyText + "(KD)"))
+                                else if (e.MasterDataSet["BjdFactorBox"].Contains(sKey.Substring(5) + "|" + sKeyText + "(KD)"))
                                 {
                                     // Deduction point: the price is divided by (1 - p/100), so 100
                                     // at 20 gives 125. A value of exactly 100 divides by zero and
                                     // gives infinity, and over 100 gives a negative price.
                                     if (dicDBYZZYZ.ContainsKey(sKey.Substring(5))) dRs = dRs / (1.0 - dicDBYZZYZ[sKey.Substring(5)] / 100); // 扣点
                                 }
-                                else if (e.MasterDataSet["txtBJDYZ"].Contains(sKey.Substring(5) + "|" + sKeyText + "(DD)"))
+                                else if (e.MasterDataSet["BjdFactorBox"].Contains(sKey.Substring(5) + "|" + sKeyText + "(DD)"))
                                 {
                                     if (dicDBYZZYZ.ContainsKey(sKey.Substring(5))) dRs = dRs / (1.0 + dicDBYZZYZ[sKey.Substring(5)] / 100); // 搭点
                                 }
-                                else if (e.MasterDataSet["txtBJDYZ"].Contains(sKey.Substring(5) + "|" + sKeyText + "(MD)"))
+                                else if (e.MasterDataSet["BjdFactorBox"].Contains(sKey.Substring(5) + "|" + sKeyText + "(MD)"))
                                 {
                                     if (dicDBYZZYZ.ContainsKey(sKey.Substring(5))) dRs = dRs * (1.0 - dicDBYZZYZ[sKey.Substring(5)] / 100); // 减点
                                 }
-                                else if (e.MasterDataSet["txtBJDYZ"].Contains(sKey.Substring(5) + "|" + sKeyText + "(MP)"))
+                                else if (e.MasterDataSet["BjdFactorBox"].Contains(sKey.Substring(5) + "|" + sKeyText + "(MP)"))
                                 {
                                     if (dicDBYZZYZ.ContainsKey(sKey.Substring(5))) dRs = dRs * (dicDBYZZYZ[sKey.Substring(5)] / 100); // 乘百分比
                                 }
-                                else if (e.MasterDataSet["txtBJDYZ"].Contains(sKey.Substring(5) + "|" + sKeyText + "(MX)"))
+                                else if (e.MasterDataSet["BjdFactorBox"].Contains(sKey.Substring(5) + "|" + sKeyText + "(MX)"))
                                 {
                                     if (dicDBYZZYZ.ContainsKey(sKey.Substring(5))) dRs = dRs * dicDBYZZYZ[sKey.Substring(5)]; // 乘系数
                                 }
-                                else if (e.MasterDataSet["txtBJDYZ"].Contains(sKey.Substring(5) + "|" + sKeyText + "(DX)"))
+                                else if (e.MasterDataSet["BjdFactorBox"].Contains(sKey.Substring(5) + "|" + sKeyText + "(DX)"))
                                 {
                                     if (dicDBYZZYZ.ContainsKey(sKey.Substring(5)))
                                     {
@@ -265,7 +283,7 @@ namespace BraraRia.SalesQuote
                                         }
                                     }
                                 }
-                                else if (e.MasterDataSet["txtBJDYZ"].Contains(sKey.Substring(5) + "|" + sKeyText + "(SX)"))
+                                else if (e.MasterDataSet["BjdFactorBox"].Contains(sKey.Substring(5) + "|" + sKeyText + "(SX)"))
                                 {
                                     if (dicDBYZZYZ.ContainsKey(sKey.Substring(5)))
                                     {
@@ -296,7 +314,7 @@ namespace BraraRia.SalesQuote
                     // the sales decimal places.
                     dRs = NumberUtils.RoundX(dRs, CMISproConvert.StrToInt(priceDecimalDigits) > SalesDecimalPlaces ? CMISproConvert.StrToInt(priceDecimalDigits) : SalesDecimalPlaces);
 
-                    string sBTYZ = e.MasterDataSet["txtBTYZ"];
+                    string sBTYZ = e.MasterDataSet["BomFactorBox"];
                     if (!sBTYZ.Equals(""))
                     {
                         foreach (string sKey in sBTYZ.Split(','))

@@ -76,7 +76,7 @@ namespace BraraRia.SalesQuote
                 {
                     // The quote category selected on the master record picks both the calculation
                     // rule and the order in which factors are applied.
-                    string sCurBJFLID = e.MasterDataSet["cbxBJFLID"].Trim();
+                    string sCurBJFLID = e.MasterDataSet["CategoryCombo"].Trim();
                     //获取投资类产品报价公式
                     string sTZQCPBJGS = XLBJDUtils.GetQuoteCalcRule(sCurBJFLID);
                     // An empty rule means the price is explained by the configured factors. The
@@ -195,7 +195,7 @@ namespace BraraRia.SalesQuote
                             // The match is a substring test on the txtBJDYZ text, using the key,
                             // "|", the cleaned header text and the tag. The header cleanup must
                             // match how that text was built, or no operator will match.
-                            if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JJ)"))
+                            if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JJ)"))
                             {
                                 //推荐因子、汇总增值因子（除发生分类增值因子）的除法
                                 if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
@@ -235,35 +235,35 @@ namespace BraraRia.SalesQuote
 
                                     //推荐因子、汇总增值因子（包括发生分类增值因子）的计算
                                     //除法
-                                    if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JD)"))
+                                    if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG /= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //不加
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(KD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(KD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG *= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //乘法
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG *= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG /= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //相除
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG = HisXInSheSolJiaG / dicTYZZDJ[_sDataField.Substring(5)] * 100.0;
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                         {
@@ -276,7 +276,7 @@ namespace BraraRia.SalesQuote
                                                 bJCError = true;
                                         }
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                         {
@@ -286,7 +286,7 @@ namespace BraraRia.SalesQuote
                                                 bJCError = true;
                                         }
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(SX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(SX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                         {
@@ -324,35 +324,35 @@ namespace BraraRia.SalesQuote
                                     string _sHeaderText = QuoteDetailGrid.Columns[iIndex].HeaderText.Trim().Replace("()", "").Replace("(%)", "").Replace("(元)", "");
 
                                     //除法
-                                    if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JD)"))
+                                    if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG /= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //不加
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(KD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(KD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG *= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //乘法
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG *= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG /= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //相除
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG = HisXInSheSolJiaG / dicTYZZDJ[_sDataField.Substring(5)] * 100.0;
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                         {
@@ -362,7 +362,7 @@ namespace BraraRia.SalesQuote
                                                 bJCError = true;
                                         }
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                         {
@@ -372,7 +372,7 @@ namespace BraraRia.SalesQuote
                                                 bJCError = true;
                                         }
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(SX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(SX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                         {
@@ -408,46 +408,46 @@ namespace BraraRia.SalesQuote
                                 {
                                     // Each tag is solved for its rate. Example for "(JD)":
                                     // stripped 110 against base 100 gives (110/100-1)*100 = 10.
-                                    if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(JD)"))
+                                    if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(JD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                             dOne = (HisXInSheSolJiaG / dZZJGBJ - 1) * 100.0;
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(KD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(KD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                             dOne = (1 - dZZJGBJ / HisXInSheSolJiaG) * 100.0;
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(DD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(DD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                             dOne = (dZZJGBJ / HisXInSheSolJiaG - 1) * 100.0;
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(MD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(MD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                             dOne = (HisXInSheSolJiaG / dZZJGBJ - 1) * 100.0;
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(MP)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(MP)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                             dOne = HisXInSheSolJiaG / dZZJGBJ * 100.0;
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(MX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(MX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                         {
                                             dOne = HisXInSheSolJiaG / dZZJGBJ;
                                         }
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(DX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(DX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                         {
                                             dOne = dZZJGBJ / HisXInSheSolJiaG;
                                         }
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(SX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(SX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                         {
@@ -489,37 +489,37 @@ namespace BraraRia.SalesQuote
                                     string _sDataField = QuoteDetailGrid.Columns[iIndex].DataField;
                                     string _sHeaderText = QuoteDetailGrid.Columns[iIndex].HeaderText.Trim().Replace("()", "").Replace("(%)", "").Replace("(元)", "");
 
-                                    if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JD)"))
+                                    if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG *= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(KD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(KD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG /= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG /= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG *= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG *= dicTYZZDJ[_sDataField.Substring(5)] / 100.0;
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG *= dicTYZZDJ[_sDataField.Substring(5)];
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                         {
@@ -530,7 +530,7 @@ namespace BraraRia.SalesQuote
                                         }
 
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(SX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(SX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
                                         {
@@ -562,35 +562,35 @@ namespace BraraRia.SalesQuote
                                     string _sHeaderText = QuoteDetailGrid.Columns[iIndex].HeaderText.Trim().Replace("()", "").Replace("(%)", "").Replace("(元)", "");
 
                                     //除法
-                                    if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JD)"))
+                                    if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG /= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //不加
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(KD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(KD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG *= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //乘法
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG *= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG /= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //相除
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                             HisXInSheSolJiaG = HisXInSheSolJiaG / dicTYZZDJ[_sDataField.Substring(5)] * 100.0;
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                         {
@@ -600,7 +600,7 @@ namespace BraraRia.SalesQuote
                                                 bJCError = true;
                                         }
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                         {
@@ -610,7 +610,7 @@ namespace BraraRia.SalesQuote
                                                 bJCError = true;
                                         }
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(SX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(SX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                         {
@@ -642,46 +642,46 @@ namespace BraraRia.SalesQuote
                                 }
                                 else
                                 {
-                                    if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(JD)"))
+                                    if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(JD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                             dOne = (HisXInSheSolJiaG / dZZJGBJ - 1) * 100.0;
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(KD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(KD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                             dOne = (1 - dZZJGBJ / HisXInSheSolJiaG) * 100.0;
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(DD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(DD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                             dOne = (dZZJGBJ / HisXInSheSolJiaG - 1) * 100.0;
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(MD)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(MD)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                             dOne = (HisXInSheSolJiaG / dZZJGBJ - 1) * 100.0;
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(MP)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(MP)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                             dOne = HisXInSheSolJiaG / dZZJGBJ * 100.0;
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(MX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(MX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                         {
                                             dOne = HisXInSheSolJiaG / dZZJGBJ;
                                         }
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(DX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(DX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                         {
                                             dOne = dZZJGBJ / HisXInSheSolJiaG;
                                         }
                                     }
-                                    else if (e.MasterDataSet["txtBJDYZ"].Contains(sFSYZID + "|" + sTJYZID + "(SX)"))
+                                    else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(SX)"))
                                     {
                                         if (dicTYZZDJ.ContainsKey(sFSYZID))
                                         {

@@ -297,7 +297,7 @@ namespace BraraRia.SalesQuote
                 string strMinYZJE = "";
                 string strMinYZZ = "";
                 string strMaxYZZ = "";
-                string strSelectBJFL = e.MasterDataSet["cbxBJFLID"].Trim();
+                string strSelectBJFL = e.MasterDataSet["CategoryCombo"].Trim();
                 bool bJJFirst = XLBJDUtils.JJFirst_BJDYZ(strSelectBJFL);
 
 
@@ -352,10 +352,10 @@ namespace BraraRia.SalesQuote
                     // after cbxSYDWID, so when both are present the cbxKHID limits win.
                     if (XLBJDUtils.GetYZXXByYZID(sJMBGSYZID).Expression == "B")
                     {
-                        if (e.MasterDataSet.ContainsKey("cbxSYDWID"))
+                        if (e.MasterDataSet.ContainsKey("SalesUnitComboBox"))
                         {
-                            strMinYZZ = XLBJDUtils.GetMinYZZB(e.MasterDataSet["cbxSYDWID"].Trim(), sJMBGSYZID, dHSBL);
-                            strMaxYZZ = XLBJDUtils.GetMaxYZZB(e.MasterDataSet["cbxSYDWID"].Trim(), sJMBGSYZID, dHSBL);
+                            strMinYZZ = XLBJDUtils.GetMinYZZB(e.MasterDataSet["SalesUnitComboBox"].Trim(), sJMBGSYZID, dHSBL);
+                            strMaxYZZ = XLBJDUtils.GetMaxYZZB(e.MasterDataSet["SalesUnitComboBox"].Trim(), sJMBGSYZID, dHSBL);
                         }
 
                         if (e.MasterDataSet.ContainsKey("cbxKHID"))
@@ -414,10 +414,10 @@ namespace BraraRia.SalesQuote
 
                     if (XLBJDUtils.GetYZXXByYZID(e.EventFieldName.Replace("TZYZ_", "")).Expression == "B")
                     {
-                        if (e.MasterDataSet.ContainsKey("cbxSYDWID"))
+                        if (e.MasterDataSet.ContainsKey("SalesUnitComboBox"))
                         {
-                            strMinYZZ = XLBJDUtils.GetMinYZZB(e.MasterDataSet["cbxSYDWID"].Trim(), e.EventFieldName.Replace("TZYZ_", ""), dHSBL);
-                            strMaxYZZ = XLBJDUtils.GetMaxYZZB(e.MasterDataSet["cbxSYDWID"].Trim(), e.EventFieldName.Replace("TZYZ_", ""), dHSBL);
+                            strMinYZZ = XLBJDUtils.GetMinYZZB(e.MasterDataSet["SalesUnitComboBox"].Trim(), e.EventFieldName.Replace("TZYZ_", ""), dHSBL);
+                            strMaxYZZ = XLBJDUtils.GetMaxYZZB(e.MasterDataSet["SalesUnitComboBox"].Trim(), e.EventFieldName.Replace("TZYZ_", ""), dHSBL);
                         }
 
                         if (e.MasterDataSet.ContainsKey("cbxKHID"))
@@ -645,7 +645,7 @@ namespace BraraRia.SalesQuote
                             // txtBJDYZ is searched as plain text for "id|name(JJ)". The header is
                             // stripped of "()", "(%)" and "(元)" so that it matches. A renamed
                             // column header stops the factor from being found.
-                            if (e.MasterDataSet["txtBJDYZ"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(JJ)"))
+                            if (e.MasterDataSet["BjdFactorBox"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(JJ)"))
                             {
                                 if (strYZNM.Substring(5).Trim().Equals(strMinYZID))
                                 {
@@ -679,7 +679,7 @@ namespace BraraRia.SalesQuote
 
                             // Only the first matching tag in this else-if chain applies to a
                             // column. A factor listed with two modes uses the earlier one here.
-                            if (e.MasterDataSet["txtBJDYZ"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(JD)"))
+                            if (e.MasterDataSet["BjdFactorBox"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(JD)"))
                             {
                                 if (dicTJYZXS.ContainsKey(strYZNM.Substring(5)))
                                 {
@@ -687,7 +687,7 @@ namespace BraraRia.SalesQuote
                                     dBJJCPBJ *= 1 + dicTJYZXS[strYZNM.Substring(5)] / 100;
                                 }
                             }
-                            else if (e.MasterDataSet["txtBJDYZ"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(KD)"))
+                            else if (e.MasterDataSet["BjdFactorBox"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(KD)"))
                             {
                                 if (dicTJYZXS.ContainsKey(strYZNM.Substring(5)))
                                 {
@@ -695,7 +695,7 @@ namespace BraraRia.SalesQuote
                                     dBJJCPBJ /= 1 - dicTJYZXS[strYZNM.Substring(5)] / 100;
                                 }
                             }
-                            else if (e.MasterDataSet["txtBJDYZ"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(DD)"))
+                            else if (e.MasterDataSet["BjdFactorBox"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(DD)"))
                             {
                                 if (dicTJYZXS.ContainsKey(strYZNM.Substring(5)))
                                 {
@@ -703,7 +703,7 @@ namespace BraraRia.SalesQuote
                                     dBJJCPBJ /= 1 + dicTJYZXS[strYZNM.Substring(5)] / 100;
                                 }
                             }
-                            else if (e.MasterDataSet["txtBJDYZ"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(MD)"))
+                            else if (e.MasterDataSet["BjdFactorBox"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(MD)"))
                             {
                                 if (dicTJYZXS.ContainsKey(strYZNM.Substring(5)))
                                 {
@@ -711,7 +711,7 @@ namespace BraraRia.SalesQuote
                                     dBJJCPBJ *= 1 - dicTJYZXS[strYZNM.Substring(5)] / 100;
                                 }
                             }
-                            else if (e.MasterDataSet["txtBJDYZ"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(MP)"))
+                            else if (e.MasterDataSet["BjdFactorBox"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(MP)"))
                             {
                                 if (dicTJYZXS.ContainsKey(strYZNM.Substring(5)))
                                 {
@@ -720,7 +720,7 @@ namespace BraraRia.SalesQuote
                                     dBJJCPBJ *= dicTJYZXS[strYZNM.Substring(5)] / 100;
                                 }
                             }
-                            else if (e.MasterDataSet["txtBJDYZ"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(MX)"))
+                            else if (e.MasterDataSet["BjdFactorBox"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(MX)"))
                             {
                                 if (dicTJYZXS.ContainsKey(strYZNM.Substring(5)))
                                 {
@@ -728,7 +728,7 @@ namespace BraraRia.SalesQuote
                                     dBJJCPBJ *= dicTJYZXS[strYZNM.Substring(5)];
                                 }
                             }
-                            else if (e.MasterDataSet["txtBJDYZ"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(DX)"))
+                            else if (e.MasterDataSet["BjdFactorBox"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(DX)"))
                             {
                                 if (dicTJYZXS.ContainsKey(strYZNM.Substring(5)))
                                 {
@@ -744,7 +744,7 @@ namespace BraraRia.SalesQuote
                                     }
                                 }
                             }
-                            else if (e.MasterDataSet["txtBJDYZ"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(SX)"))
+                            else if (e.MasterDataSet["BjdFactorBox"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(SX)"))
                             {
                                 if (dicTJYZXS.ContainsKey(strYZNM.Substring(5)))
                                 {
@@ -777,7 +777,7 @@ namespace BraraRia.SalesQuote
                     }
                 }
 
-                string strBTYZ = e.MasterDataSet["txtBTYZ"];
+                string strBTYZ = e.MasterDataSet["BomFactorBox"];
                 if (!strBTYZ.Equals(""))
                 {
                     string[] arrBTYZ = strBTYZ.Split(',');

@@ -221,7 +221,7 @@ namespace BraraRia.SalesQuote
             strSQL.Clear();
             strSQL.Add("select XLXSBJD_BJFLID,XLXSBJD_SYDWID,XLXSBJD_FKQXNR,XLXSBJD_PJLX,");
             strSQL.Add("       XLXSBJD_BJRQ,XLXSBJD_JGBID,XLXSBJD_TJ,XLXSBJD_LJ,");
-            strSQL.Add("       XLXSBJD_BJSM,XLXSBJD_SQRGH ");
+            strSQL.Add("       XLXSBJD_BJSM,XLXSBJD_BXSM,XLXSBJD_SQRGH ");
             strSQL.Add("  from XLXSBJD");
             strSQL.Add(" where XLXSBJD_BJDID=:pOLDBJDID");
             // txtOLDBJDID2 still holds the source quote id here. It is overwritten with the new id
@@ -239,6 +239,9 @@ namespace BraraRia.SalesQuote
 
             string sError = "";
             PricingCategoryInfo bjflxx = XLBJDUtils.GetBJFLXX(CategoryCombo.SelectedValue.Trim());
+            // The save steps below (HandleHeadForInsertOrCopy ... HandleMinPriceAfterCopy) read the page's dberp, SQL and
+            // bidCategory: they are this transaction's database, command and the quote's category.
+            dberp = db; SQL = strSQL; bidCategory = bjflxx;
             pzxx = XLBJDUtils.GetQuoteConfigByMdId(100860000);
             try
             {

@@ -589,7 +589,7 @@ namespace BraraRia.SalesQuote
             N_MISPRO.Data.TDatabase IAccessInfo = N_MISPRO.Data.TContextDatabases.GetDatabase("DBERP");
             N_MISPRO.Data.SqlBuilder IsqlInfo = new N_MISPRO.Data.SqlBuilder(IAccessInfo);
             IsqlInfo.Clear();
-            IsqlInfo.Add(" select XLXSBJDMX_XLXHID,XLXSBJDMX_XLGGID,XLXSBJDMX_XLBZID,XLXSBJDMX_DYDJID,XLXSBJDMX_XSSX ");
+            IsqlInfo.Add(" select XLXSBJDMX_BJCP,XLXSBJDMX_XLXHID,XLXSBJDMX_XLGGID,XLXSBJDMX_XLBZID,XLXSBJDMX_DYDJID,XLXSBJDMX_XSSX ");
             for (int i = 1; i <= 80; i++)
             {
                 string sCLS = i.ToString().PadLeft(2, '0');

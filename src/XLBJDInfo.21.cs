@@ -473,7 +473,8 @@ namespace BraraRia.SalesQuote
         /// 按明细行当前的表价和因子列重算报价，算法同明细表格计算字段修改表价时(CalcField_JGBBJ_TZCL)：
         /// 有报价计算公式时按公式，否则按表格的因子列(txtBJDYZ 中的计价方式 JJ/JD/KD/DD/MD/MP/MX/DX/SX)逐个计算；
         /// 必填因子(BomFactorBox)有为 0 的报价为 0；保留调整比例 XLXSBJDMX_TZCPBJ。
-        /// 返回 XLXSBJDMX_TZQCPBJ、XLXSBJDMX_TZCPBJ、XLXSBJDMX_CPBJ、XLXSBJDMX_BJXJKD、XLXSBJDMX_BJXJJJ、XJBJCE
+        /// 返回 XLXSBJDMX_TZQCPBJ、XLXSBJDMX_TZCPBJ、XLXSBJDMX_CPBJ、XLXSBJDMX_BJXJKD、XLXSBJDMX_BJXJJJ、XJBJCE，
+        /// 及调用方写回的金额与比例(TZQBJJE、BJJE、TZHDJ、JGBBJJCE/JCL、CLCBJCL、JGBBJLJJCL；最低限价与结算价保持行上的值)
         /// </summary>
         private Dictionary<string, double> CalcRow(System.Web.UI.WebControls.GridViewRow row, Dictionary<string, string> dicTJYZIDXX, Dictionary<string, string> dicTYYZIDXX, string sCPBJMRXSWS)
         {
@@ -488,6 +489,7 @@ namespace BraraRia.SalesQuote
         private Dictionary<string, double> CalcRow(Func<string, string> v, Dictionary<string, string> dicTJYZIDXX, Dictionary<string, string> dicTYYZIDXX, string sCPBJMRXSWS)
         {
             string sBJFLID = CategoryCombo.SelectedValue.Trim();
+            bidCategory = XLBJDUtils.GetBJFLXX(sBJFLID);
             string sBJDYZ = BjdFactorBox.Text;
             string sAmountKeys = SalesAmountBox.Text.Trim();
             double dJGBBJ = CMISproConvert.StrToFloat(v("XLXSBJDMX_JGBBJ"), 0.0);
@@ -583,6 +585,35 @@ namespace BraraRia.SalesQuote
             dicRes.Add("XLXSBJDMX_BJXJKD", 0);
             dicRes.Add("XLXSBJDMX_BJXJJJ", 0);
             dicRes.Add("XJBJCE", CMISproConvert.StrToFloat(v("XLXSBJDMX_CPBJXJ"), 0.0) - dCPBJ);
+            // The line's amounts and rates as CalcField_JGBBJ_TZCL works them out for a new price; the minimum
+            // and settlement prices are not recalculated here and keep the line's values.
+            double dBJSL = CMISproConvert.StrToFloat(v("XLXSBJDMX_BJSL"), 0.0);
+            double dTZQBJJE = NumberUtils.RoundX(dBJSL * dCPBJ, 2);
+            double dBJJE = dTZQBJJE + CMISproConvert.StrToFloat(v("XLXSBJDMX_TZBJJE"), 0.0);
+            double dJGBBJ_JE = dJGBBJ * dBJSL, dJGBBJ_JE1 = NumberUtils.RoundX(dJGBBJ_JE, 2);
+            string sJCLLX = bidCategory.QuoteBaseMaterialType.Trim(), sLJJCLLX = bidCategory.AccessoryMaterialType.Trim();
+            double dJGBBJJCE = sJCLLX == "1" || sJCLLX == "4" ? dBJJE - dJGBBJ_JE1 : sJCLLX == "2" ? dJGBBJ_JE1 - dBJJE : 0.0;
+            double dJGBBJJCJ = sJCLLX == "1" || sJCLLX == "4" ? dBJJE - dJGBBJ_JE : sJCLLX == "2" ? dJGBBJ_JE - dBJJE : 0.0;
+            double dJGBBJJCL = 0.0;
+            if (sJCLLX == "1" && dBJJE != 0) dJGBBJJCL = NumberUtils.RoundX(dJGBBJJCJ * 100 / dBJJE, 2);
+            else if ((sJCLLX == "2" || sJCLLX == "4") && dJGBBJ_JE != 0) dJGBBJJCL = NumberUtils.RoundX(dJGBBJJCJ * 100 / dJGBBJ_JE, 2);
+            else if (sJCLLX == "3" && dBJJE != 0) dJGBBJJCL = NumberUtils.RoundX(dJGBBJ_JE * 100 / dBJJE, 2);
+            double dCLCB = CMISproConvert.StrToFloat(v("XLXSBJDMX_CLCB"), 0.0), dBJDHQCLCB = CMISproConvert.StrToFloat(v("XLXSBJDMX_BJDHQCLCB"), 0.0);
+            double dCLCBJCL = 0.0;
+            if (sLJJCLLX == "1" && dBJJE != 0) dCLCBJCL = NumberUtils.RoundX((dBJJE - dCLCB * dBJSL) * 100 / dBJJE, 2);
+            else if (sLJJCLLX == "2" && dBJJE != 0) dCLCBJCL = NumberUtils.RoundX((dBJJE - dBJDHQCLCB * dBJSL) * 100 / dBJJE, 2);
+            else if (sLJJCLLX == "3" && dBJDHQCLCB * dBJSL != 0) dCLCBJCL = NumberUtils.RoundX((dBJJE - dBJDHQCLCB * dBJSL) * 100 / (dBJDHQCLCB * dBJSL), 2);
+            else if (sLJJCLLX == "4" && dBJJE != 0) dCLCBJCL = NumberUtils.RoundX(dBJDHQCLCB * dBJSL * 100 / dBJJE, 2);
+            double dBJLJJCL = bidCategory.QuoteAccessoryMaterialType.Trim() == "1" && dJGBBJ_JE1 != 0 ? NumberUtils.RoundX((dJGBBJ_JE1 - dBJSL * dBJDHQCLCB) / dJGBBJ_JE1 * 100, 2) : 0.0;
+            dicRes.Add("XLXSBJDMX_TZQBJJE", dTZQBJJE);
+            dicRes.Add("XLXSBJDMX_BJJE", dBJJE);
+            dicRes.Add("TZHDJ", dBJSL == 0 ? 0.0 : dBJJE / dBJSL);
+            dicRes.Add("XLXSBJDMX_JGBBJJCE", dJGBBJJCE);
+            dicRes.Add("XLXSBJDMX_JGBBJJCL", dJGBBJJCL);
+            dicRes.Add("XLXSBJDMX_CLCBJCL", dCLCBJCL);
+            dicRes.Add("XLXSBJDMX_JGBBJLJJCL", dBJLJJCL);
+            foreach (string f in new[] { "XLXSBJDMX_TZQZDXJ", "XLXSBJDMX_TZZDXJ", "XLXSBJDMX_ZDXJ", "XLXSBJDMX_JSJG", "XLXSBJDMX_JSJJE", "XLXSBJDMX_JSJJCL", "XLXSBJDMX_ZDXJJCL", "XLXSBJDMX_ZDXJJE" })
+                dicRes.Add(f, CMISproConvert.StrToFloat(v(f), 0.0));
             return dicRes;
         }
 

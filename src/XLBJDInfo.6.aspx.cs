@@ -15,7 +15,7 @@ namespace BraraRia.SalesQuote
         {
             #region 后台计算
             //报价方案分录
-            PricingCategoryInfo fl = XLBJDUtils.GetBJFLXX(e.MasterDataSet["cbxBJFLID"].Trim());
+            PricingCategoryInfo fl = XLBJDUtils.GetBJFLXX(e.MasterDataSet["CategoryCombo"].Trim());
 
             // When the price is not locked, the stored pre-adjustment price is recalculated with
             // the adjustment percentage; when it is locked, the entered price stays and the

@@ -23,31 +23,31 @@ public partial class XLBJDInfo : BDOBillBase
 {
     protected void grdXLBJDMX_GetDropListColumnItems(object sender, BraraRia.N_CONTROL.GetDropListColumnItemsEventArgs e)
     {
-        PricingCategoryInfo oBJFLXX = XLBJDUtils.GetBJFLXX(e.MasterDataSet["cbxBJFLID"].Trim());
-        string sJSLMList = XLBJDUtils.GetHidJSLMList(e.MasterDataSet["cbxBJFLID"].Trim(), this.IsXjyFlag.Value.Equals("Y"), this.IsSjyFlag.Value.Equals("Y"), this.IsHjyFlag.Value.Equals("Y"));
-        if (e.MasterDataSet["txtBJDYZ"].Trim().Equals(""))
+        PricingCategoryInfo oBJFLXX = XLBJDUtils.GetBJFLXX(e.MasterDataSet["CategoryCombo"].Trim());
+        string sJSLMList = XLBJDUtils.GetHidJSLMList(e.MasterDataSet["CategoryCombo"].Trim(), this.IsXjyFlag.Value.Equals("Y"), this.IsSjyFlag.Value.Equals("Y"), this.IsHjyFlag.Value.Equals("Y"));
+        if (e.MasterDataSet["BjdFactorBox"].Trim().Equals(""))
         {
-            Dictionary<string, string> dicBJDYZ = XLBJDUtils.GetBJDYZ(e.MasterDataSet["cbxBJFLID"].Trim());
-            e.MasterDataSet["txtBJDYZ"] = dicBJDYZ["BJDYZ"];
+            Dictionary<string, string> dicBJDYZ = XLBJDUtils.GetBJDYZ(e.MasterDataSet["CategoryCombo"].Trim());
+            e.MasterDataSet["BjdFactorBox"] = dicBJDYZ["BJDYZ"];
             e.MasterDataSet["txtTJYSList"] = dicBJDYZ["TJYSList"];
             e.MasterDataSet["txtYZWPIDList"] = dicBJDYZ["YZWPIDList"];
             e.MasterDataSet["txtReadOnlyYZ"] = dicBJDYZ["ReadOnlyYZ"];
             e.MasterDataSet["txtZDWPIDList"] = dicBJDYZ["ZDWPIDList"];
-            e.MasterDataSet["txtPFYZID"] = dicBJDYZ["PFYZ"];
-            e.MasterDataSet["txtBZPFYZID"] = dicBJDYZ["BZPFYZ"];
-            e.MasterDataSet["txtBTYZ"] = dicBJDYZ["BTYZ"];
-            e.MasterDataSet["txtXSJEYZ"] = dicBJDYZ["XSJEYZ"];
-            e.MasterDataSet["txtTZJGBBJ"] = oBJFLXX.InvestPriceBookQuote;
-            e.MasterDataSet["txtTZBJDHQLJ"] = oBJFLXX.InvestQuoteAcquirePath;
+            e.MasterDataSet["ApprovalFactorIdBox"] = dicBJDYZ["PFYZ"];
+            e.MasterDataSet["BzApprovalFactorIdBox"] = dicBJDYZ["BZPFYZ"];
+            e.MasterDataSet["BomFactorBox"] = dicBJDYZ["BTYZ"];
+            e.MasterDataSet["SalesAmountBox"] = dicBJDYZ["XSJEYZ"];
+            e.MasterDataSet["AdjustPriceBox"] = oBJFLXX.InvestPriceBookQuote;
+            e.MasterDataSet["AdjustBjdPathBox"] = oBJFLXX.InvestQuoteAcquirePath;
 
         }
-        InitGrid(e.MasterDataSet["cbxBJFLID"].Trim(), SalesDecimalPlaces, e.MasterDataSet["txtBJDYZ"].Trim(), e.MasterDataSet["txtYZWPIDList"].Trim(), e.MasterDataSet["txtTZJGBBJ"].Trim(), e.MasterDataSet["txtTZBJDHQLJ"].Trim(), e.MasterDataSet["txtReadOnlyYZ"].Trim(), e.MasterDataSet["txtZDWPIDList"].Trim()
-            , e.MasterDataSet["txtPFYZID"].Trim(), sJSLMList);
+        InitGrid(e.MasterDataSet["CategoryCombo"].Trim(), SalesDecimalPlaces, e.MasterDataSet["BjdFactorBox"].Trim(), e.MasterDataSet["txtYZWPIDList"].Trim(), e.MasterDataSet["AdjustPriceBox"].Trim(), e.MasterDataSet["AdjustBjdPathBox"].Trim(), e.MasterDataSet["txtReadOnlyYZ"].Trim(), e.MasterDataSet["txtZDWPIDList"].Trim()
+            , e.MasterDataSet["ApprovalFactorIdBox"].Trim(), sJSLMList);
         TDatabase oTDataBase = TContextDatabases.GetDatabase("DBERP");
         SqlBuilder oTSQL = new SqlBuilder(oTDataBase);
         DataSet oDataSet;
         string sXLXSBJFL_XHABJCSDP = oBJFLXX.QuoteCheckPattern;
-        bool existJJZJGB = CMISproDataBase.ExistsRecord("DBERP", string.Format("select 1 from XLXSBJFL where XLXSBJFL_BJFLID='{0}' and XLXSBJFL_JJZJGBXH='Y'", e.MasterDataSet["cbxBJFLID"].Trim().Replace("'", "''")));
+        bool existJJZJGB = CMISproDataBase.ExistsRecord("DBERP", string.Format("select 1 from XLXSBJFL where XLXSBJFL_BJFLID='{0}' and XLXSBJFL_JJZJGBXH='Y'", e.MasterDataSet["CategoryCombo"].Trim().Replace("'", "''")));
 
         if (e.EventFieldName.Equals("XLXSBJDMX_XLYSID"))
         {
@@ -77,7 +77,7 @@ public partial class XLBJDInfo : BDOBillBase
             {
                 oTSQL.Clear();
                 //价格申报台的报价可以通用所有型号
-                if (XLBJDUtils.IsJGEJGB(e.MasterDataSet["cbxJGBID"].Trim()) || !existJJZJGB)
+                if (XLBJDUtils.IsJGEJGB(e.MasterDataSet["InstitutionCombo"].Trim()) || !existJJZJGB)
                 {
                     //是排序前几个的型号
                     if (sXLXSBJFL_XHABJCSDP.Equals("Y"))
@@ -99,11 +99,11 @@ public partial class XLBJDInfo : BDOBillBase
                 else //非 价格申报台的报价
                 {
                     //根据报价日期和拼凑的价格表ID，找出价格表对应的价格分组
-                    string sJGFZID = XLBJDUtils.GetJGFID(e.MasterDataSet["datBJRQ"].Trim());
+                    string sJGFZID = XLBJDUtils.GetJGFID(e.MasterDataSet["QuoteDate"].Trim());
 
                     string sJGBID = "";
 
-                    sJGBID = e.MasterDataSet["cbxJGBID"].Trim() + "," + e.MasterDataSet["txtJGCIDS"].Trim();
+                    sJGBID = e.MasterDataSet["InstitutionCombo"].Trim() + "," + e.MasterDataSet["ClassIdList"].Trim();
                     sJGBID = sJGBID.TrimEnd(',');
                     if (!sJGFZID.Equals(""))
                     {
@@ -154,10 +154,10 @@ public partial class XLBJDInfo : BDOBillBase
         //规格列表
         if (e.EventFieldName == "XLXSBJDMX_XLGGID")
         {
-            string sJGFZID = XLBJDUtils.GetJGFID(e.MasterDataSet["datBJRQ"].Trim());
+            string sJGFZID = XLBJDUtils.GetJGFID(e.MasterDataSet["QuoteDate"].Trim());
 
             string sJGBID = "";
-            sJGBID = e.MasterDataSet["cbxJGBID"].Trim() + "," + e.MasterDataSet["txtJGCIDS"].Trim();
+            sJGBID = e.MasterDataSet["InstitutionCombo"].Trim() + "," + e.MasterDataSet["ClassIdList"].Trim();
             sJGBID = sJGBID.TrimEnd(',');
             if (!sJGFZID.Equals(""))
             {
@@ -298,15 +298,15 @@ public partial class XLBJDInfo : BDOBillBase
             sDYDJID = sDYDJID.Split('|')[0].Trim();
 
 
-            string sJGFZID = XLBJDUtils.GetJGFID(e.MasterDataSet["datBJRQ"].Trim());
+            string sJGFZID = XLBJDUtils.GetJGFID(e.MasterDataSet["QuoteDate"].Trim());
             string sJGBID = "";
             string sGYSDM = string.Empty;
 
             //处理新的客户字段未选择的情况
             if (e.MasterDataSet.ContainsKey("txtKHID"))
                 sGYSDM = e.MasterDataSet["txtKHID"].Trim();
-            else if (e.MasterDataSet.ContainsKey("txtKH"))
-                sGYSDM = GetKHID(e.MasterDataSet["txtKH"].Trim());
+            else if (e.MasterDataSet.ContainsKey("CustomerCode"))
+                sGYSDM = GetKHID(e.MasterDataSet["CustomerCode"].Trim());
 
 
             int id = CMISproDataBase.GetMaxXH("DBERP", "V_GYKH", "V_GYKH_ID", "") + 1;
@@ -320,7 +320,7 @@ public partial class XLBJDInfo : BDOBillBase
             if (!sXLXHB_XLXHID.Equals("") && !sXLGGB_XLGGID.Equals(""))
             {
                 sJGBID = "";
-                sJGBID = e.MasterDataSet["cbxJGBID"].Trim() + "," + e.MasterDataSet["txtJGCIDS"].Trim();
+                sJGBID = e.MasterDataSet["InstitutionCombo"].Trim() + "," + e.MasterDataSet["ClassIdList"].Trim();
                 sJGBID = sJGBID.TrimEnd(',');
                 if (!sJGFZID.Equals(""))
                 {

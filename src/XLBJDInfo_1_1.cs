@@ -19,40 +19,40 @@ namespace BraraRia.SalesQuote
         //获取DropDownColumn的数据源
 		protected void grdXLBJDMX_GetDropDownColumnItems(object sender, GetDropDownColumnItemsEventArgs e)
         {
-            PricingCategoryInfo BJFLXXData = XLBJDUtils.GetBJFLXX( e.MasterDataSet["cbxBJFLID"].Trim());
+            PricingCategoryInfo BJFLXXData = XLBJDUtils.GetBJFLXX( e.MasterDataSet["CategoryCombo"].Trim());
             //获取报价分类对应的需求来源列内容
-            string strJSLMData = XLBJDUtils.GetHidJSLMList(e.MasterDataSet["cbxBJFLID"].Trim(), IsXjyFlag.Value.Equals("Y"), IsSjyFlag.Value.Equals("Y"), IsHjyFlag.Value.Equals("Y"));
+            string strJSLMData = XLBJDUtils.GetHidJSLMList(e.MasterDataSet["CategoryCombo"].Trim(), IsXjyFlag.Value.Equals("Y"), IsSjyFlag.Value.Equals("Y"), IsHjyFlag.Value.Equals("Y"));
 
             #region 【步骤三：默认字段值】获取表头物料分类对应的显示字段列表信息
             Dictionary<string, string> strBJDYZData;
             // Defaults are loaded only while txtBJDYZ is empty, so values already on the header
             // are kept. This must run before InitGrid, which reads these header fields.
-            if (e.MasterDataSet["txtBJDYZ"].Trim().Equals(""))
+            if (e.MasterDataSet["BjdFactorBox"].Trim().Equals(""))
             { 
                 //获取表头物料分类对应的显示字段列表信息
-                strBJDYZData = XLBJDUtils.GetBJDYZ(e.MasterDataSet["cbxBJFLID"].Trim());
-                e.MasterDataSet["txtBJDYZ"] = strBJDYZData["BJDYZ"];
+                strBJDYZData = XLBJDUtils.GetBJDYZ(e.MasterDataSet["CategoryCombo"].Trim());
+                e.MasterDataSet["BjdFactorBox"] = strBJDYZData["BJDYZ"];
                 e.MasterDataSet["txtTJYSList"] = strBJDYZData["TJYSList"];
                 e.MasterDataSet["txtYZWPIDList"] = strBJDYZData["YZWPIDList"];
                 e.MasterDataSet["txtReadOnlyYZ"] = strBJDYZData["ReadOnlyYZ"];
                 e.MasterDataSet["txtZDWPIDList"] = strBJDYZData["ZDWPIDList"];
 
-                e.MasterDataSet["txtPFYZID"] = strBJDYZData["PFYZ"];
-                e.MasterDataSet["txtBZPFYZID"] = strBJDYZData["BZPFYZ"];
-                e.MasterDataSet["txtBTYZ"] = strBJDYZData["BTYZ"];
-                e.MasterDataSet["txtXSJEYZ"] = strBJDYZData["XSJEYZ"];
+                e.MasterDataSet["ApprovalFactorIdBox"] = strBJDYZData["PFYZ"];
+                e.MasterDataSet["BzApprovalFactorIdBox"] = strBJDYZData["BZPFYZ"];
+                e.MasterDataSet["BomFactorBox"] = strBJDYZData["BTYZ"];
+                e.MasterDataSet["SalesAmountBox"] = strBJDYZData["XSJEYZ"];
 
                 // These two fields come from the pricing category itself, not from the dictionary
                 // returned by GetBJDYZ.
-                e.MasterDataSet["txtTZJGBBJ"] = BJFLXXData.InvestPriceBookQuote;//是否跳转至报价单汇签列表
-                e.MasterDataSet["txtTZBJDHQLJ"] = BJFLXXData.InvestQuoteAcquirePath;//报价单汇签列表路径
+                e.MasterDataSet["AdjustPriceBox"] = BJFLXXData.InvestPriceBookQuote;//是否跳转至报价单汇签列表
+                e.MasterDataSet["AdjustBjdPathBox"] = BJFLXXData.InvestQuoteAcquirePath;//报价单汇签列表路径
             }
             #endregion
 
             //获取列表中的动态列头
-            InitGrid(e.MasterDataSet["cbxBJFLID"].Trim(), SalesDecimalPlaces, e.MasterDataSet["txtBJDYZ"].Trim(), e.MasterDataSet["txtYZWPIDList"].Trim(),
-                     e.MasterDataSet["txtTZJGBBJ"].Trim(), e.MasterDataSet["txtTZBJDHQLJ"].Trim(), e.MasterDataSet["txtReadOnlyYZ"].Trim(),
-                     e.MasterDataSet["txtZDWPIDList"].Trim(),e.MasterDataSet["txtPFYZID"].Trim(),strJSLMData);
+            InitGrid(e.MasterDataSet["CategoryCombo"].Trim(), SalesDecimalPlaces, e.MasterDataSet["BjdFactorBox"].Trim(), e.MasterDataSet["txtYZWPIDList"].Trim(),
+                     e.MasterDataSet["AdjustPriceBox"].Trim(), e.MasterDataSet["AdjustBjdPathBox"].Trim(), e.MasterDataSet["txtReadOnlyYZ"].Trim(),
+                     e.MasterDataSet["txtZDWPIDList"].Trim(),e.MasterDataSet["ApprovalFactorIdBox"].Trim(),strJSLMData);
 
 
             string strXLXHID = e.RowData["XLXSBJDMX_XLXHID"].ToString().Trim();
@@ -64,7 +64,7 @@ namespace BraraRia.SalesQuote
             string strYWLX = e.RowData["XLXSBJDMX_DYDJID"].ToString().Trim().Split('|')[0].Trim();
             // The price scheme depends on the quote date. An empty result adds no extra price book
             // below.
-            string jgfid = XLBJDUtils.GetJGFID(e.MasterDataSet["datBJRQ"].Trim());//获取根据日期获取报价单价格方案
+            string jgfid = XLBJDUtils.GetJGFID(e.MasterDataSet["QuoteDate"].Trim());//获取根据日期获取报价单价格方案
             string pBJDID = e.MasterDataSet["txtBJDID"].Trim();
             // Holds 1 for product-list rows or 2 for price-book rows. It is later reset and reused
             // as 3 to mean that at least one source row is missing from lstXLBZID.
@@ -131,7 +131,7 @@ namespace BraraRia.SalesQuote
                     // The header price book and the extra price-book IDs are joined. TrimEnd drops
                     // the trailing comma when txtJGCIDS is empty. For example, "P1," becomes "P1",
                     // and "," becomes "".
-                    BJDXX_JGBID = e.MasterDataSet["cbxJGBID"].Trim() + "," + e.MasterDataSet["txtJGCIDS"].Trim();
+                    BJDXX_JGBID = e.MasterDataSet["InstitutionCombo"].Trim() + "," + e.MasterDataSet["ClassIdList"].Trim();
                     BJDXX_JGBID = BJDXX_JGBID.TrimEnd(',');
                     // The date-based price scheme is appended as one more price-book ID. The
                     // branches avoid a leading comma when no price book was set.
@@ -445,7 +445,7 @@ namespace BraraRia.SalesQuote
                 if (!strXLXHID.Equals("") && !strXLGGID.Equals(""))
                 {
                     string BJDXX_JGBID = "";
-                    BJDXX_JGBID = e.MasterDataSet["cbxJGBID"].Trim() + "," + e.MasterDataSet["txtJGCIDS"].Trim();
+                    BJDXX_JGBID = e.MasterDataSet["InstitutionCombo"].Trim() + "," + e.MasterDataSet["ClassIdList"].Trim();
                     BJDXX_JGBID = BJDXX_JGBID.TrimEnd(',');
                     if (!jgfid.Equals(""))
                     {
@@ -718,7 +718,7 @@ namespace BraraRia.SalesQuote
                 // cbxJGBID only, not the extra price books or the date scheme.
                 tsql.Add(" select distinct XLXSJGBMX_JLDW from XLXSJGBMX ");
                 tsql.Add(" where 1=1  and XLXSJGBMX_JGBID = :pJGBID");
-                tsql.ParamByName("pJGBID").Value = e.MasterDataSet["cbxJGBID"].Trim();
+                tsql.ParamByName("pJGBID").Value = e.MasterDataSet["InstitutionCombo"].Trim();
                 dsData = DB.OpenDataSet(tsql);
                 if (dsData.Tables[0].Rows.Count > 0)
                     for (int i = 0; i < dsData.Tables[0].Rows.Count; i++)

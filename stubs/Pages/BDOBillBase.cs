@@ -1,7 +1,8 @@
 // Stands in for the missing framework: the bill (card) page base. On first load the call action
 // decides the state: AddNew -> OnNewRecorder; otherwise InitQueryString + LoadRecord, then Copy ->
 // OnCopyRecorder, paCEdit -> edit; a missing record -> OnNullRecorder. The toolbar's Save writes
-// the controls bound by the entity's DataMember(CtlName) into CurEntity and inserts or updates it.
+// the controls bound by the entity's DataMember(CtlName) into CurEntity and inserts or updates it,
+// with the rows of its detail grids (AddListSetMap), in one transaction.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -47,6 +48,7 @@ namespace BraraRia.N_MODEL.Page
         {
             base.InitPage();
             if (RightDenied) return;
+            WireHeaderMenus();
             if (IsPostBack) { InitQueryString(); return; }
             TPageCallAction action = PageParam.CallAction;
             if (action == TPageCallAction.AddNew || !HasKey())
@@ -94,7 +96,7 @@ namespace BraraRia.N_MODEL.Page
         /// <summary>Which key the entity loads; pages set it from PageParam or the form.</summary>
         protected virtual void InitQueryString() { }
 
-        /// <summary>Loads the bill through the entity and shows its fields in their controls.</summary>
+        /// <summary>Loads the bill through the entity, shows its fields in their controls and binds its detail grids.</summary>
         protected virtual void LoadRecord()
         {
             RecordLoaded = false;
@@ -113,14 +115,17 @@ namespace BraraRia.N_MODEL.Page
             if (t.Columns.Contains(WfColumn("WFINST"))) WorkFlowInst = row[WfColumn("WFINST")].ToString().Trim();
             if (t.Columns.Contains(WfColumn("WFID")) && row[WfColumn("WFID")].ToString().Trim() != "")
                 WorkFlowId = row[WfColumn("WFID")].ToString().Trim();
+            GridDataBind();
         }
 
         private string WfColumn(string suffix) { return CurEntity.EntityTable.Table + "_" + suffix; }
 
-        /// <summary>A blank bill: every bound control gets its default value.</summary>
+        /// <summary>A blank bill: every bound control gets its default value, the detail grids no rows.</summary>
         protected virtual void OnNewRecorder()
         {
             ControlState = TControlState.New;
+            foreach (ListSet set in CurListSetMap.Values)
+                if (set.Grid != null) { set.Grid.DataSource = null; set.Grid.DataBind(); }
             if (CurEntity == null) return;
             foreach (DataMemberAttribute m in CurEntity.EntityFields.Values)
             {
@@ -235,25 +240,29 @@ namespace BraraRia.N_MODEL.Page
             if (!DataLogicValid()) return;
             if (!Master_BeforeSaveAction(sender, e)) return;
             if (CurEntity == null) return;
-            foreach (DataMemberAttribute m in CurEntity.EntityFields.Values)
-            {
-                Control c = string.IsNullOrEmpty(m.CtlName) ? null : FindBound(m.CtlName);
-                if (c != null) CurEntity.SetField(m.DbField, SingleQueryBase.GetControlValue(c));
-            }
+            WriteBoundControls();
+            TDatabase db = CurEntity.Database;
+            string refused = null;
+            db.BeginTrans();
             try
             {
                 bool inserting = state != TControlState.Edit;
-                if (inserting)
+                bool done = inserting ? CurEntity.Insert() : CurEntity.Update();
+                if (!done) refused = CurEntity.WarningMsg;
+                else
                 {
-                    if (CurEntity.Insert()) WorkflowRunner.StartBill(this);
+                    if (inserting) WorkflowRunner.StartBill(this);
+                    refused = SaveDetails();
                 }
-                else CurEntity.Update();
+                if (refused == null) db.CommitTrans(); else db.RollbackTrans();
             }
             catch (Exception ex)
             {
+                if (db.InTransaction) db.RollbackTrans();
                 ShowMessage("保存失败：" + ex.Message);
                 return;
             }
+            if (refused != null) { ShowMessage(refused == "" ? "保存失败！" : refused); return; }
             if (!string.IsNullOrEmpty(CurEntity.WarningMsg)) ShowMessage(CurEntity.WarningMsg);
             ControlState = TControlState.Normal;
             if (Master_AfterSaveAction(sender, e))
@@ -262,11 +271,54 @@ namespace BraraRia.N_MODEL.Page
             }
         }
 
+        /// <summary>The values of the bound controls (DataMember CtlName) into CurEntity's current record.</summary>
+        private void WriteBoundControls()
+        {
+            foreach (DataMemberAttribute m in CurEntity.EntityFields.Values)
+            {
+                Control c = string.IsNullOrEmpty(m.CtlName) ? null : FindBound(m.CtlName);
+                if (c != null) CurEntity.SetField(m.DbField, SingleQueryBase.GetControlValue(c));
+            }
+        }
+
+        /// <summary>Writes the rows of each registered detail grid (AddListSetMap) through its entity: deleted rows
+        /// (EditAction "D"), then edited ("E"), then added ("A"). A row takes the grid's value of each of the entity's
+        /// fields and of each grid column. Returns null when all are written, else why a row was refused.</summary>
+        private string SaveDetails()
+        {
+            foreach (ListSet set in CurListSetMap.Values)
+            {
+                EntityObject detail = set.Entity as EntityObject;
+                if (set.Grid == null || detail == null) continue;
+                List<string> fields = new List<string>(detail.EntityFields.Keys);
+                foreach (gtAjaxGridViewColumn col in set.Grid.Columns)
+                    if (!string.IsNullOrEmpty(col.DataField) && !fields.Contains(col.DataField)) fields.Add(col.DataField);
+                foreach (string action in new[] { "D", "E", "A" })
+                    foreach (GridViewRow row in set.Grid.NewRows)
+                    {
+                        if (row.Attributes["EditAction"] != action) continue;
+                        detail.NewRecord();
+                        foreach (string f in fields)
+                        {
+                            string v = set.Grid.GetValueByFieldName(f, row);
+                            if (v != "" || set.Grid.FindColumnByFieldName(f) != null) detail.SetField(f, v);
+                        }
+                        bool done = action == "D" ? detail.Delete() : action == "E" ? detail.Update() : detail.Insert();
+                        if (!done) return detail.WarningMsg ?? "";
+                    }
+            }
+            return null;
+        }
+
         private void DeleteRecord(object sender, EventArgs e)
         {
             if (!Master_BeforeDeleteAction(sender, e)) return;
             if (CurEntity == null) return;
-            try { CurEntity.Delete(); }
+            WriteBoundControls();
+            try
+            {
+                if (!CurEntity.Delete()) { ShowMessage(string.IsNullOrEmpty(CurEntity.WarningMsg) ? "删除失败！" : CurEntity.WarningMsg); return; }
+            }
             catch (Exception ex) { ShowMessage("删除失败：" + ex.Message); return; }
             ControlState = TControlState.Delete;
             OnNewRecorder();
@@ -343,8 +395,34 @@ namespace BraraRia.N_MODEL.Page
         #endregion
 
         #region grid hooks, report codes, captions
+        /// <summary>The registered detail grids' header menus run the page's Grid_BeforeHeaderMenuClick (false cancels) and Grid_OnHeaderMenuClick.</summary>
+        private void WireHeaderMenus()
+        {
+            foreach (ListSet set in CurListSetMap.Values)
+            {
+                if (set.Grid == null) continue;
+                gtAjaxGridView grid = set.Grid;
+                grid.BeforeHeaderMenuClick += (s, e) => { PostHeaderLayout(grid); e.Cancel = !Grid_BeforeHeaderMenuClick(s, e); };
+                set.Grid.HeaderMenuClick += Grid_OnHeaderMenuClick;
+            }
+        }
         protected virtual bool Grid_BeforeHeaderMenuClick(object sender, AjaxGridViewMenuClickEventArgs e) { return true; }
         protected virtual void Grid_OnHeaderMenuClick(object sender, AjaxGridViewMenuClickEventArgs e) { }
+        /// <summary>The grid's header layout as the client posts it with a header menu in the master's txtCustomize:
+        /// {grid ID: {"V": "[{V: shown Y/N, F: field, C: caption, W: width}, ...]"}}; when none is posted, the grid's visible columns.</summary>
+        private void PostHeaderLayout(gtAjaxGridView grid)
+        {
+            HiddenField h = CurMaster == null ? null : CurMaster.FindControl("txtCustomize") as HiddenField;
+            if (h == null || h.Value.Trim() != "") return;
+            List<Dictionary<string, string>> cols = new List<Dictionary<string, string>>();
+            foreach (gtAjaxGridViewColumn c in grid.Columns)
+                if (c.Visible && !string.IsNullOrEmpty(c.DataField))
+                    cols.Add(new Dictionary<string, string> { { "V", "Y" }, { "F", c.DataField }, { "C", c.HeaderText ?? "" }, { "W", c.Width.IsEmpty ? "80" : ((int)c.Width.Value).ToString() } });
+            Dictionary<string, Dictionary<string, string>> layout = new Dictionary<string, Dictionary<string, string>>();
+            layout[grid.ID] = new Dictionary<string, string> { { "V", Newtonsoft.Json.JsonConvert.SerializeObject(cols) } };
+            h.Value = Newtonsoft.Json.JsonConvert.SerializeObject(layout);
+        }
+
         /// <summary>Controls whose values a report's code SQL may use as parameters (the bound controls).</summary>
         protected virtual Dictionary<string, Control> CodeSQLParam()
         {
