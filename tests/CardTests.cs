@@ -1,0 +1,447 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Globalization;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using SalesQuote.Tests.Helpers;
+using Xunit;
+using static SalesQuote.Tests.Helpers.Db;
+
+namespace SalesQuote.Tests
+{
+    /// <summary>
+    /// The quote card (XLBJDInfo.aspx) through the host: one test a job group, then the pricing rules.
+    /// Each test makes its own quote category (with price factors BJ01, BJ02), price list and sales unit under a
+    /// unique id; the quotes it makes through the card are those of its category, removed afterwards.
+    /// </summary>
+    public class CardTests : IDisposable
+    {
+        const string Card = "/src/XLBJDInfo.aspx";
+        static readonly string UserId = ConfigurationManager.AppSettings["UserId"] ?? "1001";
+
+        readonly string Cat = UniquePrefix("CT");
+        string PriceList { get { return Cat + "J"; } }
+        string Unit { get { return Cat + "U"; } }
+        string BillType { get { return Cat + "P"; } }
+
+        public CardTests()
+        {
+            // The category offers this test's price list only (JGBIDS) and shows 200 lines a page (MYHSSX).
+            Exec("insert into XLXSBJFL (XLXSBJFL_BJFLID, XLXSBJFL_BJFLMC, XLXSBJFL_TYBZ, XLXSBJFL_XSXH, XLXSBJFL_BJBM, XLXSBJFL_BJJCLLX, " +
+                 "XLXSBJFL_LJJCLLX, XLXSBJFL_CPBJMRXSWS, XLXSBJFL_JGBTJYSS, XLXSBJFL_JGBIDS, XLXSBJFL_MYHSSX) " +
+                 "values (:c, :n, 'N', 0, :c, '1', '1', '2', '0', :j, '200')", "c", Cat, "n", "卡片测试" + Cat, "j", PriceList);
+            Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:c, 'BJ01'), (:c, 'BJ02')", "c", Cat);
+            Exec("insert into XLXSJGB (XLXSJGB_JGBID, XLXSJGB_JGBMC, XLXSJGB_MXBH, XLXSJGB_TJYS, XLXSJGB_YXQS) " +
+                 "values (:j, :n, 'JGB', '0', '2020-01-01')", "j", PriceList, "n", "价格表" + Cat);
+            Exec("insert into GS (GS_SYDWID, GS_GSMC) values (:u, :n)", "u", Unit, "n", "单位" + Cat);
+        }
+
+        public void Dispose()
+        {
+            const string mine = "(select XLXSBJD_BJDID from XLXSBJD where XLXSBJD_BJFLID = :c)";
+            Exec("delete from XLXSBJDYZZ0 where XLXSBJDYZZ0_BJDID in " + mine, "c", Cat);
+            Exec("delete from XLXSBJDMX where XLXSBJDMX_BJDID in " + mine, "c", Cat);
+            Exec("delete from XLXSBJD where XLXSBJD_BJFLID = :c", "c", Cat);
+            Exec("delete from XLXSBJFLYZ where XLXSBJFLYZ_BJFLID = :c", "c", Cat);
+            Exec("delete from XLXSBJFL where XLXSBJFL_BJFLID = :c", "c", Cat);
+            Exec("delete from XLXSJGB where XLXSJGB_JGBID = :j", "j", PriceList);
+            Exec("delete from GS where GS_SYDWID = :u", "u", Unit);
+            Exec("delete from XLXSBJDYZZ1 where XLXSBJDYZZ1_PJLX = :p", "p", BillType);
+            Exec("delete from SFPJ where SFPJ_PJLX = :p", "p", BillType);
+        }
+
+        #region jobs
+
+        [Fact]
+        public void NewQuoteIsPricedSavedAndReopenedWithItsLine()
+        {
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            Assert.Equal(100, Cell(page, 0, "XLXSBJDMX_CPBJ"));
+
+            Save(page);
+            string id = page.Value("txtBJDID");
+            Assert.False(string.IsNullOrEmpty(id), "the saved quote has no number");
+            Assert.Equal(1000, Amount(id));
+            Assert.Equal(1, Count("select count(*) from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id));
+
+            var again = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            AssertNoError(again);
+            Assert.Equal(id, again.Value("txtBJDID"));
+            Assert.Contains("3*95", again.Html);
+        }
+
+        [Fact]
+        public void CopyMakesANewQuoteWithItsLinesAndNewClearsTheCard()
+        {
+            string id = SavedQuote(100, 10);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnCopy");
+            AssertNoError(page);
+            Save(page);
+            string copy = page.Value("txtBJDID");
+            Assert.NotEqual(id, copy);
+            Assert.Equal(1, Count("select count(*) from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", copy));
+
+            page.Post(button: "btnNew");
+            AssertNoError(page);
+            Assert.Equal("", page.Value("txtBJDID"));
+            Assert.DoesNotContain("3*95", page.Html);
+        }
+
+        [Fact]
+        public void SaveRefusesALineWithoutModelAndAQuoteWithoutPriceList()
+        {
+            var page = NewQuote();
+            AddLine(page, "", "3*95", price: 100, quantity: 10);
+            Save(page);
+            Assert.Contains("型号不允许为空", Message(page));
+            Assert.Equal(0, Count("select count(*) from XLXSBJD where XLXSBJD_BJFLID = :c", "c", Cat));
+
+            // A category that offers no price list leaves the card without one.
+            Exec("update XLXSBJFL set XLXSBJFL_JGBIDS = :n where XLXSBJFL_BJFLID = :c", "n", Cat + "X", "c", Cat);
+            page = new WebPage().Get(Card);
+            page.Post(new Dictionary<string, string> { { "CategoryCombo", Cat } }, eventTarget: page.FieldName("CategoryCombo"));
+            Assert.True(string.IsNullOrEmpty(page.Value("InstitutionCombo")), "the card offers a price list");
+            Save(page);
+            Assert.Contains("价格表--不允许为空", Message(page));
+            Assert.Equal(0, Count("select count(*) from XLXSBJD where XLXSBJD_BJFLID = :c", "c", Cat));
+        }
+
+        [Fact]
+        public void EditChangesALineAndDeleteRemovesTheQuote()
+        {
+            string id = SavedQuote(100, 10);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnEdit");
+            AssertNoError(page);
+            page.Post(new Dictionary<string, string> { { GridCell(0, "XLXSBJDMX_BZ"), "改" } });
+            Save(page);
+            Assert.Equal("改", Db.Value("select XLXSBJDMX_BZ from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id));
+
+            page.Post(button: "btnDelete");
+            AssertNoError(page);
+            Assert.Equal(0, Count("select count(*) from XLXSBJD where XLXSBJD_BJDID = :b", "b", id));
+            Assert.Equal(0, Count("select count(*) from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id));
+        }
+
+        [Fact]
+        public void WorkflowSubmitFromTheCardMovesTheQuoteOn()
+        {
+            string id = SavedQuote(100, 10);
+            string step = Db.Value("select XLXSBJD_WPID from XLXSBJD where XLXSBJD_BJDID = :b", "b", id);
+            Assert.NotEqual("", step);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnWorkflow");
+            AssertNoError(page);
+            Assert.NotEqual(step, Db.Value("select XLXSBJD_WPID from XLXSBJD where XLXSBJD_BJDID = :b", "b", id));
+        }
+
+        [Fact]
+        public void HeaderChangesRunTheirHandlers()
+        {
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            foreach (var change in new[]
+            {
+                new[] { "QuoteDate", "2024-05-01" }, new[] { "CustomerCode", "客户" + Cat }, new[] { "txtKHID", "" },
+                new[] { "txtXM", "项目" + Cat }, new[] { "ContactNameBox", "联系人" }, new[] { "InstitutionCombo", PriceList },
+                new[] { "SalesUnitComboBox", Unit }
+            })
+            {
+                page.Post(new Dictionary<string, string> { { change[0], change[1] } }, eventTarget: page.FieldName(change[0]));
+                AssertNoError(page);
+            }
+            Save(page);
+            Assert.Equal("2024-05-01", Db.Value("select to_char(XLXSBJD_BJRQ, 'YYYY-MM-DD') from XLXSBJD where XLXSBJD_BJDID = :b", "b", page.Value("txtBJDID")));
+        }
+
+        [Fact]
+        public void DetailGridCopiesFiltersAndPagesLines()
+        {
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            page.Post(new Dictionary<string, string> { { "QuoteDetailGrid$sel", "0" } }, eventTarget: Grid(page), eventArgument: "Copy");
+            AssertNoError(page);
+            Assert.Equal(100, Cell(page, 1, "XLXSBJDMX_JGBBJ"));
+            Save(page);
+            string id = page.Value("txtBJDID");
+            Assert.Equal(2, Count("select count(*) from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id));
+
+            page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            Assert.Contains("3*95", page.Html);
+            page.Post(new Dictionary<string, string> { { Grid(page) + "$f$XLXSBJDMX_XLXHID", "NONE" } }, eventTarget: Grid(page), eventArgument: "Filter");
+            AssertNoError(page);
+            Assert.DoesNotContain("3*95", page.Html);
+            page.Post(eventTarget: Content("pgBar"), eventArgument: "Page$1");
+            AssertNoError(page);
+        }
+
+        [Fact]
+        public void RefreshButtonsRecalculateAfterTheirDialogs()
+        {
+            string id = SavedQuote(100, 10);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnEdit");
+            foreach (string b in new[] { "btnRefresh1", "btnReLoad", "btnRefreshOper", "RefreshCostButton", "btnRefreshBJDYZ", "btnRefreshYFYZ1",
+                                         "btnRefreshBJSF", "btnRefreshBJXF", "btnRefreshBJJCL", "btnRefreshLJJCL", "btnRefreshBJXJ", "btnRefreshBJPLTJ",
+                                         "btnRefreshYZZCheck", "btnRefTLJ", "RefreshPaymentTermButton", "btnRefreshWBBJD" })
+            {
+                page.Post(button: b);
+                AssertNoError(page);
+            }
+            // The quantity dialog hands back "quantity|only-priced,bought-in,made" and whether all lines are meant.
+            page.Post(new Dictionary<string, string> { { "txtBJSL", "20|N,N,Y" }, { "txtPLSZAll", "Y" } }, button: "btnRefreshBJSL");
+            AssertNoError(page);
+            Assert.Equal("20", Db.Value("select XLXSBJDMX_BJSL::int from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id));
+        }
+
+        [Fact]
+        public void MenusOpenTheirPagesWithTheQuote()
+        {
+            string id = SavedQuote(100, 10);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            var expected = new[]
+            {
+                new[] { "quoteToolButton", "BJPLTJ", "XLBJD_PLTJList.aspx" }, new[] { "btnMaterialCost", "WGCPBJ", "XLBJD_WGCPBJList.aspx" },
+                new[] { "btnMXOper", "QDDR", "XLBJD_PLDRList.aspx" }, new[] { "btnMXOper", "TZBZ", "XLBJD_MX_BJCPInfo.aspx" },
+                new[] { "btnPriceHistory", "CLHQTZ", "MaterialQuoteAdjustList.aspx" }
+            };
+            AllowModule(100860024);
+            foreach (var m in expected)
+            {
+                page.Post(eventTarget: page.FieldName(m[0]), eventArgument: m[1]);
+                string url = OpenedUrl(page);
+                Assert.Contains(m[2], url);
+                Assert.Contains("BJDID=" + id, url);
+            }
+            page.Post(button: "btnMXOper");
+            Assert.Contains("XLBJD_MXOper.aspx", OpenedUrl(page));
+        }
+
+        [Fact]
+        public void MenuExportsProduceTheirFiles()
+        {
+            string id = SavedQuote(100, 10);
+            AllowModule(100860024);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(eventTarget: page.FieldName("btnPriceHistory"), eventArgument: "BJDHQLJDC");
+            AssertNoError(page);
+            page.Post(eventTarget: page.FieldName("btnMaterialCost"), eventArgument: "WLJCPBJ");
+            AssertNoError(page);
+        }
+
+        [Fact]
+        public void AnalysisButtonsOpenTheirPages()
+        {
+            AllowModule(100860008);
+            AllowModule(100860068);
+            string id = SavedQuote(100, 10);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnEdit");
+            page.Post(button: "btnQuoteEntry");
+            Assert.Contains("XLBJD_BJLRList.aspx?BJDID=" + id, OpenedUrl(page));
+            page.Post(button: "btnZDFX");
+            Assert.Contains("ZDFXList.aspx?BJDID=" + id, OpenedUrl(page));
+            page.Post(button: "btnPFZP");
+            AssertNoError(page);
+        }
+
+        [Fact]
+        public void MaterialUsageRequestsOpenTheirPages()
+        {
+            AllowModule(102579007);
+            AllowModule(102579014);
+            string id = SavedQuote(100, 10);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnEdit");
+            page.Post(button: "btnCLCYZD");
+            Assert.Contains("CLYLZDSQOper.aspx?BJDID=" + id, OpenedUrl(page));
+            page.Post(button: "btnYLZDFP");
+            Assert.Contains("CLYLZDPFList.aspx?BJDID=" + id, OpenedUrl(page));
+            page.Post(eventTarget: page.FieldName("btnCLCYZD"), eventArgument: "$DropDown$");
+            AssertNoError(page);
+        }
+
+        [Fact]
+        public void LinkDialogsOpenTheirPages()
+        {
+            string id = SavedQuote(100, 10);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            var expected = new[]
+            {
+                new[] { "lblZJE", "XLBJD_ZJEInfo.aspx" }, new[] { "lblJGBID", "XLBJD_JGMLXZ.aspx" }, new[] { "CopperLink", "XLBJD_TLJInfo.aspx" },
+                new[] { "linkSYDWID", "XLBJD_ZDTJYSInfo.aspx" }, new[] { "lblPJLX", "XLBJD_ZDTJYSInfo.aspx" }, new[] { "lblBZ", "XLBJD_MsgDefList.aspx" }
+            };
+            foreach (var l in expected)
+            {
+                page.Post(eventTarget: Content(l[0]));
+                Assert.Contains(l[1], OpenedUrl(page));
+            }
+        }
+
+        [Fact]
+        public void ExcelExportOfTheDetailGridGivesAWorkbook()
+        {
+            string id = SavedQuote(100, 10);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnPrint");
+            AssertNoError(page);
+            page.Post(eventTarget: Grid(page), eventArgument: "Menu$Export");
+            AssertNoError(page);
+            var m = Regex.Match(page.Html, "src = '([^']*TempFileDownload\\.ashx[^']*)'");
+            Assert.True(m.Success, "the export started no download; message: " + Message(page));
+            string url = m.Groups[1].Value;
+            var client = new HttpClient();
+            byte[] file = client.GetByteArrayAsync(new Uri(new Uri(page.Url), url)).Result;
+            Assert.True(file.Length > 8 && file[0] == 0xD0 && file[1] == 0xCF, "the download is no Excel workbook");
+        }
+
+        #endregion
+
+        #region pricing rules
+
+        [Fact]
+        public void AFactorChangeRepricesTheLineAndTheTotalFollows()
+        {
+            string id = SavedQuote(100, 10);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnEdit");
+            // BJ01 adds its percentage to the price-list price: 100 + 10% = 110, times 10 = 1100.
+            page.Post(new Dictionary<string, string> { { GridCell(0, "TZYZ_BJ01"), "10" } });
+            AssertNoError(page);
+            Assert.Equal(110, Cell(page, 0, "XLXSBJDMX_CPBJ"));
+            Save(page);
+            Assert.Equal(1100, Amount(id));
+            Assert.Equal(1100m, Convert.ToDecimal(Db.Value("select XLXSBJDMX_BJJE from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id), CultureInfo.InvariantCulture));
+        }
+
+        [Fact]
+        public void ABillTypeChangeRepricesTheLines()
+        {
+            // BJ20 becomes this test's bill-type factor (TJYS 1): bill type P adds 5% to lines of this category.
+            Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = '1', XLXSTZYZ_JGBID = :p where XLXSTZYZ_YZID = 'BJ20'", "p", BillType);
+            try
+            {
+                Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:c, 'BJ20')", "c", Cat);
+                Exec("insert into XLXSBJDYZZ1 (XLXSBJDYZZ1_JGBID, XLXSBJDYZZ1_PJLX, XLXSBJDYZZ1_YZID, XLXSBJDYZZ1_YZZ) values (:p, :p, 'BJ20', 5)", "p", BillType);
+                Exec("insert into SFPJ (SFPJ_PJLX, SFPJ_PJMC, SFPJ_TYBZ) values (:p, :p, 'N')", "p", BillType);
+
+                var page = NewQuote();
+                AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+                page.Post(new Dictionary<string, string> { { "BillTypeComboBox", BillType } }, eventTarget: page.FieldName("BillTypeComboBox"));
+                AssertNoError(page);
+                Assert.Contains("重新计算了报价", Message(page));
+                Assert.Equal(105, Cell(page, 0, "XLXSBJDMX_CPBJ"));
+                Save(page);
+                Assert.Equal(1050, Amount(page.Value("txtBJDID")));
+            }
+            finally
+            {
+                Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = null, XLXSTZYZ_JGBID = null where XLXSTZYZ_YZID = 'BJ20'");
+            }
+        }
+
+        #endregion
+
+        #region helpers
+
+        /// <summary>A new quote on the card with this test's category and price list chosen.</summary>
+        WebPage NewQuote()
+        {
+            var page = new WebPage().Get(Card);
+            AssertNoError(page);
+            page.Post(new Dictionary<string, string> { { "CategoryCombo", Cat } }, eventTarget: page.FieldName("CategoryCombo"));
+            AssertNoError(page);
+            page.Post(new Dictionary<string, string> { { "InstitutionCombo", PriceList }, { "SalesUnitComboBox", Unit } }, eventTarget: page.FieldName("InstitutionCombo"));
+            AssertNoError(page);
+            Assert.Equal(PriceList, page.Value("InstitutionCombo"));
+            return page;
+        }
+
+        /// <summary>Adds a line to the detail grid and types its product, price-list price and quantity (the price raises CalculateField).</summary>
+        void AddLine(WebPage page, string model, string spec, double price, double quantity)
+        {
+            int row = Regex.Matches(page.Html, "name=\"[^\"]*QuoteDetailGrid\\$\\d+\\$XLXSBJDMX_JGBBJ\"").Count;
+            page.Post(eventTarget: Grid(page), eventArgument: "Add");
+            AssertNoError(page);
+            page.Post(new Dictionary<string, string>
+            {
+                { GridCell(row, "XLXSBJDMX_XLXHID"), model }, { GridCell(row, "XLXSBJDMX_XLGGID"), spec },
+                { GridCell(row, "XLXSBJDMX_BJSL"), quantity.ToString(CultureInfo.InvariantCulture) },
+                { GridCell(row, "XLXSBJDMX_JGBBJ"), price.ToString(CultureInfo.InvariantCulture) }
+            });
+            AssertNoError(page);
+        }
+
+        string SavedQuote(double price, double quantity)
+        {
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price, quantity);
+            Save(page);
+            string id = page.Value("txtBJDID");
+            Assert.Equal(1, Count("select count(*) from XLXSBJD where XLXSBJD_BJDID = :b", "b", id));
+            return id;
+        }
+
+        static void Save(WebPage page)
+        {
+            page.Post(button: "btnSave");
+            AssertNoError(page);
+        }
+
+        static double Amount(string id)
+        {
+            return double.Parse(Db.Value("select XLXSBJD_ZJE from XLXSBJD where XLXSBJD_BJDID = :b", "b", id), CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The posted name of a control of the card's content (link buttons render no name to look it up by).</summary>
+        static string Content(string id) { return "ctl00$MainContent$" + id; }
+
+        static string GridCell(int row, string field) { return "QuoteDetailGrid$" + row + "$" + field; }
+
+        static string Grid(WebPage page)
+        {
+            var m = Regex.Match(page.Html, "name=\"([^\"]*QuoteDetailGrid)\\$sel\"");
+            Assert.True(m.Success, "no detail grid on the card");
+            return m.Groups[1].Value;
+        }
+
+        /// <summary>A number shown in an editable cell of the detail grid.</summary>
+        static double Cell(WebPage page, int row, string field)
+        {
+            string v = page.Value(GridCell(row, field));
+            Assert.True(v != null, "no cell " + field + " in line " + row);
+            return double.Parse(v, CultureInfo.InvariantCulture);
+        }
+
+        static void AllowModule(int umid)
+        {
+            Exec("insert into ACTIVEMODULE (AMID) values (:p) on conflict do nothing", "p", umid);
+            Exec("insert into USERRIGHT (URUSERID, URMDID) values (:u, :m) on conflict do nothing", "u", UserId, "m", umid);
+        }
+
+        static void AssertNoError(WebPage page)
+        {
+            Assert.False(page.Html.Contains("Server Error in") || page.Html.Contains("<title>Error"), "the page failed:\n" + page.Html);
+        }
+
+        static string Message(WebPage page)
+        {
+            var m = Regex.Match(page.Html, "<div id=\"gtMessage\"[^>]*>(.*?)</div>", RegexOptions.Singleline);
+            return m.Success ? WebUtility.HtmlDecode(m.Groups[1].Value) : "";
+        }
+
+        static string OpenedUrl(WebPage page)
+        {
+            AssertNoError(page);
+            var m = Regex.Match(page.Html, "gtOpen\\(\"((?:[^\"\\\\]|\\\\.)*)\"");
+            Assert.True(m.Success, "the page opened no window; message: " + Message(page));
+            return Regex.Unescape(m.Groups[1].Value);
+        }
+
+        #endregion
+    }
+}
