@@ -31,3 +31,6 @@ insert into XLXSTZYZ (XLXSTZYZ_YZID, XLXSTZYZ_YZMC, XLXSTZYZ_MXBH, XLXSTZYZ_JJFS
   ('BJ15', '报价因子15', 'BJD', 'JD', 'BJ15', 15, 0, 0), ('BJ16', '报价因子16', 'BJD', 'JD', 'BJ16', 16, 0, 0),
   ('BJ17', '报价因子17', 'BJD', 'JD', 'BJ17', 17, 0, 0), ('BJ18', '报价因子18', 'BJD', 'JD', 'BJ18', 18, 0, 0),
   ('BJ19', '报价因子19', 'BJD', 'JD', 'BJ19', 19, 0, 0), ('BJ20', '报价因子20', 'BJD', 'JD', 'BJ20', 20, 0, 0);
+-- The quote's measure unit (BJU003, module 100860000): the material-cost recalculation converts the cost per
+-- material-list unit to the line's unit by it, and with no value every line's cost comes out 0.
+insert into MODULEOPTION (MOMDID, MOCODE, MOVALUE) values (100860000, 'BJU003', 'M');

@@ -59,7 +59,7 @@ namespace SalesQuote.Tests
         public void PriceAdjustmentSavesTheEditedPriceBackIntoTheQuote()
         {
             var q = NewQuote();
-            var page = new WebPage().Get(AdjustUrl(q));
+            var page = new WebPage().Get(AdjustUrl(q) + "&LJJCLLX=4");          // line 1's cost rate is locked at 50%
             Assert.Contains(q.Copper, page.Html);
             int row = GridRow(page, "DetailGrid", q.Copper);
 
@@ -76,6 +76,12 @@ namespace SalesQuote.Tests
             Assert.Equal(100.0, Db.Num(saved[0]), 4);
             Assert.Equal(113.0, Db.Num(saved[1]), 4);
             Assert.Equal(100.0, Db.Num(Db.Row("select XLXSBJD_TJ from XLXSBJD where XLXSBJD_BJDID=:p", "p", q.Id)[0]), 4);
+            // recalculated with the saved price: line 1 costs 0.2*100 + 0.1*10 = 21 a metre; at the locked 50% its
+            // amount becomes 21*100/0.5 = 4200, and so does the quote's total
+            DataRow line = Db.Row("select XLXSBJDMX_BJDHQCLCB,XLXSBJDMX_BJJE from XLXSBJDMX where XLXSBJDMX_BJDID=:p and XLXSBJDMX_XH=1", "p", q.Id);
+            Assert.Equal(21.0, Db.Num(line[0]), 4);
+            Assert.Equal(4200.0, Db.Num(line[1]), 4);
+            Assert.Equal(4200.0, Db.Num(Db.Row("select XLXSBJD_ZJE from XLXSBJD where XLXSBJD_BJDID=:p", "p", q.Id)[0]), 4);
         }
 
         [Fact]
@@ -174,6 +180,9 @@ namespace SalesQuote.Tests
         /// <summary>A quote with two lines, its materials, their list prices and the lines' material costs.</summary>
         static Quote NewQuote()
         {
+            // the material lists are per metre (module option BJU003), set where no test set it yet
+            Db.Exec("insert into MODULEOPTION (MOMDID,MOCODE,MOVALUE) select 100860000,'BJU003','M'"
+                + " where not exists (select 1 from MODULEOPTION where MOMDID=100860000 and MOCODE='BJU003')");
             string id = Db.UniquePrefix("Q");
             var q = new Quote { Id = id, Copper = id + "T", Compound = id + "J", Processed = id + "P", Goods = id + "W" };
             Db.Exec("insert into XLXSBJCL(XLXSBJCL_BJCLID,XLXSBJCL_BJCLMC,XLXSBJCL_BJHQ,XLXSBJCL_ZZSL,XLXSBJCL_JGYBJCLID,XLXSBJCL_TYBZ)"
@@ -190,12 +199,13 @@ namespace SalesQuote.Tests
             Db.Exec("insert into XLXSBJDCLHQ(XLXSBJDCLHQ_BJDID,XLXSBJDCLHQ_BJCLID,XLXSBJDCLHQ_WSJG,XLXSBJDCLHQ_HSJG,XLXSBJDCLHQ_WSJGF,XLXSBJDCLHQ_HSJGF)"
                 + " values (:p,:t,50,56.5,0,0)", "p", id, "t", q.Copper);
             Db.Exec("insert into XLXSBJDWLHQ(XLXSBJDWLHQ_BJDID,XLXSBJDWLHQ_WLID,XLXSBJDWLHQ_WSJG,XLXSBJDWLHQ_HSJG,XLXSBJDWLHQ_WSJGF,XLXSBJDWLHQ_HSJGF)"
-                + " values (:p,:w,8,9.04,0,0)", "p", id, "w", q.Goods);
+                + " values (:p,:w,10,11.3,0,0)", "p", id, "w", q.Goods);
             Db.Exec("insert into XLXSBJDMX(XLXSBJDMX_BJDID,XLXSBJDMX_XH,XLXSBJDMX_XSSX,XLXSBJDMX_XLXHID,XLXSBJDMX_XLGGID,XLXSBJDMX_XLBZID,"
                 + "XLXSBJDMX_DYDJID,XLXSBJDMX_XLYSID,XLXSBJDMX_BJCP,XLXSBJDMX_JLDW,XLXSBJDMX_BJSL,XLXSBJDMX_JGBBJ,XLXSBJDMX_JGBJJ,"
-                + "XLXSBJDMX_BJDHQCLCB,XLXSBJDMX_CLCB,XLXSBJDMX_JSYCBZ,XLXSBJDMX_WGCPBZ) values"
-                + " (:p,1,1,:p,'3*10','GB',' ',' ',:c1,'m',100,12.5,10,11,11,' ','N'),"
-                + " (:p,2,2,:p,'3*16','GB',' ',' ',:c2,'m',50,0,0,0,0,'A','N')",
+                + "XLXSBJDMX_BJDHQCLCB,XLXSBJDMX_CLCB,XLXSBJDMX_JSYCBZ,XLXSBJDMX_WGCPBZ,XLXSBJDMX_JGFBZ,"
+                + "XLXSBJDMX_CPBJ,XLXSBJDMX_BJJE,XLXSBJDMX_CLCBJCL,XLXSBJDMX_CLCBJCLSDBZ,XLXSBJDMX_BJSDBZ) values"
+                + " (:p,1,1,:p,'3*10','GB',' ',' ',:c1,'M',100,12.5,10,11,11,' ','N','N',22,2200,50,'Y','N'),"
+                + " (:p,2,2,:p,'3*16','GB',' ',' ',:c2,'M',50,0,0,0,0,'A','N','N',0,0,0,'N','N')",
                 "p", id, "c1", q.Product(1), "c2", q.Product(2));
             Db.Exec("insert into XLXSBJDCLCB(XLXSBJDCLCB_BJDID,XLXSBJDCLCB_XH,XLXSBJDCLCB_CLID01,XLXSBJDCLCB_CLSL01,XLXSBJDCLCB_CLDJ01,"
                 + "XLXSBJDCLCB_CLID02,XLXSBJDCLCB_CLSL02,XLXSBJDCLCB_CLDJ02) values (:p,1,:t,0.2,50,:j,0.1,10),(:p,2,:t,0.3,0,:j,0.1,10)",
