@@ -63,9 +63,9 @@ namespace BraraRia.SalesQuote
         /// </summary>
 		private void CalcField_BJSL_CPBJ(BraraRia.N_CONTROL.CalculateFieldEventArgs e)
 		{
-			// Runs only when the unit price field itself was edited. It recalculates the
+			// Runs when the unit price or the quantity was edited. It recalculates the
 			// adjustment factor or rate, then the amounts, margin and rates for this line.
-			if (e.EventFieldName.Equals("XLXSBJDMX_CPBJ")) 
+			if (e.EventFieldName.Equals("XLXSBJDMX_CPBJ") || e.EventFieldName.Equals("XLXSBJDMX_BJSL")) 
 			{
 				//产品报价
 				double dCPBJ = BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_CPBJ"].ToString().Trim(), 0);

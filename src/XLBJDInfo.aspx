@@ -265,7 +265,7 @@
     <gt:gtAjaxGridViewColumn DataField="XLWLXX" HeaderText="报价产品" Visible="false" ReadOnly="true" />
     <gt:gtAjaxGridViewColumn DataField="XLXSBJDMX_WGCPBZ" HeaderText="外购产品" Width="60px" EditType="CheckBox" CalculateField="true" />
     <gt:gtAjaxGridViewColumn DataField="XLXSBJDMX_JLDW" HeaderText="计量单位" Width="60px" EditType="DropDown" />
-    <gt:gtAjaxGridViewColumn DataField="XLXSBJDMX_BJSL" HeaderText="报价数量" Width="80px" EditType="FloatEdit" NumberIsQuantity="true" />
+    <gt:gtAjaxGridViewColumn DataField="XLXSBJDMX_BJSL" HeaderText="报价数量" Width="80px" EditType="FloatEdit" NumberIsQuantity="true" CalculateField="true" />
     <gt:gtAjaxGridViewColumn DataField="XLXSBJDMX_BJDHQCLCB" HeaderText="报价单行情材料成本" Width="100px" EditType="FloatEdit" />
     <gt:gtAjaxGridViewColumn DataField="XLXSBJDMX_CLCB" HeaderText="价格表行情材料成本" Width="100px" EditType="FloatEdit" ReadOnly="true" />
     <gt:gtAjaxGridViewColumn DataField="XLXSBJDMX_JGBJJ" HeaderText="基价" Width="80px" EditType="FloatEdit" ReadOnly="true" />

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Globalization;
-using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using SalesQuote.Tests.Helpers;
@@ -19,7 +17,7 @@ namespace SalesQuote.Tests
     public class CardTests : IDisposable
     {
         const string Card = "/src/XLBJDInfo.aspx";
-        static readonly string UserId = ConfigurationManager.AppSettings["UserId"] ?? "1001";
+        const string DetailGrid = "QuoteDetailGrid";
 
         readonly string Cat = UniquePrefix("CT");
         string PriceList { get { return Cat + "J"; } }
@@ -44,12 +42,8 @@ namespace SalesQuote.Tests
             Exec("delete from XLXSBJDYZZ0 where XLXSBJDYZZ0_BJDID in " + mine, "c", Cat);
             Exec("delete from XLXSBJDMX where XLXSBJDMX_BJDID in " + mine, "c", Cat);
             Exec("delete from XLXSBJD where XLXSBJD_BJFLID = :c", "c", Cat);
-            Exec("delete from XLXSBJFLYZ where XLXSBJFLYZ_BJFLID = :c", "c", Cat);
-            Exec("delete from XLXSBJFL where XLXSBJFL_BJFLID = :c", "c", Cat);
-            Exec("delete from XLXSJGB where XLXSJGB_JGBID = :j", "j", PriceList);
-            Exec("delete from GS where GS_SYDWID = :u", "u", Unit);
-            Exec("delete from XLXSBJDYZZ1 where XLXSBJDYZZ1_PJLX = :p", "p", BillType);
-            Exec("delete from SFPJ where SFPJ_PJLX = :p", "p", BillType);
+            // The category, its price lists, sales unit and bill type: all named from Cat.
+            DeleteLike(Cat, "XLXSBJFLYZ_BJFLID", "XLXSBJFL_BJFLID", "XLXSJGBMX_JGBID", "XLXSJGB_JGBID", "GS_SYDWID", "XLXSBJDYZZ1_PJLX", "SFPJ_PJLX");
         }
 
         #region jobs
@@ -68,7 +62,7 @@ namespace SalesQuote.Tests
             Assert.Equal(1, Count("select count(*) from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id));
 
             var again = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
-            AssertNoError(again);
+            again.AssertNoError();
             Assert.Equal(id, again.Value("txtBJDID"));
             Assert.Contains("3*95", again.Html);
         }
@@ -79,14 +73,14 @@ namespace SalesQuote.Tests
             string id = SavedQuote(100, 10);
             var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
             page.Post(button: "btnCopy");
-            AssertNoError(page);
+            page.AssertNoError();
             Save(page);
             string copy = page.Value("txtBJDID");
             Assert.NotEqual(id, copy);
             Assert.Equal(1, Count("select count(*) from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", copy));
 
             page.Post(button: "btnNew");
-            AssertNoError(page);
+            page.AssertNoError();
             Assert.Equal("", page.Value("txtBJDID"));
             Assert.DoesNotContain("3*95", page.Html);
         }
@@ -97,7 +91,7 @@ namespace SalesQuote.Tests
             var page = NewQuote();
             AddLine(page, "", "3*95", price: 100, quantity: 10);
             Save(page);
-            Assert.Contains("型号不允许为空", Message(page));
+            Assert.Contains("型号不允许为空", page.Message());
             Assert.Equal(0, Count("select count(*) from XLXSBJD where XLXSBJD_BJFLID = :c", "c", Cat));
 
             // A category that offers no price list leaves the card without one.
@@ -106,7 +100,7 @@ namespace SalesQuote.Tests
             page.Post(new Dictionary<string, string> { { "CategoryCombo", Cat } }, eventTarget: page.FieldName("CategoryCombo"));
             Assert.True(string.IsNullOrEmpty(page.Value("InstitutionCombo")), "the card offers a price list");
             Save(page);
-            Assert.Contains("价格表--不允许为空", Message(page));
+            Assert.Contains("价格表--不允许为空", page.Message());
             Assert.Equal(0, Count("select count(*) from XLXSBJD where XLXSBJD_BJFLID = :c", "c", Cat));
         }
 
@@ -116,13 +110,13 @@ namespace SalesQuote.Tests
             string id = SavedQuote(100, 10);
             var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
             page.Post(button: "btnEdit");
-            AssertNoError(page);
+            page.AssertNoError();
             page.Post(new Dictionary<string, string> { { GridCell(0, "XLXSBJDMX_BZ"), "改" } });
             Save(page);
             Assert.Equal("改", Db.Value("select XLXSBJDMX_BZ from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id));
 
             page.Post(button: "btnDelete");
-            AssertNoError(page);
+            page.AssertNoError();
             Assert.Equal(0, Count("select count(*) from XLXSBJD where XLXSBJD_BJDID = :b", "b", id));
             Assert.Equal(0, Count("select count(*) from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id));
         }
@@ -135,7 +129,7 @@ namespace SalesQuote.Tests
             Assert.NotEqual("", step);
             var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
             page.Post(button: "btnWorkflow");
-            AssertNoError(page);
+            page.AssertNoError();
             Assert.NotEqual(step, Db.Value("select XLXSBJD_WPID from XLXSBJD where XLXSBJD_BJDID = :b", "b", id));
         }
 
@@ -152,7 +146,7 @@ namespace SalesQuote.Tests
             })
             {
                 page.Post(new Dictionary<string, string> { { change[0], change[1] } }, eventTarget: page.FieldName(change[0]));
-                AssertNoError(page);
+                page.AssertNoError();
             }
             Save(page);
             Assert.Equal("2024-05-01", Db.Value("select to_char(XLXSBJD_BJRQ, 'YYYY-MM-DD') from XLXSBJD where XLXSBJD_BJDID = :b", "b", page.Value("txtBJDID")));
@@ -163,8 +157,8 @@ namespace SalesQuote.Tests
         {
             var page = NewQuote();
             AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
-            page.Post(new Dictionary<string, string> { { "QuoteDetailGrid$sel", "0" } }, eventTarget: Grid(page), eventArgument: "Copy");
-            AssertNoError(page);
+            page.Post(new Dictionary<string, string> { { "QuoteDetailGrid$sel", "0" } }, eventTarget: page.GridName(DetailGrid), eventArgument: "Copy");
+            page.AssertNoError();
             Assert.Equal(100, Cell(page, 1, "XLXSBJDMX_JGBBJ"));
             Save(page);
             string id = page.Value("txtBJDID");
@@ -172,11 +166,11 @@ namespace SalesQuote.Tests
 
             page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
             Assert.Contains("3*95", page.Html);
-            page.Post(new Dictionary<string, string> { { Grid(page) + "$f$XLXSBJDMX_XLXHID", "NONE" } }, eventTarget: Grid(page), eventArgument: "Filter");
-            AssertNoError(page);
+            page.Post(new Dictionary<string, string> { { page.GridName(DetailGrid) + "$f$XLXSBJDMX_XLXHID", "NONE" } }, eventTarget: page.GridName(DetailGrid), eventArgument: "Filter");
+            page.AssertNoError();
             Assert.DoesNotContain("3*95", page.Html);
             page.Post(eventTarget: Content("pgBar"), eventArgument: "Page$1");
-            AssertNoError(page);
+            page.AssertNoError();
         }
 
         [Fact]
@@ -190,11 +184,11 @@ namespace SalesQuote.Tests
                                          "btnRefreshYZZCheck", "btnRefTLJ", "RefreshPaymentTermButton", "btnRefreshWBBJD" })
             {
                 page.Post(button: b);
-                AssertNoError(page);
+                page.AssertNoError();
             }
             // The quantity dialog hands back "quantity|only-priced,bought-in,made" and whether all lines are meant.
             page.Post(new Dictionary<string, string> { { "txtBJSL", "20|N,N,Y" }, { "txtPLSZAll", "Y" } }, button: "btnRefreshBJSL");
-            AssertNoError(page);
+            page.AssertNoError();
             Assert.Equal("20", Db.Value("select XLXSBJDMX_BJSL::int from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id));
         }
 
@@ -213,12 +207,12 @@ namespace SalesQuote.Tests
             foreach (var m in expected)
             {
                 page.Post(eventTarget: page.FieldName(m[0]), eventArgument: m[1]);
-                string url = OpenedUrl(page);
+                string url = page.OpenedUrl();
                 Assert.Contains(m[2], url);
                 Assert.Contains("BJDID=" + id, url);
             }
             page.Post(button: "btnMXOper");
-            Assert.Contains("XLBJD_MXOper.aspx", OpenedUrl(page));
+            Assert.Contains("XLBJD_MXOper.aspx", page.OpenedUrl());
         }
 
         [Fact]
@@ -228,9 +222,9 @@ namespace SalesQuote.Tests
             AllowModule(100860024);
             var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
             page.Post(eventTarget: page.FieldName("btnPriceHistory"), eventArgument: "BJDHQLJDC");
-            AssertNoError(page);
+            page.AssertNoError();
             page.Post(eventTarget: page.FieldName("btnMaterialCost"), eventArgument: "WLJCPBJ");
-            AssertNoError(page);
+            page.AssertNoError();
         }
 
         [Fact]
@@ -242,11 +236,11 @@ namespace SalesQuote.Tests
             var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
             page.Post(button: "btnEdit");
             page.Post(button: "btnQuoteEntry");
-            Assert.Contains("XLBJD_BJLRList.aspx?BJDID=" + id, OpenedUrl(page));
+            Assert.Contains("XLBJD_BJLRList.aspx?BJDID=" + id, page.OpenedUrl());
             page.Post(button: "btnZDFX");
-            Assert.Contains("ZDFXList.aspx?BJDID=" + id, OpenedUrl(page));
+            Assert.Contains("ZDFXList.aspx?BJDID=" + id, page.OpenedUrl());
             page.Post(button: "btnPFZP");
-            AssertNoError(page);
+            page.AssertNoError();
         }
 
         [Fact]
@@ -258,11 +252,11 @@ namespace SalesQuote.Tests
             var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
             page.Post(button: "btnEdit");
             page.Post(button: "btnCLCYZD");
-            Assert.Contains("CLYLZDSQOper.aspx?BJDID=" + id, OpenedUrl(page));
+            Assert.Contains("CLYLZDSQOper.aspx?BJDID=" + id, page.OpenedUrl());
             page.Post(button: "btnYLZDFP");
-            Assert.Contains("CLYLZDPFList.aspx?BJDID=" + id, OpenedUrl(page));
+            Assert.Contains("CLYLZDPFList.aspx?BJDID=" + id, page.OpenedUrl());
             page.Post(eventTarget: page.FieldName("btnCLCYZD"), eventArgument: "$DropDown$");
-            AssertNoError(page);
+            page.AssertNoError();
         }
 
         [Fact]
@@ -278,7 +272,7 @@ namespace SalesQuote.Tests
             foreach (var l in expected)
             {
                 page.Post(eventTarget: Content(l[0]));
-                Assert.Contains(l[1], OpenedUrl(page));
+                Assert.Contains(l[1], page.OpenedUrl());
             }
         }
 
@@ -288,11 +282,11 @@ namespace SalesQuote.Tests
             string id = SavedQuote(100, 10);
             var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
             page.Post(button: "btnPrint");
-            AssertNoError(page);
-            page.Post(eventTarget: Grid(page), eventArgument: "Menu$Export");
-            AssertNoError(page);
+            page.AssertNoError();
+            page.Post(eventTarget: page.GridName(DetailGrid), eventArgument: "Menu$Export");
+            page.AssertNoError();
             var m = Regex.Match(page.Html, "src = '([^']*TempFileDownload\\.ashx[^']*)'");
-            Assert.True(m.Success, "the export started no download; message: " + Message(page));
+            Assert.True(m.Success, "the export started no download; message: " + page.Message());
             string url = m.Groups[1].Value;
             var client = new HttpClient();
             byte[] file = client.GetByteArrayAsync(new Uri(new Uri(page.Url), url)).Result;
@@ -311,11 +305,47 @@ namespace SalesQuote.Tests
             page.Post(button: "btnEdit");
             // BJ01 adds its percentage to the price-list price: 100 + 10% = 110, times 10 = 1100.
             page.Post(new Dictionary<string, string> { { GridCell(0, "TZYZ_BJ01"), "10" } });
-            AssertNoError(page);
+            page.AssertNoError();
             Assert.Equal(110, Cell(page, 0, "XLXSBJDMX_CPBJ"));
             Save(page);
             Assert.Equal(1100, Amount(id));
             Assert.Equal(1100m, Convert.ToDecimal(Db.Value("select XLXSBJDMX_BJJE from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id), CultureInfo.InvariantCulture));
+        }
+
+        [Fact]
+        public void AQuantityChangeRecalculatesTheLineAmountAndTheTotal()
+        {
+            string id = SavedQuote(100, 10);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnEdit");
+            page.Post(new Dictionary<string, string> { { GridCell(0, "XLXSBJDMX_BJSL"), "20" } });
+            page.AssertNoError();
+            Save(page);
+            Assert.Equal(2000, Num(Db.Value("select XLXSBJDMX_BJJE from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id)));
+            Assert.Equal(2000, Amount(id));
+        }
+
+        [Fact]
+        public void APriceListChangeTakesTheNewListsPriceForTheLine()
+        {
+            // Two lists price YJV 3*95 by the metre; the line is quoted by the metre too (a line whose unit the
+            // list's unit does not convert to gets price 0, XLBJDUtils.GetJLDWHSBL_JG).
+            string other = Cat + "K";
+            Exec("update XLXSBJFL set XLXSBJFL_JGBIDS = :j where XLXSBJFL_BJFLID = :c", "j", PriceList + "," + other, "c", Cat);
+            Exec("insert into XLXSJGB (XLXSJGB_JGBID, XLXSJGB_JGBMC, XLXSJGB_MXBH, XLXSJGB_TJYS, XLXSJGB_YXQS) values (:k, :k, 'JGB', '0', '2020-01-01')", "k", other);
+            Exec("insert into XLXSJGBMX (XLXSJGBMX_JGBID, XLXSJGBMX_XH, XLXSJGBMX_XLXHID, XLXSJGBMX_XLGGID, XLXSJGBMX_XLBZID, XLXSJGBMX_DYDJID, " +
+                 "XLXSJGBMX_JLDW, XLXSJGBMX_HSBJ, XLXSJGBMX_WSBJ) values (:j, 1, 'YJV', '3*95', ' ', ' ', 'M', 80, 80), (:k, 1, 'YJV', '3*95', ' ', ' ', 'M', 120, 120)",
+                 "j", PriceList, "k", other);
+
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            page.Post(new Dictionary<string, string> { { GridCell(0, "XLXSBJDMX_JLDW"), "M" } });
+            page.Post(new Dictionary<string, string> { { "InstitutionCombo", other } }, eventTarget: page.FieldName("InstitutionCombo"));
+            page.AssertNoError();
+            Assert.Equal(120, Cell(page, 0, "XLXSBJDMX_JGBBJ"));
+            Assert.Equal(120, Cell(page, 0, "XLXSBJDMX_CPBJ"));
+            Save(page);
+            Assert.Equal(1200, Amount(page.Value("txtBJDID")));
         }
 
         [Fact]
@@ -332,8 +362,8 @@ namespace SalesQuote.Tests
                 var page = NewQuote();
                 AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
                 page.Post(new Dictionary<string, string> { { "BillTypeComboBox", BillType } }, eventTarget: page.FieldName("BillTypeComboBox"));
-                AssertNoError(page);
-                Assert.Contains("重新计算了报价", Message(page));
+                page.AssertNoError();
+                Assert.Contains("重新计算了报价", page.Message());
                 Assert.Equal(105, Cell(page, 0, "XLXSBJDMX_CPBJ"));
                 Save(page);
                 Assert.Equal(1050, Amount(page.Value("txtBJDID")));
@@ -352,11 +382,11 @@ namespace SalesQuote.Tests
         WebPage NewQuote()
         {
             var page = new WebPage().Get(Card);
-            AssertNoError(page);
+            page.AssertNoError();
             page.Post(new Dictionary<string, string> { { "CategoryCombo", Cat } }, eventTarget: page.FieldName("CategoryCombo"));
-            AssertNoError(page);
+            page.AssertNoError();
             page.Post(new Dictionary<string, string> { { "InstitutionCombo", PriceList }, { "SalesUnitComboBox", Unit } }, eventTarget: page.FieldName("InstitutionCombo"));
-            AssertNoError(page);
+            page.AssertNoError();
             Assert.Equal(PriceList, page.Value("InstitutionCombo"));
             return page;
         }
@@ -365,15 +395,15 @@ namespace SalesQuote.Tests
         void AddLine(WebPage page, string model, string spec, double price, double quantity)
         {
             int row = Regex.Matches(page.Html, "name=\"[^\"]*QuoteDetailGrid\\$\\d+\\$XLXSBJDMX_JGBBJ\"").Count;
-            page.Post(eventTarget: Grid(page), eventArgument: "Add");
-            AssertNoError(page);
+            page.Post(eventTarget: page.GridName(DetailGrid), eventArgument: "Add");
+            page.AssertNoError();
             page.Post(new Dictionary<string, string>
             {
                 { GridCell(row, "XLXSBJDMX_XLXHID"), model }, { GridCell(row, "XLXSBJDMX_XLGGID"), spec },
                 { GridCell(row, "XLXSBJDMX_BJSL"), quantity.ToString(CultureInfo.InvariantCulture) },
                 { GridCell(row, "XLXSBJDMX_JGBBJ"), price.ToString(CultureInfo.InvariantCulture) }
             });
-            AssertNoError(page);
+            page.AssertNoError();
         }
 
         string SavedQuote(double price, double quantity)
@@ -389,57 +419,25 @@ namespace SalesQuote.Tests
         static void Save(WebPage page)
         {
             page.Post(button: "btnSave");
-            AssertNoError(page);
+            page.AssertNoError();
         }
 
         static double Amount(string id)
         {
-            return double.Parse(Db.Value("select XLXSBJD_ZJE from XLXSBJD where XLXSBJD_BJDID = :b", "b", id), CultureInfo.InvariantCulture);
+            return Num(Db.Value("select XLXSBJD_ZJE from XLXSBJD where XLXSBJD_BJDID = :b", "b", id));
         }
 
         /// <summary>The posted name of a control of the card's content (link buttons render no name to look it up by).</summary>
         static string Content(string id) { return "ctl00$MainContent$" + id; }
 
-        static string GridCell(int row, string field) { return "QuoteDetailGrid$" + row + "$" + field; }
-
-        static string Grid(WebPage page)
-        {
-            var m = Regex.Match(page.Html, "name=\"([^\"]*QuoteDetailGrid)\\$sel\"");
-            Assert.True(m.Success, "no detail grid on the card");
-            return m.Groups[1].Value;
-        }
+        static string GridCell(int row, string field) { return DetailGrid + "$" + row + "$" + field; }
 
         /// <summary>A number shown in an editable cell of the detail grid.</summary>
         static double Cell(WebPage page, int row, string field)
         {
             string v = page.Value(GridCell(row, field));
             Assert.True(v != null, "no cell " + field + " in line " + row);
-            return double.Parse(v, CultureInfo.InvariantCulture);
-        }
-
-        static void AllowModule(int umid)
-        {
-            Exec("insert into ACTIVEMODULE (AMID) values (:p) on conflict do nothing", "p", umid);
-            Exec("insert into USERRIGHT (URUSERID, URMDID) values (:u, :m) on conflict do nothing", "u", UserId, "m", umid);
-        }
-
-        static void AssertNoError(WebPage page)
-        {
-            Assert.False(page.Html.Contains("Server Error in") || page.Html.Contains("<title>Error"), "the page failed:\n" + page.Html);
-        }
-
-        static string Message(WebPage page)
-        {
-            var m = Regex.Match(page.Html, "<div id=\"gtMessage\"[^>]*>(.*?)</div>", RegexOptions.Singleline);
-            return m.Success ? WebUtility.HtmlDecode(m.Groups[1].Value) : "";
-        }
-
-        static string OpenedUrl(WebPage page)
-        {
-            AssertNoError(page);
-            var m = Regex.Match(page.Html, "gtOpen\\(\"((?:[^\"\\\\]|\\\\.)*)\"");
-            Assert.True(m.Success, "the page opened no window; message: " + Message(page));
-            return Regex.Unescape(m.Groups[1].Value);
+            return Num(v);
         }
 
         #endregion
