@@ -33,9 +33,10 @@ host_start() {
     host_stop
     mkdir -p "$RUN/tmp"
     sed -e "s#ROOT#$ROOT#g" -e "s#RUN#$RUN#g" "$ROOT/scripts/nginx.conf" > "$RUN/nginx.conf"
-    (cd "$ROOT" && MONO_IOMAP=all setsid fastcgi-mono-server4 /applications=/:"$ROOT"/ /socket=tcp:127.0.0.1:9000 /printlog=True \
-        > "$RUN/fastcgi.log" 2>&1 & echo $! > "$RUN/fastcgi.pid")
-    setsid nginx -c "$RUN/nginx.conf" -p "$RUN" > "$RUN/nginx.log" 2>&1 &
+    (cd "$ROOT" && MONO_IOMAP=all exec setsid fastcgi-mono-server4 /applications=/:"$ROOT"/ /socket=tcp:127.0.0.1:9000 /printlog=True) \
+        > "$RUN/fastcgi.log" 2>&1 < /dev/null &
+    echo $! > "$RUN/fastcgi.pid"
+    setsid nginx -c "$RUN/nginx.conf" -p "$RUN" > "$RUN/nginx.log" 2>&1 < /dev/null &
     for i in $(seq 120); do
         code=$(curl -s -o /dev/null -w '%{http_code}' --max-time 60 http://127.0.0.1:8080/)
         [ "$code" = 200 ] && return 0
