@@ -374,6 +374,21 @@ namespace SalesQuote.Tests
             }
         }
 
+
+        [Fact]
+        public void CategoryCombosAreFilledFromTheirSqlWithTheBlankItemOnlyWhereAsked()
+        {
+            // The query page lists the categories after a blank item; a viewed quote's card holds its own category alone.
+            var query = new WebPage().Get("/src/XLBJDQuery.aspx");
+            query.AssertNoError();
+            List<string> listed = Options(query, "cbxBJFLID");
+            Assert.Equal("", listed[0]);
+            Assert.Contains(Cat, listed);
+
+            var card = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + SavedQuote(100, 10));
+            card.AssertNoError();
+            Assert.Equal(new List<string> { Cat }, Options(card, "CategoryCombo"));
+        }
         #endregion
 
         #region helpers
@@ -431,6 +446,15 @@ namespace SalesQuote.Tests
         static string Content(string id) { return "ctl00$MainContent$" + id; }
 
         static string GridCell(int row, string field) { return DetailGrid + "$" + row + "$" + field; }
+
+        static List<string> Options(WebPage page, string id)
+        {
+            var select = Regex.Match(page.Html, "<select[^>]*name=\"" + Regex.Escape(page.FieldName(id)) + "\"[^>]*>(.*?)</select>", RegexOptions.Singleline);
+            Assert.True(select.Success, "no combo " + id);
+            var values = new List<string>();
+            foreach (Match o in Regex.Matches(select.Groups[1].Value, "<option[^>]*value=\"([^\"]*)\"")) values.Add(o.Groups[1].Value.Trim());
+            return values;
+        }
 
         /// <summary>A number shown in an editable cell of the detail grid.</summary>
         static double Cell(WebPage page, int row, string field)
