@@ -60,19 +60,9 @@ namespace BraraRia.N_CONTROL
         public ListItemCollection DropDownItems { get; set; }
     }
 
-    public class GetDropDownColumnItemsEventArgs : EventArgs
+    /// <summary>The same fields for a suggestion (drop-down) column as for a closed list.</summary>
+    public class GetDropDownColumnItemsEventArgs : GetDropListColumnItemsEventArgs
     {
-        public GetDropDownColumnItemsEventArgs()
-        {
-            RowData = new Dictionary<string, string>();
-            MasterDataSet = new Dictionary<string, string>();
-            DropDownItems = new ListItemCollection();
-        }
-        public int RowIndex { get; set; }
-        public string EventFieldName { get; set; }
-        public Dictionary<string, string> RowData { get; set; }
-        public Dictionary<string, string> MasterDataSet { get; set; }
-        public ListItemCollection DropDownItems { get; set; }
     }
 
     /// <summary>Add-row: the handler puts the new row's values into ResultPairs.</summary>
