@@ -91,6 +91,9 @@ namespace BraraRia.N_CONTROL
 
         public int ItemsCount { get { return Items.Count; } }
 
+        /// <summary>A disabled combo renders disabled="disabled" (a list control on Mono otherwise renders only a CSS class).</summary>
+        public override bool SupportsDisabledAttribute { get { return true; } }
+
         public void ClearItems()
         {
             Items.Clear();
