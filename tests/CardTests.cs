@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using SalesQuote.Tests.Helpers;
@@ -119,6 +120,18 @@ namespace SalesQuote.Tests
             page.AssertNoError();
             Assert.Equal(0, Count("select count(*) from XLXSBJD where XLXSBJD_BJDID = :b", "b", id));
             Assert.Equal(0, Count("select count(*) from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id));
+        }
+
+        [Fact]
+        public void ViewShowsTheQuoteReadOnly()
+        {
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + SavedQuote(100, 10) + "&_CA=0");
+            page.AssertNoError();
+            Assert.Contains("3*95", page.Html);
+            Assert.DoesNotMatch("name=\"[^\"]*" + DetailGrid + "\\$\\d+\\$", page.Html);
+            Assert.DoesNotMatch(DetailGrid + "','(Add|Insert|Copy|Delete|DeleteAll)'", WebUtility.HtmlDecode(page.Html));
+            foreach (string header in new[] { "CategoryCombo", "InstitutionCombo", "QuoteDate" })
+                Assert.Contains("disabled=\"disabled\"", Regex.Match(page.Html, "<(select|input)\\b[^>]*name=\"" + Regex.Escape(page.FieldName(header)) + "\"[^>]*>").Value);
         }
 
         [Fact]

@@ -109,7 +109,7 @@ namespace BraraRia.N_CONTROL
         public bool CanDelete { get { return GetBool("CanDelete", true); } set { ViewState["CanDelete"] = value; } }
         public bool CanDeleteAll { get { return GetBool("CanDeleteAll", false); } set { ViewState["CanDeleteAll"] = value; } }
         public bool CanEdit { get { return GetBool("CanEdit", true); } set { ViewState["CanEdit"] = value; } }
-        /// <summary>A read-only grid shows its values as text only.</summary>
+        /// <summary>A read-only grid shows its values as text only, without Add/Insert/Copy/Delete/DeleteAll, and takes no posted edits or those commands.</summary>
         public bool ReadOnly { get { return GetBool("ReadOnly", false); } set { ViewState["ReadOnly"] = value; } }
         public bool EnabledToolBar { get { return GetBool("EnabledToolBar", true); } set { ViewState["EnabledToolBar"] = value; } }
         public bool EnabledFilterRow { get { return GetBool("EnabledFilterRow", false); } set { ViewState["EnabledFilterRow"] = value; } }
@@ -444,7 +444,7 @@ namespace BraraRia.N_CONTROL
                 else posted[rest] = postCollection[key] ?? "";
             }
             foreach (string box in boxes) posted[box] = posted.ContainsKey(box) ? "Y" : "N";
-            if (SkipPostDataProcessing) posted.Clear();
+            if (SkipPostDataProcessing || ReadOnly) posted.Clear();
             foreach (KeyValuePair<string, string> kv in posted)
             {
                 string[] parts = kv.Key.Split(new[] { '$' }, 2);
@@ -506,6 +506,7 @@ namespace BraraRia.N_CONTROL
             string cmd = arg.Contains("$") ? arg.Substring(0, arg.IndexOf('$')) : arg;
             int r;
             int.TryParse(rest, out r);
+            if (ReadOnly && (cmd == "Add" || cmd == "Insert" || cmd == "Copy" || cmd == "Delete" || cmd == "DeleteAll")) return;
             switch (cmd)
             {
                 case "Add":
@@ -692,11 +693,11 @@ namespace BraraRia.N_CONTROL
             if (EnabledToolBar && Enabled)
             {
                 w.Write("<div class=\"gtGridToolBar\">");
-                if (CanInsert) ToolButton(w, "Add", "新增");
-                if (CanInsert && CanInsertAtIndex) ToolButton(w, "Insert", "插入");
-                if (CanInsert) ToolButton(w, "Copy", "复制");
-                if (CanDelete) ToolButton(w, "Delete", "删除");
-                if (CanDeleteAll) ToolButton(w, "DeleteAll", "全部删除");
+                if (CanInsert && !ReadOnly) ToolButton(w, "Add", "新增");
+                if (CanInsert && CanInsertAtIndex && !ReadOnly) ToolButton(w, "Insert", "插入");
+                if (CanInsert && !ReadOnly) ToolButton(w, "Copy", "复制");
+                if (CanDelete && !ReadOnly) ToolButton(w, "Delete", "删除");
+                if (CanDeleteAll && !ReadOnly) ToolButton(w, "DeleteAll", "全部删除");
                 ToolButton(w, "Menu$Export", "导出");
                 w.Write("</div>");
             }

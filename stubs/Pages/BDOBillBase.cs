@@ -166,7 +166,7 @@ namespace BraraRia.N_MODEL.Page
         /// <summary>Redraws what depends on the loaded values (pages extend it).</summary>
         protected virtual void RefreshForm() { }
 
-        /// <summary>Bound controls are editable only while adding, copying or editing; the toolbar follows the state.</summary>
+        /// <summary>Bound controls and detail grids are editable only while adding, copying or editing; the toolbar follows the state.</summary>
         protected override void SetControlState()
         {
             bool editing = ControlState == TControlState.New || ControlState == TControlState.Copy || ControlState == TControlState.Edit;
@@ -176,6 +176,8 @@ namespace BraraRia.N_MODEL.Page
                     WebControl c = string.IsNullOrEmpty(m.CtlName) ? null : FindBound(m.CtlName) as WebControl;
                     if (c != null) c.Enabled = editing;
                 }
+            foreach (ListSet set in CurListSetMap.Values)
+                if (set.Grid != null) set.Grid.ReadOnly = !editing;
             MasterOperation mo = CurMaster;
             if (mo == null) return;
             bool canEdit = BillMaster == null || BillMaster.CanEdit;
