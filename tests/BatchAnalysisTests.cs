@@ -122,8 +122,13 @@ namespace SalesQuote.Tests
         [Fact]
         public void BatchFactorFromItsDialogIsWrittenOnTheTickedLinesOnly()
         {
-            string q = P + "Q";
+            string q = P + "Q", cat = P + "F";
             AddQuote(q, DateTime.Today);
+            // The quote's category prices to 2 decimals with the seeded factor BJ01 (a plain percentage factor, JD).
+            Db.Exec("insert into XLXSBJFL (XLXSBJFL_BJFLID, XLXSBJFL_BJFLMC, XLXSBJFL_CPBJMRXSWS) values (:c, :c, '2')", "c", cat);
+            Db.Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:c, 'BJ01')", "c", cat);
+            restore.Add(() => Db.DeleteLike(cat, "XLXSBJFLYZ_BJFLID", "XLXSBJFL_BJFLID"));
+            Db.Exec("update XLXSBJD set XLXSBJD_BJFLID = :c where XLXSBJD_BJDID = :q", "c", cat, "q", q);
             AddLine(q, 1, P + "M1", P + "G1", 10, 100, 1000);
             AddLine(q, 2, P + "M1", P + "G2", 10, 100, 1000);
 
@@ -136,6 +141,14 @@ namespace SalesQuote.Tests
             Assert.True(Db.Num(Db.Row("select XLXSBJDYZZ0_YZZ01 from XLXSBJDYZZ0 where XLXSBJDYZZ0_BJDID=:q and XLXSBJDYZZ0_XH=1", "q", q)[0]) == 5,
                 "the factor was not written; message: " + list.Message());
             Assert.Equal(0, Db.Num(Db.Row("select XLXSBJDYZZ0_YZZ01 from XLXSBJDYZZ0 where XLXSBJDYZZ0_BJDID=:q and XLXSBJDYZZ0_XH=2", "q", q)[0]), 6);
+            // The ticked line is re-priced: list price 90 × (1 + 5 %) = 94.5, × 10 = 945; the other keeps 100 and 1000.
+            DataRow l1 = Db.Row("select XLXSBJDMX_CPBJ, XLXSBJDMX_BJJE from XLXSBJDMX where XLXSBJDMX_BJDID=:q and XLXSBJDMX_XH=1", "q", q);
+            Assert.Equal(94.5, Db.Num(l1[0]), 6);
+            Assert.Equal(945, Db.Num(l1[1]), 6);
+            DataRow l2 = Db.Row("select XLXSBJDMX_CPBJ, XLXSBJDMX_BJJE from XLXSBJDMX where XLXSBJDMX_BJDID=:q and XLXSBJDMX_XH=2", "q", q);
+            Assert.Equal(100, Db.Num(l2[0]), 6);
+            Assert.Equal(1000, Db.Num(l2[1]), 6);
+            Assert.Equal(1945, Db.Num(Db.Value("select XLXSBJD_ZJE from XLXSBJD where XLXSBJD_BJDID=:q", "q", q)), 6);
         }
 
         [Fact]
@@ -253,13 +266,13 @@ namespace SalesQuote.Tests
             list.AssertNoError();
             Assert.Equal("70", Regex.Replace(list.Value("txtCPCFBL"), "\\.0+$", ""));
 
-            // Query: the query page hands back the reasons the settings enable (产品重复 = 5).
+            // Query: the query page hands back the reasons the settings enable (产品重复 = 5), the one type it offers chosen.
             list.Post(button: "btnQuery");
             string url = list.OpenedUrl();
             Assert.Contains("ZDFXQuery.aspx", url);
             var query = new WebPage().Get(url);
             query.AssertNoError();
-            query.Post(new Dictionary<string, string> { { "txtBZBJDH", a } }, button: "btnOK");
+            query.Post(new Dictionary<string, string> { { "txtBZBJDH", a }, { "cbxZDLX", "5" } }, button: "btnOK");
             string condition = query.QueryCondition();
             Assert.Contains("\"ZDYY\":\"5,\"", condition);
             list.PostCondition(condition);
@@ -269,10 +282,11 @@ namespace SalesQuote.Tests
             Assert.Contains("产品重复;", grid);
             Assert.Contains("75.00", RowOf(grid, b));
 
-            // Re-query with the thresholds as typed.
-            list.Post(Thresholds(70), button: "btnCXCX");
+            // Re-query with the ratio typed above the 75 % shared.
+            list.Post(Thresholds(80), button: "btnCXCX");
             list.AssertNoError();
-            Assert.Contains(b, list.GridHtml());
+            Assert.Equal("", list.Message());
+            Assert.DoesNotContain(b, list.GridHtml());
 
             // Confirm the check, then undo it.
             list.Post(button: "btnQD");
@@ -376,14 +390,10 @@ namespace SalesQuote.Tests
             }
         }
 
-        /// <summary>The list's threshold boxes: all counts 1, the product ratio as given, the other ratios 1.</summary>
+        /// <summary>The list's product threshold boxes as a user types them: count 1, the ratio as given.</summary>
         static Dictionary<string, string> Thresholds(double productRatio)
         {
-            return new Dictionary<string, string>
-            {
-                { "txtCZCFGS", "1" }, { "txtCPCFGS", "1" }, { "txtCPCFBL", productRatio.ToString(CultureInfo.InvariantCulture) },
-                { "txtCPSLCFGS", "1" }, { "txtCPSLCFBL", "1" }, { "txtGGSLCFGS", "1" }, { "txtGGSLCFBL", "1" }, { "txtXHGGCFBL", "1" }
-            };
+            return new Dictionary<string, string> { { "txtCPCFGS", "1" }, { "txtCPCFBL", productRatio.ToString(CultureInfo.InvariantCulture) } };
         }
 
         void AddQuote(string id, DateTime date)
