@@ -383,7 +383,7 @@ namespace SalesQuote.Tests
             }
             finally
             {
-                Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = null, XLXSTZYZ_JGBID = null where XLXSTZYZ_YZID = 'BJ20'");
+                Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = ' ', XLXSTZYZ_JGBID = null where XLXSTZYZ_YZID = 'BJ20'");
             }
         }
 
