@@ -669,10 +669,13 @@ namespace BraraRia.SalesQuote
         public static Dictionary<string, double> GetBJDYZZ2(string sBJFLID, string sDYDJID, double fBJSL, string sXLXHID, string sBJDJLDW, string sBJU003, string sXLGGID, string sXLBZID, string sBJDID)
         {
             Dictionary<string, double> dic = InitdicYZZ(sBJFLID, "2");
-            if (CMISproDataBase.ExistsRecord("DBERP", string.Format("select XLXHB_CPYT from XLXHB where XLXHB_XLXHID ='{0}' and XLXHB_CPYT in (select XLXSBJDYZZ2BSY1_CPYT from XLXSBJDYZZ2BSY1)", QuoteSqlLiteral(sXLXHID))))
-                return dic;
             TDatabase DB = TContextDatabases.GetDatabase("DBERP");
             SqlBuilder SQL = new SqlBuilder(DB);
+            SQL.Add("select XLXHB_CPYT from XLXHB where XLXHB_XLXHID =:pXLXHID and XLXHB_CPYT in (select XLXSBJDYZZ2BSY1_CPYT from XLXSBJDYZZ2BSY1)");
+            SQL.ParamByName("pXLXHID").Value = sXLXHID;
+            if (DB.OpenDataSet(SQL).Tables[0].Rows.Count > 0)
+                return dic;
+            SQL.Clear();
             // Rules for the model's conductor material come after the blank (any material) rules, so they overwrite them.
             SQL.Add("select XLXSBJDYZZ2_YZZ as YZZ,XLXSBJDYZZ2_YZID as YZID,XLXSTZYZ_JJFS,case when XLXSBJDYZZ2_DTCLID=' ' then 2 else 1 end as PX");
             SQL.Add("  from XLXSBJDYZZ2,XLXSTZYZ,");
