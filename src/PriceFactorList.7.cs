@@ -112,7 +112,7 @@ namespace BraraRia.SalesQuote
         public static bool NeedPriceAllocation()
         {
             // Reads quote configuration for a fixed id; the answer comes entirely from that
-            // configuration's NeedJGBJJFP result.
+            // configuration's NeedOrgQuoteAllocation result.
             var sxx = XLBJDUtils.GetQuoteConfigByMdId(100860018);
             return sxx.NeedOrgQuoteAllocation();
         }

@@ -23,7 +23,7 @@ namespace BraraRia.SalesQuote
 			// Hidden-column list depends on the category and the three page flags; it is rebuilt
 			// on every add, unlike the cached coefficient fields below.
 			String strHidJSLMList = XLBJDUtils.GetHidJSLMList(e.MasterDataSet["CategoryCombo"].Trim(),IsXjyFlag.Value.Equals("Y"),IsSjyFlag.Value.Equals("Y"),IsHjyFlag.Value.Equals("Y"));
-			// The category coefficients are loaded only while txtBJDYZ is empty. After the first
+			// The category coefficients are loaded only while BjdFactorBox is empty. After the first
 			// line is added, the master fields hold them and later adds skip the lookup. If the
 			// category changes, these fields are not refreshed here.
 			if(e.MasterDataSet["BjdFactorBox"].Trim().Equals(""))

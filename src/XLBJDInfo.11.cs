@@ -212,7 +212,7 @@ namespace BraraRia.SalesQuote
                                 string sKeyText = QuoteDetailGrid.Columns[j].HeaderText.Trim().Replace("()", "").Replace("(%)", "").Replace("(元)", "");
 
                                 // Each column's operator comes from a "key|header(XX)" tag in
-                                // txtBJDYZ. This is a substring match, so the header text must
+                                // BjdFactorBox. This is a substring match, so the header text must
                                 // match the cleaned HeaderText exactly.
                                 if (e.MasterDataSet["BjdFactorBox"].Contains(sKey.Substring(5) + "|" + sKeyText + "(JJ)"))
                                 {

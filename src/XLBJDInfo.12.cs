@@ -192,7 +192,7 @@ namespace BraraRia.SalesQuote
                         {
                             string _sDataField = QuoteDetailGrid.Columns[iIndex].DataField;
                             string _sHeaderText = QuoteDetailGrid.Columns[iIndex].HeaderText.Trim().Replace("()", "").Replace("(%)", "").Replace("(元)", "");
-                            // The match is a substring test on the txtBJDYZ text, using the key,
+                            // The match is a substring test on the BjdFactorBox text, using the key,
                             // "|", the cleaned header text and the tag. The header cleanup must
                             // match how that text was built, or no operator will match.
                             if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JJ)"))

@@ -642,7 +642,7 @@ namespace BraraRia.SalesQuote
                             string strYZNM = QuoteDetailGrid.Columns[i].DataField;
                             string strYZMC = QuoteDetailGrid.Columns[i].HeaderText.Trim().Replace("()", "").Replace("(%)", "").Replace("(元)", "");
 
-                            // txtBJDYZ is searched as plain text for "id|name(JJ)". The header is
+                            // BjdFactorBox is searched as plain text for "id|name(JJ)". The header is
                             // stripped of "()", "(%)" and "(元)" so that it matches. A renamed
                             // column header stops the factor from being found.
                             if (e.MasterDataSet["BjdFactorBox"].Contains(strYZNM.Substring(5) + "|" + strYZMC + "(JJ)"))

@@ -25,7 +25,7 @@ namespace BraraRia.SalesQuote
 
             #region 【步骤三：默认字段值】获取表头物料分类对应的显示字段列表信息
             Dictionary<string, string> strBJDYZData;
-            // Defaults are loaded only while txtBJDYZ is empty, so values already on the header
+            // Defaults are loaded only while BjdFactorBox is empty, so values already on the header
             // are kept. This must run before InitGrid, which reads these header fields.
             if (e.MasterDataSet["BjdFactorBox"].Trim().Equals(""))
             { 
