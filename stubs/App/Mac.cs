@@ -30,8 +30,6 @@ namespace BraraRia.N_MISPRO
         public static List<ModuleInfo> Modules { get { lock (Sync) return new List<ModuleInfo>(modules); } }
         /// <summary>The pages registered so far.</summary>
         public static List<ModulePage> Pages { get { lock (Sync) return new List<ModulePage>(pages); } }
-        /// <summary>The Ajax services registered so far.</summary>
-        public static List<AjaxService> AjaxServices { get { lock (Sync) return new List<AjaxService>(services); } }
 
         /// <summary>A menu entry: module umid under parent, its caption, its type and its start page.</summary>
         protected void AddModuleInfo(int umid, int parent, string name, string type, string page)

@@ -110,8 +110,6 @@ namespace BraraRia.N_CONTROL
         /// <summary>The selected node (the last one marked Selected), or null.</summary>
         public gtTreeViewNode SelectedNode { get { return All(nodes).LastOrDefault(n => n.Selected); } }
 
-        public gtTreeViewNode FindNodeByValue(string value) { return All(nodes).FirstOrDefault(n => n.Value == value); }
-
         private gtTreeViewNode NodeAt(string path)
         {
             gtTreeViewNode node = null;

@@ -174,12 +174,5 @@ namespace BraraRia.N_MODEL.Page
     }
 
     /// <summary>A list entity whose left tree comes from TreeQuerySelSql.</summary>
-    public class TreeEntityManager : EntityManager
-    {
-        /// <summary>TreeQuerySelSql with Param.</summary>
-        public DataTable SelectTree()
-        {
-            return Database.OpenDataSet(ModelSql.Build(Database, EntityTable.TreeQuerySelSql, Param)).Tables[0];
-        }
-    }
+    public class TreeEntityManager : EntityManager { }
 }

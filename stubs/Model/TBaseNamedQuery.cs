@@ -53,11 +53,6 @@ namespace BraraRia.N_MODEL.Page
             _order.Add(f);
         }
 
-        public bool ContainsField(string name)
-        {
-            return _fields.ContainsKey(name);
-        }
-
         public TQueryField FieldByName(string name)
         {
             TQueryField f;

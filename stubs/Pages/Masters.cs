@@ -15,9 +15,6 @@ namespace BraraRia.N_MODEL.Page
 
     public class MasterOperation : MasterPage
     {
-        /// <summary>A toolbar button or other control of the master by ID (null when this master has none).</summary>
-        public Control Tool(string id) { return FindControl(id); }
-
         protected void SetVisible(string id, bool value)
         {
             Control c = FindControl(id);
