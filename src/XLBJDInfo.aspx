@@ -21,7 +21,7 @@
       <gt:gtToolButton ID="btnQuoteEntry" runat="server" Text="报价利润" OnClick="btnBJLR_Click" />
     </asp:TableCell>
     <asp:TableCell>
-      <gt:gtToolButton ID="btnZDFX" runat="server" Text="最低限价分析" OnClick="btnZDFX_Click" />
+      <gt:gtToolButton ID="btnZDFX" runat="server" Text="撞单分析" OnClick="btnZDFX_Click" />
     </asp:TableCell>
     <asp:TableCell>
       <gt:gtToolButton ID="btnCLCYZD" runat="server" Text="材料用量指定" OnClick="btnCLCYZD_Click" OnDropDown="btnCLCYZD_DropDown" OnMenuItemClick="btnCLCYZD_MenuItemClick" />
