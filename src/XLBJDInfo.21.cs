@@ -471,7 +471,7 @@ namespace BraraRia.SalesQuote
 
         /// <summary>
         /// 按明细行当前的表价和因子列重算报价，算法同明细表格计算字段修改表价时(CalcField_JGBBJ_TZCL)：
-        /// 有报价计算公式时按公式，否则按表格的因子列(txtBJDYZ 中的计价方式 JJ/JD/KD/DD/MD/MP/MX/DX/SX)逐个计算；
+        /// 有报价计算公式时按公式，否则按表格的因子列(BjdFactorBox 中的计价方式 JJ/JD/KD/DD/MD/MP/MX/DX/SX)逐个计算；
         /// 必填因子(BomFactorBox)有为 0 的报价为 0；保留调整比例 XLXSBJDMX_TZCPBJ。
         /// 返回 XLXSBJDMX_TZQCPBJ、XLXSBJDMX_TZCPBJ、XLXSBJDMX_CPBJ、XLXSBJDMX_BJXJKD、XLXSBJDMX_BJXJJJ、XJBJCE，
         /// 及调用方写回的金额与比例(TZQBJJE、BJJE、TZHDJ、JGBBJJCE/JCL、CLCBJCL、JGBBJLJJCL；最低限价与结算价保持行上的值)
