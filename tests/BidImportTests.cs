@@ -315,10 +315,11 @@ namespace SalesQuote.Tests
             Line(q, w, 2, "UNKNOWN", xlxhid: Db.UniquePrefix("NO"), xlggid: Db.UniquePrefix("NO"), dydjid: "0.6/1kV");
             WebPage page = new WebPage().Get(LinesUrl(q, w));
             page.Post(button: "btnXHGG");
-            // Filter 4: lines whose model, spec or voltage is not in the master tables.
+            // Filter 4: lines whose model, spec or voltage is not in the master tables; it stays chosen after 查询 refills the combos.
             page.Post(new Dictionary<string, string> { { "ResultFilterCombo", "4" } }, button: "btnCallBack");
-            Assert.Contains("UNKNOWN", page.Html);
-            Assert.DoesNotContain("KNOWN</", page.Html.Replace("UNKNOWN", ""));
+            Assert.Equal("4", page.Value("ResultFilterCombo"));
+            Assert.Contains("value=\"UNKNOWN\"", page.Html);
+            Assert.DoesNotContain("value=\"KNOWN\"", page.Html);
         }
 
         [Fact]

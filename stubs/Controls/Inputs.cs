@@ -91,10 +91,19 @@ namespace BraraRia.N_CONTROL
 
         public int ItemsCount { get { return Items.Count; } }
 
+        private string kept;
+
+        /// <summary>Empties the list; its selected value is kept and selected again once an item with that value is added.</summary>
         public void ClearItems()
         {
+            kept = SelectedValue;
             Items.Clear();
-            SelectedIndex = -1;
+        }
+
+        public override int SelectedIndex
+        {
+            get { Reselect(); return base.SelectedIndex; }
+            set { kept = null; base.SelectedIndex = value; }
         }
 
         public override string SelectedValue
@@ -102,9 +111,16 @@ namespace BraraRia.N_CONTROL
             get { return base.SelectedValue; }
             set
             {
+                kept = null;
                 if (Items.Count == 0) base.SelectedValue = value;
                 else gtListUtils.Select(this, value);
             }
+        }
+
+        private void Reselect()
+        {
+            ListItem it = kept == null ? null : gtListUtils.Find(this, kept);
+            if (it != null) SelectedIndex = Items.IndexOf(it);
         }
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
@@ -115,6 +131,7 @@ namespace BraraRia.N_CONTROL
 
         protected override void Render(HtmlTextWriter writer)
         {
+            Reselect();
             if (!ShowValue) { base.Render(writer); return; }
             string[] texts = Items.Cast<ListItem>().Select(i => i.Text).ToArray();
             foreach (ListItem i in Items)
