@@ -36,7 +36,7 @@ namespace SalesQuote.Tests
         public void Dispose()
         {
             Db.DeleteLike(P, "XLXSBJDMX_BJDID", "XLXSBJDYZZ0_BJDID", "XLXSBJDJJYZ_BJDID", "XLXSBJD_BJDID", "XLXHB_XLXHID",
-                "XLXHDYDJ_XLXHID", "XLDYDJB_DYDJID", "XLCPYT_CPYT", "XLXSBJXHML_XLXHID", "XLXSCPML_CPMLID");
+                "XLXHDYDJ_XLXHID", "XLDYDJB_DYDJID", "XLCPYT_CPYT", "XLXSBJXHML_XLXHID", "XLXSCPML_CPMLID", "XLXSBJFLYZ_BJFLID");
             for (int i = restore.Count - 1; i >= 0; i--) restore[i]();
         }
 
@@ -184,6 +184,23 @@ namespace SalesQuote.Tests
             list.AssertNoError();
             Assert.Equal(P + "M1 " + P + "V " + P + "G1", Db.Value("select XLXSBJDMX_BJCP from XLXSBJDMX where XLXSBJDMX_BJDID=:q and XLXSBJDMX_XH=1", "q", q));
             Assert.Equal(P + "M2 " + P + "V " + P + "G2", Db.Value("select XLXSBJDMX_BJCP from XLXSBJDMX where XLXSBJDMX_BJDID=:q and XLXSBJDMX_XH=2", "q", q));
+        }
+
+        [Fact]
+        public void BatchMenuFactorNodeWithChildrenOpensTheFactorDialog()
+        {
+            string q = P + "Q";
+            AddQuote(q, DateTime.Today);
+            AddLine(q, 1, P + "M1", P + "G1", 10, 10, 100);
+            // The category's factor BJ05 has no range type: the menu gives it a node "Root|BJ05" with a 清空 child.
+            Db.Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:f, 'BJ05')", "f", P);
+
+            var list = new WebPage().Get(PltjUrl(q) + "&BJFLID=" + P);
+            list.Post(eventTarget: ButtonName(list, "btnPLTJ"), eventArgument: "$DropDown$");
+            var node = Regex.Match(list.Html, "<option value=\"([^\"]*)\">报价因子05");
+            Assert.True(node.Success, "the factor node can't be chosen in the menu");
+            list.Post(eventTarget: ButtonName(list, "btnPLTJ"), eventArgument: node.Groups[1].Value);
+            Assert.Contains("YZID=BJ05", list.OpenedUrl("XLBJD_MX_YZInfo.aspx"));
         }
 
         #endregion

@@ -101,8 +101,7 @@ namespace BraraRia.N_CONTROL
         private void RenderNode(HtmlTextWriter writer, gtTreeNode node, int depth)
         {
             List<gtTreeNode> children = nodes.FindAll(c => c.ParentValue != "" && c.ParentValue == node.Value && c != node);
-            bool enabled = node.Enabled && children.Count == 0;
-            writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(node.Value) + "\"" + (enabled ? "" : " disabled=\"disabled\"") + ">" +
+            writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(node.Value) + "\"" + (node.Enabled ? "" : " disabled=\"disabled\"") + ">" +
                 new string('\u3000', depth) + HttpUtility.HtmlEncode(node.Text) + "</option>");
             if (depth < 8)
                 foreach (gtTreeNode c in children) RenderNode(writer, c, depth + 1);
