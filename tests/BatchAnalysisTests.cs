@@ -203,6 +203,21 @@ namespace SalesQuote.Tests
             Assert.Contains("YZID=BJ05", list.OpenedUrl("XLBJD_MX_YZInfo.aspx"));
         }
 
+        [Fact]
+        public void BatchListSortsByAHeaderAndASecondClickReverses()
+        {
+            string q = P + "Q";
+            AddQuote(q, DateTime.Today);
+            AddLine(q, 1, P + "M1", P + "G2", 10, 10, 100);
+            AddLine(q, 2, P + "M1", P + "G1", 10, 10, 100);
+
+            var list = new WebPage().Get(PltjUrl(q));
+            list.Post(eventTarget: list.GridName(), eventArgument: "Sort$XLGGID");
+            Assert.True(list.GridHtml().IndexOf(P + "G1") < list.GridHtml().IndexOf(P + "G2"), "the first click did not sort ascending");
+            list.Post(eventTarget: list.GridName(), eventArgument: "Sort$XLGGID");
+            Assert.True(list.GridHtml().IndexOf(P + "G2") < list.GridHtml().IndexOf(P + "G1"), "the second click did not reverse the order");
+        }
+
         #endregion
 
         #region price difference (XLBJD_BJLRList)

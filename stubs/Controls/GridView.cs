@@ -66,9 +66,10 @@ namespace BraraRia.N_CONTROL
 
         public event RowDoubleClickEventHandler RowDoubleClick;
 
-        /// <summary>Goes back to the query's own order.</summary>
+        /// <summary>Opens the grid on the query's own order; on a postback the sort chosen by a header click stays, so a second click reverses it.</summary>
         public void SetDefaultSortExpression()
         {
+            if (Page != null && Page.IsPostBack) return;
             SortField = "";
             SortOrder = SortDirection.Ascending;
         }
