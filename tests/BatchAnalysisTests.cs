@@ -205,12 +205,14 @@ namespace SalesQuote.Tests
             string q = P + "Q";
             AddQuote(q, DateTime.Today);
             AddLine(q, 1, P + "M1", P + "G1", 10, 10, 100);
-            // The category's factor BJ05 has no range type: the menu gives it a node "Root|BJ05" with a 清空 child.
+            // The category's factor BJ05 made a range factor: the menu gives it a node "Root|BJ05" with 重置 and 清空 children.
             Db.Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:f, 'BJ05')", "f", P);
+            Db.Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = '1' where XLXSTZYZ_YZID = 'BJ05'");
+            restore.Add(() => Db.Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = ' ' where XLXSTZYZ_YZID = 'BJ05'"));
 
             var list = new WebPage().Get(PltjUrl(q) + "&BJFLID=" + P);
             list.Post(eventTarget: ButtonName(list, "btnPLTJ"), eventArgument: "$DropDown$");
-            var node = Regex.Match(list.Html, "<option value=\"([^\"]*)\">报价因子05");
+            var node = Regex.Match(list.Html, "<option value=\"(Root\\|BJ05)\">报价因子05");
             Assert.True(node.Success, "the factor node can't be chosen in the menu");
             list.Post(eventTarget: ButtonName(list, "btnPLTJ"), eventArgument: node.Groups[1].Value);
             Assert.Contains("YZID=BJ05", list.OpenedUrl("XLBJD_MX_YZInfo.aspx"));
