@@ -190,6 +190,11 @@ namespace SalesQuote.Tests
             string bjdid = NewQuote("YJV", "3×2.5", "YJV", "3×4");
             string standard = Db.UniquePrefix("S");
             Db.Exec("insert into XLBZ (XLBZ_XLBZID, XLBZ_XLBZLXMC, XLBZ_XLBZMS, XLBZ_PX, XLBZ_DZSC) values (:s, '测试标准', '测试标准', 1, 'N')", "s", standard);
+            // The quote's category, price list and sales unit, which the card's save asks for.
+            Db.Exec("insert into XLXSBJFL (XLXSBJFL_BJFLID, XLXSBJFL_BJFLMC, XLXSBJFL_TYBZ, XLXSBJFL_JGBIDS, XLXSBJFL_MYHSSX) values (:s, :s, 'N', :s, '200')", "s", standard);
+            Db.Exec("insert into XLXSJGB (XLXSJGB_JGBID, XLXSJGB_JGBMC, XLXSJGB_MXBH, XLXSJGB_TJYS, XLXSJGB_YXQS) values (:s, :s, 'JGB', '0', '2020-01-01')", "s", standard);
+            Db.Exec("insert into GS (GS_SYDWID, GS_GSMC) values (:s, :s)", "s", standard);
+            Db.Exec("update XLXSBJD set XLXSBJD_BJFLID = :s, XLXSBJD_JGBID = :s, XLXSBJD_SYDWID = :s where XLXSBJD_BJDID = :id", "s", standard, "id", bjdid);
 
             // The dialog, as the card's 批量设置标准 opens it for the whole quote.
             WebPage dialog = new WebPage().Get("/src/XLBJD_MX_BJCPInfo.aspx?BJFLID=&PLSZAll=Y&BJDID=" + bjdid +
@@ -204,6 +209,9 @@ namespace SalesQuote.Tests
             // What that script does in the card: set the two fields and click its refresh.
             WebPage card = new WebPage().Get("/src/XLBJDInfo.aspx?XLXSBJD_BJDID=" + bjdid + "&_CA=2");
             card.Post(new Dictionary<string, string> { { "txtPLSZAll", "Y" }, { "txtPLSZBZID", standard } }, button: "btnRefreshPLTZBZ");
+            // The card's save writes every line back from the grid, which holds the standard as "id|id|name".
+            card.Post(button: "btnSave");
+            Assert.Equal("", card.Message());
 
             foreach (DataRow line in Lines(bjdid).Rows)
                 Assert.Equal(standard, line["XLXSBJDMX_XLBZID"].ToString().Trim());

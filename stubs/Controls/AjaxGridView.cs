@@ -73,6 +73,8 @@ namespace BraraRia.N_CONTROL
     /// posted values replace the kept ones (NewRows / GetValueByFieldName give them), a changed value in a column
     /// with CalculateField raises CalculateField and its ResultPairs are written back into that row.
     /// Each row of NewRows carries Attributes["EditAction"]: "" unchanged, "A" added, "E" edited, "D" deleted.
+    /// A drop-down column's cell may hold "value|text" (as the module's queries give it): it shows the text and gives
+    /// back the value only (GetValueByFieldName, the events' RowData, NewRows' cells).
     /// The toolbar (EnabledToolBar) posts back "Add", "Insert", "Copy", "Delete", "DeleteAll" and "Export".
     /// </summary>
     [ParseChildren(true)]
@@ -241,11 +243,31 @@ namespace BraraRia.N_CONTROL
             get { return new GridViewRowCollection(new ArrayList(NewRows.Where(r => r.Attributes["EditAction"] != "D").ToList())); }
         }
 
-        private string Value(int index, string field)
+        private string Raw(int index, string field)
         {
             string v;
             if (index < 0 || index >= data.Count || field == null) return "";
             return data[index].TryGetValue(field, out v) ? v ?? "" : "";
+        }
+
+        /// <summary>The value of a field in a row; a drop-down column's "value|text" cell gives its value only.</summary>
+        private string Value(int index, string field)
+        {
+            return DropPart(field, Raw(index, field), true);
+        }
+
+        /// <summary>What a cell shows: a drop-down column's "value|text" cell shows its text.</summary>
+        private string Text(int index, string field)
+        {
+            return DropPart(field, Raw(index, field), false);
+        }
+
+        private string DropPart(string field, string v, bool value)
+        {
+            gtAjaxGridViewColumn col = FindColumnByFieldName(field);
+            int bar = v.IndexOf('|');
+            if (col == null || !(col.IsDropList || col.IsDropDown) || bar < 0) return v;
+            return value ? v.Substring(0, bar) : v.Substring(bar + 1);
         }
 
         private static int RowIndexOf(object row)
@@ -414,7 +436,9 @@ namespace BraraRia.N_CONTROL
 
         private Dictionary<string, string> RowData(int index)
         {
-            return new Dictionary<string, string>(data[index], StringComparer.OrdinalIgnoreCase);
+            Dictionary<string, string> row = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (string field in data[index].Keys) row[field] = Value(index, field);
+            return row;
         }
 
         // ---- postback ----
@@ -451,7 +475,7 @@ namespace BraraRia.N_CONTROL
                 int r;
                 if (parts.Length != 2 || !int.TryParse(parts[0], out r) || r < 0 || r >= data.Count || actions[r] == "D") continue;
                 string kept = Value(r, parts[1]);
-                if (boxes.Contains(kv.Key) ? (kept.Trim() == "Y") == (kv.Value == "Y") : SameValue(kept, kv.Value)) continue;
+                if (boxes.Contains(kv.Key) ? (kept.Trim() == "Y") == (kv.Value == "Y") : SameValue(kept, kv.Value) || kv.Value == Text(r, parts[1])) continue;
                 data[r][parts[1]] = kv.Value;
                 if (actions[r] == "") actions[r] = "E";
                 changed.Add(new KeyValuePair<int, string>(r, parts[1]));
@@ -523,7 +547,7 @@ namespace BraraRia.N_CONTROL
                         args.RowIndex = SelectedIndex;
                         args.RowData = RowData(SelectedIndex);
                         if (CopyRecord != null) WithMaster(m => { args.MasterDataSet = m; CopyRecord(this, args); });
-                        Dictionary<string, string> values = RowData(SelectedIndex);
+                        Dictionary<string, string> values = new Dictionary<string, string>(data[SelectedIndex], StringComparer.OrdinalIgnoreCase);
                         foreach (KeyValuePair<string, string> kv in args.ResultPairs) values[kv.Key] = kv.Value;
                         AddRow(values, SelectedIndex + 1);
                         break;
@@ -584,7 +608,7 @@ namespace BraraRia.N_CONTROL
             for (int i = 0; i < data.Count; i++)
             {
                 string[] values = new string[fields.Count + 1];
-                for (int f = 0; f < fields.Count; f++) values[f] = Value(i, fields[f]);
+                for (int f = 0; f < fields.Count; f++) values[f] = Raw(i, fields[f]);
                 values[fields.Count] = actions[i];
                 rows.Add(values);
             }
@@ -756,7 +780,7 @@ namespace BraraRia.N_CONTROL
                     }
                     else if (readOnly)
                     {
-                        string text = cell.Text != value ? cell.Text : HttpUtility.HtmlEncode(Display(value, col));
+                        string text = cell.Text != value ? cell.Text : HttpUtility.HtmlEncode(Display(Text(r, col.DataField), col));
                         w.Write(text);
                     }
                     else if (dropItems.TryGetValue(r + "$" + col.DataField, out items) && col.IsDropList)
@@ -769,7 +793,7 @@ namespace BraraRia.N_CONTROL
                             found |= sel;
                             w.Write("<option value=\"" + Enc(it.Value) + "\"" + (sel ? " selected=\"selected\"" : "") + ">" + HttpUtility.HtmlEncode(it.Text) + "</option>");
                         }
-                        if (!found) w.Write("<option value=\"" + Enc(value) + "\" selected=\"selected\">" + HttpUtility.HtmlEncode(value) + "</option>");
+                        if (!found) w.Write("<option value=\"" + Enc(value) + "\" selected=\"selected\">" + HttpUtility.HtmlEncode(Text(r, col.DataField)) + "</option>");
                         w.Write("</select>");
                     }
                     else
@@ -783,7 +807,7 @@ namespace BraraRia.N_CONTROL
                             w.Write("</datalist>");
                         }
                         string type = col.EditType == TEditType.etDate ? "date" : "text";
-                        string shown = type == "date" && value.Length >= 10 ? value.Substring(0, 10) : Display(value, col);
+                        string shown = type == "date" && value.Length >= 10 ? value.Substring(0, 10) : Display(Text(r, col.DataField), col);
                         w.Write("<input type=\"" + type + "\" name=\"" + Enc(name) + "\" value=\"" + Enc(shown) + "\"" + (list == "" ? "" : " list=\"" + list + "\"") +
                             " style=\"width:95%;" + (col.IsNumber ? "text-align:right;" : "") + "\"" + onchange + "/>");
                     }
