@@ -397,4 +397,52 @@
   <asp:HiddenField ID="txtIsWebCtrl" runat="server" />
 </div>
 
+<%-- ===== page script: a line whose model, spec, voltage, standard or unit changes gets its price-list values from the
+     Ajax service XLBJDUtils.GetBJDMXBaseJG (with the header values the header handlers pass it) and, unless its name is
+     locked (XLXSBJDMX_BJCPSD), its product name from GroupBJCPXX; the grid takes them as posted cells, and the changed
+     list price (XLXSBJDMX_JGBBJ) raises its CalculateField, which prices the line. ===== --%>
+<script type="text/javascript">
+function xlbjdAjax(method, args) {
+  var x = new XMLHttpRequest();
+  x.open('POST', '../stubs/Ajax.ashx', false);
+  x.setRequestHeader('Content-Type', 'application/x-www-form-urlencoded');
+  x.send('service=XLBJDUtils&method=' + method + '&args=' + encodeURIComponent(JSON.stringify(args)));
+  return JSON.parse(x.responseText);
+}
+function xlbjdHeader(id) {
+  var c = document.querySelector('[id$=_' + id + ']');
+  return !c ? '' : c.type == 'checkbox' ? c.checked : c.value.trim();
+}
+function xlbjdCell(tr, field) {
+  var heads = tr.closest('table').rows[0].cells;
+  for (var i = 0; i < heads.length; i++)
+    if (heads[i].getAttribute('data-field') == field) {
+      var c = tr.cells[i].querySelector('input:not([type=hidden]),select');
+      return !c ? tr.cells[i].textContent.trim() : c.type == 'checkbox' ? (c.checked ? 'Y' : 'N') : c.value.trim();
+    }
+  return '';
+}
+function xlbjdSetCell(tr, name, value) {
+  var c = document.getElementsByName(name)[0];
+  if (!c) { c = document.createElement('input'); c.type = 'hidden'; c.name = name; tr.cells[0].appendChild(c); }
+  c.value = value;
+}
+document.addEventListener('change', function (e) {
+  var m = /^(.*QuoteDetailGrid)\$(\d+)\$XLXSBJDMX_(XLXHID|XLGGID|DYDJID|XLBZID|JLDW)$/.exec(e.target.name || '');
+  if (!m) return;
+  var tr = e.target.closest('tr'), row = m[1] + '$' + m[2] + '$';
+  var v = function (f) { return xlbjdCell(tr, 'XLXSBJDMX_' + f); };
+  var bjfl = xlbjdAjax('GetBJFLXX', [xlbjdHeader('CategoryCombo')]);
+  var jg = xlbjdAjax('GetBJDMXBaseJG', [xlbjdHeader('txtBJDID'), xlbjdHeader('QuoteDate'), xlbjdHeader('BaseQuoteCheck'), <%= SalesDecimalPlaces %>,
+    xlbjdHeader('CopperPrice'), xlbjdHeader('AccumulatedAmount'), '<%= GetOption(100860000, "BJU003") %>', '<%= GetOption(100860000, "BJU018") %>',
+    xlbjdHeader('InstitutionCombo'), xlbjdHeader('txtBJLY'), xlbjdHeader('ClassIdList'), xlbjdHeader('CategoryCombo'),
+    bjfl.QuoteAcquireSource, bjfl.InvestMaterialFetch, bjfl.SubstituteMaterialId, bjfl.LinkedMaterialId,
+    v('XLXHID'), v('XLGGID'), v('XLBZID').split('|')[0], v('DYDJID'), v('JLDW'), v('BJLY'), v('WGCPBZ'),
+    v('JGBBJ'), v('JGBJJ'), v('CLCB'), v('BJDHQCLCB')]);
+  for (var f in jg) xlbjdSetCell(tr, row + f, jg[f]);
+  if (v('BJCPSD') != 'Y') xlbjdSetCell(tr, row + 'XLXSBJDMX_BJCP', xlbjdAjax('GroupBJCPXX', [v('XLXHID'), v('XLGGID'), v('DYDJID')]));
+  __doPostBack(m[1], 'Calc$' + m[2]);
+});
+</script>
+
 </asp:Content>

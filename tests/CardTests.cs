@@ -349,6 +349,42 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void ATypedLineTakesItsListPriceAndNameThroughThePageScript()
+        {
+            Exec("insert into XLXSJGBMX (XLXSJGBMX_JGBID, XLXSJGBMX_XH, XLXSJGBMX_XLXHID, XLXSJGBMX_XLGGID, XLXSJGBMX_XLBZID, XLXSJGBMX_DYDJID, " +
+                 "XLXSJGBMX_JLDW, XLXSJGBMX_HSBJ, XLXSJGBMX_WSBJ) values (:j, 1, 'YJV', '3*95', ' ', ' ', 'M', 80, 80)", "j", PriceList);
+            var page = NewQuote();
+            page.Post(eventTarget: page.GridName(DetailGrid), eventArgument: "Add");
+            Assert.Contains("xlbjdAjax('GetBJDMXBaseJG'", page.Html);
+
+            // What the page script sends when the line's model and spec are typed: the header's values (SalesDecimalPlaces 5,
+            // options BJU003 'M' and BJU018, the category's material settings) and the line's (its unit is BJU003).
+            var category = Ajax("GetBJFLXX", Cat);
+            var prices = Ajax("GetBJDMXBaseJG", page.Value("txtBJDID"), page.Value("QuoteDate"), page.Value("BaseQuoteCheck") != null, 5, "", "", "M", "",
+                PriceList, page.Value("txtBJLY"), page.Value("ClassIdList"), Cat, category["QuoteAcquireSource"], category["InvestMaterialFetch"],
+                category["SubstituteMaterialId"], category["LinkedMaterialId"], "YJV", "3*95", "", "", "M", "", "N", "", "", "", "");
+            Assert.Equal(80, (double)prices["XLXSBJDMX_JGBBJ"]);
+            // Cells without an input (read-only or hidden) are posted under the grid's name as the script adds them.
+            string row = page.GridName(DetailGrid) + "$0$";
+            var cells = new Dictionary<string, string>
+            {
+                { row + "XLXSBJDMX_XLXHID", "YJV" }, { row + "XLXSBJDMX_XLGGID", "3*95" }, { row + "XLXSBJDMX_BJSL", "10" },
+                { row + "XLXSBJDMX_BJCP", (string)Ajax("GroupBJCPXX", "YJV", "3*95", "") }
+            };
+            foreach (var p in (Newtonsoft.Json.Linq.JObject)prices) cells[row + p.Key] = p.Value.ToString();
+
+            // The script posts them back with the grid's CalculateField.
+            page.Post(cells, eventTarget: page.GridName(DetailGrid), eventArgument: "Calc$0");
+            page.AssertNoError();
+            Assert.Equal(80, Cell(page, 0, "XLXSBJDMX_CPBJ"));
+            Save(page);
+            var line = Row("select * from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", page.Value("txtBJDID"));
+            Assert.Equal(80, Num(line["XLXSBJDMX_JGBBJ"]));
+            Assert.Equal(800, Num(line["XLXSBJDMX_BJJE"]));
+            Assert.Equal("YJV 3*95", line["XLXSBJDMX_BJCP"].ToString().Trim());
+        }
+
+        [Fact]
         public void ABillTypeChangeRepricesTheLines()
         {
             // BJ20 becomes this test's bill-type factor (TJYS 1): bill type P adds 5% to lines of this category.
@@ -446,6 +482,13 @@ namespace SalesQuote.Tests
         static string Content(string id) { return "ctl00$MainContent$" + id; }
 
         static string GridCell(int row, string field) { return DetailGrid + "$" + row + "$" + field; }
+
+        /// <summary>A call of the card's Ajax service (stubs/Ajax.ashx) as the page script makes it.</summary>
+        static Newtonsoft.Json.Linq.JToken Ajax(string method, params object[] args)
+        {
+            string json = Newtonsoft.Json.JsonConvert.SerializeObject(args);
+            return Newtonsoft.Json.Linq.JToken.Parse(new WebPage().Get("/stubs/Ajax.ashx?service=XLBJDUtils&method=" + method + "&args=" + Uri.EscapeDataString(json)).Html);
+        }
 
         static List<string> Options(WebPage page, string id)
         {
