@@ -420,7 +420,8 @@ function xlbjdCell(tr, field) {
       var c = tr.cells[i].querySelector('input:not([type=hidden]),select');
       return !c ? tr.cells[i].textContent.trim() : c.type == 'checkbox' ? (c.checked ? 'Y' : 'N') : c.value.trim();
     }
-  return '';
+  var h = tr.querySelector('td[hidden][data-field="' + field + '"]');
+  return h ? h.textContent.trim() : '';
 }
 function xlbjdSetCell(tr, name, value) {
   var c = document.getElementsByName(name)[0];

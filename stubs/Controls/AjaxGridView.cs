@@ -75,6 +75,7 @@ namespace BraraRia.N_CONTROL
     /// Each row of NewRows carries Attributes["EditAction"]: "" unchanged, "A" added, "E" edited, "D" deleted.
     /// A drop-down column's cell may hold "value|text" (as the module's queries give it): it shows the text and gives
     /// back the value only (GetValueByFieldName, the events' RowData, NewRows' cells).
+    /// A hidden column's value stands at the end of its row in a hidden cell named by data-field, for the page's scripts.
     /// The toolbar (EnabledToolBar) posts back "Add", "Insert", "Copy", "Delete", "DeleteAll" and "Export".
     /// </summary>
     [ParseChildren(true)]
@@ -814,6 +815,8 @@ namespace BraraRia.N_CONTROL
                     }
                     w.Write("</td>");
                 }
+                foreach (gtAjaxGridViewColumn col in columns.Cast<gtAjaxGridViewColumn>().Where(c => !c.Visible))
+                    w.Write("<td hidden=\"hidden\" data-field=\"" + Enc(col.DataField) + "\">" + HttpUtility.HtmlEncode(Text(r, col.DataField)) + "</td>");
                 w.Write("</tr>");
             }
             w.Write("</table>");
