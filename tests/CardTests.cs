@@ -195,18 +195,20 @@ namespace SalesQuote.Tests
         [Fact]
         public void MenusOpenTheirPagesWithTheQuote()
         {
+            Exec("update XLXSBJFL set XLXSBJFL_TZCLHQ = 'Y' where XLXSBJFL_BJFLID = :c", "c", Cat);   // fetches its own material prices
             string id = SavedQuote(100, 10);
+            AllowModule(100860024);
             var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnEdit");
             var expected = new[]
             {
                 new[] { "quoteToolButton", "BJPLTJ", "XLBJD_PLTJList.aspx" }, new[] { "btnMaterialCost", "WGCPBJ", "XLBJD_WGCPBJList.aspx" },
                 new[] { "btnMXOper", "QDDR", "XLBJD_PLDRList.aspx" }, new[] { "btnMXOper", "TZBZ", "XLBJD_MX_BJCPInfo.aspx" },
                 new[] { "btnPriceHistory", "CLHQTZ", "MaterialQuoteAdjustList.aspx" }
             };
-            AllowModule(100860024);
             foreach (var m in expected)
             {
-                page.Post(eventTarget: page.FieldName(m[0]), eventArgument: m[1]);
+                page.ChooseMenuItem(m[0], m[1]);
                 string url = page.OpenedUrl();
                 Assert.Contains(m[2], url);
                 Assert.Contains("BJDID=" + id, url);
@@ -219,11 +221,16 @@ namespace SalesQuote.Tests
         public void MenuExportsProduceTheirFiles()
         {
             string id = SavedQuote(100, 10);
+            // the whole-quote price export needs a category with a quote-acquire path on a product price list
+            Exec("update XLXSBJFL set XLXSBJFL_LJJCLLX = '2' where XLXSBJFL_BJFLID = :c", "c", Cat);
+            Exec("update XLXSJGB set XLXSJGB_MXBH = 'JGE' where XLXSJGB_JGBID = :j", "j", PriceList);
             AllowModule(100860024);
+            AllowModule(100860044);
             var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
-            page.Post(eventTarget: page.FieldName("btnPriceHistory"), eventArgument: "BJDHQLJDC");
+            page.Post(button: "btnEdit");
+            page.ChooseMenuItem("btnPriceHistory", "BJDHQLJDC");
             page.AssertNoError();
-            page.Post(eventTarget: page.FieldName("btnMaterialCost"), eventArgument: "WLJCPBJ");
+            page.ChooseMenuItem("btnMaterialCost", "WLJCPBJ");
             page.AssertNoError();
         }
 

@@ -31,7 +31,8 @@ namespace BraraRia.N_CONTROL
     public delegate void MenuItemClickEventHandler(object sender, string value);
 
     /// <summary>
-    /// A button that, when it has Nodes, also renders its menu as a select; choosing an item posts back
+    /// A button that, when it has Nodes, also renders its menu as a select (sub-items under their parent item,
+    /// a parent item choosable like any other); choosing an item posts back
     /// (__EVENTTARGET = UniqueID, __EVENTARGUMENT = the item's value) and raises MenuItemClick.
     /// With a DropDown handler a small arrow link posts back to raise DropDown, which fills Nodes.
     /// A plain post of the button raises Click.
@@ -101,8 +102,7 @@ namespace BraraRia.N_CONTROL
         private void RenderNode(HtmlTextWriter writer, gtTreeNode node, int depth)
         {
             List<gtTreeNode> children = nodes.FindAll(c => c.ParentValue != "" && c.ParentValue == node.Value && c != node);
-            bool enabled = node.Enabled && children.Count == 0;
-            writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(node.Value) + "\"" + (enabled ? "" : " disabled=\"disabled\"") + ">" +
+            writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(node.Value) + "\"" + (node.Enabled ? "" : " disabled=\"disabled\"") + ">" +
                 new string('\u3000', depth) + HttpUtility.HtmlEncode(node.Text) + "</option>");
             if (depth < 8)
                 foreach (gtTreeNode c in children) RenderNode(writer, c, depth + 1);

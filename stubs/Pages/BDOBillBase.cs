@@ -1,6 +1,7 @@
 // Stands in for the missing framework: the bill (card) page base. On first load the call action
 // decides the state: AddNew -> OnNewRecorder; otherwise InitQueryString + LoadRecord, then Copy ->
-// OnCopyRecorder, paCEdit -> edit; a missing record -> OnNullRecorder. The toolbar's Save writes
+// OnCopyRecorder, paCEdit -> edit; a missing record -> OnNullRecorder. LoadRecord, and each postback
+// from the bound WF fields, loads the bill's workflow instance for the signed-in user. The toolbar's Save writes
 // the controls bound by the entity's DataMember(CtlName) into CurEntity and inserts or updates it,
 // with the rows of its detail grids (AddListSetMap), in one transaction.
 using System;
@@ -49,7 +50,12 @@ namespace BraraRia.N_MODEL.Page
             base.InitPage();
             if (RightDenied) return;
             WireHeaderMenus();
-            if (IsPostBack) { InitQueryString(); return; }
+            if (IsPostBack)
+            {
+                InitQueryString();
+                if (CurEntity != null) LoadWorkflow(BoundValue(CurEntity, WfColumn("WFID")), BoundValue(CurEntity, WfColumn("WFINST")));
+                return;
+            }
             TPageCallAction action = PageParam.CallAction;
             if (action == TPageCallAction.AddNew || !HasKey())
             {
@@ -115,10 +121,20 @@ namespace BraraRia.N_MODEL.Page
             if (t.Columns.Contains(WfColumn("WFINST"))) WorkFlowInst = row[WfColumn("WFINST")].ToString().Trim();
             if (t.Columns.Contains(WfColumn("WFID")) && row[WfColumn("WFID")].ToString().Trim() != "")
                 WorkFlowId = row[WfColumn("WFID")].ToString().Trim();
+            if (t.Columns.Contains(WfColumn("WFID")) && t.Columns.Contains(WfColumn("WFINST")))
+                LoadWorkflow(row[WfColumn("WFID")].ToString().Trim(), row[WfColumn("WFINST")].ToString().Trim());
             GridDataBind();
         }
 
         private string WfColumn(string suffix) { return CurEntity.EntityTable.Table + "_" + suffix; }
+
+        /// <summary>The bill's workflow instance, when it has one, as the signed-in user sees it (_CurWorkFlow: step, awaiters, ReadOnly, WFRights).</summary>
+        private void LoadWorkflow(string wfid, string inst)
+        {
+            double n;
+            if (wfid == "" || !double.TryParse(inst, out n) || n == 0) return;
+            _CurWorkFlow.WFInfo(wfid, n, CurSession.UserId);
+        }
 
         /// <summary>A blank bill: every bound control gets its default value, the detail grids no rows.</summary>
         protected virtual void OnNewRecorder()

@@ -63,6 +63,17 @@ namespace SalesQuote.Tests.Helpers
             return this;
         }
 
+        /// <summary>Opens a tool button's drop-down (its DropDown postback) and chooses item, which the rendered menu must offer.</summary>
+        public WebPage ChooseMenuItem(string button, string item)
+        {
+            Post(eventTarget: FieldName(button), eventArgument: "$DropDown$");
+            AssertNoError();
+            var menu = Regex.Match(Html, "<select id=\"[^\"]*_" + button + "_menu\"([^>]*)>(.*?)</select>", RegexOptions.Singleline);
+            Assert.True(menu.Success && !menu.Groups[1].Value.Contains("disabled"), button + " offers no menu");
+            Assert.Contains("<option value=\"" + item + "\">", menu.Groups[2].Value);
+            return Post(eventTarget: FieldName(button), eventArgument: item);
+        }
+
         /// <summary>Hands a list the condition as its query page does: into txtQueryResult, then its btnQueryResult.</summary>
         public WebPage PostCondition(string condition)
         {
