@@ -85,6 +85,51 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void ATaxIncludedQuoteFromTheCardIsRecostedFromTheTaxIncludedPrice()
+        {
+            // a category on a product price list (JGE) that fetches its own material prices; its product takes 0.2 Kg of copper
+            string c = Db.UniquePrefix("TX"), copper = c + "T";
+            Db.Exec("insert into XLXSBJFL (XLXSBJFL_BJFLID,XLXSBJFL_BJFLMC,XLXSBJFL_TYBZ,XLXSBJFL_XSXH,XLXSBJFL_BJBM,XLXSBJFL_BJJCLLX,XLXSBJFL_LJJCLLX,"
+                + "XLXSBJFL_CPBJMRXSWS,XLXSBJFL_JGBTJYSS,XLXSBJFL_JGBIDS,XLXSBJFL_MYHSSX,XLXSBJFL_TZCLHQ,XLXSBJFL_MXBH)"
+                + " values (:c,:c,'N',0,:c,'1','1','2','0',:c,'200','Y','JGE')", "c", c);
+            Db.Exec("insert into XLXSJGB (XLXSJGB_JGBID,XLXSJGB_JGBMC,XLXSJGB_MXBH,XLXSJGB_TJYS,XLXSJGB_YXQS) values (:c,:c,'JGE','0','2020-01-01')", "c", c);
+            Db.Exec("insert into GS (GS_SYDWID,GS_GSMC) values (:c,:c)", "c", c);
+            Db.Exec("insert into XLXSBJCL(XLXSBJCL_BJCLID,XLXSBJCL_BJCLMC,XLXSBJCL_BJHQ,XLXSBJCL_ZZSL,XLXSBJCL_JGYBJCLID,XLXSBJCL_TYBZ) values (:t,'铜','1',13,' ','N')", "t", copper);
+            Db.Exec("insert into XLXSCLHQ(XLXSCLHQ_BJCLID,XLXSCLHQ_JGBID,XLXSCLHQ_WSJG,XLXSCLHQ_HSJG,XLXSCLHQ_WSJGF,XLXSCLHQ_HSJGF,XLXSCLHQ_YXQS)"
+                + " values (:t,'ZZZZZZZZ',50,56.5,0,0,'2024-01-01')", "t", copper);
+            Db.Exec("insert into XLXSCLQD(XLXSCLQD_XLXHID,XLXSCLQD_XLGGID,XLXSCLQD_XLBZID,XLXSCLQD_DYDJID,XLXSCLQD_JGCZBID,XLXSCLQD_JGCZBBBID,"
+                + "XLXSCLQD_JGCZBXH,XLXSCLQD_DRHH,XLXSCLQD_WPID,XLXSCLQD_SL01,XLXSCLQD_SHL01,XLXSCLQD_CLJGBL01) values (:c,'3*10',' ',' ',:c,'1',1,1,'ZZZZ',0.2,0,1)", "c", c);
+            Db.Exec("insert into XLJGCZBLM(XLJGCZBLM_JGCZBID,XLJGCZBLM_JGCZBBBID,XLJGCZBLM_CLQDL,XLJGCZBLM_BJCLID) values (:c,'1','第01列',:t)", "c", c, "t", copper);
+            Db.AllowModule(100860024);
+
+            // a user makes the quote on the card: new, category, price list, sales unit, tax included, a line, save
+            var list = new WebPage().Get("/src/XLBJDList.aspx");
+            list.Post(button: "btnNew");
+            var card = new WebPage().Get(list.OpenedUrl("XLBJDInfo.aspx"));
+            card.Post(new Dictionary<string, string> { { "CategoryCombo", c } }, eventTarget: card.FieldName("CategoryCombo"));
+            card.Post(new Dictionary<string, string> { { "InstitutionCombo", c }, { "SalesUnitComboBox", c } }, eventTarget: card.FieldName("InstitutionCombo"));
+            card.Post(new Dictionary<string, string> { { "BaseQuoteCheck", "on" } }, eventTarget: card.FieldName("BaseQuoteCheck"));
+            card.Post(eventTarget: card.GridName("QuoteDetailGrid"), eventArgument: "Add");
+            card.Post(new Dictionary<string, string> { { "QuoteDetailGrid$0$XLXSBJDMX_XLXHID", c }, { "QuoteDetailGrid$0$XLXSBJDMX_XLGGID", "3*10" },
+                { "QuoteDetailGrid$0$XLXSBJDMX_BJSL", "100" }, { "QuoteDetailGrid$0$XLXSBJDMX_JGBBJ", "30" } });
+            card.Post(button: "btnSave");
+            card.AssertNoError();
+            string id = card.Value("txtBJDID");
+            Assert.Equal("Y", Db.Value("select XLXSBJD_JZBJHS from XLXSBJD where XLXSBJD_BJDID=:p", "p", id));
+
+            // in Edit, the price menu opens the adjustment; copper goes to 100, 113 with tax, and OK recosts the quote
+            card.Post(button: "btnEdit");
+            card.ChooseMenuItem("btnPriceHistory", "CLHQTZ");
+            var page = new WebPage().Get(card.OpenedUrl("MaterialQuoteAdjustList.aspx"));
+            int row = GridRow(page, "DetailGrid", copper);
+            page.Post(new Dictionary<string, string> { { "DetailGrid$" + row + "$CLJG", "100" } });
+            page.Post(button: "btnOK");
+            page.Post(new Dictionary<string, string> { { "__GTCONFIRM", "IsQD=Y" } }, button: "btnOK");
+            page.AssertNoError();
+            Assert.Equal(22.6, Db.Num(Db.Row("select XLXSBJDMX_BJDHQCLCB from XLXSBJDMX where XLXSBJDMX_BJDID=:p", "p", id)[0]), 4);   // 0.2 * 113
+        }
+
+        [Fact]
         public void PriceAdjustmentConvertsATaxIncludedPriceBack()
         {
             var q = NewQuote();

@@ -287,13 +287,14 @@ namespace BraraRia.N_MODEL.Page
             }
         }
 
-        /// <summary>The values of the bound controls (DataMember CtlName) into CurEntity's current record.</summary>
+        /// <summary>The values of the bound controls (DataMember CtlName) into CurEntity's current record; a checkbox as "Y"/"N".</summary>
         private void WriteBoundControls()
         {
             foreach (DataMemberAttribute m in CurEntity.EntityFields.Values)
             {
                 Control c = string.IsNullOrEmpty(m.CtlName) ? null : FindBound(m.CtlName);
-                if (c != null) CurEntity.SetField(m.DbField, SingleQueryBase.GetControlValue(c));
+                if (c is ICheckBoxControl) CurEntity.SetField(m.DbField, ((ICheckBoxControl)c).Checked ? "Y" : "N");
+                else if (c != null) CurEntity.SetField(m.DbField, SingleQueryBase.GetControlValue(c));
             }
         }
 
