@@ -31,7 +31,8 @@ namespace BraraRia.N_CONTROL
     public delegate void MenuItemClickEventHandler(object sender, string value);
 
     /// <summary>
-    /// A button that, when it has Nodes, also renders its menu as a select; choosing an item posts back
+    /// A button that, when it has Nodes, also renders its menu as a select (sub-items under their parent item,
+    /// a parent item choosable like any other); choosing an item posts back
     /// (__EVENTTARGET = UniqueID, __EVENTARGUMENT = the item's value) and raises MenuItemClick.
     /// With a DropDown handler a small arrow link posts back to raise DropDown, which fills Nodes.
     /// A plain post of the button raises Click.
