@@ -34,7 +34,7 @@ namespace BraraRia.N_CONTROL
     /// A button that, when it has Nodes, also renders its menu as a select (sub-items under their parent item,
     /// a parent item choosable like any other); choosing an item posts back
     /// (__EVENTTARGET = UniqueID, __EVENTARGUMENT = the item's value) and raises MenuItemClick.
-    /// With a DropDown handler a small arrow link posts back to raise DropDown, which fills Nodes.
+    /// With a DropDown handler an enabled button shows a small arrow link that posts back to raise DropDown, which fills Nodes.
     /// A plain post of the button raises Click.
     /// </summary>
     public class gtToolButton : Button
@@ -83,7 +83,7 @@ namespace BraraRia.N_CONTROL
         {
             base.Render(writer);
             if (!Visible) return;
-            if (DropDown != null)
+            if (DropDown != null && IsEnabled)
             {
                 string href = Page.ClientScript.GetPostBackClientHyperlink(this, DropDownArgument, true);
                 writer.Write("<a href=\"" + HttpUtility.HtmlAttributeEncode(href) + "\" id=\"" + ClientID + "_dd\" title=\"" + HttpUtility.HtmlAttributeEncode(Text) + "\">&#9662;</a>");
