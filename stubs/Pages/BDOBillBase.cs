@@ -128,12 +128,14 @@ namespace BraraRia.N_MODEL.Page
 
         private string WfColumn(string suffix) { return CurEntity.EntityTable.Table + "_" + suffix; }
 
-        /// <summary>The bill's workflow instance, when it has one, as the signed-in user sees it (_CurWorkFlow: step, awaiters, ReadOnly, WFRights).</summary>
+        /// <summary>The bill's workflow instance, when it has one, as the signed-in user sees it (_CurWorkFlow: step, awaiters, ReadOnly, WFRights);
+        /// a bill that is only viewed (not added, copied or edited) is read-only.</summary>
         private void LoadWorkflow(string wfid, string inst)
         {
             double n;
             if (wfid == "" || !double.TryParse(inst, out n) || n == 0) return;
             _CurWorkFlow.WFInfo(wfid, n, CurSession.UserId);
+            if (ControlState == TControlState.Normal) _CurWorkFlow.ReadOnly = true;
         }
 
         /// <summary>A blank bill: every bound control gets its default value, the detail grids no rows.</summary>
