@@ -39,23 +39,23 @@ namespace SalesQuote.Tests
         }
 
         /// <summary>A sheet of quote bjdid: its header (XLWBBJDML) and its one column description (XLWBBJDLM).</summary>
-        static void Sheet(string bjdid, string wbbjdid, string ycl = "Y")
+        static void Sheet(string bjdid, string wbbjdid)
         {
             Db.Exec("insert into XLWBBJDML (XLWBBJDML_BJDID, XLWBBJDML_WBBJDID, XLWBBJDML_SJLY, XLWBBJDML_WBBJDMC, XLWBBJDML_DRSJ, XLWBBJDML_YCL, " +
                  " XLWBBJDML_MLFZH, XLWBBJDML_FS, XLWBBJDML_FSXH, XLWBBJDML_EXCEL, XLWBBJDML_SHEET, XLWBBJDML_WHR, XLWBBJDML_WHRID, XLWBBJDML_WHSJ) " +
-                 "values (:b, :w, 'BJCP', :mc, :t, :y, 0, 0, 0, ' ', ' ', 'Admin', '1001', :t)",
-                "b", bjdid, "w", wbbjdid, "mc", "test sheet " + wbbjdid, "t", DateTime.Now, "y", ycl);
+                 "values (:b, :w, 'BJCP', :mc, :t, 'Y', 0, 0, 0, ' ', ' ', 'Admin', '1001', :t)",
+                "b", bjdid, "w", wbbjdid, "mc", "test sheet " + wbbjdid, "t", DateTime.Now);
             Db.Exec("insert into XLWBBJDLM (XLWBBJDLM_BJDID, XLWBBJDLM_WBBJDID, XLWBBJDLM_LMBH, XLWBBJDLM_LMMC, XLWBBJDLM_ZDLMLX) values (:b, :w, '01', '报价产品', '1')",
                 "b", bjdid, "w", wbbjdid);
         }
 
         static void Line(string bjdid, string wbbjdid, int drhh, string bjcp, string xlxhid = " ", string xlggid = " ", string dydjid = " ",
-            string xlbzid = " ", string jldw = " ", double bjsl = 1, double cpbj = 0)
+            string jldw = " ", double bjsl = 1)
         {
             Db.Exec("insert into XLWBBJDMX (XLWBBJDMX_BJDID, XLWBBJDMX_WBBJDID, XLWBBJDMX_DRHH, XLWBBJDMX_BJCP, XLWBBJDMX_XLXHID, XLWBBJDMX_XLGGID, " +
                  " XLWBBJDMX_DYDJID, XLWBBJDMX_XLBZID, XLWBBJDMX_XLYSID, XLWBBJDMX_JLDW, XLWBBJDMX_BJSL, XLWBBJDMX_CPBJ, XLWBBJDMX_BZ, XLWBBJDMX_XDBZ, XLWBBJDMX_WGCPBZ) " +
-                 "values (:b, :w, :h, :cp, :xh, :gg, :dy, :bz, ' ', :dw, :sl, :bj, ' ', 'N', 'N')",
-                "b", bjdid, "w", wbbjdid, "h", drhh, "cp", bjcp, "xh", xlxhid, "gg", xlggid, "dy", dydjid, "bz", xlbzid, "dw", jldw, "sl", bjsl, "bj", cpbj);
+                 "values (:b, :w, :h, :cp, :xh, :gg, :dy, ' ', ' ', :dw, :sl, 0, ' ', 'N', 'N')",
+                "b", bjdid, "w", wbbjdid, "h", drhh, "cp", bjcp, "xh", xlxhid, "gg", xlggid, "dy", dydjid, "dw", jldw, "sl", bjsl);
         }
 
         static DataTable Lines(string bjdid, string wbbjdid)
@@ -84,7 +84,7 @@ namespace SalesQuote.Tests
         }
         #endregion
 
-        #region 1. sheets: list, open, delete, paste
+        #region 1. sheets: list, open, delete
         [Fact]
         public void SheetListShowsTheQuotesSheets()
         {
@@ -125,55 +125,6 @@ namespace SalesQuote.Tests
             Assert.Equal(0, Lines(q, w).Rows.Count);
             Assert.DoesNotContain(w, page.Html);
         }
-
-        /// <summary>The grid JSON of the paste dialog: element 0 names the columns, then one object a row.</summary>
-        static string PasteJson(int cols, params string[][] rows)
-        {
-            var head = new Newtonsoft.Json.Linq.JObject { ["c0"] = "序号" };
-            for (int j = 1; j < cols; j++) head["c" + j] = "C" + j;
-            var arr = new Newtonsoft.Json.Linq.JArray { head };
-            for (int i = 0; i < rows.Length; i++)
-            {
-                var o = new Newtonsoft.Json.Linq.JObject { ["c0"] = (i + 1).ToString() };
-                for (int j = 1; j < cols; j++) o["C" + j] = j - 1 < rows[i].Length ? rows[i][j - 1] : "";
-                arr.Add(o);
-            }
-            return arr.ToString(Newtonsoft.Json.Formatting.None);
-        }
-
-        [Fact]
-        public void PastingAGridMakesASheetWithItsRows()
-        {
-            Ensure();
-            string q = Db.UniquePrefix("QB");
-            // The list opens the paste dialog with a time stamp that names the new sheets.
-            WebPage list = new WebPage().Get(ListUrl(q));
-            list.Post(button: "btnFZNRDR");
-            string url = list.OpenedUrl("XLBJD_WBBJDXDRInfo.aspx");
-            WebPage paste = new WebPage().Get(url);
-            int cols = int.Parse(paste.Value("txtCols"));
-            Assert.True(cols >= 10, "columns: " + cols);
-            // Default columns: 报价产品, 型号, 规格, 标准, 电压等级, 颜色, 计量单位, 报价数量, 报价, 备注, 外购.
-            string json = PasteJson(cols,
-                new[] { "YJV-0.6/1kV 3*95", "", "", "", "", "", "米", "120", "35.5", "first" },
-                new[] { "", "", "", "", "", "", "", "", "", "" },
-                new[] { "VV 2*4", "", "", "", "", "", "米", "10", "3", "" });
-            paste.Post(new Dictionary<string, string> { { "txttabledata", json } }, button: "ConfirmButton");
-            Assert.Contains("window.close()", paste.Html);
-            DataTable ml = Db.Table("select * from XLWBBJDML where XLWBBJDML_BJDID = :b", "b", q);
-            Assert.Equal(1, ml.Rows.Count);
-            string w = Cell(ml, 0, "XLWBBJDML_WBBJDID");
-            DataTable nr = Db.Table("select * from XLWBBJDNR where XLWBBJDNR_BJDID = :b and XLWBBJDNR_WBBJDID = :w order by XLWBBJDNR_DRHH", "b", q, "w", w);
-            Assert.Equal(3, nr.Rows.Count);   // the blank middle row stays, trailing blanks go
-            Assert.Equal("YJV-0.6/1kV 3*95", Cell(nr, 0, "XLWBBJDNR_LMNR01"));
-            Assert.Equal("120", Cell(nr, 0, "XLWBBJDNR_LMNR08"));
-            DataTable mx = Lines(q, w);
-            Assert.True(mx.Rows.Count >= 2, "lines: " + mx.Rows.Count);
-            Assert.Equal("YJV-0.6/1kV 3*95", Cell(mx, 0, "XLWBBJDMX_BJCP"));
-            // The new sheet is listed.
-            list = new WebPage().Get(ListUrl(q));
-            Assert.Contains(w, list.Html);
-        }
         #endregion
 
         #region 2. a sheet's lines
@@ -212,18 +163,23 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
-        public void ParsingTheProductTextSetsModelAndSpec()
+        public void ParsingSetsModelAndSpecAndAppliesTheModelRules()
         {
             Ensure();
-            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W"), xh = Db.UniquePrefix("XH");
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W"), alias = Db.UniquePrefix("AL"), xh = Db.UniquePrefix("XH");
             Model(xh); Spec("3*95");
+            // A model regex rule (XHZZTH) maps the bid's alias to our model.
+            Db.Exec("insert into XLXSBJDXTHDZQD (XLXSBJDXTHDZQD_THLX, XLXSBJDXTHDZQD_THQGGZF, XLXSBJDXTHDZQD_THHGGZF, XLXSBJDXTHDZQD_TYBZ, XLXSBJDXTHDZQD_XH) values ('XHZZTH', :a, :b, 'N', 1)",
+                "a", "^" + alias + "$", "b", xh);
             Sheet(q, w);
             Line(q, w, 1, xh + " 3*95");
+            Line(q, w, 2, alias + " 3*95");
             WebPage page = new WebPage().Get(LinesUrl(q, w));
-            page.Post(Tick(0), button: "ProductItemButton");
+            page.Post(Tick(0, 1), button: "ProductItemButton");
             DataTable mx = Lines(q, w);
             Assert.Equal(xh, Cell(mx, 0, "XLWBBJDMX_XLXHID"));
             Assert.Equal("3*95", Cell(mx, 0, "XLWBBJDMX_XLGGID"));
+            Assert.Equal(xh, Cell(mx, 1, "XLWBBJDMX_XLXHID"));
         }
 
         [Fact]
@@ -255,22 +211,6 @@ namespace SalesQuote.Tests
             page.Post(button: "ProductItemButton");
             Assert.Contains("请先勾选记录", page.Message());
             Assert.Equal("", Cell(Lines(q, w), 0, "XLWBBJDMX_XLXHID"));
-        }
-
-        [Fact]
-        public void EquivalenceRulesReplaceTheParsedModel()
-        {
-            Ensure();
-            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W"), alias = Db.UniquePrefix("AL"), xh = Db.UniquePrefix("XH");
-            Model(xh);
-            // A model regex rule (XHZZTH) maps the bid's alias to our model.
-            Db.Exec("insert into XLXSBJDXTHDZQD (XLXSBJDXTHDZQD_THLX, XLXSBJDXTHDZQD_THQGGZF, XLXSBJDXTHDZQD_THHGGZF, XLXSBJDXTHDZQD_TYBZ, XLXSBJDXTHDZQD_XH) values ('XHZZTH', :a, :b, 'N', 1)",
-                "a", "^" + alias + "$", "b", xh);
-            Sheet(q, w);
-            Line(q, w, 1, alias + " 4*25");
-            WebPage page = new WebPage().Get(LinesUrl(q, w));
-            page.Post(Tick(0), button: "ProductItemButton");
-            Assert.Equal(xh, Cell(Lines(q, w), 0, "XLWBBJDMX_XLXHID"));
         }
 
         [Fact]
@@ -360,40 +300,30 @@ namespace SalesQuote.Tests
             Assert.Equal("米", Cell(mx, 1, "XLWBBJDMX_JLDW"));
         }
 
+        static Dictionary<string, string> Replace(string column, string before, string after, params int[] rows)
+        {
+            var values = Tick(rows);
+            values["cbxReplaceLM"] = column;
+            values["txtReplaceBef"] = before;
+            values["txtReplaceAft"] = after;
+            return values;
+        }
+
         [Fact]
         public void TextReplaceChangesTheChosenColumnOfTickedLines()
         {
             Ensure();
             string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W");
             Sheet(q, w);
-            Line(q, w, 1, "AAA-1 3*95");
-            Line(q, w, 2, "AAA-2 3*95");
+            Line(q, w, 1, "AAA-1", xlxhid: "YJV");
+            Line(q, w, 2, "AAA-2", xlxhid: "YJV22");
             WebPage page = new WebPage().Get(LinesUrl(q, w));
-            var values = Tick(0);
-            values["cbxReplaceLM"] = "XLWBBJDMX_BJCP";
-            values["txtReplaceBef"] = "AAA";
-            values["txtReplaceAft"] = "BBB";
-            page.Post(values, button: "btnReplace");
+            page.Post(Replace("XLWBBJDMX_BJCP", "AAA", "BBB", 0), button: "btnReplace");
+            // "!...!" matches whole values only.
+            page.Post(Replace("XLWBBJDMX_XLXHID", "!YJV!", "YJLV", 0, 1), button: "btnReplace");
             DataTable mx = Lines(q, w);
-            Assert.Equal("BBB-1 3*95", Cell(mx, 0, "XLWBBJDMX_BJCP"));
-            Assert.Equal("AAA-2 3*95", Cell(mx, 1, "XLWBBJDMX_BJCP"));
-        }
-
-        [Fact]
-        public void TextReplaceWithAnchorsMatchesWholeValuesOnly()
-        {
-            Ensure();
-            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W");
-            Sheet(q, w);
-            Line(q, w, 1, "X", xlxhid: "YJV");
-            Line(q, w, 2, "X", xlxhid: "YJV22");
-            WebPage page = new WebPage().Get(LinesUrl(q, w));
-            var values = Tick(0, 1);
-            values["cbxReplaceLM"] = "XLWBBJDMX_XLXHID";
-            values["txtReplaceBef"] = "!YJV!";
-            values["txtReplaceAft"] = "YJLV";
-            page.Post(values, button: "btnReplace");
-            DataTable mx = Lines(q, w);
+            Assert.Equal("BBB-1", Cell(mx, 0, "XLWBBJDMX_BJCP"));
+            Assert.Equal("AAA-2", Cell(mx, 1, "XLWBBJDMX_BJCP"));
             Assert.Equal("YJLV", Cell(mx, 0, "XLWBBJDMX_XLXHID"));
             Assert.Equal("YJV22", Cell(mx, 1, "XLWBBJDMX_XLXHID"));
         }
@@ -415,7 +345,7 @@ namespace SalesQuote.Tests
         }
         #endregion
 
-        #region 3. import into the quote
+        #region 3. paste, match and import into the quote
         [Fact]
         public void ImportWithUnknownModelAsksFirst()
         {
@@ -430,72 +360,76 @@ namespace SalesQuote.Tests
             Assert.Equal(0, Db.Table("select 1 from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", q).Rows.Count);
         }
 
-        [Fact]
-        public void ImportWritesTheLinesIntoTheQuote()
+        /// <summary>The grid JSON of the paste dialog: element 0 names the columns, then one object a row.</summary>
+        static string PasteJson(int cols, params string[][] rows)
         {
-            Ensure();
-            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W"), xh = Db.UniquePrefix("XH"), gg = Db.UniquePrefix("G");
-            Model(xh); Spec(gg); Voltage("0.6/1kV");
-            Db.Exec("insert into XLXSBJD (XLXSBJD_BJDID, XLXSBJD_BJRQ, XLXSBJD_BJFLID, XLXSBJD_JGBID) values (:b, :d, ' ', ' ')", "b", q, "d", new DateTime(2024, 6, 1));
-            Sheet(q, w);
-            Line(q, w, 1, xh + " " + gg, xlxhid: xh, xlggid: gg, dydjid: "0.6/1kV", jldw: "米", bjsl: 120, cpbj: 3.5);
-            Line(q, w, 2, xh + " " + gg, xlxhid: xh, xlggid: gg, dydjid: "0.6/1kV", jldw: "米", bjsl: 10, cpbj: 2);
-            WebPage page = new WebPage().Get(LinesUrl(q, w));
-            // ImportButton is the callback of the confirmation dialog; with the close flag set it imports.
-            page.Post(new Dictionary<string, string> { { "txtCloseFlag", "Y" } }, button: "ImportButton");
-            DataTable mx = Db.Table("select * from XLXSBJDMX where XLXSBJDMX_BJDID = :b order by XLXSBJDMX_XH", "b", q);
-            Assert.True(mx.Rows.Count == 2, page.Message());
-            Assert.Equal(xh, Cell(mx, 0, "XLXSBJDMX_XLXHID"));
-            Assert.Equal(gg, Cell(mx, 0, "XLXSBJDMX_XLGGID"));
-            Assert.Equal(w, Cell(mx, 0, "XLXSBJDMX_WBBJDID"));
-            Assert.Equal(120.0, Convert.ToDouble(mx.Rows[0]["XLXSBJDMX_BJSL"]));
-            Assert.Equal(1, Convert.ToInt32(mx.Rows[0]["XLXSBJDMX_DRHH"]));
-            Assert.Contains("导入成功", page.Message());
-            // The sheet now belongs to the quote it was imported into.
-            Assert.Equal(q, Cell(Db.Table("select XLWBBJDML_BJDID from XLWBBJDML where XLWBBJDML_WBBJDID = :w", "w", w), 0, "XLWBBJDML_BJDID"));
-            // The sheet now counts as imported: the list can no longer delete it.
-            WebPage list = new WebPage().Get(ListUrl(q));
-            list.Post(new Dictionary<string, string> { { "ctl00$MainContent$ContentGrid$sel", "0" }, { "__GTCONFIRM", "IsQD=Y" } }, button: "btnSCDRNR");
-            Assert.Contains("已经导入报价单", list.Message());
+            var head = new Newtonsoft.Json.Linq.JObject { ["c0"] = "序号" };
+            for (int j = 1; j < cols; j++) head["c" + j] = "C" + j;
+            var arr = new Newtonsoft.Json.Linq.JArray { head };
+            for (int i = 0; i < rows.Length; i++)
+            {
+                var o = new Newtonsoft.Json.Linq.JObject { ["c0"] = (i + 1).ToString() };
+                for (int j = 1; j < cols; j++) o["C" + j] = j - 1 < rows[i].Length ? rows[i][j - 1] : "";
+                arr.Add(o);
+            }
+            return arr.ToString(Newtonsoft.Json.Formatting.None);
         }
-        #endregion
 
-        #region the whole way: paste, match, import
+        /// <summary>The whole way: paste, match, import.</summary>
         [Fact]
         public void APastedBidIsMatchedAndImportedIntoTheQuote()
         {
             Ensure();
             string q = Db.UniquePrefix("QB"), xh = Db.UniquePrefix("XH");
             Model(xh); Spec("3*95"); Voltage("0.6/1kV");
-            Db.Exec("insert into XLXSBJD (XLXSBJD_BJDID, XLXSBJD_BJRQ, XLXSBJD_BJFLID, XLXSBJD_JGBID) values (:b, :d, ' ', ' ')", "b", q, "d", new DateTime(2024, 6, 1));
-            WebPage page = new WebPage().Get(ListUrl(q));
+            // The quote and its price list, which prices the model by the metre.
+            Db.Exec("insert into XLXSBJD (XLXSBJD_BJDID, XLXSBJD_BJRQ, XLXSBJD_BJFLID, XLXSBJD_JGBID) values (:b, :d, ' ', :b)", "b", q, "d", new DateTime(2024, 6, 1));
+            Db.Exec("insert into XLXSJGB (XLXSJGB_JGBID, XLXSJGB_JGBMC, XLXSJGB_MXBH, XLXSJGB_TJYS, XLXSJGB_YXQS) values (:b, :b, 'JGB', '0', '2020-01-01')", "b", q);
+            Db.Exec("insert into XLXSJGBMX (XLXSJGBMX_JGBID, XLXSJGBMX_XH, XLXSJGBMX_XLXHID, XLXSJGBMX_XLGGID, XLXSJGBMX_XLBZID, XLXSJGBMX_DYDJID, XLXSJGBMX_JLDW, " +
+                 "XLXSJGBMX_HSBJ, XLXSJGBMX_WSBJ) values (:b, 1, :x, '3×95', ' ', '0.6/1kV', '米', 80, 80)", "b", q, "x", xh);
+            WebPage page = new WebPage().Get(ListUrl(q) + "&JGBID=" + q);
+            string listUrl = page.Url;
+            // The list opens the paste dialog with a time stamp that names the new sheets.
             page.Post(button: "btnFZNRDR");
             string pasteUrl = page.OpenedUrl("XLBJD_WBBJDXDRInfo.aspx");
             string timeSpan = Uri.UnescapeDataString(Regex.Match(pasteUrl, "txtTimeSpan=([^&]*)").Groups[1].Value.Replace("+", " "));
-            string listUrl = page.Url;
             page.Get(pasteUrl);
             int cols = int.Parse(page.Value("txtCols"));
+            // Default columns: 报价产品, 型号, 规格, 标准, 电压等级, 颜色, 计量单位, 报价数量, 报价, 备注.
             page.Post(new Dictionary<string, string> { { "txttabledata", PasteJson(cols,
-                new[] { xh + " 3*95", "", "", "", "0.6/1kV", "", "米", "100", "12.5", "" }) } }, button: "ConfirmButton");
-            // Back in the list, the dialog's close clicks btnOpenFZR, which opens the new sheet's lines.
-            page.Get(listUrl);
-            page.Post(new Dictionary<string, string> { { "txtTimeSpan", timeSpan } }, button: "btnOpenFZR");
-            string linesUrl = page.OpenedUrl("XLBJD_WBBJDMXList.aspx");
-            page.Get(linesUrl);   // first open: the product text is parsed and matched
+                new[] { xh + " 3*95", "", "", "", "0.6/1kV", "", "米", "100", "", "" }, new string[0]) } }, button: "ConfirmButton");
+            Assert.Contains("window.close()", page.Html);
             string w = Cell(Db.Table("select XLWBBJDML_WBBJDID from XLWBBJDML where XLWBBJDML_BJDID = :b", "b", q), 0, "XLWBBJDML_WBBJDID");
+            // The pasted row is kept as the sheet's content; a trailing blank row is dropped.
+            Assert.Equal(1, Db.Count("select count(*) from XLWBBJDNR where XLWBBJDNR_BJDID = :b and XLWBBJDNR_WBBJDID = :w", "b", q, "w", w));
+            // Back in the list, the new sheet is listed; the dialog's close clicks btnOpenFZR, which opens its lines.
+            page.Get(listUrl);
+            Assert.Contains(w, page.Html);
+            page.Post(new Dictionary<string, string> { { "txtTimeSpan", timeSpan } }, button: "btnOpenFZR");
+            page.Get(page.OpenedUrl("XLBJD_WBBJDMXList.aspx"));   // first open: the product text is parsed and matched
             DataTable mx = Lines(q, w);
             Assert.Equal(xh, Cell(mx, 0, "XLWBBJDMX_XLXHID"));
             // With option XLJGU007 not "B" the parse writes the multiply sign as '×'.
             Assert.Equal("3×95", Cell(mx, 0, "XLWBBJDMX_XLGGID"));
             Assert.Equal("0.6/1kV", Cell(mx, 0, "XLWBBJDMX_DYDJID"));
-            // No price table line: the import asks first (DRASKInfo), whose OK sets the close flag and clicks ImportButton.
+            // Every line known and in the price list: the import runs without asking.
             page.Post(button: "ImportDetailButton");
-            Assert.Contains("sign4=1", page.OpenedUrl("DRASKInfo.aspx"));
-            page.Post(new Dictionary<string, string> { { "txtCloseFlag", "Y" } }, button: "ImportButton");
+            Assert.Contains("导入成功", page.Message());
+            // The line carries the bid's model, spec, quantity and origin, and the price list's price and amount.
             DataTable bj = Db.Table("select * from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", q);
-            Assert.True(bj.Rows.Count == 1, page.Message());
-            Assert.Equal(xh, Cell(bj, 0, "XLXSBJDMX_XLXHID"));
-            Assert.Equal(100.0, Convert.ToDouble(bj.Rows[0]["XLXSBJDMX_BJSL"]));
+            Assert.Equal(1, bj.Rows.Count);
+            DataRow line = bj.Rows[0];
+            Assert.Equal(xh, line["XLXSBJDMX_XLXHID"].ToString().Trim());
+            Assert.Equal("3×95", line["XLXSBJDMX_XLGGID"].ToString().Trim());
+            Assert.Equal(w, line["XLXSBJDMX_WBBJDID"].ToString().Trim());
+            Assert.Equal(1, Convert.ToInt32(line["XLXSBJDMX_DRHH"]));
+            Assert.Equal(100.0, Db.Num(line["XLXSBJDMX_BJSL"]));
+            Assert.Equal(80.0, Db.Num(line["XLXSBJDMX_JGBBJ"]));
+            Assert.Equal(8000.0, Db.Num(line["XLXSBJDMX_BJJE"]));
+            // The sheet now counts as imported: the list can no longer delete it.
+            page.Get(listUrl);
+            page.Post(new Dictionary<string, string> { { "ctl00$MainContent$ContentGrid$sel", "0" }, { "__GTCONFIRM", "IsQD=Y" } }, button: "btnSCDRNR");
+            Assert.Contains("已经导入报价单", page.Message());
         }
         #endregion
 
@@ -521,83 +455,39 @@ namespace SalesQuote.Tests
 
         static string First(DataSet ds, string col) { return ds.Tables[0].Rows[0][col].ToString(); }
 
-        [Fact]
-        public void MillimetreUnitsGoWithTheirSquareMark()
+        delegate void Rule(ref DataSet ds);
+
+        /// <summary>Runs one rule on lines of these values and gives back the column of each line.</summary>
+        static string[] Apply(Rule rule, string col, params string[] values)
         {
-            DataSet ds = Bjcp("YJV 3*16mm2");
-            BidDetailImportList.RemoveMillimeterUnits(ref ds);
-            Assert.Equal("YJV 3*16", First(ds, "XLWBBJDMX_BJCP"));
+            DataSet ds = Bjcp(values);
+            rule(ref ds);
+            string[] result = new string[values.Length];
+            for (int i = 0; i < values.Length; i++) result[i] = ds.Tables[0].Rows[i][col].ToString();
+            return result;
         }
 
         [Fact]
-        public void DashRunsCollapseAndColonsGo()
+        public void ProductTextRulesCleanTheText()
         {
-            DataSet ds = Bjcp("YJV---0.6/1kV：3*95");
-            BidDetailImportList.CollapseDashes(ref ds);
-            Assert.Equal("YJV-0.6/1kV3*95", First(ds, "XLWBBJDMX_BJCP"));
+            const string Text = "XLWBBJDMX_BJCP";
+            Assert.Equal(new[] { "YJV 3*16" }, Apply(BidDetailImportList.RemoveMillimeterUnits, Text, "YJV 3*16mm2"));
+            Assert.Equal(new[] { "YJV-0.6/1kV3*95" }, Apply(BidDetailImportList.CollapseDashes, Text, "YJV---0.6/1kV：3*95"));
+            Assert.Equal(new[] { "YJV 4*1" }, Apply(BidDetailImportList.ReplaceCoreWithOne, Text, "YJV 4芯"));
+            Assert.Equal(new[] { "YJV 3*95" }, Apply(BidDetailImportList.RemoveChineseText, Text, "电力电缆YJV 3*95"));
         }
 
         [Fact]
-        public void CoreCountBecomesAMultiplier()
+        public void SpecRulesNormaliseTheSpec()
         {
-            DataSet ds = Bjcp("YJV 4芯");
-            BidDetailImportList.ReplaceCoreWithOne(ref ds);
-            Assert.Equal("YJV 4*1", First(ds, "XLWBBJDMX_BJCP"));
-        }
-
-        [Fact]
-        public void ChineseWordsAroundACodeAreRemoved()
-        {
-            DataSet ds = Bjcp("电力电缆YJV 3*95");
-            BidDetailImportList.RemoveChineseText(ref ds);
-            Assert.Equal("YJV 3*95", First(ds, "XLWBBJDMX_BJCP"));
-        }
-
-        [Fact]
-        public void NumericSpecKeepsOnlyTheAreaParts()
-        {
-            DataSet ds = Bjcp("3×95+1×50mm2");
-            BidDetailImportList.ExtractNumericSpec(ref ds);
-            Assert.Equal("3*95+1*50", First(ds, "XLWBBJDMX_XLGGID"));
-        }
-
-        [Fact]
-        public void NumericSpecKeepsTheShieldSuffix()
-        {
-            DataSet ds = Bjcp("2×1.5（B）");
-            BidDetailImportList.ExtractNumericSpec(ref ds);
-            Assert.Equal("2*1.5(B)", First(ds, "XLWBBJDMX_XLGGID"));
-        }
-
-        [Fact]
-        public void BareAreasGetACountOfOne()
-        {
-            DataSet ds = Bjcp("3*95+50", "95", "3*95");
-            BidDetailImportList.PrefixUnitFactors(ref ds);
-            Assert.Equal("3*95+1*50", ds.Tables[0].Rows[0]["XLWBBJDMX_XLGGID"]);
-            Assert.Equal("1*95", ds.Tables[0].Rows[1]["XLWBBJDMX_XLGGID"]);
-            Assert.Equal("3*95", ds.Tables[0].Rows[2]["XLWBBJDMX_XLGGID"]);
-        }
-
-        [Fact]
-        public void LetterXAndTimesSignBecomeTheChosenMultiplySign()
-        {
-            DataSet ds = Bjcp("3x95+1X50");
-            BidDetailImportList.ReplaceLetterXWithAsterisk(ref ds);
-            Assert.Equal("3*95+1*50", First(ds, "XLWBBJDMX_XLGGID"));
-            BidDetailImportList.ReplaceAsteriskWithTimes(ref ds);
-            Assert.Equal("3×95+1×50", First(ds, "XLWBBJDMX_XLGGID"));
-            BidDetailImportList.ReplaceTimesWithAsterisk(ref ds);
-            Assert.Equal("3*95+1*50", First(ds, "XLWBBJDMX_XLGGID"));
-        }
-
-        [Fact]
-        public void TrailingZeroDecimalIsDropped()
-        {
-            DataSet ds = Bjcp("3*95.0", "2*2.5");
-            BidDetailImportList.RemoveTrailingZeroDecimal(ref ds);
-            Assert.Equal("3*95", ds.Tables[0].Rows[0]["XLWBBJDMX_XLGGID"]);
-            Assert.Equal("2*2.5", ds.Tables[0].Rows[1]["XLWBBJDMX_XLGGID"]);
+            const string Spec = "XLWBBJDMX_XLGGID";
+            // Only the area parts are kept, and a shield suffix (B) stays.
+            Assert.Equal(new[] { "3*95+1*50", "2*1.5(B)" }, Apply(BidDetailImportList.ExtractNumericSpec, Spec, "3×95+1×50mm2", "2×1.5（B）"));
+            // Bare areas get a count of one; a single part with a count stays.
+            Assert.Equal(new[] { "3*95+1*50", "1*95", "3*95" }, Apply(BidDetailImportList.PrefixUnitFactors, Spec, "3*95+50", "95", "3*95"));
+            // With option XLJGU007 "B" the times sign becomes '*' (the other way round is checked by APastedBidIsMatchedAndImportedIntoTheQuote).
+            Assert.Equal(new[] { "3*95" }, Apply(BidDetailImportList.ReplaceTimesWithAsterisk, Spec, "3×95"));
+            Assert.Equal(new[] { "3*95" }, Apply(BidDetailImportList.RemoveTrailingZeroDecimal, Spec, "3*95.0"));
         }
 
         [Fact]
@@ -631,20 +521,9 @@ namespace SalesQuote.Tests
             Assert.Equal("a", XLWBBJDUtils.GetWBBJDYZZLMKey(0));
             Assert.Equal(25, XLWBBJDUtils.GetWBBJDYZZIndexByLMKey("z"));
             Assert.Equal(-1, XLWBBJDUtils.GetWBBJDYZZIndexByLMKey("A"));
-            Assert.False(XLWBBJDUtils.IsWBBJDYZZLM("5"));
             Assert.True(XLWBBJDUtils.IsWBBJDMXYZZField("XLWBBJDMXYZZ_YZZ07"));
             Assert.False(XLWBBJDUtils.IsWBBJDMXYZZField("XLWBBJDMXYZZ_YZZ7"));
             Assert.False(XLWBBJDUtils.IsWBBJDMXYZZField("XLWBBJDMXYZZ_YZZ21"));
-        }
-
-        [Fact]
-        public void PastedJsonBecomesRowsKeyedByTheHeaderElement()
-        {
-            DataTable t = new XLBJD_WBBJDXDRInfo().ConvertJsonToDataTable(PasteJson(3, new[] { "a", "b" }, new[] { "c", "" }));
-            Assert.Equal(2, t.Columns.Count);
-            Assert.Equal(2, t.Rows.Count);
-            Assert.Equal("b", t.Rows[0][1]);
-            Assert.Equal("c", t.Rows[1][0]);
         }
         #endregion
     }

@@ -163,6 +163,7 @@ namespace SalesQuote.Tests
             Assert.Contains("已完成更新！", MessageIn(html));
             DataTable lines = Lines(bjdid);
             Assert.Equal(12.5m, Convert.ToDecimal(lines.Rows[1]["XLXSBJDMX_CLCB"]));
+            Assert.Equal(30m, Convert.ToDecimal(lines.Rows[1]["XLXSBJDMX_JGBBJ"]));
             Assert.Equal("Y", lines.Rows[1]["XLXSBJDMX_JGBBJTZ"].ToString().Trim());
             Assert.Equal("SSJGBBJ", lines.Rows[1]["XLXSBJDMX_BJLY"].ToString().Trim());
             Assert.Contains("按料价导入", lines.Rows[1]["XLXSBJDMX_BZ"].ToString());
