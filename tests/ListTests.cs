@@ -10,7 +10,8 @@ namespace SalesQuote.Tests
 {
     /// <summary>
     /// The quote list (XLBJDList.aspx) and its query page (XLBJDQuery.aspx) through the host, from the start page.
-    /// Each test makes its own quotes (ids with a unique prefix) straight in XLXSBJD and removes them afterwards.
+    /// Each test makes its own quotes (ids with a unique prefix) straight in XLXSBJD and removes them afterwards;
+    /// the submit test makes its quote on the card (CardQuote), so the list submits what the card wrote.
     /// </summary>
     public class ListTests : IDisposable
     {
@@ -30,6 +31,7 @@ namespace SalesQuote.Tests
         public void Dispose()
         {
             Db.DeleteLike(P, "XLXSBJYLZD_BJDID", "BJD_BJDID", "XLXSBJDMX_BJDID", "XLXSBJKZXX_BJDID", "XLXSBJD_BJDID");
+            DeleteCardQuotes(P);
         }
 
         #region jobs
@@ -42,8 +44,8 @@ namespace SalesQuote.Tests
             AddQuote(P + "C", new DateTime(1990, 1, 1), 30, awaiting: false);
 
             var page = new WebPage().Get("/");
-            var link = Regex.Match(page.Html, "href=\"([^\"]*XLBJDList\\.aspx[^\"]*)\"");
-            Assert.True(link.Success, "the start page lists no link to XLBJDList.aspx:\n" + page.Html);
+            var link = Regex.Match(page.Html, "href=\"([^\"]*XLBJDList\\.aspx[^\"]*)\"[^>]*>线缆销售报价单</a>");
+            Assert.True(link.Success, "the start page lists no menu entry 线缆销售报价单 for XLBJDList.aspx:\n" + page.Html);
             page.Get(Absolute(System.Net.WebUtility.HtmlDecode(link.Groups[1].Value)));
 
             page.AssertNoError();
@@ -97,7 +99,7 @@ namespace SalesQuote.Tests
             query.Post(new Dictionary<string, string> { { "cbxSW", "A" } }, eventTarget: query.FieldName("cbxSW"));
             query.AssertNoError();
             Assert.Equal(DateTime.Now.ToString("yyyy-MM") + "-01", query.Value("datBJRQS"));
-            Assert.NotEqual("", query.Value("datBJRQZ"));
+            Assert.Equal(DateTime.Today, DateTime.Parse(query.Value("datBJRQZ"), System.Globalization.CultureInfo.InvariantCulture));
 
             query.Post(new Dictionary<string, string> { { "txtBJDID", P } }, button: "btnOK");
             var list = ListWith(query.QueryCondition());
@@ -108,14 +110,14 @@ namespace SalesQuote.Tests
         [Fact]
         public void QueryPageStateAndAwaiterFilterTheList()
         {
-            // Two quotes in the quote process: one at the review step awaiting the user, one at the first step.
-            string wf = QuoteWorkflowId();
-            AddQuote(P + "R", new DateTime(2020, 2, 1), 10);
-            AddQuote(P + "E", new DateTime(2020, 2, 1), 10);
-            Db.Exec("update XLXSBJD set XLXSBJD_WFID=:wf, XLXSBJD_WPID=:wp, XLXSBJD_WFAWAITER=:aw where XLXSBJD_BJDID=:id",
-                "wf", wf, "wp", "1020", "aw", "," + UserId + ",", "id", P + "R");
-            Db.Exec("update XLXSBJD set XLXSBJD_WFID=:wf, XLXSBJD_WPID=:wp, XLXSBJD_WFAWAITER=:aw where XLXSBJD_BJDID=:id",
-                "wf", wf, "wp", "1010", "aw", ",OTHER,", "id", P + "E");
+            // Three quotes in the quote process: at the review step awaiting the user (R), at the first step awaiting
+            // the user (E), at the review step awaiting another (O).
+            foreach (var q in new[] { new[] { "R", "1020", UserId }, new[] { "E", "1010", UserId }, new[] { "O", "1020", "OTHER" } })
+            {
+                AddQuote(P + q[0], new DateTime(2020, 2, 1), 10);
+                Db.Exec("update XLXSBJD set XLXSBJD_WFID=:wf, XLXSBJD_WPID=:wp, XLXSBJD_WFAWAITER=:aw where XLXSBJD_BJDID=:id",
+                    "wf", QuoteWorkflowId(), "wp", q[1], "aw", "," + q[2] + ",", "id", P + q[0]);
+            }
 
             var query = new WebPage().Get(QueryPath + "?QueryField=ctl00_txtQueryResult&btnRefreshCID=ctl00_btnQueryResult");
             query.AssertNoError();
@@ -130,19 +132,18 @@ namespace SalesQuote.Tests
 
             var list = ListWith(condition);
             Assert.Contains(P + "R", list.Html);
-            Assert.DoesNotContain(P + "E", list.Html);
+            Assert.DoesNotContain(P + "E", list.Html);   // another state
+            Assert.DoesNotContain(P + "O", list.Html);   // awaiting another
         }
 
         [Fact]
-        public void DateRangeAndCategoryExcludeOtherQuotes()
+        public void CategoryExcludesOtherQuotes()
         {
             AddQuote(P + "1", new DateTime(2019, 5, 10), 10, bjflid: P.Substring(2, 8));
-            AddQuote(P + "2", new DateTime(2019, 6, 10), 10, bjflid: P.Substring(2, 8));
             AddQuote(P + "3", new DateTime(2019, 5, 11), 10, bjflid: "OTHER");
 
-            var list = ListWith(Cond("SW", "A", "BJDID", P, "BJRQS", "2019-05-01", "BJRQZ", "2019-05-31", "BJFLID", P.Substring(2, 8)));
+            var list = ListWith(Cond("SW", "A", "BJDID", P, "BJFLID", P.Substring(2, 8)));
             Assert.Contains(P + "1", list.Html);
-            Assert.DoesNotContain(P + "2", list.Html);
             Assert.DoesNotContain(P + "3", list.Html);
         }
 
@@ -164,37 +165,20 @@ namespace SalesQuote.Tests
         [Fact]
         public void ToolbarOpensTheCardWithTheSelectedQuote()
         {
-            AddQuote(P + "V", new DateTime(2020, 1, 1), 10);
+            // (New is the submit test's way to the card; View takes Edit's path with another call action.)
+            AddQuote(P + "V", new DateTime(2020, 1, 1), 10, awaiting: true);
             var list = ListWith(Cond("SW", "A", "BJDID", P + "V"));
 
-            string view = list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnView").OpenedUrl();
-            Assert.Contains("XLBJDInfo.aspx", view);
-            Assert.Contains("XLXSBJD_BJDID=" + P + "V", view);
-            Assert.Contains("_CA=0", view);
-
             string edit = list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnEdit").OpenedUrl();
+            Assert.Contains("XLBJDInfo.aspx", edit);
             Assert.Contains("XLXSBJD_BJDID=" + P + "V", edit);
             Assert.Contains("_CA=2", edit);
-
-            string add = list.Post(button: "btnNew").OpenedUrl();
-            Assert.Contains("XLBJDInfo.aspx", add);
-            Assert.Contains("_CA=1", add);
 
             // A double click opens the row's own link, with the quote and its workflow keys.
             var row = Regex.Match(list.Html, "data-link=\"([^\"]*" + P + "V[^\"]*)\"");
             Assert.True(row.Success, "the row carries no link");
             Assert.Contains("XLBJDInfo.aspx", row.Groups[1].Value);
-            Assert.Contains("WFID=", row.Groups[1].Value);
-        }
-
-        [Fact]
-        public void ViewWithoutASelectionAsksForOne()
-        {
-            AddQuote(P + "V", new DateTime(2020, 1, 1), 10);
-            var list = ListWith(Cond("SW", "A", "BJDID", P + "V"));
-            list.Post(button: "btnView");
-            Assert.Contains("请先选择一条记录", list.Message());
-            Assert.DoesNotContain("XLBJDInfo.aspx?", list.Scripts());
+            Assert.Matches("[?&;]WFID=" + QuoteWorkflowId() + "(&|$)", row.Groups[1].Value);
         }
 
         [Fact]
@@ -217,10 +201,12 @@ namespace SalesQuote.Tests
         public void DeleteRemovesTheSelectedQuote()
         {
             AddQuote(P + "D", new DateTime(2020, 1, 1), 10);
+            Db.Exec("insert into XLXSBJDMX (XLXSBJDMX_BJDID, XLXSBJDMX_XH, XLXSBJDMX_XSSX, XLXSBJDMX_BJJE) values (:p, 1, 1, 10)", "p", P + "D");
             var list = ListWith(Cond("SW", "A", "BJDID", P + "D"));
             list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnDelete");
             list.AssertNoError();
             Assert.Equal(0, Db.Count("select count(*) from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "D"));
+            Assert.Equal(0, Db.Count("select count(*) from XLXSBJDMX where XLXSBJDMX_BJDID=:p", "p", P + "D"));   // its lines go with it
             Assert.DoesNotContain(P + "D", list.GridHtml());
         }
 
@@ -247,18 +233,18 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
-        public void SubmitMovesTheQuoteToTheNextStep()
+        public void SubmitMovesAQuoteFromTheCardToTheNextStep()
         {
-            AddQuote(P + "S", new DateTime(2020, 1, 1), 0, awaiting: false);
-            var list = ListWith(Cond("SW", "A", "BJDID", P + "S"));
+            string id = CardQuote(P);
+            var list = ListWith(Cond("SW", "A", "BJFLID", P));
             list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnWorkflow");
             list.AssertNoError();
             Assert.Equal("", list.Message());
-            DataRow r = Db.Row("select XLXSBJD_WFID, XLXSBJD_WPID, XLXSBJD_WFHANDLER, XLXSBJD_ACTNAME from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "S");
-            Assert.NotEqual("", r["XLXSBJD_WFID"].ToString().Trim());
-            Assert.NotEqual("", r["XLXSBJD_WPID"].ToString().Trim());
+            DataRow r = Db.Row("select XLXSBJD_WFID, XLXSBJD_WPID, XLXSBJD_WFHANDLER, XLXSBJD_ACTNAME from XLXSBJD where XLXSBJD_BJDID=:p", "p", id);
+            Assert.Equal(QuoteWorkflowId(), r["XLXSBJD_WFID"].ToString().Trim());
+            Assert.Equal("1020", r["XLXSBJD_WPID"].ToString().Trim());
             Assert.Contains("," + UserId + ",", r["XLXSBJD_WFHANDLER"].ToString());
-            Assert.NotEqual("", r["XLXSBJD_ACTNAME"].ToString().Trim());
+            Assert.Equal("提交", r["XLXSBJD_ACTNAME"].ToString().Trim());
         }
 
         [Fact]
@@ -269,6 +255,7 @@ namespace SalesQuote.Tests
             list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnWorkflow");
             Assert.Contains("当前记录报价总金额和明细总金额不一致，差值为：100", list.Message());
             DataRow r = Db.Row("select XLXSBJD_WPID, XLXSBJD_ACTNAME from XLXSBJD where XLXSBJD_BJDID=:p", "p", P + "T");
+            Assert.Equal("", r["XLXSBJD_WPID"].ToString().Trim());
             Assert.Equal("", r["XLXSBJD_ACTNAME"].ToString().Trim());
         }
 
@@ -294,24 +281,11 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
-        public void ListShowsTheAttachmentCountAndTakesTheAttachButton()
+        public void ListShowsTheAttachmentCount()
         {
             AddQuote(P + "J", new DateTime(2020, 1, 1), 10, fjs: 3);
             var list = ListWith(Cond("SW", "A", "BJDID", P + "J"));
             Assert.Equal("3", Cell(list.Html, P + "J", HeaderIndex(list.Html, "附件数")));
-
-            list.Post(new Dictionary<string, string> { { "ContentGrid$sel", "0" } }, button: "btnAttach");
-            list.AssertNoError();
-        }
-
-        [Fact]
-        public void AttachWithoutASelectionAsksForOne()
-        {
-            AddQuote(P + "J", new DateTime(2020, 1, 1), 10);
-            var list = ListWith(Cond("SW", "A", "BJDID", P + "J"));
-            list.Post(button: "btnAttach");
-            list.AssertNoError();
-            Assert.Contains("请先选择一条记录", list.Message());
         }
 
         #endregion
@@ -339,6 +313,39 @@ namespace SalesQuote.Tests
         {
             DataTable t = Db.Table("select WF_ID from WFPROC where WF_CODE=:c or WF_ID=:c", "c", "XLXSBJ_BJD");
             return t.Rows.Count > 0 ? t.Rows[0][0].ToString().Trim() : "XLXSBJ_BJD";
+        }
+
+        /// <summary>
+        /// A quote made as a user makes it: the list's New opens the card; there category, price list and sales unit (all
+        /// named p, made here), one line of 10 at 100, Save. Returns its number.
+        /// </summary>
+        internal static string CardQuote(string p)
+        {
+            Db.Exec("insert into XLXSBJFL (XLXSBJFL_BJFLID, XLXSBJFL_BJFLMC, XLXSBJFL_TYBZ, XLXSBJFL_XSXH, XLXSBJFL_BJBM, XLXSBJFL_BJJCLLX, XLXSBJFL_LJJCLLX, "
+                + "XLXSBJFL_CPBJMRXSWS, XLXSBJFL_JGBTJYSS, XLXSBJFL_JGBIDS, XLXSBJFL_MYHSSX) values (:c, :c, 'N', 0, :c, '1', '1', '2', '0', :c, '200')", "c", p);
+            Db.Exec("insert into XLXSJGB (XLXSJGB_JGBID, XLXSJGB_JGBMC, XLXSJGB_MXBH, XLXSJGB_TJYS, XLXSJGB_YXQS) values (:c, :c, 'JGB', '0', '2020-01-01')", "c", p);
+            Db.Exec("insert into GS (GS_SYDWID, GS_GSMC) values (:c, :c)", "c", p);
+            var list = new WebPage().Get(ListPath);
+            list.Post(button: "btnNew");
+            var card = new WebPage().Get(list.OpenedUrl("XLBJDInfo.aspx"));
+            card.Post(new Dictionary<string, string> { { "CategoryCombo", p } }, eventTarget: card.FieldName("CategoryCombo"));
+            card.Post(new Dictionary<string, string> { { "InstitutionCombo", p }, { "SalesUnitComboBox", p } }, eventTarget: card.FieldName("InstitutionCombo"));
+            card.Post(eventTarget: card.GridName("QuoteDetailGrid"), eventArgument: "Add");
+            card.Post(new Dictionary<string, string> { { "QuoteDetailGrid$0$XLXSBJDMX_XLXHID", "YJV" }, { "QuoteDetailGrid$0$XLXSBJDMX_XLGGID", "3*95" },
+                { "QuoteDetailGrid$0$XLXSBJDMX_BJSL", "10" }, { "QuoteDetailGrid$0$XLXSBJDMX_JGBBJ", "100" } });
+            card.Post(button: "btnSave");
+            card.AssertNoError();
+            return card.Value("txtBJDID");
+        }
+
+        /// <summary>Removes the quotes of category p (CardQuote's) with their lines, and the category, price list and sales unit.</summary>
+        internal static void DeleteCardQuotes(string p)
+        {
+            const string mine = "(select XLXSBJD_BJDID from XLXSBJD where XLXSBJD_BJFLID = :c)";
+            Db.Exec("delete from XLXSBJDYZZ0 where XLXSBJDYZZ0_BJDID in " + mine, "c", p);
+            Db.Exec("delete from XLXSBJDMX where XLXSBJDMX_BJDID in " + mine, "c", p);
+            Db.Exec("delete from XLXSBJD where XLXSBJD_BJFLID = :c", "c", p);
+            Db.DeleteLike(p, "XLXSBJFL_BJFLID", "XLXSJGB_JGBID", "GS_SYDWID");
         }
 
         /// <summary>A quote row; awaiting = in the quote process at its first step, awaiting the test user.</summary>

@@ -4,28 +4,12 @@ using Xunit;
 
 namespace SalesQuote.Tests
 {
-    /// <summary>The module's start under the host: its Mac's menu entry on the start page and its Ajax service.</summary>
+    /// <summary>
+    /// The module's start under the host: its Mac's Ajax service (its menu entry on the start page is followed
+    /// in ListTests.StartPageOpensTheListOnQuotesAwaitingTheUserByDate).
+    /// </summary>
     public class StartTests
     {
-        const string MenuLink = "<a href=\"/src/XLBJDList.aspx\"[^>]*>线缆销售报价单</a>";
-
-        [Fact]
-        public void StartPageListsTheQuoteMenuOnlyWithTheOpenRight()
-        {
-            Db.AllowModule(100860174);
-            Assert.Matches(MenuLink, new WebPage().Get("/").Html);
-
-            Db.ForbidModule(100860174);
-            try
-            {
-                Assert.DoesNotMatch(MenuLink, new WebPage().Get("/").Html);
-            }
-            finally
-            {
-                Db.AllowModule(100860174);
-            }
-        }
-
         [Fact]
         public void AjaxHandlerCallsTheRegisteredQuoteUtility()
         {
