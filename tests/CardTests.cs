@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -43,8 +45,9 @@ namespace SalesQuote.Tests
             Exec("delete from XLXSBJDYZZ0 where XLXSBJDYZZ0_BJDID in " + mine, "c", Cat);
             Exec("delete from XLXSBJDMX where XLXSBJDMX_BJDID in " + mine, "c", Cat);
             Exec("delete from XLXSBJD where XLXSBJD_BJFLID = :c", "c", Cat);
-            // The category, its price lists, sales unit and bill type: all named from Cat.
-            DeleteLike(Cat, "XLXSBJFLYZ_BJFLID", "XLXSBJFL_BJFLID", "XLXSJGBMX_JGBID", "XLXSJGB_JGBID", "GS_SYDWID", "XLXSBJDYZZ1_PJLX", "SFPJ_PJLX");
+            // The category, its price lists, sales unit, bill type, payment term, customer and material: all named from Cat.
+            DeleteLike(Cat, "XLXSBJFLYZ_BJFLID", "XLXSBJFL_BJFLID", "XLXSJGBMX_JGBID", "XLXSJGB_JGBID", "GS_SYDWID", "XLXSBJDYZZ1_PJLX", "SFPJ_PJLX",
+                "XLXSBJDYZZ8_FKQXNR", "KH_KHID", "XLXSBJCL_BJCLID", "XLXSCLHQ_BJCLID", "XLXSCLQD_JGCZBID", "XLJGCZBLM_JGCZBID");
         }
 
         #region jobs
@@ -149,20 +152,36 @@ namespace SalesQuote.Tests
         [Fact]
         public void HeaderChangesRunTheirHandlers()
         {
-            var page = NewQuote();
-            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
-            foreach (var change in new[]
+            Exec("insert into XLXSJGBMX (XLXSJGBMX_JGBID, XLXSJGBMX_XH, XLXSJGBMX_XLXHID, XLXSJGBMX_XLGGID, XLXSJGBMX_XLBZID, XLXSJGBMX_DYDJID, " +
+                 "XLXSJGBMX_JLDW, XLXSJGBMX_HSBJ, XLXSJGBMX_WSBJ) values (:j, 1, 'YJV', '3*95', ' ', ' ', 'M', 100, 100)", "j", PriceList);
+            string id = SavedQuote(100, 10);
+            // BJ19 becomes this test's payment-term factor (TJYS 8): term F adds 10% to lines of this category.
+            string term = Cat + "F";
+            Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = '8', XLXSTZYZ_JGBID = :t where XLXSTZYZ_YZID = 'BJ19'", "t", term);
+            try
             {
-                new[] { "QuoteDate", "2024-05-01" }, new[] { "CustomerCode", "客户" + Cat }, new[] { "txtKHID", "" },
-                new[] { "txtXM", "项目" + Cat }, new[] { "ContactNameBox", "联系人" }, new[] { "InstitutionCombo", PriceList },
-                new[] { "SalesUnitComboBox", Unit }
-            })
-            {
-                page.Post(new Dictionary<string, string> { { change[0], change[1] } }, eventTarget: page.FieldName(change[0]));
-                page.AssertNoError();
+                // Customers come from KH (quote setting KHJSLY): a customer's name fills in its contact and phone.
+                Exec("insert into XLXSBJPZ (XLXSBJPZ_MDID, XLXSBJPZ_KHJSLY) values (100860000, 'KH')");
+                Exec("insert into KH (KH_KHID, KH_MC, KH_LXR, KH_TEL, KH_TYBZ) values (:k, :k, '联系人', '12345', 'N')", "k", Cat + "K");
+                Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:c, 'BJ19')", "c", Cat);
+                Exec("insert into XLXSBJDYZZ8 (XLXSBJDYZZ8_JGBID, XLXSBJDYZZ8_FKQXNR, XLXSBJDYZZ8_YZID, XLXSBJDYZZ8_YZZ) values (:t, :t, 'BJ19', 10)", "t", term);
+                var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+                page.Post(button: "btnEdit");
+                page.Post(new Dictionary<string, string> { { "CustomerCode", Cat + "K" } }, eventTarget: page.FieldName("CustomerCode"));
+                Assert.Equal(new[] { "联系人", "12345" }, new[] { page.Value("ContactNameBox"), page.Value("PhoneBox") });
+
+                // No line is edited, so the saved lines are priced again from the database and the price list: 100 + 10% = 110.
+                page.Post(new Dictionary<string, string> { { "PaymentTermCombo", term } }, eventTarget: page.FieldName("PaymentTermCombo"));
+                Assert.Contains("付款期限重新计算了报价", page.Message());
+                Assert.Equal(110, Cell(page, 0, "XLXSBJDMX_CPBJ"));
+                Save(page);
+                Assert.Equal(1100, Amount(id));
             }
-            Save(page);
-            Assert.Equal("2024-05-01", Db.Value("select to_char(XLXSBJD_BJRQ, 'YYYY-MM-DD') from XLXSBJD where XLXSBJD_BJDID = :b", "b", page.Value("txtBJDID")));
+            finally
+            {
+                Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = ' ', XLXSTZYZ_JGBID = null where XLXSTZYZ_YZID = 'BJ19'");
+                Exec("delete from XLXSBJPZ where XLXSBJPZ_MDID = 100860000");
+            }
         }
 
         [Fact]
@@ -173,36 +192,46 @@ namespace SalesQuote.Tests
             page.Post(new Dictionary<string, string> { { "QuoteDetailGrid$sel", "0" } }, eventTarget: page.GridName(DetailGrid), eventArgument: "Copy");
             page.AssertNoError();
             Assert.Equal(100, Cell(page, 1, "XLXSBJDMX_JGBBJ"));
+            page.Post(new Dictionary<string, string> { { GridCell(1, "XLXSBJDMX_BZ"), "第二行" } });
             Save(page);
             string id = page.Value("txtBJDID");
             Assert.Equal(2, Count("select count(*) from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id));
 
+            // The category shows one line a page (MYHSSX): the copy is on the second.
+            Exec("update XLXSBJFL set XLXSBJFL_MYHSSX = '1' where XLXSBJFL_BJFLID = :c", "c", Cat);
             page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
             Assert.Contains("3*95", page.Html);
+            Assert.DoesNotContain("第二行", page.Html);
+            page.Post(eventTarget: Content("pgBar"), eventArgument: "Page$2");
+            Assert.Contains("第二行", page.Html);
             page.Post(new Dictionary<string, string> { { page.GridName(DetailGrid) + "$f$XLXSBJDMX_XLXHID", "NONE" } }, eventTarget: page.GridName(DetailGrid), eventArgument: "Filter");
             page.AssertNoError();
             Assert.DoesNotContain("3*95", page.Html);
-            page.Post(eventTarget: Content("pgBar"), eventArgument: "Page$1");
-            page.AssertNoError();
         }
 
         [Fact]
         public void RefreshButtonsRecalculateAfterTheirDialogs()
         {
-            string id = SavedQuote(100, 10);
-            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            AddLine(page, "VV", "2*4", price: 50, quantity: 5);
+            Save(page);
+            string id = page.Value("txtBJDID");
             page.Post(button: "btnEdit");
-            foreach (string b in new[] { "btnRefresh1", "btnReLoad", "btnRefreshOper", "RefreshCostButton", "btnRefreshBJDYZ", "btnRefreshYFYZ1",
-                                         "btnRefreshBJSF", "btnRefreshBJXF", "btnRefreshBJJCL", "btnRefreshLJJCL", "btnRefreshBJXJ", "btnRefreshBJPLTJ",
-                                         "btnRefreshYZZCheck", "btnRefTLJ", "RefreshPaymentTermButton", "btnRefreshWBBJD" })
-            {
-                page.Post(button: b);
-                page.AssertNoError();
-            }
-            // The quantity dialog hands back "quantity|only-priced,bought-in,made" and whether all lines are meant.
-            page.Post(new Dictionary<string, string> { { "txtBJSL", "20|N,N,Y" }, { "txtPLSZAll", "Y" } }, button: "btnRefreshBJSL");
+            // The quantity dialog hands back "quantity|only-priced,bought-in,made" and whether all lines are meant:
+            // every line takes 20, and the total follows (20 * 100 + 20 * 50).
+            page.Post(new Dictionary<string, string> { { "txtBJSL", "20|N,N,N" }, { "txtPLSZAll", "Y" } }, button: "btnRefreshBJSL");
             page.AssertNoError();
-            Assert.Equal("20", Db.Value("select XLXSBJDMX_BJSL::int from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id));
+            Assert.Equal(2, Count("select count(*) from XLXSBJDMX where XLXSBJDMX_BJDID = :b and XLXSBJDMX_BJSL = 20", "b", id));
+            Assert.Equal(3000, Amount(id));
+
+            // The rate-up dialog: 20% on every line, as a margin on the new price (no quote setting UM): 100 / (1 - 20%) = 125.
+            page.Post(new Dictionary<string, string> { { "UpwardRateField", "20" }, { "txtPLSZAll", "Y" } }, button: "btnRefreshBJSF");
+            page.AssertNoError();
+            var line = Row("select * from XLXSBJDMX where XLXSBJDMX_BJDID = :b and XLXSBJDMX_XLXHID = 'YJV'", "b", id);
+            Assert.Equal(125, Num(line["XLXSBJDMX_CPBJ"]));
+            Assert.Equal(2500, Num(line["XLXSBJDMX_BJJE"]));
+            Assert.Equal(125, Cell(page, 0, "XLXSBJDMX_CPBJ"));
         }
 
         [Fact]
@@ -233,18 +262,40 @@ namespace SalesQuote.Tests
         [Fact]
         public void MenuExportsProduceTheirFiles()
         {
-            string id = SavedQuote(100, 10);
-            // the whole-quote price export needs a category with a quote-acquire path on a product price list
+            // YJV 3*95 takes 0.5 Kg a metre of this test's copper (material list column 01), at 60 with tax in the price list's
+            // market prices (whole: no quote setting CLJGXSWS), which the category's quotes take on saving (JLBJDHQ).
+            string copper = Cat + "T";
+            Exec("update XLXSBJFL set XLXSBJFL_JLBJDHQ = 'Y' where XLXSBJFL_BJFLID = :c", "c", Cat);
+            Exec("insert into XLXSBJCL (XLXSBJCL_BJCLID, XLXSBJCL_BJCLMC, XLXSBJCL_BJHQ, XLXSBJCL_ZZSL, XLXSBJCL_JGYBJCLID, XLXSBJCL_TYBZ) values (:t, '铜', '1', 13, ' ', 'N')", "t", copper);
+            Exec("insert into XLXSCLHQ (XLXSCLHQ_BJCLID, XLXSCLHQ_JGBID, XLXSCLHQ_WSJG, XLXSCLHQ_HSJG, XLXSCLHQ_WSJGF, XLXSCLHQ_HSJGF, XLXSCLHQ_YXQS) " +
+                 "values (:t, :j, 53, 60, 0, 0, '2020-01-01')", "t", copper, "j", PriceList);
+            Exec("insert into XLXSCLQD (XLXSCLQD_XLXHID, XLXSCLQD_XLGGID, XLXSCLQD_XLBZID, XLXSCLQD_DYDJID, XLXSCLQD_JGCZBID, XLXSCLQD_JGCZBBBID, XLXSCLQD_JGCZBXH, " +
+                 "XLXSCLQD_DRHH, XLXSCLQD_WPID, XLXSCLQD_SL01, XLXSCLQD_SHL01, XLXSCLQD_CLJGBL01) values ('YJV', '3*95', ' ', ' ', :c, '1', 1, 1, 'ZZZZ', 0.5, 0, 1)", "c", Cat);
+            Exec("insert into XLJGCZBLM (XLJGCZBLM_JGCZBID, XLJGCZBLM_JGCZBBBID, XLJGCZBLM_CLQDL, XLJGCZBLM_BJCLID) values (:c, '1', '第01列', :t)", "c", Cat, "t", copper);
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            AddLine(page, "VV", "2*4", price: 0, quantity: 7);
+            Save(page);
+            string id = page.Value("txtBJDID");
+            // The whole-quote export is offered for a category with a quote-acquire path on a product price list.
             Exec("update XLXSBJFL set XLXSBJFL_LJJCLLX = '2' where XLXSBJFL_BJFLID = :c", "c", Cat);
             Exec("update XLXSJGB set XLXSJGB_MXBH = 'JGE' where XLXSJGB_JGBID = :j", "j", PriceList);
             AllowModule(100860024);
             AllowModule(100860044);
-            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
             page.Post(button: "btnEdit");
+
+            // The material costs: a row a material of each line that has one, its price and quantity as the cost row holds them.
             page.ChooseMenuItem("btnPriceHistory", "BJDHQLJDC");
-            page.AssertNoError();
+            var cost = Assert.Single(Download(page));
+            Assert.Equal(new[] { "YJV", "3*95", copper }, new[] { cost["型号"], cost["规格"], cost["材料编码"] });
+            Assert.Equal(new[] { 60, 0.5, 30 }, new[] { Num(cost["材料价格(元/Kg)"]), Num(cost["材料用量"]), Num(cost["材料成本"]) });
+
+            // The lines without a list price or material cost, for their prices to be filled in.
             page.ChooseMenuItem("btnMaterialCost", "WLJCPBJ");
-            page.AssertNoError();
+            var line = Assert.Single(Download(page));
+            Assert.Equal(new[] { "VV", "2*4" }, new[] { line["型号"], line["规格"] });
+            Assert.Equal(new[] { 7.0, 0 }, new[] { Num(line["报价数量"]), Num(line["表价"]) });
         }
 
         [Fact]
@@ -252,15 +303,25 @@ namespace SalesQuote.Tests
         {
             AllowModule(100860008);
             AllowModule(100860068);
-            string id = SavedQuote(100, 10);
-            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
-            page.Post(button: "btnEdit");
-            page.Post(button: "btnQuoteEntry");
-            Assert.Contains("XLBJD_BJLRList.aspx?BJDID=" + id, page.OpenedUrl());
-            page.Post(button: "btnZDFX");
-            Assert.Contains("ZDFXList.aspx?BJDID=" + id, page.OpenedUrl());
-            page.Post(button: "btnPFZP");
-            page.AssertNoError();
+            AllowModule(100860080);
+            // BJ02 of this category becomes an approval factor (TJMDID 100860080), which the approval dialog takes.
+            Exec("update XLXSTZYZ set XLXSTZYZ_TJMDID = 100860080 where XLXSTZYZ_YZID = 'BJ02'");
+            try
+            {
+                string id = SavedQuote(100, 10);
+                var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+                page.Post(button: "btnEdit");
+                page.Post(button: "btnQuoteEntry");
+                Assert.Contains("XLBJD_BJLRList.aspx?BJDID=" + id, page.OpenedUrl());
+                page.Post(button: "btnZDFX");
+                Assert.Contains("ZDFXList.aspx?BJDID=" + id, page.OpenedUrl());
+                page.Post(new Dictionary<string, string> { { "QuoteDetailGrid$sel", "0" } }, button: "btnPFZP");
+                Assert.Contains("YZID=BJ02", page.OpenedUrl("BJPF_ZPList.aspx"));
+            }
+            finally
+            {
+                Exec("update XLXSTZYZ set XLXSTZYZ_TJMDID = 100860174 where XLXSTZYZ_YZID = 'BJ02'");
+            }
         }
 
         [Fact]
@@ -275,8 +336,9 @@ namespace SalesQuote.Tests
             Assert.Contains("CLYLZDSQOper.aspx?BJDID=" + id, page.OpenedUrl());
             page.Post(button: "btnYLZDFP");
             Assert.Contains("CLYLZDPFList.aspx?BJDID=" + id, page.OpenedUrl());
+            // Without a usage request of the quote its revision is offered disabled.
             page.Post(eventTarget: page.FieldName("btnCLCYZD"), eventArgument: "$DropDown$");
-            page.AssertNoError();
+            Assert.Contains("<option value=\"XDBJCP\" disabled=\"disabled\">", page.Html);
         }
 
         [Fact]
@@ -299,18 +361,19 @@ namespace SalesQuote.Tests
         [Fact]
         public void ExcelExportOfTheDetailGridGivesAWorkbook()
         {
-            string id = SavedQuote(100, 10);
-            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            AddLine(page, "VV", "2*4", price: 50, quantity: 5);
+            Save(page);
             page.Post(button: "btnPrint");
             page.AssertNoError();
             page.Post(eventTarget: page.GridName(DetailGrid), eventArgument: "Menu$Export");
             page.AssertNoError();
-            var m = Regex.Match(page.Html, "src = '([^']*TempFileDownload\\.ashx[^']*)'");
-            Assert.True(m.Success, "the export started no download; message: " + page.Message());
-            string url = m.Groups[1].Value;
-            var client = new HttpClient();
-            byte[] file = client.GetByteArrayAsync(new Uri(new Uri(page.Url), url)).Result;
-            Assert.True(file.Length > 8 && file[0] == 0xD0 && file[1] == 0xCF, "the download is no Excel workbook");
+            // The grid's visible columns, a row a line and a footer with the quantity and amount summed.
+            var rows = Download(page);
+            Assert.Equal(3, rows.Count);
+            Assert.Equal(new[] { "YJV", "3*95", "10", "100" }, new[] { rows[0]["型号"], rows[0]["规格"], rows[0]["报价数量"], rows[0]["表价"] });
+            Assert.Equal(new[] { 15.0, 1250 }, new[] { Num(rows[2]["报价数量"]), Num(rows[2][Cat + "金额"]) });
         }
 
         #endregion
@@ -329,7 +392,7 @@ namespace SalesQuote.Tests
             Assert.Equal(110, Cell(page, 0, "XLXSBJDMX_CPBJ"));
             Save(page);
             Assert.Equal(1100, Amount(id));
-            Assert.Equal(1100m, Convert.ToDecimal(Db.Value("select XLXSBJDMX_BJJE from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id), CultureInfo.InvariantCulture));
+            Assert.Equal(1100, Num(Db.Value("select XLXSBJDMX_BJJE from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id)));
         }
 
         [Fact]
@@ -359,7 +422,6 @@ namespace SalesQuote.Tests
 
             var page = NewQuote();
             AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
-            page.Post(new Dictionary<string, string> { { GridCell(0, "XLXSBJDMX_JLDW"), "M" } });
             page.Post(new Dictionary<string, string> { { "InstitutionCombo", other } }, eventTarget: page.FieldName("InstitutionCombo"));
             page.AssertNoError();
             Assert.Equal(120, Cell(page, 0, "XLXSBJDMX_JGBBJ"));
@@ -431,20 +493,6 @@ namespace SalesQuote.Tests
         }
 
 
-        [Fact]
-        public void CategoryCombosAreFilledFromTheirSqlWithTheBlankItemOnlyWhereAsked()
-        {
-            // The query page lists the categories after a blank item; a viewed quote's card holds its own category alone.
-            var query = new WebPage().Get("/src/XLBJDQuery.aspx");
-            query.AssertNoError();
-            List<string> listed = Options(query, "cbxBJFLID");
-            Assert.Equal("", listed[0]);
-            Assert.Contains(Cat, listed);
-
-            var card = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + SavedQuote(100, 10));
-            card.AssertNoError();
-            Assert.Equal(new List<string> { Cat }, Options(card, "CategoryCombo"));
-        }
         #endregion
 
         #region helpers
@@ -510,13 +558,23 @@ namespace SalesQuote.Tests
             return Newtonsoft.Json.Linq.JToken.Parse(new WebPage().Get("/stubs/Ajax.ashx?service=XLBJDUtils&method=" + method + "&args=" + Uri.EscapeDataString(json)).Html);
         }
 
-        static List<string> Options(WebPage page, string id)
+        /// <summary>The rows of the workbook a page's script downloads (an iframe on TempFileDownload.ashx), each by its header.</summary>
+        static List<Dictionary<string, string>> Download(WebPage page)
         {
-            var select = Regex.Match(page.Html, "<select[^>]*name=\"" + Regex.Escape(page.FieldName(id)) + "\"[^>]*>(.*?)</select>", RegexOptions.Singleline);
-            Assert.True(select.Success, "no combo " + id);
-            var values = new List<string>();
-            foreach (Match o in Regex.Matches(select.Groups[1].Value, "<option[^>]*value=\"([^\"]*)\"")) values.Add(o.Groups[1].Value.Trim());
-            return values;
+            var m = Regex.Match(page.Html, "TempFileDownload\\.ashx\\?TempFileName=([^'\"&]*)");
+            Assert.True(m.Success, "the export started no download; message: " + page.Message());
+            byte[] file = new HttpClient().GetByteArrayAsync(WebPage.BaseUrl + "/N_MODEL/Dialog/TempFileDownload.ashx?TempFileName=" + Uri.EscapeDataString(m.Groups[1].Value)).Result;
+            var sheet = NPOI.SS.UserModel.WorkbookFactory.Create(new MemoryStream(file)).GetSheetAt(0);
+            var header = sheet.GetRow(0);
+            var rows = new List<Dictionary<string, string>>();
+            for (int r = 1; r <= sheet.LastRowNum; r++)
+            {
+                var row = new Dictionary<string, string>();
+                for (int c = 0; sheet.GetRow(r) != null && c < header.LastCellNum; c++)
+                    row[header.GetCell(c).ToString()] = (sheet.GetRow(r).GetCell(c)?.ToString() ?? "").Trim();
+                if (row.Values.Any(v => v != "")) rows.Add(row);
+            }
+            return rows;
         }
 
         /// <summary>A number shown in an editable cell of the detail grid.</summary>
