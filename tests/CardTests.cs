@@ -135,6 +135,9 @@ namespace SalesQuote.Tests
             Assert.DoesNotMatch(DetailGrid + "','(Add|Insert|Copy|Delete|DeleteAll)'", WebUtility.HtmlDecode(page.Html));
             foreach (string header in new[] { "CategoryCombo", "InstitutionCombo", "QuoteDate" })
                 Assert.Contains("disabled=\"disabled\"", Regex.Match(page.Html, "<(select|input)\\b[^>]*name=\"" + Regex.Escape(page.FieldName(header)) + "\"[^>]*>").Value);
+            // the quote awaits this user at an editable step, yet viewed it offers no editing item in the 表价 menu
+            page.Post(eventTarget: page.FieldName("btnMaterialCost"), eventArgument: "$DropDown$");
+            Assert.DoesNotContain("btnMaterialCost_menu", page.Html);
         }
 
         [Fact]
