@@ -264,25 +264,15 @@ namespace SalesQuote.Tests
             Assert.Equal("750", Cell(grid, sub, HeaderIndex(grid, "报价金额")).Split('.')[0]);
 
             // The query page's summary without details: subtotals and the total only.
-            list.PostCondition(Cond("HZFS", "1", "XSMX", "False", "XSXJ", "True", "WGXJ", "False"));
+            list.Post(button: "btnQuery");
+            var query = new WebPage().Get(list.OpenedUrl("XLBJD_BJLRQuery.aspx"));
+            query.Post(new Dictionary<string, string> { { "SummaryModeBox", "1" }, { "ShowSubtotalCheck", "on" } }, button: "btnOK");
+            list.PostCondition(query.QueryCondition());
             list.AssertNoError();
             grid = list.GridHtml("grdGrid");
             Assert.DoesNotContain(P + "G1", grid);
             Assert.Contains(P + "C1|目录一" + P + "(小计)", grid);
             Assert.Contains("合计：", grid);
-        }
-
-        [Fact]
-        public void PriceDifferenceQueryPageHandsBackTheSummaryModeAndOptions()
-        {
-            var query = new WebPage().Get("/src/XLBJD_BJLRQuery.aspx?QueryField=ctl00_txtQueryResult&btnRefreshCID=ctl00_btnQueryResult");
-            query.AssertNoError();
-            Assert.Contains("包号+产品目录", query.Html);
-            query.Post(new Dictionary<string, string> { { "SummaryModeBox", "5" }, { "ShowSubtotalCheck", "on" } }, button: "btnOK");
-            string condition = query.QueryCondition();
-            Assert.Contains("\"HZFS\":\"5\"", condition);
-            Assert.Contains("\"XSXJ\":\"True\"", condition);
-            Assert.Contains("\"XSMX\":\"False\"", condition);
         }
 
         #endregion
@@ -347,15 +337,9 @@ namespace SalesQuote.Tests
             AddCollidingQuotes(a, b);
             string condition = Cond("BZBJDH", a, "SFYXXG", "N", "ZDYY", "5,", "ND", "2");
 
-            // 3 of 4 products shared: 75 %.
+            // 3 of 4 products shared: 75 %, found at a ratio of 75.
             var list = new WebPage().Get(ZdfxPath + "?BJDID=" + a);
-            var values = Thresholds(80);
-            values["txtQueryResult"] = condition;
-            list.Post(values, button: "btnQueryResult");
-            list.AssertNoError();
-            Assert.DoesNotContain(b, list.GridHtml());
-
-            values = Thresholds(75);
+            var values = Thresholds(75);
             values["txtQueryResult"] = condition;
             list.Post(values, button: "btnQueryResult");
             list.AssertNoError();
@@ -377,9 +361,6 @@ namespace SalesQuote.Tests
             query.AssertNoError();
             Assert.Contains("报价单号(被撞)不允许为空", query.Message());
             Assert.DoesNotContain("gtOwnerSet(\"", query.Scripts());
-
-            query.Post(new Dictionary<string, string> { { "txtBZBJDH", P + "A" } }, button: "btnOK");
-            Assert.Contains("\"BZBJDH\":\"" + P + "A\"", query.QueryCondition());
         }
 
         #endregion

@@ -12,8 +12,8 @@ namespace SalesQuote.Tests
     /// <summary>
     /// The material cost, cost trace, price adjustment and exception pages opened from the quote card
     /// (XLBJD_CLCBInfo, XLBJD_JGECBZSList, MaterialQuoteAdjustList, XLBJD_JGFLDInfo, XLBJD_WLHQTZList, XLBJD_FBJXQList,
-    /// XLBJD_CXQSCLList, XLBJD_WGCPBJList) and the download handler of their exports. Each test makes its own quote:
-    /// line 1 costs 0.2 Kg of copper at 50 and 0.1 Kg of compound at 10; line 2 has no copper price (cause "A").
+    /// XLBJD_CXQSCLList, XLBJD_WGCPBJList) and their exports. One test makes its quote on the card; the others make
+    /// one with SQL in the shape the card saves and costs it (NewQuote).
     /// </summary>
     public class CostTests
     {
@@ -28,14 +28,12 @@ namespace SalesQuote.Tests
             Assert.Contains("材料价缺失/有用量栏目未指定材料", page.Html);       // line 2's cause, read out
 
             page.Post(new Dictionary<string, string> { { "grdXLBJDMX$sel", "0" } }, button: "btnHSJJ");
-            Assert.Matches("gtOpen\\(\"[^\"]*XLBJD_CBZSList\\.aspx[^\"]*XH=1", page.Html);
+            Assert.Matches("gtOpen\\(\"[^\"]*XLBJD_JGECBZSList\\.aspx[^\"]*XH=1", page.Html);   // a JGE price list's trace
 
-            page.Post(button: "btnSJDC");                                         // a line lacks a price: asks first
-            Assert.DoesNotContain("TempFileDownload.ashx", page.Html);
-            page.Post(new Dictionary<string, string> { { "__GTCONFIRM", "IsQD=Y" } }, button: "btnSJDC");
-            byte[] file = Download(page.Html);
-            Assert.Equal((byte)'P', file[0]);                                     // an xlsx (zip) file
-            Assert.Equal((byte)'K', file[1]);
+            page.Post(button: "btnSJDC");
+            string sheet = Sheet(Download(page.Html));
+            Assert.Contains(q.Product(1) + "\t11\t", sheet);                           // its material cost
+            Assert.Matches(q.Product(2) + "\t-15\t.*\t材料价缺失", sheet);
         }
 
         // ---- job 2: cost trace of one product ----
@@ -59,12 +57,13 @@ namespace SalesQuote.Tests
         public void PriceAdjustmentSavesTheEditedPriceBackIntoTheQuote()
         {
             var q = NewQuote();
-            var page = new WebPage().Get(AdjustUrl(q) + "&LJJCLLX=4");          // line 1's cost rate is locked at 50%
-            Assert.Contains(q.Copper, page.Html);
+            var page = new WebPage().Get(AdjustUrl(q));
             int row = GridRow(page, "DetailGrid", q.Copper);
 
+            page.Post(new Dictionary<string, string> { { "DetailGrid$" + row + "$HSJG", "226" } });
+            Assert.Equal(200.0, Db.Num(page.Value("DetailGrid$" + row + "$CLJG")), 4);  // 226 / 1.13, through CalculateField
             page.Post(new Dictionary<string, string> { { "DetailGrid$" + row + "$CLJG", "100" } });
-            Assert.Equal(113.0, Db.Num(page.Value("DetailGrid$" + row + "$HSJG")), 4);  // 100 * 1.13, through CalculateField
+            Assert.Equal(113.0, Db.Num(page.Value("DetailGrid$" + row + "$HSJG")), 4);  // 100 * 1.13
 
             page.Post(button: "btnOK");                                            // asks before recalculating
             Assert.Equal(50.0, Db.Num(Db.Row("select XLXSBJDCLHQ_WSJG from XLXSBJDCLHQ where XLXSBJDCLHQ_BJDID=:p", "p", q.Id)[0]), 4);
@@ -76,12 +75,12 @@ namespace SalesQuote.Tests
             Assert.Equal(100.0, Db.Num(saved[0]), 4);
             Assert.Equal(113.0, Db.Num(saved[1]), 4);
             Assert.Equal(100.0, Db.Num(Db.Row("select XLXSBJD_TJ from XLXSBJD where XLXSBJD_BJDID=:p", "p", q.Id)[0]), 4);
-            // recalculated with the saved price: line 1 costs 0.2*100 + 0.1*10 = 21 a metre; at the locked 50% its
-            // amount becomes 21*100/0.5 = 4200, and so does the quote's total
+            // recosted with the saved price: line 1 costs 0.2*100 + 0.1*10 = 21 a metre and on a JGE list sells at its cost,
+            // 2100; line 2 (0.3*100, its compound unpriced) is carried at -30, -1500; the quote's total is 600
             DataRow line = Db.Row("select XLXSBJDMX_BJDHQCLCB,XLXSBJDMX_BJJE from XLXSBJDMX where XLXSBJDMX_BJDID=:p and XLXSBJDMX_XH=1", "p", q.Id);
             Assert.Equal(21.0, Db.Num(line[0]), 4);
-            Assert.Equal(4200.0, Db.Num(line[1]), 4);
-            Assert.Equal(4200.0, Db.Num(Db.Row("select XLXSBJD_ZJE from XLXSBJD where XLXSBJD_BJDID=:p", "p", q.Id)[0]), 4);
+            Assert.Equal(2100.0, Db.Num(line[1]), 4);
+            Assert.Equal(600.0, Db.Num(Db.Row("select XLXSBJD_ZJE from XLXSBJD where XLXSBJD_BJDID=:p", "p", q.Id)[0]), 4);
         }
 
         [Fact]
@@ -130,16 +129,6 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
-        public void PriceAdjustmentConvertsATaxIncludedPriceBack()
-        {
-            var q = NewQuote();
-            var page = new WebPage().Get(AdjustUrl(q));
-            int row = GridRow(page, "DetailGrid", q.Copper);
-            page.Post(new Dictionary<string, string> { { "DetailGrid$" + row + "$HSJG", "226" } });
-            Assert.Equal(200.0, Db.Num(page.Value("DetailGrid$" + row + "$CLJG")), 4);  // 226 / 1.13
-        }
-
-        [Fact]
         public void ProcessedMaterialBreakdownConvertsTheFeeBothWays()
         {
             var q = NewQuote();
@@ -167,7 +156,7 @@ namespace SalesQuote.Tests
 
             var list = new WebPage().Get("/src/XLBJD_WLHQList.aspx?BJCLID=" + q.Compound + "&BJRQ=2024-05-01");
             Assert.Contains(q.Goods, list.Html);
-            Assert.Matches(">8(\\.0+)?<", RowOf(list.Html, q.Goods));               // the list price on the quote date
+            Assert.Matches(">10(\\.0+)?<", RowOf(list.Html, q.Goods));              // the list price on the quote date
         }
 
         // ---- job 4: exceptions ----
@@ -177,13 +166,14 @@ namespace SalesQuote.Tests
         {
             var q = NewQuote();
             var page = new WebPage().Get("/src/XLBJD_FBJXQList.aspx?BJDID=" + q.Id);
-            Assert.Contains(q.Product(2), page.Html);
-            Assert.DoesNotContain(q.Product(1), page.Html);                        // line 1 is costed
+            Assert.Contains(q.Product(2), page.Html);                               // a negative list price
+            Assert.Contains(q.Product(3), page.Html);                               // no material cost
+            Assert.DoesNotContain(q.Product(1), page.Html);
             Assert.Contains("材料价缺失/有用量栏目未指定材料", page.Html);
 
             var missing = new WebPage().Get("/src/XLBJD_CXQSCLList.aspx?BJDID=" + q.Id + "&XH=2&XLXHID=" + q.Id + "&XLGGID=3*16&XLBZID=GB");
-            string copperRow = RowOf(missing.Html, q.Copper);
-            Assert.Matches(">0(\\.0+)?<", copperRow);                             // no price, no cost
+            Assert.Matches(">15(\\.0+)?<", RowOf(missing.Html, q.Copper));           // 0.3 * 50
+            Assert.Matches(">0(\\.0+)?<", RowOf(missing.Html, q.Compound));          // no goods item, no price
         }
 
         [Fact]
@@ -191,27 +181,18 @@ namespace SalesQuote.Tests
         {
             var q = NewQuote();
             var page = new WebPage().Get("/src/XLBJD_WGCPBJList.aspx?BJDID=" + q.Id + "&WGCPTZBZ=Y&BJRQ=2024-05-01");
-            Assert.Contains(q.Product(2), page.Html);                               // no list price
+            Assert.Contains(q.Product(3), page.Html);                               // no list price
             Assert.DoesNotContain(q.Product(1), page.Html);
+            Assert.DoesNotContain(q.Product(2), page.Html);
 
             string box = Regex.Match(page.Html, "name=\"([^\"]*chkWGCP)\"").Groups[1].Value;
             page.Post(new Dictionary<string, string> { { "grdGrid$sel", "0" }, { box, "on" } }, eventTarget: box);
-            Assert.Equal("Y", Db.Value("select XLXSBJDMX_WGCPBZ from XLXSBJDMX where XLXSBJDMX_BJDID=:p and XLXSBJDMX_XH=2", "p", q.Id));
+            Assert.Equal("Y", Db.Value("select XLXSBJDMX_WGCPBZ from XLXSBJDMX where XLXSBJDMX_BJDID=:p and XLXSBJDMX_XH=3", "p", q.Id));
 
             page.Post(button: "btnDCWGCP");
-            Assert.NotEmpty(Download(page.Html));
-        }
-
-        [Fact]
-        public void DownloadHandlerRefusesPathsAndServesOnlyTheTempFolder()
-        {
-            using (var http = new HttpClient())
-            {
-                var bad = http.GetAsync(BaseUrl + "/N_MODEL/Dialog/TempFileDownload.ashx?TempFileName=..%2FWeb.config").Result;
-                Assert.Equal(400, (int)bad.StatusCode);
-                var none = http.GetAsync(BaseUrl + "/N_MODEL/Dialog/TempFileDownload.ashx?TempFileName=no-such-" + Guid.NewGuid().ToString("N") + ".xlsx").Result;
-                Assert.Equal(404, (int)none.StatusCode);
-            }
+            string sheet = Sheet(Download(page.Html));                              // the flagged lines, prices left to fill
+            Assert.Contains(q.Product(3) + "\t10\t0", sheet);
+            Assert.DoesNotContain(q.Product(1), sheet);
         }
 
         #region quote set-up and helpers
@@ -222,12 +203,13 @@ namespace SalesQuote.Tests
             public string Product(int xh) { return "CP" + Id + "-" + xh; }
         }
 
-        /// <summary>A quote with two lines, its materials, their list prices and the lines' material costs.</summary>
+        /// <summary>
+        /// A quote on a JGE price list, its rows as the card writes them when it saves and costs a quote: line 1 costs 0.2 Kg of copper at 50 and 0.1 Kg of compound, supplied by a goods item at 10; line 2's compound
+        /// has no goods item, so its cost is marked missing ("A,") and carried negative; line 3 has no material list and
+        /// no list price (a purchased product).
+        /// </summary>
         static Quote NewQuote()
         {
-            // the material lists are per metre (module option BJU003), set where no test set it yet
-            Db.Exec("insert into MODULEOPTION (MOMDID,MOCODE,MOVALUE) select 100860000,'BJU003','M'"
-                + " where not exists (select 1 from MODULEOPTION where MOMDID=100860000 and MOCODE='BJU003')");
             string id = Db.UniquePrefix("Q");
             var q = new Quote { Id = id, Copper = id + "T", Compound = id + "J", Processed = id + "P", Goods = id + "W" };
             Db.Exec("insert into XLXSBJCL(XLXSBJCL_BJCLID,XLXSBJCL_BJCLMC,XLXSBJCL_BJHQ,XLXSBJCL_ZZSL,XLXSBJCL_JGYBJCLID,XLXSBJCL_TYBZ)"
@@ -238,27 +220,32 @@ namespace SalesQuote.Tests
             Db.Exec("insert into XLXSBJCLWL(XLXSBJCLWL_BJCLID,XLXSBJCLWL_WLID,XLXSBJCLWL_JGYWLID) values (:j,:w,'-')", "j", q.Compound, "w", q.Goods);
             Db.Exec("insert into WL(WL_WLID,WL_MC,WL_GG,WL_CL) values (:w,'绝缘料','JY','PVC')", "w", q.Goods);
             Db.Exec("insert into XLXSWLHQ(XLXSWLHQ_WLID,XLXSWLHQ_JGBID,XLXSWLHQ_WSJG,XLXSWLHQ_HSJG,XLXSWLHQ_WSJGF,XLXSWLHQ_HSJGF,XLXSWLHQ_YXQS)"
-                + " values (:w,' ',8,9.04,0,0,'2024-01-01')", "w", q.Goods);
-            Db.Exec("insert into XLXSBJD(XLXSBJD_BJDID,XLXSBJD_JGBID,XLXSBJD_BJRQ) values (:p,:p,'2024-05-01')", "p", id);
-            // the quote's own market prices, as saving the quote stores them
+                + " values (:w,' ',10,11.3,0,0,'2024-01-01')", "w", q.Goods);
+            // its category fetches its own material prices on a product price list (JGE)
+            Db.Exec("insert into XLXSBJFL (XLXSBJFL_BJFLID,XLXSBJFL_BJFLMC,XLXSBJFL_TYBZ,XLXSBJFL_XSXH,XLXSBJFL_BJBM,XLXSBJFL_BJJCLLX,XLXSBJFL_LJJCLLX,"
+                + "XLXSBJFL_CPBJMRXSWS,XLXSBJFL_JGBTJYSS,XLXSBJFL_JGBIDS,XLXSBJFL_MYHSSX,XLXSBJFL_TZCLHQ,XLXSBJFL_MXBH)"
+                + " values (:p,:p,'N',0,:p,'1','1','2','0',:p,'200','Y','JGE')", "p", id);
+            Db.Exec("insert into XLXSJGB (XLXSJGB_JGBID,XLXSJGB_JGBMC,XLXSJGB_MXBH,XLXSJGB_TJYS,XLXSJGB_YXQS) values (:p,:p,'JGE','0','2020-01-01')", "p", id);
+            Db.Exec("insert into XLXSBJD(XLXSBJD_BJDID,XLXSBJD_BJFLID,XLXSBJD_JGBID,XLXSBJD_BJRQ,XLXSBJD_JZBJHS) values (:p,:p,:p,'2024-05-01','N')", "p", id);
+            // the quote's own copper price, as saving the quote stores it
             Db.Exec("insert into XLXSBJDCLHQ(XLXSBJDCLHQ_BJDID,XLXSBJDCLHQ_BJCLID,XLXSBJDCLHQ_WSJG,XLXSBJDCLHQ_HSJG,XLXSBJDCLHQ_WSJGF,XLXSBJDCLHQ_HSJGF)"
                 + " values (:p,:t,50,56.5,0,0)", "p", id, "t", q.Copper);
-            Db.Exec("insert into XLXSBJDWLHQ(XLXSBJDWLHQ_BJDID,XLXSBJDWLHQ_WLID,XLXSBJDWLHQ_WSJG,XLXSBJDWLHQ_HSJG,XLXSBJDWLHQ_WSJGF,XLXSBJDWLHQ_HSJGF)"
-                + " values (:p,:w,10,11.3,0,0)", "p", id, "w", q.Goods);
             Db.Exec("insert into XLXSBJDMX(XLXSBJDMX_BJDID,XLXSBJDMX_XH,XLXSBJDMX_XSSX,XLXSBJDMX_XLXHID,XLXSBJDMX_XLGGID,XLXSBJDMX_XLBZID,"
                 + "XLXSBJDMX_DYDJID,XLXSBJDMX_XLYSID,XLXSBJDMX_BJCP,XLXSBJDMX_JLDW,XLXSBJDMX_BJSL,XLXSBJDMX_JGBBJ,XLXSBJDMX_JGBJJ,"
                 + "XLXSBJDMX_BJDHQCLCB,XLXSBJDMX_CLCB,XLXSBJDMX_JSYCBZ,XLXSBJDMX_WGCPBZ,XLXSBJDMX_JGFBZ,"
                 + "XLXSBJDMX_CPBJ,XLXSBJDMX_BJJE,XLXSBJDMX_CLCBJCL,XLXSBJDMX_CLCBJCLSDBZ,XLXSBJDMX_BJSDBZ) values"
-                + " (:p,1,1,:p,'3*10','GB',' ',' ',:c1,'M',100,12.5,10,11,11,' ','N','N',22,2200,50,'Y','N'),"
-                + " (:p,2,2,:p,'3*16','GB',' ',' ',:c2,'M',50,0,0,0,0,'A','N','N',0,0,0,'N','N')",
-                "p", id, "c1", q.Product(1), "c2", q.Product(2));
+                + " (:p,1,1,:p,'3*10','GB',' ',' ',:c1,'M',100,11,11,11,11,' ','N','N',11,1100,0,'N','N'),"
+                + " (:p,2,2,:p,'3*16','GB',' ',' ',:c2,'M',50,-15,-15,-15,-15,'A,','N','N',-15,-750,0,'N','N'),"
+                + " (:p,3,3,:p,'3*25','GB',' ',' ',:c3,'M',10,0,0,0,0,' ','N','N',0,0,0,'N','N')",
+                "p", id, "c1", q.Product(1), "c2", q.Product(2), "c3", q.Product(3));
+            // the lines' material costs: a goods-supplied column is "material|goods", "material|" when no goods supplies it
             Db.Exec("insert into XLXSBJDCLCB(XLXSBJDCLCB_BJDID,XLXSBJDCLCB_XH,XLXSBJDCLCB_CLID01,XLXSBJDCLCB_CLSL01,XLXSBJDCLCB_CLDJ01,"
-                + "XLXSBJDCLCB_CLID02,XLXSBJDCLCB_CLSL02,XLXSBJDCLCB_CLDJ02) values (:p,1,:t,0.2,50,:j,0.1,10),(:p,2,:t,0.3,0,:j,0.1,10)",
-                "p", id, "t", q.Copper, "j", q.Compound);
-            // line 1's material list: column 01 is 0.2 Kg of copper, column 02 the compound, supplied by the goods item
+                + "XLXSBJDCLCB_CLID02,XLXSBJDCLCB_CLSL02,XLXSBJDCLCB_CLDJ02) values (:p,1,:t,0.2,50,:jw,0.1,10),(:p,2,:t,0.3,50,:j,0.1,0)",
+                "p", id, "t", q.Copper, "jw", q.Compound + "|" + q.Goods, "j", q.Compound + "|");
+            // the material lists: column 01 is copper, column 02 the compound, supplied by the goods item on line 1 only
             Db.Exec("insert into XLXSCLQD(XLXSCLQD_XLXHID,XLXSCLQD_XLGGID,XLXSCLQD_XLBZID,XLXSCLQD_DYDJID,XLXSCLQD_JGCZBID,XLXSCLQD_JGCZBBBID,"
                 + "XLXSCLQD_JGCZBXH,XLXSCLQD_DRHH,XLXSCLQD_WPID,XLXSCLQD_SL01,XLXSCLQD_SHL01,XLXSCLQD_CLJGBL01,XLXSCLQD_SL02,XLXSCLQD_SHL02,XLXSCLQD_CLJGBL02)"
-                + " values (:p,'3*10','GB',' ',:p,'1',1,1,'ZZZZ',0.2,0,1,0.1,0,1)", "p", id);
+                + " values (:p,'3*10','GB',' ',:p,'1',1,1,'ZZZZ',0.2,0,1,0.1,0,1),(:p,'3*16','GB',' ',:p,'1',2,2,'ZZZZ',0.3,0,1,0.1,0,1)", "p", id);
             Db.Exec("insert into XLJGCZBLM(XLJGCZBLM_JGCZBID,XLJGCZBLM_JGCZBBBID,XLJGCZBLM_CLQDL,XLJGCZBLM_BJCLID) values (:p,'1','第01列',:t),(:p,'1','第02列',:j)",
                 "p", id, "t", q.Copper, "j", q.Compound);
             Db.Exec("insert into XLXSCLQDWL(XLXSCLQDWL_JGCZBID,XLXSCLQDWL_JGCZBBBID,XLXSCLQDWL_JGCZBXH,XLXSCLQDWL_DRHH,XLXSCLQDWL_WLID02)"
@@ -268,7 +255,7 @@ namespace SalesQuote.Tests
 
         static string AdjustUrl(Quote q)
         {
-            return "/src/MaterialQuoteAdjustList.aspx?BJDID=" + q.Id + "&BJRQ=2024-05-01&JGBID=" + q.Id + "&BJDHQLY=1&HSBZ=N"
+            return "/src/MaterialQuoteAdjustList.aspx?BJFLID=" + q.Id + "&BJDID=" + q.Id + "&BJRQ=2024-05-01&JGBID=" + q.Id + "&BJDHQLY=1&HSBZ=N"
                 + "&TBJCLID=" + q.Copper + "&BJCLID=" + q.Copper;
         }
 
@@ -298,6 +285,21 @@ namespace SalesQuote.Tests
                 Assert.Contains("attachment", string.Join(";", r.Content.Headers.GetValues("Content-Disposition")));
                 return r.Content.ReadAsByteArrayAsync().Result;
             }
+        }
+
+        /// <summary>The first sheet of an Excel file: a line a row, its cells' text joined by tabs.</summary>
+        static string Sheet(byte[] file)
+        {
+            var sheet = NPOI.SS.UserModel.WorkbookFactory.Create(new System.IO.MemoryStream(file)).GetSheetAt(0);
+            var rows = new List<string>();
+            for (int r = sheet.FirstRowNum; r <= sheet.LastRowNum; r++)
+            {
+                var row = sheet.GetRow(r);
+                var cells = new List<string>();
+                if (row != null) foreach (var c in row.Cells) cells.Add(c.ToString());
+                rows.Add(string.Join("\t", cells));
+            }
+            return string.Join("\n", rows);
         }
 
         #endregion

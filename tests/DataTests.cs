@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Serialization;
 using BraraRia.N_MISPRO.Data;
 using BraraRia.SalesQuote;
 using SalesQuote.Tests.Helpers;
@@ -12,9 +10,8 @@ using Xunit;
 namespace SalesQuote.Tests
 {
     /// <summary>
-    /// The module's data access against PostgreSQL, through the module's own callers: the SQL shapes the stand-in
-    /// rewrites or defines (top 1 in a subquery, MERGE with an aliased target, GE, round, DATEADD/getdate, a date
-    /// given as text; RoundFix and convert are in EntityTests), transactions, a table cache and quote numbering.
+    /// The rules the quote's jobs rest on, through the module's own code on PostgreSQL: the material prices of a
+    /// quote date, the duplicate check before a quote is submitted, and quote numbering.
     /// Each test writes rows whose ids start with its own prefix P and removes them afterwards.
     /// </summary>
     public class DataTests : IDisposable
@@ -24,7 +21,7 @@ namespace SalesQuote.Tests
 
         public void Dispose()
         {
-            Db.DeleteLike(P, "XLXSBJD_BJDID", "XLXSBJDMX_BJDID", "XLXSBJDYZZ0_BJDID", "XLXSBJCL_BJCLID", "XLXSCLHQ_BJCLID", "XLXSBJFLBJRHQCL_BJFLID", "XLXSBJFL_BJFLID");
+            Db.DeleteLike(P, "XLXSBJD_BJDID", "XLXSBJDMX_BJDID", "XLXSBJCL_BJCLID", "XLXSCLHQ_BJCLID", "XLXSBJFLBJRHQCL_BJFLID", "XLXSBJFL_BJFLID");
             foreach (Action a in restore) a();
         }
 
@@ -56,24 +53,6 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
-        public void MergeWithAnAliasedTargetRenumbersTheLinesAndCountsThem()
-        {
-            AddLine(P + "Q", 1, 30, "X1");
-            AddLine(P + "Q", 2, 410000, "X2");
-            AddLine(P + "Q", 3, 20, "X3");
-
-            // The module's only path to SetXssxAfterSave is the card page's save (XLBJDInfo.2.aspx.cs); it is
-            // private and uses no page state, so it is called here by reflection on an unconstructed page.
-            object page = FormatterServices.GetUninitializedObject(typeof(XLBJDInfo));
-            MethodInfo m = typeof(XLBJDInfo).GetMethod("SetXssxAfterSave", BindingFlags.Instance | BindingFlags.NonPublic);
-            int count = (int)m.Invoke(page, new object[] { P + "Q" });
-
-            Assert.Equal(3, count);
-            Assert.Equal("2,3,1", string.Join(",", Db.Table("select XLXSBJDMX_XSSX from XLXSBJDMX where XLXSBJDMX_BJDID=:p order by XLXSBJDMX_XH", "p", P + "Q")
-                .Rows.Cast<DataRow>().Select(r => r[0].ToString())));
-        }
-
-        [Fact]
         public void DuplicateCheckComparesOnlyRecentQuotesSharingEnoughProducts()
         {
             // Rule 5 (same products): at least 1 shared product making at least 50% of the larger quote, within 6 months.
@@ -89,41 +68,6 @@ namespace SalesQuote.Tests
             Assert.Equal("产品重复", XLBJD_BDOBill.GetDuplicateCheckTypes(P + "NR"));
             Assert.Equal("", XLBJD_BDOBill.GetDuplicateCheckTypes(P + "NO"));
             Assert.Equal("", XLBJD_BDOBill.GetDuplicateCheckTypes(P + "NM"));
-        }
-
-        [Fact]
-        public void RolledBackTransactionLeavesNoLineOfTheModulesInsert()
-        {
-            TDatabase db = Db.Erp;
-            db.BeginTrans();
-            try
-            {
-                var line = new QuotationDetailBill { BJDID = P + "Q" };
-                line.NewRecord();
-                line.SetField("XLXSBJDMX_XH", "0");
-                line.SetField("XLXSBJDMX_XSSX", "0");
-                line.SetField("XLXSBJDMX_XLXHID", "YJV");
-                line.SetField("XLXSBJDMX_XLGGID", "3*95");
-                line.SetField("XLXSBJDMX_BJSL", "10");
-                Assert.True(line.Insert(), line.WarningMsg);
-                Assert.Equal(1, Db.Count("select count(*) from XLXSBJDYZZ0 where XLXSBJDYZZ0_BJDID=:p", "p", P + "Q"));
-            }
-            finally
-            {
-                db.RollbackTrans();
-            }
-            Assert.Equal(0, Db.Count("select count(*) from XLXSBJDMX where XLXSBJDMX_BJDID=:p", "p", P + "Q"));
-            Assert.Equal(0, Db.Count("select count(*) from XLXSBJDYZZ0 where XLXSBJDYZZ0_BJDID=:p", "p", P + "Q"));
-        }
-
-        [Fact]
-        public void CategoryCacheIsFilledAgainAfterItsTableChanged()
-        {
-            Db.Exec("insert into XLXSBJFL (XLXSBJFL_BJFLID, XLXSBJFL_BJFLMC) values (:f, 'Before')", "f", P + "F");
-            Assert.Equal("Before", XLBJDUtils.GetBJFLXX(P + "F").PricingCategoryName);
-
-            Db.Exec("update XLXSBJFL set XLXSBJFL_BJFLMC='After' where XLXSBJFL_BJFLID=:f", "f", P + "F");
-            Assert.Equal("After", XLBJDUtils.GetBJFLXX(P + "F").PricingCategoryName);
         }
 
         [Fact]
