@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Text.RegularExpressions;
 using SalesQuote.Tests.Helpers;
 using Xunit;
@@ -564,10 +563,7 @@ namespace SalesQuote.Tests
         /// <summary>The rows of the workbook a page's script downloads (an iframe on TempFileDownload.ashx), each by its header.</summary>
         static List<Dictionary<string, string>> Download(WebPage page)
         {
-            var m = Regex.Match(page.Html, "TempFileDownload\\.ashx\\?TempFileName=([^'\"&]*)");
-            Assert.True(m.Success, "the export started no download; message: " + page.Message());
-            byte[] file = new HttpClient().GetByteArrayAsync(WebPage.BaseUrl + "/N_MODEL/Dialog/TempFileDownload.ashx?TempFileName=" + Uri.EscapeDataString(m.Groups[1].Value)).Result;
-            var sheet = NPOI.SS.UserModel.WorkbookFactory.Create(new MemoryStream(file)).GetSheetAt(0);
+            var sheet = NPOI.SS.UserModel.WorkbookFactory.Create(new MemoryStream(WebPage.Download(page.Html))).GetSheetAt(0);
             var header = sheet.GetRow(0);
             var rows = new List<Dictionary<string, string>>();
             for (int r = 1; r <= sheet.LastRowNum; r++)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Net.Http;
 using System.Text.RegularExpressions;
 using SalesQuote.Tests.Helpers;
 using static SalesQuote.Tests.Helpers.WebPage;
@@ -270,21 +269,6 @@ namespace SalesQuote.Tests
             Match r = Regex.Match(page.Html, "<tr[^>]*data-row=\"(\\d+)\"[^>]*>(?:(?!</tr>).)*" + Regex.Escape(value), RegexOptions.Singleline);
             Assert.True(r.Success, value + " is not in " + grid);
             return int.Parse(r.Groups[1].Value);
-        }
-
-        /// <summary>Follows the download a page's script starts (an iframe on TempFileDownload.ashx) and returns the file.</summary>
-        static byte[] Download(string html)
-        {
-            Match m = Regex.Match(html, "[^'\"]*N_MODEL/Dialog/TempFileDownload\\.ashx\\?TempFileName=[^'\"&]*");
-            Assert.True(m.Success, "no download started");
-            string name = Regex.Match(m.Value, "TempFileName=(.*)$").Groups[1].Value;
-            using (var http = new HttpClient())
-            {
-                var r = http.GetAsync(BaseUrl + "/N_MODEL/Dialog/TempFileDownload.ashx?TempFileName=" + Uri.EscapeDataString(name)).Result;
-                Assert.Equal(200, (int)r.StatusCode);
-                Assert.Contains("attachment", string.Join(";", r.Content.Headers.GetValues("Content-Disposition")));
-                return r.Content.ReadAsByteArrayAsync().Result;
-            }
         }
 
         /// <summary>The first sheet of an Excel file: a line a row, its cells' text joined by tabs.</summary>

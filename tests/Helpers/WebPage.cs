@@ -227,6 +227,21 @@ namespace SalesQuote.Tests.Helpers
             return "{" + string.Join(",", parts) + "}";
         }
 
+        /// <summary>Follows the download a page's script starts (an iframe on TempFileDownload.ashx) and returns the file.</summary>
+        public static byte[] Download(string html)
+        {
+            Match m = Regex.Match(html, "[^'\"]*N_MODEL/Dialog/TempFileDownload\\.ashx\\?TempFileName=[^'\"&]*");
+            Assert.True(m.Success, "no download started");
+            string name = Regex.Match(m.Value, "TempFileName=(.*)$").Groups[1].Value;
+            using (var http = new HttpClient())
+            {
+                var r = http.GetAsync(BaseUrl + "/N_MODEL/Dialog/TempFileDownload.ashx?TempFileName=" + Uri.EscapeDataString(name)).Result;
+                Assert.Equal(200, (int)r.StatusCode);
+                Assert.Contains("attachment", string.Join(";", r.Content.Headers.GetValues("Content-Disposition")));
+                return r.Content.ReadAsByteArrayAsync().Result;
+            }
+        }
+
         #endregion
 
         static string Attr(string tag, string name)
