@@ -718,11 +718,14 @@ namespace BraraRia.N_CONTROL
             if (EnabledToolBar && Enabled)
             {
                 w.Write("<div class=\"gtGridToolBar\">");
-                if (CanInsert && !ReadOnly) ToolButton(w, "Add", "新增");
-                if (CanInsert && CanInsertAtIndex && !ReadOnly) ToolButton(w, "Insert", "插入");
-                if (CanInsert && !ReadOnly) ToolButton(w, "Copy", "复制");
-                if (CanDelete && !ReadOnly) ToolButton(w, "Delete", "删除");
-                if (CanDeleteAll && !ReadOnly) ToolButton(w, "DeleteAll", "全部删除");
+                if (!ReadOnly)
+                {
+                    if (CanInsert) ToolButton(w, "Add", "新增");
+                    if (CanInsert && CanInsertAtIndex) ToolButton(w, "Insert", "插入");
+                    if (CanInsert) ToolButton(w, "Copy", "复制");
+                    if (CanDelete) ToolButton(w, "Delete", "删除");
+                    if (CanDeleteAll) ToolButton(w, "DeleteAll", "全部删除");
+                }
                 ToolButton(w, "Menu$Export", "导出");
                 w.Write("</div>");
             }
