@@ -78,11 +78,11 @@ namespace SalesQuote.Tests
             Db.Exec("insert into WXXLCJD (WXXLCJD_CJBH, WXXLCJD_ZT, WXXLCJD_WXCJSJ, WXXLCJD_KHMC, WXXLCJD_XMMC, WXXLCJD_BZ) values (:c, 'Z', :t, '查价客户', '查价项目', '查价备注')",
                  "c", cjbh, "t", DateTime.Now);
             Db.Exec("insert into WXXLCJDMX (WXXLCJDMX_CJBH, WXXLCJDMX_XH, WXXLCJDMX_XLXHID, WXXLCJDMX_XLGGID, WXXLCJDMX_DYDJID, WXXLCJDMX_XLBZID, WXXLCJDMX_CJSL, WXXLCJDMX_JLDW) " +
-                 "values (:c, 1, 'YJV', '3×2.5', '0.6/1KV', ' ', 100, 'm'), (:c, 2, 'YJV', '3×4', '0.6/1KV', ' ', 50, ' ')", "c", cjbh);
-            // The quote's price list prices YJV 3×4 by the metre (the second line takes the default unit BJU003 'M').
+                 "values (:c, 1, 'YJV', '3×2.5', '0.6/1KV', ' ', 100, 'M'), (:c, 2, 'YJV', '3×4', '0.6/1KV', ' ', 50, ' ')", "c", cjbh);
+            // The quote's price list prices both lines by the metre (the second line takes the default unit BJU003 'M').
             Db.Exec("insert into XLXSJGB (XLXSJGB_JGBID, XLXSJGB_JGBMC, XLXSJGB_MXBH, XLXSJGB_TJYS, XLXSJGB_YXQS) values (:c, :c, 'JGB', '0', '2020-01-01')", "c", cjbh);
             Db.Exec("insert into XLXSJGBMX (XLXSJGBMX_JGBID, XLXSJGBMX_XH, XLXSJGBMX_XLXHID, XLXSJGBMX_XLGGID, XLXSJGBMX_XLBZID, XLXSJGBMX_DYDJID, XLXSJGBMX_JLDW, " +
-                 "XLXSJGBMX_HSBJ, XLXSJGBMX_WSBJ) values (:c, 1, 'YJV', '3×4', ' ', '0.6/1kV', 'M', 80, 80)", "c", cjbh);
+                 "XLXSJGBMX_HSBJ, XLXSJGBMX_WSBJ) values (:c, 1, 'YJV', '3×2.5', ' ', '0.6/1kV', 'M', 30, 30), (:c, 2, 'YJV', '3×4', ' ', '0.6/1kV', 'M', 80, 80)", "c", cjbh);
             Db.Exec("update XLXSBJD set XLXSBJD_JGBID = :c where XLXSBJD_BJDID = :id", "c", cjbh, "id", bjdid);
 
             WebPage page = new WebPage().Get("/src/WXXLCJDList.aspx?BJDID=" + bjdid);
@@ -96,8 +96,10 @@ namespace SalesQuote.Tests
             Assert.Equal(cjbh, lines.Rows[0]["XLXSBJDMX_CJDID"].ToString().Trim());
             Assert.Equal("0.6/1kV", lines.Rows[0]["XLXSBJDMX_DYDJID"].ToString().Trim());
             Assert.Equal(100m, Convert.ToDecimal(lines.Rows[0]["XLXSBJDMX_BJSL"]));
-            Assert.Equal(80m, Convert.ToDecimal(lines.Rows[1]["XLXSBJDMX_JGBBJ"]));
-            Assert.Equal(4000m, Convert.ToDecimal(lines.Rows[1]["XLXSBJDMX_BJJE"]));
+            // Every imported line is priced from the price list, and the quote's total is their sum.
+            Assert.Equal(new[] { 30m, 80m }, new[] { Convert.ToDecimal(lines.Rows[0]["XLXSBJDMX_JGBBJ"]), Convert.ToDecimal(lines.Rows[1]["XLXSBJDMX_JGBBJ"]) });
+            Assert.Equal(new[] { 3000m, 4000m }, new[] { Convert.ToDecimal(lines.Rows[0]["XLXSBJDMX_BJJE"]), Convert.ToDecimal(lines.Rows[1]["XLXSBJDMX_BJJE"]) });
+            Assert.Equal(7000, Db.Num(Db.Value("select XLXSBJD_ZJE from XLXSBJD where XLXSBJD_BJDID = :id", "id", bjdid)), 4);
             Assert.Equal("查价客户", Db.Value("select XLXSBJD_KH from XLXSBJD where XLXSBJD_BJDID = :id", "id", bjdid));
             Assert.Equal("Y", Db.Value("select WXXLCJD_YDRBJD from WXXLCJD where WXXLCJD_CJBH = :c", "c", cjbh));
         }
