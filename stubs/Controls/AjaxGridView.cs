@@ -162,17 +162,14 @@ namespace BraraRia.N_CONTROL
             OnDataBinding(EventArgs.Empty);
             data = new List<Dictionary<string, string>>();
             actions = new List<string>();
-            foreach (Dictionary<string, string> row in ReadSource(DataSource))
-            {
-                data.Add(row);
-                actions.Add("");
-            }
+            foreach (Dictionary<string, string> row in ReadSource(DataSource, actions)) data.Add(row);
             CheckedRows = "";
             if (SelectedIndex >= data.Count) SelectedIndex = data.Count - 1;
             Invalidate();
         }
 
-        private static IEnumerable<Dictionary<string, string>> ReadSource(object source)
+        /// <summary>The source's rows; each row's EditAction goes into actions: a DataRow's state (Modified "E", Added "A"), else "".</summary>
+        private static IEnumerable<Dictionary<string, string>> ReadSource(object source, List<string> actions)
         {
             if (source is DataSet) source = ((DataSet)source).Tables.Count > 0 ? ((DataSet)source).Tables[0] : null;
             if (source is DataTable) source = ((DataTable)source).DefaultView;
@@ -182,6 +179,7 @@ namespace BraraRia.N_CONTROL
                 Dictionary<string, string> row = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                 DataRowView drv = item as DataRowView;
                 DataRow dr = drv != null ? drv.Row : item as DataRow;
+                actions.Add(dr == null ? "" : dr.RowState == DataRowState.Modified ? "E" : dr.RowState == DataRowState.Added ? "A" : "");
                 if (dr != null)
                 {
                     foreach (DataColumn c in dr.Table.Columns) row[c.ColumnName] = ToText(dr[c]);
