@@ -398,6 +398,38 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void TwoHeaderFactorChangesBeforeOneSaveBothPriceTheLine()
+        {
+            // BJ17 becomes this test's bill-type factor (TJYS 1, bill type P: 4%), BJ18 its payment-term factor (TJYS 8, term F: 2%).
+            Exec("insert into XLXSJGBMX (XLXSJGBMX_JGBID, XLXSJGBMX_XH, XLXSJGBMX_XLXHID, XLXSJGBMX_XLGGID, XLXSJGBMX_XLBZID, XLXSJGBMX_DYDJID, " +
+                 "XLXSJGBMX_JLDW, XLXSJGBMX_HSBJ, XLXSJGBMX_WSBJ) values (:j, 1, 'YJV', '3*95', ' ', ' ', 'M', 113, 113)", "j", PriceList);
+            string term = Cat + "F";
+            Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = '1', XLXSTZYZ_JGBID = :p where XLXSTZYZ_YZID = 'BJ17'", "p", BillType);
+            Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = '8', XLXSTZYZ_JGBID = :t where XLXSTZYZ_YZID = 'BJ18'", "t", term);
+            try
+            {
+                Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:c, 'BJ17'), (:c, 'BJ18')", "c", Cat);
+                Exec("insert into XLXSBJDYZZ1 (XLXSBJDYZZ1_JGBID, XLXSBJDYZZ1_PJLX, XLXSBJDYZZ1_YZID, XLXSBJDYZZ1_YZZ) values (:p, :p, 'BJ17', 4)", "p", BillType);
+                Exec("insert into SFPJ (SFPJ_PJLX, SFPJ_PJMC, SFPJ_TYBZ) values (:p, :p, 'N')", "p", BillType);
+                Exec("insert into XLXSBJDYZZ8 (XLXSBJDYZZ8_JGBID, XLXSBJDYZZ8_FKQXNR, XLXSBJDYZZ8_YZID, XLXSBJDYZZ8_YZZ) values (:t, :t, 'BJ18', 2)", "t", term);
+                string id = SavedQuote(113, 10);
+                var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+                page.Post(button: "btnEdit");
+                page.Post(new Dictionary<string, string> { { "BillTypeComboBox", BillType } }, eventTarget: page.FieldName("BillTypeComboBox"));
+                Assert.Equal(117.52, Cell(page, 0, "XLXSBJDMX_CPBJ"));
+                // The second change prices the unsaved lines on top of the first: 113 x 1.04 x 1.02 = 119.87.
+                page.Post(new Dictionary<string, string> { { "PaymentTermCombo", term } }, eventTarget: page.FieldName("PaymentTermCombo"));
+                Assert.Equal(119.87, Cell(page, 0, "XLXSBJDMX_CPBJ"));
+                Save(page);
+                Assert.Equal(119.87, Num(Db.Value("select XLXSBJDMX_CPBJ from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id)));
+            }
+            finally
+            {
+                Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = ' ', XLXSTZYZ_JGBID = null where XLXSTZYZ_YZID in ('BJ17', 'BJ18')");
+            }
+        }
+
+        [Fact]
         public void AQuantityChangeRecalculatesTheLineAmountAndTheTotal()
         {
             string id = SavedQuote(100, 10);
