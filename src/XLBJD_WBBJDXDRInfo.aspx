@@ -15,6 +15,7 @@
 <asp:HiddenField ID="txtCols" runat="server" />
 <asp:HiddenField ID="txtTitle" runat="server" />
 <table id="myTable" runat="server" border="1" cellspacing="0">
+  <tr><th align="left"><%: string.Join(" | ", txtTitle.Value.Split(','), 1, int.Parse(txtCols.Value) - 1) %></th></tr>
   <tr><td><textarea id="wbbjdPaste" rows="20" cols="120" placeholder="在此粘贴表格内容（每行一条，列以制表符分隔）"></textarea></td></tr>
 </table>
 <script type="text/javascript">

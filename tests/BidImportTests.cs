@@ -395,9 +395,11 @@ namespace SalesQuote.Tests
             string timeSpan = Uri.UnescapeDataString(Regex.Match(pasteUrl, "txtTimeSpan=([^&]*)").Groups[1].Value.Replace("+", " "));
             page.Get(pasteUrl);
             int cols = int.Parse(page.Value("txtCols"));
-            // Default columns: 报价产品, 型号, 规格, 标准, 电压等级, 颜色, 计量单位, 报价数量, 报价, 备注.
-            page.Post(new Dictionary<string, string> { { "txttabledata", PasteJson(cols,
-                new[] { xh + " 3*95", "", "", "", "0.6/1kV", "", "米", "100", "", "" }, new string[0]) } }, button: "ConfirmButton");
+            // The row is laid out after the column titles the dialog shows above the paste area.
+            var shown = new List<string>(Regex.Match(page.Html, "myTable\"[^>]*>\\s*<tr><th[^>]*>([^<]*)</th>").Groups[1].Value.Split(new[] { " | " }, StringSplitOptions.None));
+            string[] row = new string[cols - 1];
+            row[shown.IndexOf("报价产品")] = xh + " 3*95"; row[shown.IndexOf("电压等级")] = "0.6/1kV"; row[shown.IndexOf("计量单位")] = "米"; row[shown.IndexOf("报价数量")] = "100";
+            page.Post(new Dictionary<string, string> { { "txttabledata", PasteJson(cols, row, new string[0]) } }, button: "ConfirmButton");
             Assert.Contains("window.close()", page.Html);
             string w = Cell(Db.Table("select XLWBBJDML_WBBJDID from XLWBBJDML where XLWBBJDML_BJDID = :b", "b", q), 0, "XLWBBJDML_WBBJDID");
             // The pasted row is kept as the sheet's content; a trailing blank row is dropped.
