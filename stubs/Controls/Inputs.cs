@@ -96,7 +96,7 @@ namespace BraraRia.N_CONTROL
 
         private string kept;
 
-        /// <summary>Empties the list; its selected value is kept and selected again once an item with that value is added.</summary>
+        /// <summary>Empties the list; its selected value (or one given while it is empty, which SelectedValue reads back) is kept and selected again once an item with that value is added.</summary>
         public void ClearItems()
         {
             kept = SelectedValue;
@@ -111,10 +111,10 @@ namespace BraraRia.N_CONTROL
 
         public override string SelectedValue
         {
-            get { return base.SelectedValue; }
+            get { return Items.Count == 0 ? kept ?? "" : base.SelectedValue; }
             set
             {
-                kept = null;
+                kept = Items.Count == 0 ? value : null;
                 if (Items.Count == 0) base.SelectedValue = value;
                 else gtListUtils.Select(this, value);
             }
