@@ -187,6 +187,37 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void ASavedPaymentTermIsShownAgainAndKeptByTheNextSave()
+        {
+            // BJ19 becomes this test's payment-term factor (TJYS 8), which offers term F to the category.
+            string term = Cat + "F";
+            Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = '8', XLXSTZYZ_JGBID = :t where XLXSTZYZ_YZID = 'BJ19'", "t", term);
+            try
+            {
+                Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:c, 'BJ19')", "c", Cat);
+                Exec("insert into XLXSBJDYZZ8 (XLXSBJDYZZ8_JGBID, XLXSBJDYZZ8_FKQXNR, XLXSBJDYZZ8_YZID, XLXSBJDYZZ8_YZZ) values (:t, :t, 'BJ19', 0)", "t", term);
+                var page = NewQuote();
+                AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+                page.Post(new Dictionary<string, string> { { "PaymentTermCombo", term } }, button: "btnSave");
+                page.AssertNoError();
+                string id = page.Value("txtBJDID");
+                const string saved = "select XLXSBJD_FKQXNR from XLXSBJD where XLXSBJD_BJDID = :b";
+                Assert.Equal(term, Db.Value(saved, "b", id));
+
+                // Opened again from the list, to view (_CA=0) or to edit (_CA=2), the card shows the term, and a save without a change keeps it.
+                Assert.Equal(term, new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id + "&_CA=0").Value("PaymentTermCombo"));
+                page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id + "&_CA=2");
+                Assert.Equal(term, page.Value("PaymentTermCombo"));
+                Save(page);
+                Assert.Equal(term, Db.Value(saved, "b", id));
+            }
+            finally
+            {
+                Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = ' ', XLXSTZYZ_JGBID = null where XLXSTZYZ_YZID = 'BJ19'");
+            }
+        }
+
+        [Fact]
         public void DetailGridCopiesFiltersAndPagesLines()
         {
             var page = NewQuote();
