@@ -127,7 +127,8 @@
     </td>
     <td colspan="3">
       <gt:gtTextBox ID="txtKHID" runat="server" Width="100px" AutoPostBack="true" OnTextChanged="txtKHID_TextChanged" />
-      <gt:gtTextBox ID="CustomerCode" runat="server" Width="250px" AutoPostBack="true" OnTextChanged="txtKH_TextChanged" />
+      <gt:gtTextBox ID="CustomerCode" runat="server" Width="250px" OnTextChanged="txtKH_TextChanged" onkeyup="edtKeyUp(this, idSel)" />
+      <div id="idSel" style="position:absolute; display:none; z-index:10"><select id="lstUSR" size="8" style="width:250px" onclick="lstUSRClick()"></select><input type="hidden" id="btnSel" /></div>
     </td>
     <td><gt:gtLabel ID="lblTXY" runat="server" Text="推荐员" /></td>
     <td>
@@ -167,13 +168,17 @@
       <asp:LinkButton ID="linkXM" runat="server" Text="项目" OnClick="linkXM_Click" />
       <gt:gtLabel ID="linkXMMH" runat="server" Text="：" />
     </td>
-    <td colspan="3"><gt:gtTextBox ID="txtXM" runat="server" Width="380px" AutoPostBack="true" OnTextChanged="txtXM_OnTextChanged" /></td>
+    <td colspan="3">
+      <gt:gtTextBox ID="txtXM" runat="server" Width="380px" OnTextChanged="txtXM_OnTextChanged" onkeyup="edtKeyUp2(this, idSel2)" />
+      <div id="idSel2" style="position:absolute; display:none; z-index:10"><select id="lstUSR2" size="8" style="width:380px" onclick="lstUSR2Click()"></select><input type="hidden" id="btnSel2" /></div>
+    </td>
     <td><gt:gtLabel ID="lblXXDZ" runat="server" Text="详细地址" /></td>
     <td colspan="3">
       <gt:gtComboBox ID="cbxKHSZDPRO" runat="server" Width="100px" AutoPostBack="true" OnSelectedIndexChanged="cbxKHSZDPRO_OnSelectedIndexChanged" />
       <gt:gtComboBox ID="cbxKHSZDCITY" runat="server" Width="100px" AutoPostBack="true" OnSelectedIndexChanged="cbxKHSZDCITY_OnSelectedIndexChanged" />
       <gt:gtComboBox ID="cbxKHSZDCOUNTY" runat="server" Width="100px" />
-      <gt:gtTextBox ID="txtXXDZ" runat="server" Width="200px" />
+      <gt:gtTextBox ID="txtXXDZ" runat="server" Width="200px" onkeyup="edtKeyUp3(this, idSel3)" />
+      <div id="idSel3" style="position:absolute; display:none; z-index:10"><select id="lstUSR3" size="8" style="width:200px" onclick="lstUSR3Click()"></select><input type="hidden" id="btnSel3" /></div>
     </td>
   </tr>
   <tr>
@@ -234,6 +239,7 @@
 
 <%-- ===== detail grid (XLXSBJDMX). The 31 columns below are the fixed ones (sConColumnsCount = 31);
      InitGrid appends the factor columns and 67 more (sAddColumnsCount) after them. ===== --%>
+<div id="divBarQY" style="overflow:auto">
 <gt:gtPager ID="pgBar" runat="server" />
 <gt:gtAjaxGridView ID="QuoteDetailGrid" runat="server" Width="100%" CheckBox="true"
     OnCalculateField="QuoteDetailGrid_CalculateField"
@@ -276,6 +282,7 @@
     <gt:gtAjaxGridViewColumn DataField="XLXSBJDMX_CJ" HeaderText="厂价核算" Width="80px" Visible="false" EditType="FloatEdit" ReadOnly="true" />
   </Columns>
 </gt:gtAjaxGridView>
+</div>
 
 <%-- ===== hidden values and the buttons dialogs click when they close ===== --%>
 <div style="display:none">
@@ -396,6 +403,17 @@
   <asp:HiddenField ID="txtHidKHID" runat="server" />
   <asp:HiddenField ID="txtIsWebCtrl" runat="server" />
 </div>
+
+<%-- ===== called by the card's code after each render: Setblock/Setnone show or hide the additional information
+     (ShowFJXX), resize fits the detail area (divBarQY) to the window ===== --%>
+<script type="text/javascript">
+function Setblock() { document.getElementById('<%= AttachmentDiv.ClientID %>').style.display = 'block'; }
+function Setnone() { document.getElementById('<%= AttachmentDiv.ClientID %>').style.display = 'none'; }
+function resize() {
+  var d = document.getElementById('divBarQY');
+  d.style.height = Math.max(150, document.documentElement.clientHeight - d.getBoundingClientRect().top - 10) + 'px';
+}
+</script>
 
 <%-- ===== page script: a line whose model, spec, voltage, standard or unit changes gets its price-list values from the
      Ajax service XLBJDUtils.GetBJDMXBaseJG (with the header values the header handlers pass it) and, unless its name is
