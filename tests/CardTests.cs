@@ -187,6 +187,24 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void TheCustomerBoxTypesAheadFromTheUsersEarlierQuotes()
+        {
+            string customer = Cat + "KH";
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            page.Post(new Dictionary<string, string> { { "CustomerCode", customer } }, button: "btnSave");
+            page.AssertNoError();
+
+            // A new card holds the customer as name↑CODE$$, for the page script, and the box fills the script's list as it is typed in.
+            page = new WebPage().Get(Card);
+            Assert.Contains(customer + "↑" + customer + "$$,", page.Value("hidCustomer"));
+            string box = Regex.Match(page.Html, "<input[^>]*name=\"" + Regex.Escape(page.FieldName("CustomerCode")) + "\"[^>]*>").Value;
+            Assert.Contains("onkeyup=\"edtKeyUp(this, idSel)\"", box);
+            Assert.DoesNotContain("__doPostBack", box);
+            Assert.Matches("<div id=\"idSel\"[^>]*><select id=\"lstUSR\"[^>]*onclick=\"lstUSRClick\\(\\)\"", page.Html);
+        }
+
+        [Fact]
         public void DetailGridCopiesFiltersAndPagesLines()
         {
             var page = NewQuote();
