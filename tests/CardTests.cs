@@ -40,6 +40,8 @@ namespace SalesQuote.Tests
 
         public void Dispose()
         {
+            foreach (string factor in headerFactors)
+                Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = ' ', XLXSTZYZ_JGBID = null where XLXSTZYZ_YZID = :y", "y", factor);
             const string mine = "(select XLXSBJD_BJDID from XLXSBJD where XLXSBJD_BJFLID = :c)";
             Exec("delete from XLXSBJDYZZ0 where XLXSBJDYZZ0_BJDID in " + mine, "c", Cat);
             Exec("delete from XLXSBJDMX where XLXSBJDMX_BJDID in " + mine, "c", Cat);
@@ -157,16 +159,13 @@ namespace SalesQuote.Tests
             Exec("insert into XLXSJGBMX (XLXSJGBMX_JGBID, XLXSJGBMX_XH, XLXSJGBMX_XLXHID, XLXSJGBMX_XLGGID, XLXSJGBMX_XLBZID, XLXSJGBMX_DYDJID, " +
                  "XLXSJGBMX_JLDW, XLXSJGBMX_HSBJ, XLXSJGBMX_WSBJ) values (:j, 1, 'YJV', '3*95', ' ', ' ', 'M', 100, 100)", "j", PriceList);
             string id = SavedQuote(100, 10);
-            // BJ19 becomes this test's payment-term factor (TJYS 8): term F adds 10% to lines of this category.
-            string term = Cat + "F";
-            Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = '8', XLXSTZYZ_JGBID = :t where XLXSTZYZ_YZID = 'BJ19'", "t", term);
+            // Term F adds 10% to lines of this category.
+            string term = OfferPaymentTerm("BJ19", 10);
             try
             {
                 // Customers come from KH (quote setting KHJSLY): a customer's name fills in its contact and phone.
                 Exec("insert into XLXSBJPZ (XLXSBJPZ_MDID, XLXSBJPZ_KHJSLY) values (100860000, 'KH')");
                 Exec("insert into KH (KH_KHID, KH_MC, KH_LXR, KH_TEL, KH_TYBZ) values (:k, :k, '联系人', '12345', 'N')", "k", Cat + "K");
-                Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:c, 'BJ19')", "c", Cat);
-                Exec("insert into XLXSBJDYZZ8 (XLXSBJDYZZ8_JGBID, XLXSBJDYZZ8_FKQXNR, XLXSBJDYZZ8_YZID, XLXSBJDYZZ8_YZZ) values (:t, :t, 'BJ19', 10)", "t", term);
                 var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
                 page.Post(button: "btnEdit");
                 page.Post(new Dictionary<string, string> { { "CustomerCode", Cat + "K" } }, eventTarget: page.FieldName("CustomerCode"));
@@ -181,7 +180,6 @@ namespace SalesQuote.Tests
             }
             finally
             {
-                Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = ' ', XLXSTZYZ_JGBID = null where XLXSTZYZ_YZID = 'BJ19'");
                 Exec("delete from XLXSBJPZ where XLXSBJPZ_MDID = 100860000");
             }
         }
@@ -189,32 +187,21 @@ namespace SalesQuote.Tests
         [Fact]
         public void ASavedPaymentTermIsShownAgainAndKeptByTheNextSave()
         {
-            // BJ19 becomes this test's payment-term factor (TJYS 8), which offers term F to the category.
-            string term = Cat + "F";
-            Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = '8', XLXSTZYZ_JGBID = :t where XLXSTZYZ_YZID = 'BJ19'", "t", term);
-            try
-            {
-                Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:c, 'BJ19')", "c", Cat);
-                Exec("insert into XLXSBJDYZZ8 (XLXSBJDYZZ8_JGBID, XLXSBJDYZZ8_FKQXNR, XLXSBJDYZZ8_YZID, XLXSBJDYZZ8_YZZ) values (:t, :t, 'BJ19', 0)", "t", term);
-                var page = NewQuote();
-                AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
-                page.Post(new Dictionary<string, string> { { "PaymentTermCombo", term } }, button: "btnSave");
-                page.AssertNoError();
-                string id = page.Value("txtBJDID");
-                const string saved = "select XLXSBJD_FKQXNR from XLXSBJD where XLXSBJD_BJDID = :b";
-                Assert.Equal(term, Db.Value(saved, "b", id));
+            string term = OfferPaymentTerm("BJ19", 0);
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            page.Post(new Dictionary<string, string> { { "PaymentTermCombo", term } }, button: "btnSave");
+            page.AssertNoError();
+            string id = page.Value("txtBJDID");
+            const string saved = "select XLXSBJD_FKQXNR from XLXSBJD where XLXSBJD_BJDID = :b";
+            Assert.Equal(term, Db.Value(saved, "b", id));
 
-                // Opened again from the list, to view (_CA=0) or to edit (_CA=2), the card shows the term, and a save without a change keeps it.
-                Assert.Equal(term, new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id + "&_CA=0").Value("PaymentTermCombo"));
-                page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id + "&_CA=2");
-                Assert.Equal(term, page.Value("PaymentTermCombo"));
-                Save(page);
-                Assert.Equal(term, Db.Value(saved, "b", id));
-            }
-            finally
-            {
-                Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = ' ', XLXSTZYZ_JGBID = null where XLXSTZYZ_YZID = 'BJ19'");
-            }
+            // Opened again from the list, to view (_CA=0) or to edit (_CA=2), the card shows the term, and a save without a change keeps it.
+            Assert.Equal(term, new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id + "&_CA=0").Value("PaymentTermCombo"));
+            page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id + "&_CA=2");
+            Assert.Equal(term, page.Value("PaymentTermCombo"));
+            Save(page);
+            Assert.Equal(term, Db.Value(saved, "b", id));
         }
 
         [Fact]
@@ -449,33 +436,21 @@ namespace SalesQuote.Tests
         [Fact]
         public void TwoHeaderFactorChangesBeforeOneSaveBothPriceTheLine()
         {
-            // BJ17 becomes this test's bill-type factor (TJYS 1, bill type P: 4%), BJ18 its payment-term factor (TJYS 8, term F: 2%).
+            // Bill type P adds 4%, term F 2%.
             Exec("insert into XLXSJGBMX (XLXSJGBMX_JGBID, XLXSJGBMX_XH, XLXSJGBMX_XLXHID, XLXSJGBMX_XLGGID, XLXSJGBMX_XLBZID, XLXSJGBMX_DYDJID, " +
                  "XLXSJGBMX_JLDW, XLXSJGBMX_HSBJ, XLXSJGBMX_WSBJ) values (:j, 1, 'YJV', '3*95', ' ', ' ', 'M', 113, 113)", "j", PriceList);
-            string term = Cat + "F";
-            Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = '1', XLXSTZYZ_JGBID = :p where XLXSTZYZ_YZID = 'BJ17'", "p", BillType);
-            Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = '8', XLXSTZYZ_JGBID = :t where XLXSTZYZ_YZID = 'BJ18'", "t", term);
-            try
-            {
-                Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:c, 'BJ17'), (:c, 'BJ18')", "c", Cat);
-                Exec("insert into XLXSBJDYZZ1 (XLXSBJDYZZ1_JGBID, XLXSBJDYZZ1_PJLX, XLXSBJDYZZ1_YZID, XLXSBJDYZZ1_YZZ) values (:p, :p, 'BJ17', 4)", "p", BillType);
-                Exec("insert into SFPJ (SFPJ_PJLX, SFPJ_PJMC, SFPJ_TYBZ) values (:p, :p, 'N')", "p", BillType);
-                Exec("insert into XLXSBJDYZZ8 (XLXSBJDYZZ8_JGBID, XLXSBJDYZZ8_FKQXNR, XLXSBJDYZZ8_YZID, XLXSBJDYZZ8_YZZ) values (:t, :t, 'BJ18', 2)", "t", term);
-                string id = SavedQuote(113, 10);
-                var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
-                page.Post(button: "btnEdit");
-                page.Post(new Dictionary<string, string> { { "BillTypeComboBox", BillType } }, eventTarget: page.FieldName("BillTypeComboBox"));
-                Assert.Equal(117.52, Cell(page, 0, "XLXSBJDMX_CPBJ"));
-                // The second change prices the unsaved lines on top of the first: 113 x 1.04 x 1.02 = 119.87.
-                page.Post(new Dictionary<string, string> { { "PaymentTermCombo", term } }, eventTarget: page.FieldName("PaymentTermCombo"));
-                Assert.Equal(119.87, Cell(page, 0, "XLXSBJDMX_CPBJ"));
-                Save(page);
-                Assert.Equal(119.87, Num(Db.Value("select XLXSBJDMX_CPBJ from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id)));
-            }
-            finally
-            {
-                Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = ' ', XLXSTZYZ_JGBID = null where XLXSTZYZ_YZID in ('BJ17', 'BJ18')");
-            }
+            OfferBillType("BJ17", 4);
+            string term = OfferPaymentTerm("BJ18", 2);
+            string id = SavedQuote(113, 10);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnEdit");
+            page.Post(new Dictionary<string, string> { { "BillTypeComboBox", BillType } }, eventTarget: page.FieldName("BillTypeComboBox"));
+            Assert.Equal(117.52, Cell(page, 0, "XLXSBJDMX_CPBJ"));
+            // The second change prices the unsaved lines on top of the first: 113 x 1.04 x 1.02 = 119.87.
+            page.Post(new Dictionary<string, string> { { "PaymentTermCombo", term } }, eventTarget: page.FieldName("PaymentTermCombo"));
+            Assert.Equal(119.87, Cell(page, 0, "XLXSBJDMX_CPBJ"));
+            Save(page);
+            Assert.Equal(119.87, Num(Db.Value("select XLXSBJDMX_CPBJ from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id)));
         }
 
         [Fact]
@@ -552,27 +527,16 @@ namespace SalesQuote.Tests
         [Fact]
         public void ABillTypeChangeRepricesTheLines()
         {
-            // BJ20 becomes this test's bill-type factor (TJYS 1): bill type P adds 5% to lines of this category.
-            Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = '1', XLXSTZYZ_JGBID = :p where XLXSTZYZ_YZID = 'BJ20'", "p", BillType);
-            try
-            {
-                Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:c, 'BJ20')", "c", Cat);
-                Exec("insert into XLXSBJDYZZ1 (XLXSBJDYZZ1_JGBID, XLXSBJDYZZ1_PJLX, XLXSBJDYZZ1_YZID, XLXSBJDYZZ1_YZZ) values (:p, :p, 'BJ20', 5)", "p", BillType);
-                Exec("insert into SFPJ (SFPJ_PJLX, SFPJ_PJMC, SFPJ_TYBZ) values (:p, :p, 'N')", "p", BillType);
-
-                var page = NewQuote();
-                AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
-                page.Post(new Dictionary<string, string> { { "BillTypeComboBox", BillType } }, eventTarget: page.FieldName("BillTypeComboBox"));
-                page.AssertNoError();
-                Assert.Contains("重新计算了报价", page.Message());
-                Assert.Equal(105, Cell(page, 0, "XLXSBJDMX_CPBJ"));
-                Save(page);
-                Assert.Equal(1050, Amount(page.Value("txtBJDID")));
-            }
-            finally
-            {
-                Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = ' ', XLXSTZYZ_JGBID = null where XLXSTZYZ_YZID = 'BJ20'");
-            }
+            // Bill type P adds 5% to lines of this category.
+            OfferBillType("BJ20", 5);
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            page.Post(new Dictionary<string, string> { { "BillTypeComboBox", BillType } }, eventTarget: page.FieldName("BillTypeComboBox"));
+            page.AssertNoError();
+            Assert.Contains("重新计算了报价", page.Message());
+            Assert.Equal(105, Cell(page, 0, "XLXSBJDMX_CPBJ"));
+            Save(page);
+            Assert.Equal(1050, Amount(page.Value("txtBJDID")));
         }
 
 
@@ -616,6 +580,30 @@ namespace SalesQuote.Tests
             string id = page.Value("txtBJDID");
             Assert.Equal(1, Count("select count(*) from XLXSBJD where XLXSBJD_BJDID = :b", "b", id));
             return id;
+        }
+
+        /// <summary>The seed's factors this test made header factors; Dispose puts their blank condition back.</summary>
+        readonly List<string> headerFactors = new List<string>();
+
+        /// <summary>Makes factor a payment-term factor (TJYS 8) of this category: its term Cat+"F" adds rate % to the lines.</summary>
+        string OfferPaymentTerm(string factor, int rate)
+        {
+            string term = Cat + "F";
+            headerFactors.Add(factor);
+            Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = '8', XLXSTZYZ_JGBID = :t where XLXSTZYZ_YZID = :y", "t", term, "y", factor);
+            Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:c, :y)", "c", Cat, "y", factor);
+            Exec("insert into XLXSBJDYZZ8 (XLXSBJDYZZ8_JGBID, XLXSBJDYZZ8_FKQXNR, XLXSBJDYZZ8_YZID, XLXSBJDYZZ8_YZZ) values (:t, :t, :y, :r)", "t", term, "y", factor, "r", rate);
+            return term;
+        }
+
+        /// <summary>Makes factor a bill-type factor (TJYS 1) of this category: bill type BillType adds rate % to the lines.</summary>
+        void OfferBillType(string factor, int rate)
+        {
+            headerFactors.Add(factor);
+            Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = '1', XLXSTZYZ_JGBID = :p where XLXSTZYZ_YZID = :y", "p", BillType, "y", factor);
+            Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:c, :y)", "c", Cat, "y", factor);
+            Exec("insert into XLXSBJDYZZ1 (XLXSBJDYZZ1_JGBID, XLXSBJDYZZ1_PJLX, XLXSBJDYZZ1_YZID, XLXSBJDYZZ1_YZZ) values (:p, :p, :y, :r)", "p", BillType, "y", factor, "r", rate);
+            Exec("insert into SFPJ (SFPJ_PJLX, SFPJ_PJMC, SFPJ_TYBZ) values (:p, :p, 'N')", "p", BillType);
         }
 
         static void Save(WebPage page)
