@@ -204,7 +204,7 @@ namespace BraraRia.SalesQuote
                     SQL.Add(" ) c   ");
                     SQL.Add("  on ( XLWBBJDMX_XLXHID <> ' ' and XLWBBJDMX_XLGGID <> ' ' ");
                     if (dberp.DriverName == "ORACLE" || dberp.DriverName == "DM")
-                        SQL.Add(" and XLWBBJDMX_WHR = 'DY' ");
+                        SQL.Add(" and XLWBBJDMX_WHR = 'DY' and ((isnull(XLWBBJDMX_BJCPDYDJID,' ')=' ' and c.PPSL > 1) or c.PPSL = 1) ");
                     else
                         SQL.Add("  and XLWBBJDMX_XLBZID <> ' ' and XLWBBJDMX_DYDJID = ' ' and ((isnull(XLWBBJDMX_BJCPDYDJID,' ')=' ' and c.PPSL > 1) or c.PPSL = 1) ");
                     SQL.Add("       and XLWBBJDMX_WBBJDID=:pWBBJDID and XLWBBJDMX_BJDID=:pBJDID ");
