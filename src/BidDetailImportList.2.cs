@@ -1121,9 +1121,9 @@ namespace BraraRia.SalesQuote
                     else
                     {
                         //特殊处理报价单中的（AC10kV）
-                        if (dicTHDYDJ.ContainsKey(str_DYDJID)) 
+                        if (dicTHDYDJ.ContainsKey(str_DYDJID.ToUpper())) 
                         {
-                            ds.Tables[0].Rows[i]["XLWBBJDMX_DYDJID"] = dicTHDYDJ[str_DYDJID];
+                            ds.Tables[0].Rows[i]["XLWBBJDMX_DYDJID"] = dicTHDYDJ[str_DYDJID.ToUpper()];
                         }
                         else if (!voltageIdList.Contains(str_DYDJID.ToUpper())) 
                         {
