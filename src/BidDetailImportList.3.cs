@@ -135,7 +135,7 @@ namespace BraraRia.SalesQuote
                         tempint = tempint + str.IndexOf('-');
                         str = str.Substring(str.IndexOf('-') + 1, str.Length - str.IndexOf('-') - 1);
                     }
-                    XLXHID = XLSBCPINFO.Replace(str, "").TrimEnd('-');
+                    XLXHID = (str.Length > 0 ? XLSBCPINFO.Replace(str, "") : XLSBCPINFO).TrimEnd('-');
                     XLGGID = str;
                 }
                 ds.Tables[0].Rows[i]["XLWBBJDMX_XLXHID"] = XLXHID;
@@ -331,7 +331,7 @@ namespace BraraRia.SalesQuote
                 DYDJ = ds.Tables[0].Rows[i]["XLWBBJDMX_DYDJID"].ToString().Trim();
                 // Expects "model-grade,spec", e.g. "YJV-0.6/1kV,3*95": the text before the first
                 // comma is split at its last '-'.
-                if (XLSBCPINFO.IndexOf("-") > 0 && XLSBCPINFO.IndexOf(',') > 0)
+                if (XLSBCPINFO.IndexOf("-") > 0 && XLSBCPINFO.IndexOf(',') > XLSBCPINFO.IndexOf("-"))
                 {
                     DYDJ = XLSBCPINFO.Substring(0, XLSBCPINFO.IndexOf(','));
                     XLXHID = DYDJ.Substring(0, DYDJ.LastIndexOf('-'));
