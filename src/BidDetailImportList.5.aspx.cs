@@ -44,9 +44,9 @@ namespace BraraRia.SalesQuote
                 sql.Add("    where XLWBBJDMX_WLID=XLXLB_WLID  ");
                 // The model is compared through the substitute table when a substitute exists,
                 // otherwise directly. The spec must equal the XLGGIDCH mapped from the row's spec,
-                // or ' ' when there is no mapping.
+                // or the row's own spec when there is no mapping.
                 sql.Add("          and XLWBBJDMX_XLXHID=case when isnull(XSBJXHTH_BJXLXHID,' ') = ' ' then XLXLB_XLXHID else XSBJXHTH_BJXLXHID end   ");
-                sql.Add("          and isnull(XLXSBJXLGGTHB_BJWL.XLXSBJXLGGTHB_XLGGIDCH,' ')=XLXLB_XLGGID  ");
+                sql.Add("          and isnull(XLXSBJXLGGTHB_BJWL.XLXSBJXLGGTHB_XLGGIDCH,XLWBBJDMX_XLGGID)=XLXLB_XLGGID  ");
                 sql.Add("          and XLWBBJDMX_XLBZID=XLXLB_XLBZID  ");
                 sql.Add("          and XLWBBJDMX_DYDJID=XLXLB_DYDJID   ");
                 sql.Add("          and XLWBBJDMX_XLYSID=XLXLB_XLYSID)   ");
