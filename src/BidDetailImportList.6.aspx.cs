@@ -205,6 +205,7 @@ namespace BraraRia.SalesQuote
                                             {
                                                 tem_msg = xLXSBJFL.SimplifiedReportCode.Trim();
                                             }
+                                            db.RollbackTrans();
                                             ShowMessage(string.Format("行号【{0}】的"+ tem_msg + "有误，请修正或清空后重试！", ds.Tables[0].Rows[i]["XLWBBJDMX_DRHH"].ToString().Trim()));
                                             return;
                                         }                                       
@@ -300,9 +301,8 @@ namespace BraraRia.SalesQuote
      
                                 xlysId = ds.Tables[0].Rows[i]["XLWBBJDMX_XLYSID"].ToString().Trim();
                                 defaultXlysId = ds.Tables[0].Rows[i]["XLYSID"].ToString().Trim();
-                                // The imported price is rounded to the category's
-                                // ProductQuoteDecimals, not the clamped ZHCPMRXSWS.
-                                cpBj = XLBJDUtils.RoundSZ(CMISproConvert.StrToFloat(ds.Tables[0].Rows[i]["XLWBBJDMX_CPBJ"].ToString().Trim()), CMISproConvert.StrToInt(xLXSBJFL.ProductQuoteDecimals));
+                                // The imported price is rounded to the clamped ZHCPMRXSWS.
+                                cpBj = XLBJDUtils.RoundSZ(CMISproConvert.StrToFloat(ds.Tables[0].Rows[i]["XLWBBJDMX_CPBJ"].ToString().Trim()), ZHCPMRXSWS);
                                 yxJg = CMISproConvert.StrToFloat(ds.Tables[0].Rows[i]["XLWBBJDMX_YXJG"].ToString().Trim());
 
                                 // A blank level is stored as a single space, in line with the
@@ -559,6 +559,8 @@ namespace BraraRia.SalesQuote
                             }
 
                         }
+                        if (!string.IsNullOrEmpty(errMsg))
+                            throw new Exception(errMsg);
                         db.CommitTrans();
                     }
                     catch (Exception ex)
