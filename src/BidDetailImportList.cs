@@ -755,7 +755,7 @@ namespace BraraRia.SalesQuote
 
 
 
-            return true;
+            return retValid;
         }
 
         protected override bool Master_OnOK()
