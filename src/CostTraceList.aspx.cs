@@ -111,7 +111,7 @@ namespace BraraRia.SalesQuote
                     // passed to CellClick, and cell 4 is the price, padded to BJCLPriceDecimal
                     // places.
                     e.Row.Cells[4].Text = string.Format("<A href='#' onclick=\"CellClick('{0}','{1}','{2}') \"><U>" + strPadRight(e.Row.Cells[4].Text.ToString().Trim(), XLBJDUtils.BJCLPriceDecimal) + "</U></A>",
-                        e.Row.Cells[0].Text.Trim(), e.Row.Cells[1].Text.Trim(), e.Row.Cells[3].Text.Trim());
+                        strJsArg(e.Row.Cells[0].Text.Trim()), strJsArg(e.Row.Cells[1].Text.Trim()), strJsArg(e.Row.Cells[3].Text.Trim()));
                 }
             }
             base.moduleGV_RowDataBound(sender, e);
@@ -312,10 +312,10 @@ namespace BraraRia.SalesQuote
                     string jgczbxh = dsclqd.Tables[0].Rows[0]["XLXSCLQD_JGCZBXH"].ToString().Trim();
                     string drhh = dsclqd.Tables[0].Rows[0]["XLXSCLQD_DRHH"].ToString().Trim();
                     DateTime hqTime = MISproUtils.GetServerTime();
-                    // The batch id is the current maximum plus one. Every insert, merge, select
-                    // and delete below is filtered by it, so one batch's rows are kept apart from
-                    // other rows.
-                    int hqID = CMISproDataBase.GetMaxXH("DBERP", "V_XLXSCLQDWLHQ", "V_XLXSCLQDWLHQ_ID", "") + 1;
+                    // The batch id is a new run id of the work table, so each request gets its own.
+                    // Every insert, merge, select and delete below is filtered by it, so one
+                    // batch's rows are kept apart from other rows.
+                    int hqID = CMISproDataBase.NewID("DBERP", "V_XLXSCLQDWLHQ");
 
                     //写入不含税、含税两条临时行情记录
                     foreach (string hsbz in new string[] { "N", "Y" })
@@ -782,11 +782,11 @@ namespace BraraRia.SalesQuote
             string sBJCP = "";
             if (!sXLXHID.Equals(""))
             {
-                sBJCP = sBJCP + "&nbsp;&nbsp;" + sXLXHID;
+                sBJCP = sBJCP + "&nbsp;&nbsp;" + System.Web.HttpUtility.HtmlEncode(sXLXHID);
             }
             if (!sXLGGID.Equals(""))
             {
-                sBJCP = sBJCP + "&nbsp;&nbsp;" + sXLGGID;
+                sBJCP = sBJCP + "&nbsp;&nbsp;" + System.Web.HttpUtility.HtmlEncode(sXLGGID);
             }
             if (!sXLBZID.Equals(""))
             {
@@ -794,7 +794,7 @@ namespace BraraRia.SalesQuote
             }
             if (!sDYDJID.Equals(""))
             {
-                sBJCP = sBJCP + "&nbsp;&nbsp;" + sDYDJID;
+                sBJCP = sBJCP + "&nbsp;&nbsp;" + System.Web.HttpUtility.HtmlEncode(sDYDJID);
             }
             sBJCP = sBJCP.Trim();
             return sBJCP;
@@ -840,6 +840,11 @@ namespace BraraRia.SalesQuote
                 }
             }
             return c;
+        }
+
+        private string strJsArg(string s)
+        {
+            return System.Web.HttpUtility.HtmlAttributeEncode(System.Web.HttpUtility.JavaScriptStringEncode(System.Web.HttpUtility.HtmlDecode(s)));
         }
 
         /// <summary>
