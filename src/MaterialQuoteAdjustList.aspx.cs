@@ -259,6 +259,7 @@ using System;using System.Collections;using System.Configuration;using System.Da
                         SQL.ParamByName("pBJDID").Value=sBJDID;
                         DataSet dsBJD=dberp.OpenDataSet(SQL);
                         if(dsBJD.Tables[0].Rows.Count==0) {
+                            dberp.RollbackTrans();
                             return false;
                         	}
 
@@ -362,9 +363,9 @@ using System;using System.Collections;using System.Configuration;using System.Da
             SqlBuilder SQL=new SqlBuilder(dberp);
 
             string sBJDID=PageParam.GetRTrimString("BJDID");
-            // The working copy is found by quote and user rather than by the hidden field.
-            // Whichever copy that lookup returns is the one updated here.
-            string sVID=this.GetVID(sBJDID,CurSession.RYID);
+            // The working copy is the one whose id is held in the hidden field, the same id that
+            // save copies from.
+            string sVID=this.MaterialQuoteViewId.Value;
             string sTZRYID=CurSession.RYID;
 
             string sBJCLID=e.RowData["XLXSBJCL_BJCLID"].ToString().Trim();
