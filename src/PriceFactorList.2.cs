@@ -42,10 +42,10 @@ namespace BraraRia.SalesQuote
                 // only and leaves the factor columns at their defaults.
                 if (!sTJYSList_.Trim().Equals(""))
                 {
-                    string[] factorIds = sTJYSList_.Split(new char[]
+                    string[] factorIds = sTJYSList_.Trim().Split(new char[]
                     {
                         ','
-                    });
+                    }, StringSplitOptions.RemoveEmptyEntries);
                     sql.Clear();
                     sql.Add("insert into XLXSJGBYZZ0(XLXSJGBYZZ0_JGBID,XLXSJGBYZZ0_XH");
                     for (int index = 0; index < factorIds.Length; ++index)
@@ -129,12 +129,12 @@ namespace BraraRia.SalesQuote
                 // Factor ids found here get the marker -9999 instead of 0 in the reset, so a
                 // non-standard item can be told apart from a factor with no rule.
                 Dictionary<string, string> nonStandardItems = XLBJDInfo.GetNonStandardPriceItems(sJGBID);
-                string[] list1Ids = sTJYSList1.Split(new char[] { ',' });
-                string[] list3Ids = sTJYSList3.Split(new char[] { ',' });
-                string[] list4Ids = sTJYSList4.Split(new char[] { ',' });
-                string[] list5Ids = sTJYSList5.Split(new char[] { ',' });
-                string[] list8Ids = sTJYSList8.Split(new char[] { ',' });
-                string[] list9Ids = sTJYSList9.Split(new char[] { ',' });
+                string[] list1Ids = sTJYSList1.Trim().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] list3Ids = sTJYSList3.Trim().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] list4Ids = sTJYSList4.Trim().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] list5Ids = sTJYSList5.Trim().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] list8Ids = sTJYSList8.Trim().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] list9Ids = sTJYSList9.Trim().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 // Tracks whether any assignment has already been written, so only the very first
                 // SET item goes without a leading comma. Every list after the first must then
                 // prefix a comma, whatever its index.
@@ -1331,13 +1331,14 @@ namespace BraraRia.SalesQuote
                     // by zero in SQL.
                     sql.Add(string.Format(" when :pBJU003 = '{0}' and XLXSJGBMX_JLDW in ('Km', '千米') then 1000.0/{1} ", (object)key, (object)lengthUnits[key]));
                     sql.Add(string.Format(" when :pBJU003 = '{0}' and XLXSJGBMX_JLDW in ('M', '米') then 1.0/{1} ", (object)key, (object)lengthUnits[key]));
+                    foreach (string otherKey in lengthUnits.Keys)
+                        sql.Add(string.Format(" when :pBJU003 = '{0}' and XLXSJGBMX_JLDW='{1}' then 1.0*{2}/{3} ", (object)key, (object)otherKey, (object)lengthUnits[otherKey], (object)lengthUnits[key]));
                     DwStr = DwStr + "'" + key + "',";
                 }
                 DwStr = DwStr.TrimEnd(new char[] { ',' });
                 DwStr += ")";
-                // Between any two extra length units the ratio is 1.0, even when their values
-                // differ. This WHEN comes after the per-unit ones but cannot overlap them, because
-                // those each involve M or KM.
+                // Pairs of extra length units get the ratio of their values from the loop above.
+                // This WHEN comes after it and only gives 1.0 to pairs not matched there.
                 sql.Add("             when :pBJU003 in " + DwStr + " and XLXSJGBMX_JLDW in " + DwStr + " then 1.0");
                 // The weight family works the same way: T to Kg is 0.001, Kg to T is 1000, and the
                 // same unit is 1.
@@ -1415,10 +1416,10 @@ namespace BraraRia.SalesQuote
                 sql.Add("        ) as HSBL  ");
                 sql.Add("        from XLXSJGBMX  ");
                 // Only the material list row with WPID 'ZZZZ' supplies CLZL. Lines whose CLZL is
-                // missing or zero are excluded by the WHERE below and are not rescaled at all,
-                // even for pure length ratios such as KM to M.
+                // missing or zero are excluded by the WHERE below, unless both the quote unit and
+                // the line unit are length units, whose ratio needs no CLZL.
                 sql.Add("        left join XLXSCLQD on XLXSCLQD_XLXHID=XLXSJGBMX_XLXHID and XLXSCLQD_XLGGID=XLXSJGBMX_XLGGID and XLXSCLQD_XLBZID=XLXSJGBMX_XLBZID and XLXSCLQD_DYDJID=XLXSJGBMX_DYDJID and XLXSCLQD_WPID='ZZZZ'    ");
-                sql.Add("where XLXSJGBMX_JGBID=:pJGBID and isnull(XLXSCLQD_CLZL,0)<>0  ");
+                sql.Add("where XLXSJGBMX_JGBID=:pJGBID and (isnull(XLXSCLQD_CLZL,0)<>0 or ((:pBJU003 in ('KM', '千米', 'M', '米') or :pBJU003 in " + DwStr + ") and (XLXSJGBMX_JLDW in ('Km', '千米', 'M', '米') or XLXSJGBMX_JLDW in " + DwStr + ")))  ");
                 if (maxXH != 0d)
                 {
                     sql.Add(" and XLXSJGBMX_XH > :pmaxXH ");
