@@ -214,6 +214,8 @@ namespace BraraRia.SalesQuote
                                 sqln.Add(") as JJYZZ_" + currentGLYZID);
                             else if (currentJJFS.Equals(("SX")))
                                 sqln.Add(") as SXYZZ_" + currentGLYZID);
+                            else
+                                sqln.Add(") as QTYZZ_" + currentGLYZID);
 
                             currentGLYZID = ds.Tables[0].Rows[i]["XLXSTZYZ_TJYZID"].ToString().Trim();
                             currentJJFS = ds.Tables[0].Rows[i]["XLXSTZYZ_JJFS"].ToString().Trim();
@@ -230,6 +232,8 @@ namespace BraraRia.SalesQuote
                         sqln.Add(") as JJYZZ_" + currentGLYZID);
                     else if (currentJJFS.Equals(("SX")))
                         sqln.Add(") as SXYZZ_" + currentGLYZID);
+                    else
+                        sqln.Add(") as QTYZZ_" + currentGLYZID);
                     sqln.Add(" from XLXSJGBYZZ0");
                     if (!sJGCZBID.Trim().Equals(""))
                     {
