@@ -269,6 +269,8 @@ namespace BraraRia.SalesQuote
                                 sql.Add(") as JJYZZ_" + tjyzid);
                             else if (jjfs.Equals("SX"))
                                 sql.Add(") as SXYZZ_" + tjyzid);
+                            else
+                                sql.Add(") as QTYZZ_" + tjyzid);
                             //更新计算标识
                             tjyzid = dsJGBYZ.Tables[0].Rows[i]["XLXSTZYZ_TJYZID"].ToString().Trim();
                             jjfs = dsJGBYZ.Tables[0].Rows[i]["XLXSTZYZ_JJFS"].ToString().Trim();
@@ -286,6 +288,8 @@ namespace BraraRia.SalesQuote
                         sql.Add(") as JJYZZ_" + tjyzid);
                     else if (jjfs.Equals("SX"))
                         sql.Add(") as SXYZZ_" + tjyzid);
+                    else
+                        sql.Add(") as QTYZZ_" + tjyzid);
                     sql.Add(" from XLXSJGBYZZ0");
                     // The detail row is matched by list and sequence number. The material row
                     // supplies the weight used by the unit conversion, and a missing weight
