@@ -34,7 +34,7 @@ namespace BraraRia.SalesQuote
                 if (!sTJYSList_.Trim().Equals(""))
                 {
                     string[] yzList;
-                    yzList = sTJYSList_.Split(',');
+                    yzList = sTJYSList_.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     ssqlerp.Clear();
                     ssqlerp.Add("insert into XLXSJGBYZZ0(XLXSJGBYZZ0_JGBID,XLXSJGBYZZ0_XH");
                     for (int i = 0; i < yzList.Length; i++)
@@ -105,12 +105,12 @@ namespace BraraRia.SalesQuote
             {
                 Dictionary<string, string> FGQCPYZList = new Dictionary<string, string>();
                 FGQCPYZList = XLBJDInfo.GetNonStandardPriceItems(sJGBID);
-                yzList_List1 = sTJYSList1.Split(',');
-                yzList_List3 = sTJYSList3.Split(',');
-                yzList_List4 = sTJYSList4.Split(',');
-                yzList_List5 = sTJYSList5.Split(',');
-                yzList_List8 = sTJYSList8.Split(',');
-                yzList_List9 = sTJYSList9.Split(',');
+                yzList_List1 = sTJYSList1.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                yzList_List3 = sTJYSList3.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                yzList_List4 = sTJYSList4.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                yzList_List5 = sTJYSList5.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                yzList_List8 = sTJYSList8.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                yzList_List9 = sTJYSList9.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 bool bAddComma = false;
 
                 ssqlerp.Clear();
