@@ -1458,12 +1458,11 @@ namespace BraraRia.SalesQuote {
                 for (int i = 0; i < jldwArr.Length; i++) {
                     // The literal entry "自定义" is never copied into the result.
                     if (!jldwArr[i].Equals("") && !jldwArr[i].Equals("自定义")) {
-                        // This is a substring test on the joined string, not a match on whole
-                        // entries. Because the result begins with ",", a real match is found at
-                        // index 1 or later. So only -1 (not found) or 0 lets the unit through.
-                        // Example: with ",m2" already built, "m" is found at index 1 and is not
+                        // This is a match on whole entries: the joined string plus a trailing
+                        // comma is searched for ",unit,", so only -1 (not found) lets the unit
+                        // through. Example: with ",m2" already built, "m" is not found and is
                         // added.
-                        if (resJLDWS.IndexOf(jldwArr[i]) <= 0) {
+                        if ((resJLDWS + ",").IndexOf("," + jldwArr[i] + ",") < 0) {
                             resJLDWS = resJLDWS + "," + jldwArr[i];
                         }
                     }
@@ -1476,7 +1475,7 @@ namespace BraraRia.SalesQuote {
                 string[] jldwArr = this._XLXSBJPZ_ZDYJLDWS.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < jldwArr.Length; i++) {
                     if (!jldwArr[i].Equals("") && !jldwArr[i].Equals("自定义")) {
-                        if (resJLDWS.IndexOf(jldwArr[i]) <= 0) {
+                        if ((resJLDWS + ",").IndexOf("," + jldwArr[i] + ",") < 0) {
                             resJLDWS = resJLDWS + "," + jldwArr[i];
                         }
                     }
