@@ -351,7 +351,7 @@ namespace BraraRia.SalesQuote
                         if (!CPWJPFYZ.Equals(""))
                         {
                             CPWJPFYZ = CPWJPFYZ.Split('|')[0];
-                            EC2D = XLBJDUtils.GetBJDCPWJPFYZZ(BZPFYZ, HXH, GG, BZ, DYDJID, JLDW, Option1, txtBJDID.Text.Trim(), BJSL);
+                            EC2D = XLBJDUtils.GetBJDCPWJPFYZZ(CPWJPFYZ, HXH, GG, BZ, DYDJID, JLDW, Option1, txtBJDID.Text.Trim(), BJSL);
                             foreach (string key in EC2D.Keys)
                             {
                                 strING = key;
