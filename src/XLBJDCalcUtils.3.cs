@@ -596,7 +596,7 @@ namespace BraraRia.SalesQuote
                 // Clearing the adjustment flag lets a later run recalculate this cost, because the
                 // working-table filter at line 88 skips adjusted lines.
                 SQL.Add(" ,XLXSBJDMX_BJDHQCLCBTZ = 'N' ");
-                if (ssfyhqbj == "Y" && sJGBJJLY == "A")
+                if (ssfyhqbj == "Y" && sJGBJJLY == "A" && stsys == "1" && smxbh != "JGE")
                 {
                     if (sBJU018.Equals("Y"))
                     {
