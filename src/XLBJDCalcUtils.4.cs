@@ -73,7 +73,7 @@ namespace BraraRia.SalesQuote
                     }
                     else if (dsJGBYZ.Tables[0].Rows[i]["XLXSTZYZ_TJYS"].ToString().Trim().Equals("9"))
                     {
-                        sJJLXAD = sJJLXAD + dsJGBYZ.Tables[0].Rows[i]["XLXSJGBYZ_YZID"].ToString().Trim() + ",";
+                        sSXLX = sSXLX + dsJGBYZ.Tables[0].Rows[i]["XLXSJGBYZ_YZID"].ToString().Trim() + ",";
                     }
                     else if (dsJGBYZ.Tables[0].Rows[i]["XLXSTZYZ_TJYS"].ToString().Trim().Equals("A"))
                     {
@@ -223,8 +223,6 @@ namespace BraraRia.SalesQuote
                     }
                     else
                     {
-                        // A JJFS value other than JD, KD, JJ or SX closes no alias. The
-                        // parenthesis stays open, and the generated SQL fails.
                         if (sJJFS.Equals("JD"))
                             SQL.Add(") as JDYZZ_" + sTJYZID);
                         else if (sJJFS.Equals("KD"))
@@ -233,6 +231,8 @@ namespace BraraRia.SalesQuote
                             SQL.Add(") as JJYZZ_" + sTJYZID);
                         else if (sJJFS.Equals("SX"))
                             SQL.Add(") as SXYZZ_" + sTJYZID);
+                        else
+                            SQL.Add(") as QTYZZ_" + sTJYZID);
                
 
                         sTJYZID = dsJGBYZ.Tables[0].Rows[i]["XLXSTZYZ_TJYZID"].ToString().Trim();
@@ -249,6 +249,8 @@ namespace BraraRia.SalesQuote
                     SQL.Add(") as JJYZZ_" + sTJYZID);
                 else if (sJJFS.Equals("SX"))
                     SQL.Add(") as SXYZZ_" + sTJYZID);
+                else
+                    SQL.Add(") as QTYZZ_" + sTJYZID);
                
                 SQL.Add(" from XLXSBJDJJYZ");
                 SQL.Add(" where XLXSBJDJJYZ_BJDID=:pBJDID ");
