@@ -95,9 +95,9 @@ namespace BraraRia.SalesQuote
                 }
             }
 
-            // Clone mode is used only when some material is priced by material market price
-            // (BJHQ='2') and the price source is the quote itself.
-            bool bNeedTempCloneToJGB = bForGSXLStandardMode && sJGBHQLY.Equals("BJDHQ");
+            // Clone mode is used whenever some material is priced by material market price
+            // (BJHQ='2').
+            bool bNeedTempCloneToJGB = bForGSXLStandardMode;
 
             #region //校验存在加工关系的物料行情价格是否一致
            if(bForGSXLStandardMode)
