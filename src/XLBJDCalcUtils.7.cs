@@ -22,7 +22,7 @@ namespace BraraRia.SalesQuote
             sTZQCPBJGS = sTZQCPBJGS.Replace("JGBBJ", "XXX01");
             sTZQCPBJGS = sTZQCPBJGS.Replace("BJ", "tar.XLXSBJDYZZ0_YZZ");
             sTZQCPBJGS = sTZQCPBJGS.Replace("XXX01", "sor.XLXSBJDMX_JGBBJ");
-            sTZQCPBJGS = sTZQCPBJGS.Replace(" ", "").Replace("×", "*").Replace("100", "100.00");
+            sTZQCPBJGS = System.Text.RegularExpressions.Regex.Replace(sTZQCPBJGS.Replace(" ", "").Replace("×", "*"), @"(?<![\w.])100(?![\w.])", "100.00");
             sTZQCPBJGS = sTZQCPBJGS.Replace("round", "roundFix");
             sTZQCPBJGS = sTZQCPBJGS.Replace("TZZDXJ", "sor.XLXSBJDMX_TZZDXJ");
             if (sTZQCPBJGS.Trim().Equals("")) sTZQCPBJGS = "sor.XLXSBJDMX_JGBBJ";//由于是按照直接解析指标，如果此时为空，将不会更新，流程PDF、导出就会报错，特殊处理
