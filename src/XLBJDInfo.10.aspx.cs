@@ -69,8 +69,10 @@ namespace BraraRia.SalesQuote
                     }
                 }
                 // Comma list of sequence numbers. If every checked row is skipped it stays empty,
-                // and then no sequence filter is added, so all lines of the quote are updated.
+                // and then nothing is updated.
                 pFilterSQL = pFilterSQL.TrimEnd(new char[] { ',' });
+                if (pFilterSQL.Equals(""))
+                    return;
             }
 
             try
@@ -111,9 +113,9 @@ namespace BraraRia.SalesQuote
                     // Type 1 treats the rate as a margin on the amount: base total / (1 -
                     // rate/100). With base 100 and rate 20 this gives 125. Returns 0 for zero
                     // quantity or a total of 100, where the divisor would be zero. The 100 test
-                    // reads :pUpdCLCBLRL, which is never given a value here; the rate actually
-                    // applied is :pUpdJGBBJJCL.
-                    vValue = "RoundFix(case when (:pUpdCLCBLRL + " + vField + ") = 100  or XLXSBJDMX_BJSL=0 then 0 else XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL/(1- (:pUpdJGBBJJCL + " + vField + ")/100.0) end, 2)";
+                    // reads the same rate :pUpdJGBBJJCL that is
+                    // applied.
+                    vValue = "RoundFix(case when (:pUpdJGBBJJCL + " + vField + ") = 100  or XLXSBJDMX_BJSL=0 then 0 else XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL/(1- (:pUpdJGBBJJCL + " + vField + ")/100.0) end, 2)";
                 }
                 else if (pBJJCLLX.Equals("2"))
                 {
@@ -122,9 +124,9 @@ namespace BraraRia.SalesQuote
                 }
                 else if (pBJJCLLX.Equals("3"))
                 {
-                    // Type 3 divides the unit base price by rate/100, with no quantity factor. A
+                    // Type 3 divides the base total by rate/100. A
                     // rate of 0 yields 0 instead of a division by zero.
-                    vValue = "RoundFix(case when (:pUpdJGBBJJCL + " + vField + ") = 0 then 0 else XLXSBJDMX_JGBBJ/((:pUpdJGBBJJCL + " + vField + ")/100.0) end, 2)";
+                    vValue = "RoundFix(case when (:pUpdJGBBJJCL + " + vField + ") = 0 then 0 else XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL/((:pUpdJGBBJJCL + " + vField + ")/100.0) end, 2)";
                 }
                 else if (pBJJCLLX.Equals("4"))
                 {
@@ -370,6 +372,8 @@ namespace BraraRia.SalesQuote
                     }
                 }
                 vFilter = vFilter.TrimEnd(new char[] { ',' });
+                if (vFilter.Equals(""))
+                    return;
             }
 
             int pBJJS = string.IsNullOrEmpty(this.GetOption(100860000, "BJU002")) ? 5 : CMISproConvert.StrToInt(this.GetOption(100860000, "BJU002"));
@@ -437,6 +441,8 @@ namespace BraraRia.SalesQuote
                     }
                 }
                 vFilter = vFilter.TrimEnd(new char[] { ',' });
+                if (vFilter.Equals(""))
+                    return;
             }
             
             string Msg = "";
@@ -471,6 +477,8 @@ namespace BraraRia.SalesQuote
                     }
                 }
                 vFilterSQL = vFilterSQL.TrimEnd(new char[] { ',' });
+                if (vFilterSQL.Equals(""))
+                    return;
             }
 
             // Value group marker. It passes "Y" when the chosen marker ID is recognised by ISDZBZ;
