@@ -41,40 +41,8 @@ namespace BraraRia.SalesQuote
             string sBJDHQLY = "";
             sAfterSQL = "1";
 
-            // This update runs before BeginTrans, so the new standard and DZSC stay written even
-            // if the recalculation below fails and is rolled back.
-            SQL.Clear();
-            SQL.Add("update XLXSBJDMX set  ");
-            SQL.Add("   XLXSBJDMX_XLBZID= :pXLXSBJDMX_XLBZID,XLXSBJDMX_DZSC=:pDZSC, ");
-            SQL.Add("   XLXSBJDMX_WHR= :pWHR, XLXSBJDMX_WHRID=:pWHRID,XLXSBJDMX_WHSJ = :pWHSJ ");
-            SQL.Add("   where 1 = 1 and XLXSBJDMX_BJDID=:pXLXSBJDMX_BJDID ");
-            // An empty or blank list means every line of the quote. GetWhereEqual receives the
-            // comma-separated line numbers as given.
-            if (!sBJDXHList.Trim().Equals(""))
-                SQL.Add(" and " + CMISproDataBase.GetWhereEqual("XLXSBJDMX_XH", sBJDXHList));            
-            // This filter skips lines already on a material requisition of this quote with a
-            // non-blank WPID. The one exception is a row whose WPID is '0060' or 'ZZZZ' and whose
-            // BZDBZ is 'Y'; such lines are still adjusted. The same text appears in the update,
-            // the select and the V_BJDXH insert below, and all three copies must stay identical.
-            // Otherwise the standard is changed on one set of lines and prices are recalculated on
-            // another.
-            SQL.Add(" and not exists (select 1 from XLXSBJYLZDMX " +
-                        " left join XLXSBJYLZD on XLXSBJYLZD_SQDH = XLXSBJYLZDMX_SQDH " +
-                        " where XLXSBJYLZD_BJDID = :pXLXSBJDMX_BJDID and XLXSBJYLZDMX_BJDXH = XLXSBJDMX_XH " +
-                        " and isnull(XLXSBJYLZDMX_BJDXH,0) <> 0 and isnull(XLXSBJYLZD_WPID,' ') <> ' '" +
-                    " and ((isnull(XLXSBJYLZD_WPID,' ') <> '0060' and isnull(XLXSBJYLZD_WPID,' ') <> 'ZZZZ') or isnull(XLXSBJYLZDMX_BZDBZ,'N') <>'Y') )");
-
-
-            SQL.ParamByName("pXLXSBJDMX_BJDID").Value = sBJDID;
-            SQL.ParamByName("pXLXSBJDMX_XLBZID").Value = txtPLSZBZID.Value.Trim();
-            SQL.ParamByName("pDZSC").Value = sDZSC;
-            SQL.ParamByName("pWHR").Value = CurSession.UserName;
-            SQL.ParamByName("pWHRID").Value = CurSession.UserId;
-            SQL.ParamByName("pWHSJ").Value = DateTime.Now;
-            db.ExecSQL(SQL);
-            
-            // The select runs after the update, so XLXSBJDMX_XLBZID in these rows is already the
-            // newly chosen standard. The later steps price lines with that standard.
+            // The select runs before the standard update, which is done inside the transaction
+            // below. The later steps price lines with the newly chosen standard.
             SQL.Clear();
             SQL.Add(" SELECT XLXSBJDMX_BJDID,XLXSBJDMX_XH,XLXSBJDMX_XLXHID,XLXSBJDMX_XLBZID,XLXSBJDMX_XLGGID,XLXSBJDMX_DYDJID,");
             SQL.Add("       XLXSBJDMX_BJSL,XLXSBJDMX_JLDW,XLXSBJDMX_XLYSID,XLXSBJDMX_BZ,XLXSBJDMX_WGCPBZ "); 
@@ -91,7 +59,7 @@ namespace BraraRia.SalesQuote
             SQL.ParamByName("pXLXSBJDMX_BJDID").Value = sBJDID;
             DataSet QueryDataSet = db.OpenDataSet(SQL);
             // When no line qualifies, because none was selected or all are on requisitions, no
-            // recalculation, snapshot or delete happens. The standard update above has still run.
+            // recalculation, snapshot or delete happens. The standard update is skipped as well.
             if (QueryDataSet.Tables[0].Rows.Count > 0)
             {          
                 DateTime dTime = MISproUtils.GetServerTime();
@@ -134,6 +102,35 @@ namespace BraraRia.SalesQuote
                     // to "7" inside it. The error message shows it, so a failure can be placed
                     // between the numbered steps.
                     sAfterSQL = "2";
+                    SQL.Clear();
+                    SQL.Add("update XLXSBJDMX set  ");
+                    SQL.Add("   XLXSBJDMX_XLBZID= :pXLXSBJDMX_XLBZID,XLXSBJDMX_DZSC=:pDZSC, ");
+                    SQL.Add("   XLXSBJDMX_WHR= :pWHR, XLXSBJDMX_WHRID=:pWHRID,XLXSBJDMX_WHSJ = :pWHSJ ");
+                    SQL.Add("   where 1 = 1 and XLXSBJDMX_BJDID=:pXLXSBJDMX_BJDID ");
+                    // An empty or blank list means every line of the quote. GetWhereEqual receives the
+                    // comma-separated line numbers as given.
+                    if (!sBJDXHList.Trim().Equals(""))
+                        SQL.Add(" and " + CMISproDataBase.GetWhereEqual("XLXSBJDMX_XH", sBJDXHList));
+                    // This filter skips lines already on a material requisition of this quote with a
+                    // non-blank WPID. The one exception is a row whose WPID is '0060' or 'ZZZZ' and whose
+                    // BZDBZ is 'Y'; such lines are still adjusted. The same text appears in the update,
+                    // the select and the V_BJDXH insert, and all three copies must stay identical.
+                    // Otherwise the standard is changed on one set of lines and prices are recalculated on
+                    // another.
+                    SQL.Add(" and not exists (select 1 from XLXSBJYLZDMX " +
+                                " left join XLXSBJYLZD on XLXSBJYLZD_SQDH = XLXSBJYLZDMX_SQDH " +
+                                " where XLXSBJYLZD_BJDID = :pXLXSBJDMX_BJDID and XLXSBJYLZDMX_BJDXH = XLXSBJDMX_XH " +
+                                " and isnull(XLXSBJYLZDMX_BJDXH,0) <> 0 and isnull(XLXSBJYLZD_WPID,' ') <> ' '" +
+                            " and ((isnull(XLXSBJYLZD_WPID,' ') <> '0060' and isnull(XLXSBJYLZD_WPID,' ') <> 'ZZZZ') or isnull(XLXSBJYLZDMX_BZDBZ,'N') <>'Y') )");
+
+                    SQL.ParamByName("pXLXSBJDMX_BJDID").Value = sBJDID;
+                    SQL.ParamByName("pXLXSBJDMX_XLBZID").Value = txtPLSZBZID.Value.Trim();
+                    SQL.ParamByName("pDZSC").Value = sDZSC;
+                    SQL.ParamByName("pWHR").Value = CurSession.UserName;
+                    SQL.ParamByName("pWHRID").Value = CurSession.UserId;
+                    SQL.ParamByName("pWHSJ").Value = DateTime.Now;
+                    db.ExecSQL(SQL);
+
                     Dictionary<string, string> Args = new Dictionary<string, string>();
                     // These five totals are declared once for all lines and are not reset inside
                     // the loop. Each line writes whatever UpdateQuoteDetailAmounts leaves in them.
@@ -147,10 +144,10 @@ namespace BraraRia.SalesQuote
                         sXH = QueryDataSet.Tables[0].Rows[Loop]["XLXSBJDMX_XH"].ToString().Trim();
                         sXLXHID = QueryDataSet.Tables[0].Rows[Loop]["XLXSBJDMX_XLXHID"].ToString().Trim();
                         sXLGGID = QueryDataSet.Tables[0].Rows[Loop]["XLXSBJDMX_XLGGID"].ToString().Trim();
-                        sXLBZID = QueryDataSet.Tables[0].Rows[Loop]["XLXSBJDMX_XLBZID"].ToString().Trim();
+                        sXLBZID = txtPLSZBZID.Value.Trim();
                         sDYDJID = QueryDataSet.Tables[0].Rows[Loop]["XLXSBJDMX_DYDJID"].ToString().Trim();
-                        // XLBZID was read after the first update, so the line's new standard is
-                        // what is stored as XDXLBZID.
+                        // XLBZID is the newly chosen standard written above, so the line's new
+                        // standard is what is stored as XDXLBZID.
                         sBJDHQLY = sXLBZID;
                         Args.Clear();
                         Args.Add("sXH", sXH);
@@ -272,7 +269,7 @@ namespace BraraRia.SalesQuote
                         sXH = QueryDataSet.Tables[0].Rows[Loop]["XLXSBJDMX_XH"].ToString().Trim();
                         sXLXHID = QueryDataSet.Tables[0].Rows[Loop]["XLXSBJDMX_XLXHID"].ToString().Trim();
                         sXLGGID = QueryDataSet.Tables[0].Rows[Loop]["XLXSBJDMX_XLGGID"].ToString().Trim();
-                        sXLBZID = QueryDataSet.Tables[0].Rows[Loop]["XLXSBJDMX_XLBZID"].ToString().Trim();
+                        sXLBZID = txtPLSZBZID.Value.Trim();
                         sDYDJID = QueryDataSet.Tables[0].Rows[Loop]["XLXSBJDMX_DYDJID"].ToString().Trim();
                         sXLYSID = QueryDataSet.Tables[0].Rows[Loop]["XLXSBJDMX_XLYSID"].ToString().Trim();
                         // An empty or non-numeric quantity goes through StrToFloat. The converted
@@ -319,8 +316,8 @@ namespace BraraRia.SalesQuote
                 }
                 catch (Exception Error)
                 {
-                    // Rollback undoes only steps "2" to "7". The standard update and the V_BJDXH
-                    // insert were executed before BeginTrans.
+                    // Rollback undoes steps "2" to "7", including the standard update. The V_BJDXH
+                    // insert was executed before BeginTrans.
                     db.RollbackTrans();
                     ShowMessage("批量调整标准出现异常，请联系系统管理员。详细信息：" + sAfterSQL + "|" + Error.ToString().Trim());
                 }
