@@ -76,7 +76,7 @@ namespace BraraRia.SalesQuote
         SQL.Add("   and " + CMISproDataBase.GetWhereEqual("XLXSCLQD_WPID", sWPID));
         SQL.Add("   and XLXSCLQD_BJDID=:pBJDID");
         SQL.Add("   and not exists(select 1 from XLXSBJDMX where XLXSBJDMX_BJDID=:pBJDID and XLXSBJDMX_XH=XLXSCLQD_BJDXH");
-        SQL.Add("                  and XLXSBJDMX_XLXHID=XLXSCLQD_XLXHID and XLXSBJDMX_XLGGID=XLXSCLQD_XLGGID and XLXSBJDMX_XLBZID=XLXSCLQD_XLBZID and isnull(XLXSBJDMX_DYDJID,' ')=XLXSCLQD_DYDJID)");
+        SQL.Add("                  and XLXSBJDMX_XLXHID=XLXSCLQD_XLXHID and XLXSBJDMX_XLGGID=XLXSCLQD_XLGGID and isnull(XLXSBJDMX_XLBZID,' ')=XLXSCLQD_XLBZID and isnull(XLXSBJDMX_DYDJID,' ')=XLXSCLQD_DYDJID)");
         SQL.ParamByName("pWFID").Value = sWFID;
         SQL.ParamByName("pBJDID").Value = sBJDID;
 
@@ -422,7 +422,7 @@ namespace BraraRia.SalesQuote
         SQL.Add(" group by XLXSCLQD_XLXHID,XLXSCLQD_XLGGID,XLXSCLQD_XLBZID,XLXSCLQD_DYDJID");
         // When a line has no list or cost match, the left join keeps it, and its costs become 0.0
         // through isnull.
-        SQL.Add(" ) lf on XLXSCLQD_XLXHID=XLXSBJDMX_XLXHID and XLXSCLQD_XLGGID=XLXSBJDMX_XLGGID and XLXSCLQD_XLBZID=XLXSBJDMX_XLBZID and XLXSCLQD_DYDJID=isnull(XLXSBJDMX_DYDJID,' ') ");
+        SQL.Add(" ) lf on XLXSCLQD_XLXHID=XLXSBJDMX_XLXHID and XLXSCLQD_XLGGID=XLXSBJDMX_XLGGID and XLXSCLQD_XLBZID=isnull(XLXSBJDMX_XLBZID,' ') and XLXSCLQD_DYDJID=isnull(XLXSBJDMX_DYDJID,' ') ");
         #endregion 计算成本
         SQL.Add("where XLXSBJDMX_BJDID=:pBJDID ");
         SQL.Add("  and exists(select 1 from XLXHB where XLXHB_XLXHID = XLXSBJDMX_XLXHID )");
