@@ -199,7 +199,7 @@ namespace BraraRia.SalesQuote
       SQL.Clear();
       SQL.Add(" select top 1 XLJGCZBLM_CLQDL ");
       SQL.Add(" from XLXSBJDMX ");
-      SQL.Add(" left join XLXSCLQD on XLXSCLQD_XLXHID=XLXSBJDMX_XLXHID and XLXSCLQD_XLGGID=XLXSBJDMX_XLGGID and XLXSCLQD_XLBZID=XLXSBJDMX_XLBZID and XLXSCLQD_DYDJID=isnull(XLXSBJDMX_DYDJID,' ') ");
+      SQL.Add(" left join XLXSCLQD on XLXSCLQD_XLXHID=XLXSBJDMX_XLXHID and XLXSCLQD_XLGGID=XLXSBJDMX_XLGGID and XLXSCLQD_XLBZID=isnull(XLXSBJDMX_XLBZID,' ') and XLXSCLQD_DYDJID=isnull(XLXSBJDMX_DYDJID,' ') ");
       SQL.Add(" left join XLJGCZBLM on XLJGCZBLM_JGCZBID=XLXSCLQD_JGCZBID and XLJGCZBLM_JGCZBBBID=XLXSCLQD_JGCZBBBID and isnull(XLJGCZBLM_CLQDL,' ')<>' ' ");
       SQL.Add(" where XLXSBJDMX_BJDID= :pBJDID and isnull(XLJGCZBLM_CLQDL,' ')<>' ' ");
       SQL.Add(" order by XLJGCZBLM_CLQDL desc ");
@@ -281,13 +281,13 @@ namespace BraraRia.SalesQuote
       }
       SQL.Add(" else ' ' end as CLID ");
       SQL.Add(" from XLXSBJDMX ");
-      SQL.Add(" left join XLXSCLQD on XLXSCLQD_XLXHID=XLXSBJDMX_XLXHID and XLXSCLQD_XLGGID=XLXSBJDMX_XLGGID and XLXSCLQD_XLBZID=XLXSBJDMX_XLBZID and XLXSCLQD_DYDJID=isnull(XLXSBJDMX_DYDJID,' ') ");
+      SQL.Add(" left join XLXSCLQD on XLXSCLQD_XLXHID=XLXSBJDMX_XLXHID and XLXSCLQD_XLGGID=XLXSBJDMX_XLGGID and XLXSCLQD_XLBZID=isnull(XLXSBJDMX_XLBZID,' ') and XLXSCLQD_DYDJID=isnull(XLXSBJDMX_DYDJID,' ') ");
       SQL.Add(" left join XLXSCLQDWL on XLXSCLQDWL_JGCZBID=XLXSCLQD_JGCZBID and XLXSCLQDWL_JGCZBBBID=XLXSCLQD_JGCZBBBID and XLXSCLQDWL_JGCZBXH=XLXSCLQD_JGCZBXH and XLXSCLQDWL_DRHH=XLXSCLQD_DRHH ");
       SQL.Add(" left join XLJGCZBLM on XLJGCZBLM_JGCZBID=XLXSCLQD_JGCZBID and XLJGCZBLM_JGCZBBBID=XLXSCLQD_JGCZBBBID and isnull(XLJGCZBLM_CLQDL,' ')<>' ' ");
       SQL.Add(" left join XLXSBJCL on XLXSBJCL_BJCLID=XLJGCZBLM_BJCLID ");
       SQL.Add(" where XLXSBJDMX_BJDID=:pBJDID and isnull(XLJGCZBLM_CLQDL,' ')<>' ' ");
       SQL.Add(" ) a on BJDID=XLXSBJDMX_BJDID and BJDXH=XLXSBJDMX_XH ");
-      SQL.Add(" left join XLXSCLQD on XLXSCLQD_XLXHID=XLXSBJDMX_XLXHID and XLXSCLQD_XLGGID=XLXSBJDMX_XLGGID and XLXSCLQD_XLBZID=XLXSBJDMX_XLBZID and XLXSCLQD_DYDJID=isnull(XLXSBJDMX_DYDJID,' ') ");
+      SQL.Add(" left join XLXSCLQD on XLXSCLQD_XLXHID=XLXSBJDMX_XLXHID and XLXSCLQD_XLGGID=XLXSBJDMX_XLGGID and XLXSCLQD_XLBZID=isnull(XLXSBJDMX_XLBZID,' ') and XLXSCLQD_DYDJID=isnull(XLXSBJDMX_DYDJID,' ') ");
       SQL.Add(" left join XLXSBJDCLHQ on XLXSBJDCLHQ_BJDID=:pBJDID and XLXSBJDCLHQ_BJCLID=BJCLID ");
       SQL.Add(" left join XLXSBJDWLHQ on XLXSBJDWLHQ_BJDID=:pBJDID and XLXSBJDWLHQ_WLID=CLID ");
       SQL.Add(" left join ( ");
@@ -338,7 +338,7 @@ namespace BraraRia.SalesQuote
         SQL.Add(" insert into BJDLJZSBJRCBLM(BJDLJZSBJRCBLM_BJDID,BJDLJZSBJRCBLM_XH,BJDLJZSBJRCBLM_BJDCLCBLMH) ");
         // Takes characters 2-3 of the label 第NN列, which is the two-digit column number.
         SQL.Add(" select XLXSBJDMX_BJDID,XLXSBJDMX_XH, substring(isnull(XLJGCZBLM_CLQDL,' '),2,2) from XLXSBJDMX ");
-        SQL.Add(" left join XLXSCLQD on XLXSCLQD_XLXHID=XLXSBJDMX_XLXHID and XLXSCLQD_XLGGID=XLXSBJDMX_XLGGID and XLXSCLQD_XLBZID=XLXSBJDMX_XLBZID and XLXSCLQD_DYDJID=isnull(XLXSBJDMX_DYDJID,' ') ");
+        SQL.Add(" left join XLXSCLQD on XLXSCLQD_XLXHID=XLXSBJDMX_XLXHID and XLXSCLQD_XLGGID=XLXSBJDMX_XLGGID and XLXSCLQD_XLBZID=isnull(XLXSBJDMX_XLBZID,' ') and XLXSCLQD_DYDJID=isnull(XLXSBJDMX_DYDJID,' ') ");
         SQL.Add(" left join XLJGCZBLM on XLJGCZBLM_JGCZBID=XLXSCLQD_JGCZBID and XLJGCZBLM_JGCZBBBID=XLXSCLQD_JGCZBBBID and isnull(XLJGCZBLM_CLQDL,' ')<>' ' ");
         SQL.Add(" where XLXSBJDMX_BJDID=:pBJDID and isnull(XLJGCZBLM_BJRCLCB,'N') = 'Y' ");
         SQL.ParamByName("pBJDID").Value = sBJDID;
@@ -418,8 +418,10 @@ namespace BraraRia.SalesQuote
         {
           tjyz = new TJYZEntity ();
           tjyz.ConditionCheckId = tmpDR["XLXSTZYZ_YZID"].ToString().Trim ();
-          tjyz.ConditionUpperLimit = Convert.ToDouble (tmpDR["XLXSTZYZ_TJBZDYZZ"]);
-          tjyz.ConditionLowerLimit = Convert.ToDouble(tmpDR["XLXSTZYZ_TJBZXYZZ"]);
+          if (!Convert.IsDBNull(tmpDR["XLXSTZYZ_TJBZDYZZ"]))
+            tjyz.ConditionUpperLimit = Convert.ToDouble (tmpDR["XLXSTZYZ_TJBZDYZZ"]);
+          if (!Convert.IsDBNull(tmpDR["XLXSTZYZ_TJBZXYZZ"]))
+            tjyz.ConditionLowerLimit = Convert.ToDouble(tmpDR["XLXSTZYZ_TJBZXYZZ"]);
           // When an id appears more than once, the first row wins.
           if (!ValidationRules.ContainsKey(tjyz.ConditionCheckId))
           {
