@@ -467,6 +467,7 @@ namespace BraraRia.SalesQuote
                     ds = database.OpenDataSet(sql);
                     // A blank first entry allows no city to be chosen. Rows with an empty city
                     // name are skipped.
+                    cbxKHSZDCITY.ClearItems();
                     cbxKHSZDCITY.Items.Add(new ListItem("", ""));
                     if (ds.Tables[0].Rows.Count > 0)
                     {
@@ -486,6 +487,7 @@ namespace BraraRia.SalesQuote
                     sql.Add(" order by XZQH_XZQHID ");
                     sql.ParamByName("pFID").Value = cbxKHSZDCITY.SelectedValue.Trim();
                     ds = database.OpenDataSet(sql);
+                    cbxKHSZDCOUNTY.ClearItems();
                     cbxKHSZDCOUNTY.Items.Add(new ListItem("", ""));
                     if (ds.Tables[0].Rows.Count > 0)
                     {
