@@ -368,12 +368,12 @@ namespace BraraRia.SalesQuote
                 if (sJCLLX.Equals("1")) //利润率接受
                 {
                     sLSQL.Add("XLXSBJDMX_JGBBJJCL =case when " + sNZJE + "=0.0 then 0.0 else RoundFix(100*(" + sNZJE + "-XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL)/(" + sNZJE + "),2) end,");
-                    sLSQL.Add(string.Format("XLXSBJDMX_JGBBJJCE =RoundFix((" + sNZJE + " - RoundFix(XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL,2))/{0},0)*{0}, ", sCPBJBLXSWS));
+                    sLSQL.Add(string.Format("XLXSBJDMX_JGBBJJCE =RoundFix(" + sNZJE + " - RoundFix(XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL,2),{0}), ", sCPBJBLXSWS));
                 }
                 else if (sJCLLX.Equals("2"))//毛利率接受
                 {
                     sLSQL.Add("XLXSBJDMX_JGBBJJCL =case when XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL=0.0 then 0.0 else RoundFix(100*(XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL-" + sNZJE + ")/(XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL),2) end,");
-                    sLSQL.Add(string.Format("XLXSBJDMX_JGBBJJCE =RoundFix((RoundFix(XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL,2)-" + sNZJE + ")/{0},0)*{0}, ", sCPBJBLXSWS));
+                    sLSQL.Add(string.Format("XLXSBJDMX_JGBBJJCE =RoundFix(RoundFix(XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL,2)-" + sNZJE + ",{0}), ", sCPBJBLXSWS));
                 }
                 else if (sJCLLX.Equals("3"))//加价率接受
                 {
@@ -383,7 +383,7 @@ namespace BraraRia.SalesQuote
                 else if (sJCLLX.Equals("4"))
                 {
                     sLSQL.Add("XLXSBJDMX_JGBBJJCL =case when XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL=0.0 then 0.0 else RoundFix(100*(" + sNZJE + " - XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL)/(XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL),2) end,");
-                    sLSQL.Add(string.Format("XLXSBJDMX_JGBBJJCE =RoundFix((" + sNZJE + " - RoundFix(XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL,2))/{0},0)*{0}, ", sCPBJBLXSWS));
+                    sLSQL.Add(string.Format("XLXSBJDMX_JGBBJJCE =RoundFix(" + sNZJE + " - RoundFix(XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL,2),{0}), ", sCPBJBLXSWS));
                 }
                 else
                 {
