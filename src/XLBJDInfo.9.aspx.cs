@@ -53,6 +53,8 @@ namespace BraraRia.SalesQuote
 						}
 					}
 					strFPHM = strFPHM.TrimEnd(new char[] { ',' });
+					if (strFPHM.Trim().Equals(""))
+						return;
 				}
 				else
 				{
@@ -62,6 +64,8 @@ namespace BraraRia.SalesQuote
 			else if (txtPLSZAll.Value.Trim().Equals("D"))
 			{
 				strFPHM = QuoteDetailGrid.GetValueByFieldName("XLXSBJDMX_XH", QuoteDetailGrid.SelectedIndex);
+				if (strFPHM == null || strFPHM.Trim().Equals("") || strFPHM.Trim().Equals("0"))
+					return;
 			}
 
 			string XSDJWS = clsXXB.ProductQuoteDecimals;
@@ -159,11 +163,11 @@ namespace BraraRia.SalesQuote
 				sql.Add("XLXSBJDMX_CLCBJCLSDBZ='N'");
 				sql.Add(" where XLXSBJDMX_BJDID=:pBJDID ");
 				// An empty list means every line of the quote is repriced. This happens when the
-				// mode is neither "N" nor "D", or when no checked row had a sequence number.
+				// mode is neither "N" nor "D".
 				if (!strFPHM.Trim().Equals(""))
 					sql.Add(" and " + CMISproDataBase.GetWhereEqual("XLXSBJDMX_XH", strFPHM));
 				// Lines flagged BJSDBZ = 'Y' are never changed by this update.
-				sql.Add("   and XLXSBJDMX_BJSDBZ<>'Y'");
+				sql.Add("   and isnull(XLXSBJDMX_BJSDBZ,'N')<>'Y'");
 				sql.ParamByName("pUpdCPBJ").Value = CMISproConvert.StrToFloat(strUpdCPBJ);
 				sql.ParamByName("pBJDID").Value = strJHDID;
 				database.ExecSQL(sql);
@@ -205,6 +209,8 @@ namespace BraraRia.SalesQuote
 						}
 					}
 					strFPHM = strFPHM.TrimEnd(new char[] { ',' });
+					if (strFPHM.Trim().Equals(""))
+						return;
 				}
 				else
 				{
@@ -214,6 +220,8 @@ namespace BraraRia.SalesQuote
 			else if (txtPLSZAll.Value.Trim().Equals("D"))
 			{
 				strFPHM = QuoteDetailGrid.GetValueByFieldName("XLXSBJDMX_XH", QuoteDetailGrid.SelectedIndex);
+				if (strFPHM == null || strFPHM.Trim().Equals("") || strFPHM.Trim().Equals("0"))
+					return;
 			}
 
 			string XSDJWS = clsXXB.ProductQuoteDecimals;
@@ -305,7 +313,7 @@ namespace BraraRia.SalesQuote
 				// 'Y' are lowered.
 				if (!strFPHM.Trim().Equals(""))
 					sql.Add(" and " + CMISproDataBase.GetWhereEqual("XLXSBJDMX_XH", strFPHM));
-				sql.Add("   and XLXSBJDMX_BJSDBZ<>'Y'");
+				sql.Add("   and isnull(XLXSBJDMX_BJSDBZ,'N')<>'Y'");
 				sql.ParamByName("pUpdCPBJ").Value = CMISproConvert.StrToFloat(strUpdCPBJ);
 				sql.ParamByName("pBJDID").Value = strJHDID;
 				database.ExecSQL(sql);
