@@ -370,12 +370,13 @@ public partial class XLBJDInfo : BDOBillBase
                         oTSQL.Add("       WHERE 1=1 and not exists(select 1 from XLXSCLQD left join XLXSBJXLGGTHB on XLXSBJXLGGTHB_XLGGID = XLXSCLQD_XLGGID where XLXSCLQD_XLBZID= XLBZ_XLBZID ");
                         oTSQL.Add("        and XLXSCLQD_XLXHID=:pXLXHID and XLXSBJXLGGTHB_XLGGIDCH  = :pXLGGID and XLXSCLQD_WPID = 'ZZZZ' ");
                         oTSQL.Add("   )  ");
-                        oTSQL.Add("  and exists(select 1 from V_GYKH where V_GYKH_ID=1 and XLBZ_XLBZLXMC like  rtrim(V_GYKH_GYKH)+  '/%')  ");
+                        oTSQL.Add("  and exists(select 1 from V_GYKH where V_GYKH_ID=:pGYKHID and XLBZ_XLBZLXMC like  rtrim(V_GYKH_GYKH)+  '/%')  ");
                     }
                     oTSQL.Add("   ) a ");
                     oTSQL.Add("   order by PX,a.XLBZ_PX,a.XLBZ_XLBZMS ");
                     oTSQL.ParamByName("pXLXHID").Value = sXLXHB_XLXHID;
                     oTSQL.ParamByName("pXLGGID").Value = sXLGGB_XLGGID.Replace('*', '×');
+                    oTSQL.ParamByName("pGYKHID").Value = id;
                     oDataSet = oTDataBase.OpenDataSet(oTSQL);
                     if (oDataSet.Tables[0].Rows.Count > 0)
                     {
