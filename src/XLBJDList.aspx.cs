@@ -218,11 +218,13 @@ namespace BraraRia.SalesQuote
 
             CurEntity.Param.Add("XLXSBJD_BJDID", CurBJDID);
 
-            // This runs before the base delete, so it happens even if the base handler then
-            // cancels.
+            if (!base.Master_BeforeDeleteAction(sender, e))
+                return false;
+
+            // This runs only after the base delete check has accepted the delete.
             XLBJDUtils.UpdateTJBZ(CurBJDID, "Delete");
 
-            return base.Master_BeforeDeleteAction(sender, e);
+            return true;
         }
 
         /// <summary>
