@@ -111,7 +111,7 @@ namespace BraraRia.SalesQuote
                 sqlERP.Add("0 as CLCB, ");
                 if (jcqd.Keys.Count > 0)
                 {
-                    sqlERP.Add("case ");
+                    sqlERP.Add("case when 1=0 then 'Y' ");
 
                     foreach (string strcl in jcqd.Keys)
                     {
@@ -184,6 +184,7 @@ namespace BraraRia.SalesQuote
                 sqlERP.Add("  group by JGCZBID,JGCZBBBID");
                 sqlERP.Add("  ) c on JGCZBID=XLXSCLQD_JGCZBID and JGCZBBBID= XLXSCLQD_JGCZBBBID ");
                 sqlERP.Add("where XLXSCLQD_XLXHID=:pXLXHID and XLXSCLQD_XLGGID=:pXLGGID and XLXSCLQD_XLBZID=:pXLBZID and XLXSCLQD_DYDJID=:pDYDJID");
+                sqlERP.Add(" and XLXSCLQD_WPID='ZZZZ'");
                 sqlERP.ParamByName("pBJRQ").Value = sBJRQ;
                 sqlERP.ParamByName("pXLXHID").Value = sXLXHID;
                 sqlERP.ParamByName("pXLGGID").Value = sXLGGID;
