@@ -157,7 +157,7 @@ namespace BraraRia.SalesQuote
                 {
                     // In a CASE the first matching WHEN wins, so any single standard column with
                     // quantity > 0 and price 0 yields 'Y'.
-                    SQL.Add("case ");
+                    SQL.Add("case when 1=0 then 'Y' ");
                     foreach (string skey in dicBZCLQDLBJCL.Keys)
                     {
                         string s = skey;
@@ -364,7 +364,7 @@ namespace BraraRia.SalesQuote
                             // j counts skipped keys as well, so it stays in step with
                             // dicHQCLQDLBJCL.Count for the last-batch check below.
                             j++;
-                            continue;
+                            goto CheckBatch;
                         }
 
                         //需要考虑税率的含税含税
@@ -490,11 +490,12 @@ namespace BraraRia.SalesQuote
                                 aSQL6 += string.Format(") c{0} on c{0}.WLID=XLXSCLQDWL_WLID{0} ", s.Replace("第", "").Replace("列", ""));
                             }
                         j++;
+                        CheckBatch:
                         // The actual-price query is built and run in batches of 25 columns,
                         // because each column adds its own joined subqueries. Each batch's cost is
                         // added to dclcb1. For example, 60 columns run as three queries, after the
                         // 25th, 50th and 60th key.
-                        if (j % 25 == 0 || j==dicHQCLQDLBJCL.Count)
+                        if ((j % 25 == 0 || j==dicHQCLQDLBJCL.Count) && aSQL0 != string.Empty)
                         {
                             SQL.Clear();
                             SQL.Add(aSQL);
