@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BraraRia.N_MISPRO;
 using BraraRia.N_MISPRO.Utility;
 using BraraRia.N_MISPRO.Data;
@@ -98,7 +99,7 @@ namespace BraraRia.SalesQuote
 
                     sZDXJGS = sZDXJGS.Replace(" ", "");
                     sZDXJGS = sZDXJGS.Replace("×", "*");
-                    sZDXJGS = sZDXJGS.Replace("100", "100.00"); //可支持输入100.00047，0.00456%之类
+                    sZDXJGS = Regex.Replace(sZDXJGS, @"(?<![\w.])100(?![\w.])", "100.00"); //可支持输入100.00047，0.00456%之类
                     //MATSBrel1801 RoundFix是已经小数位处理的函数
                     sZDXJGS = sZDXJGS.Replace("round", "roundFix"); //小数位数相关由workline2('zdxj',这里算完后，还要按xsws处理。
 
