@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using BraraRia.N_MISPRO;
 using BraraRia.N_MISPRO.Data;
 using BraraRia.N_MISPROAS;
@@ -102,7 +103,8 @@ namespace BraraRia.SalesQuote
                     JSJGSFull = JSJGSFull.Replace("XXX05", "sor.XLXSBJDMX_ZDXJ");
                     JSJGSFull = JSJGSFull.Replace("XXX06", "sor.XLXSBJDMX_BJDHQCLCB");
                     //计算公式中的特殊符号替换为数据库能执行的写法，乘法
-                    JSJGSFull = JSJGSFull.Replace(" ", "").Replace("×", "*").Replace("100", "100.00");
+                    JSJGSFull = JSJGSFull.Replace(" ", "").Replace("×", "*");
+                    JSJGSFull = Regex.Replace(JSJGSFull, @"(?<![\w.])100(?![\w.])", "100.00");
                     // Every "round" in the formula is sent to the database as roundFix, the same
                     // function the update uses for its own rounding.
                     JSJGSFull = JSJGSFull.Replace("round", "roundFix");
