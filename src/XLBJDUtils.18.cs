@@ -144,7 +144,7 @@ namespace BraraRia.SalesQuote
                 // plain 'N'.
                 if (hashQDLGY.Keys.Count > 0)
                 {
-                    SQL.Add("case ");
+                    SQL.Add("case when 1=0 then 'Y' ");
                     foreach (string sQDLGY in hashQDLGY.Keys)
                     {
                         string sQDL = sQDLGY;
@@ -365,7 +365,7 @@ namespace BraraRia.SalesQuote
                         if (hashHQQDLGY.ContainsKey(sQDL))
                         {
                             j++;
-                            continue;
+                            goto CheckBatch;
                         }
 
                         if (bHS)
@@ -499,10 +499,11 @@ namespace BraraRia.SalesQuote
                         }
                         j++;
 
+                    CheckBatch:
                         // The auxiliary columns are queried in batches of 25 to keep each
                         // statement's joins bounded. With 60 columns, queries run after columns
                         // 25, 50 and 60, and their CLCB values are added together.
-                        if (j % 25 == 0 || j == hashQDLGF.Count)
+                        if ((j % 25 == 0 || j == hashQDLGF.Count) && sSQL2 != string.Empty)
                         {
                             SQL.Clear();
                             SQL.Add(sSQL1);
