@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using BraraRia.N_MISPRO;
 using BraraRia.N_MISPRO.Data;
 using BraraRia.N_MISPRO.Utility;
@@ -215,9 +216,9 @@ namespace BraraRia.SalesQuote
                     // still sees the original spacing.
                     sCJGS = sCJGS.Replace(" ", "");
                     sCJGS = sCJGS.Replace("×", "*");
-                    // Every "100" in the formula is rewritten as "100.00", so percentage divisions
+                    // Each standalone number 100 in the formula is rewritten as "100.00", so percentage divisions
                     // are computed in decimals.
-                    sCJGS = sCJGS.Replace("100", "100.00");
+                    sCJGS = Regex.Replace(sCJGS, @"(?<![\w.])100(?![\w.])", "100.00");
 
                     sCJGS = sCJGS.Replace("round", "roundFix");
                     SQL.Clear();
@@ -227,6 +228,7 @@ namespace BraraRia.SalesQuote
                     SQL.Add(" merge into XLXSBJDMX sor ");
                     SQL.Add(" using (");
                     SQL.Add(" select XLXSBJDMX_BJDID,XLXSBJDMX_XH,V_XSBJJSJGB_BJDHQCLCB as XLXSBJDMX_BJDHQCLCB,V_XSBJJSJGB_CLCB as XLXSBJDMX_CLCB, XLXSBJDMX_JGBJJ, XLXSBJDMX_JGBBJ ");
+                    SQL.Add("   ,XLXSBJDYZZ0.* ");
                     SQL.Add("   ,XLXSBJDJJYZ_YZZ01,XLXSBJDJJYZ_YZZ02,XLXSBJDJJYZ_YZZ03,XLXSBJDJJYZ_YZZ04,XLXSBJDJJYZ_YZZ05,     ");
                     SQL.Add("   XLXSBJDJJYZ_YZZ06,XLXSBJDJJYZ_YZZ07,XLXSBJDJJYZ_YZZ08,XLXSBJDJJYZ_YZZ09,XLXSBJDJJYZ_YZZ10");
                     SQL.Add("   ,XLXSBJDJJYZ_YZZ11,XLXSBJDJJYZ_YZZ12,XLXSBJDJJYZ_YZZ13,XLXSBJDJJYZ_YZZ14,XLXSBJDJJYZ_YZZ15,     ");
@@ -235,7 +237,7 @@ namespace BraraRia.SalesQuote
                     SQL.Add("   left join V_XSBJJSJGB on V_XSBJJSJGB_BJDID = XLXSBJDMX_BJDID and V_XSBJJSJGB_BJDXH = XLXSBJDMX_XH ");
                     SQL.Add("   left join XLXSBJDYZZ0 on XLXSBJDYZZ0_BJDID = XLXSBJDMX_BJDID and XLXSBJDYZZ0_XH = XLXSBJDMX_XH ");
                     SQL.Add("   left join XLXSBJDJJYZ on XLXSBJDJJYZ_BJDID = XLXSBJDMX_BJDID and XLXSBJDJJYZ_XH = XLXSBJDMX_XH ");
-                    SQL.Add(" where XLXSBJDMX_BJDID=:pBJDID and V_XSBJJSJGB_ID=:pID ");
+                    SQL.Add(" where XLXSBJDMX_BJDID=:pBJDID and V_XSBJJSJGB_ID=:pID and V_XSBJJSJGB_WGCPBZ<>'Y' and V_XSBJJSJGB_JGFBZ<>'Y' ");
                     SQL.Add("       ) tar ");
                     SQL.Add(" on (  ");
                     SQL.Add("       tar.XLXSBJDMX_BJDID = sor.XLXSBJDMX_BJDID  ");
