@@ -137,9 +137,8 @@ namespace BraraRia.SalesQuote
                     }
                 }
                 // Emits the term for the last group, which the loop never closes. Here the SX term
-                // is a bare SXYZZ_ placeholder, not the sign-dependent case expression used inside
-                // the loop. With flag 0 it is replaced below by (1/(1-v/100.0)) or (1+v/100.0).
-                // Otherwise it stays unresolved.
+                // is the same sign-dependent case expression used inside the loop. With flag 0 it
+                // is replaced below by (1/(1-v/100.0)) or (1+v/100.0).
                 if (sJJFS.Equals("JD"))
                     JDYZ = JDYZ + "*(1+JDYZZ_" + sYZTJYZID + "/100.0)";
                 else if (sJJFS.Equals("KD"))
@@ -147,7 +146,7 @@ namespace BraraRia.SalesQuote
                 else if (sJJFS.Equals("JJ"))
                     JJYZ = JJYZ + "+JJYZZ_" + sYZTJYZID;
                 else if (sJJFS.Equals("SX"))
-                    SXYZ = SXYZ + "*SXYZZ_" + sYZTJYZID;
+                    SXYZ = SXYZ + "*(case when SXYZZ_" + sYZTJYZID + ">=0 then 1/(1-SXYZZ_" + sYZTJYZID + "/100.0) else (1+SXYZZ_" + sYZTJYZID + "/100.0) end)";
 
                 // Requires XLGGID and XLXHID in dicXLJBXX, and the remaining keys for whichever
                 // lists are non-empty. A missing key throws KeyNotFoundException.
@@ -337,10 +336,11 @@ namespace BraraRia.SalesQuote
                     // Positive SX values are applied as a divisor of (1 - v/100) and negative ones
                     // as a multiplier of (1 + v/100). This mirrors the case expression written
                     // into the formula when flag is not 0.
+                    string sSXCase = "(case when SXYZZ_" + dic.Key + ">=0 then 1/(1-SXYZZ_" + dic.Key + "/100.0) else (1+SXYZZ_" + dic.Key + "/100.0) end)";
                     if (dic.Value >= 0)
-                        SXYZ = SXYZ.Replace("SXYZZ_" + dic.Key, "(1/(1-" + dic.Value.ToString().Trim() + "/100.0))");
+                        SXYZ = SXYZ.Replace(sSXCase, "(1/(1-" + dic.Value.ToString().Trim() + "/100.0))");
                     else
-                        SXYZ = SXYZ.Replace("SXYZZ_" + dic.Key, "(1+" + dic.Value.ToString().Trim() + "/100.0)");
+                        SXYZ = SXYZ.Replace(sSXCase, "(1+" + dic.Value.ToString().Trim() + "/100.0)");
                 }
             }
             dicReturn.Add("JD", JDYZ);
@@ -808,6 +808,10 @@ namespace BraraRia.SalesQuote
                 else if (dicLENJLDW.ContainsKey(sJSDW) && sSJLDW.ToUpper().Equals("KM"))
                 {
                     dBlankHS = 1 / dicLENJLDW[sJSDW] * 1000;
+                }
+                else if (dicLENJLDW.ContainsKey(sJSDW) && dicLENJLDW.ContainsKey(sSJLDW))
+                {
+                    dBlankHS = dicLENJLDW[sSJLDW] / dicLENJLDW[sJSDW];
                 }
             }
             return dBlankHS;
