@@ -316,7 +316,7 @@ namespace BraraRia.SalesQuote
             }
             else if (sZDXJJCLLX.Equals("2"))
             {
-                if (!sZDXJ.Equals("0") && !sBJSL.Equals("0.00") && !sZDXJ.Equals("0") && !sBJSL.Equals("0.00"))
+                if (!sZDXJ.Equals("0") && !sZDXJ.Equals("0.00") && !sBJSL.Equals("0") && !sBJSL.Equals("0.00"))
                 {
                     // Type 2: amount/(price*qty)*100 - 100; e.g. amount 110, price 10, qty 10
                     // gives 10.
@@ -337,7 +337,7 @@ namespace BraraRia.SalesQuote
             }
             else if (sZDXJJCLLX.Equals("3"))
             {
-                if (!sZDXJ.Equals("0") && !sBJSL.Equals("0.00") && !sZDXJ.Equals("0") && !sBJSL.Equals("0.00") && !sBJJE.Equals("0") && !sBJJE.Equals("0.00"))
+                if (!sZDXJ.Equals("0") && !sZDXJ.Equals("0.00") && !sBJSL.Equals("0") && !sBJSL.Equals("0.00") && !sBJJE.Equals("0") && !sBJJE.Equals("0.00"))
                 {
                     // Type 3: price*qty/amount*100; e.g. 9*10/100 gives 90.
                     string sFormula = "(" + sZDXJ + "*" + sBJSL + ")/(" + sBJJE + ")";
@@ -357,7 +357,7 @@ namespace BraraRia.SalesQuote
             }
             else if (sZDXJJCLLX.Equals("4"))
             {
-                if (!sZDXJ.Equals("0") && !sBJSL.Equals("0.00") && !sZDXJ.Equals("0") && !sBJSL.Equals("0.00"))
+                if (!sZDXJ.Equals("0") && !sZDXJ.Equals("0.00") && !sBJSL.Equals("0") && !sBJSL.Equals("0.00"))
                 {
                     // Type 4: 100 - qty*cost/(price*qty)*100, i.e. 100 - cost/price*100; e.g. cost
                     // 8, price 10 gives 20.
@@ -378,7 +378,7 @@ namespace BraraRia.SalesQuote
             }
             else if (sZDXJJCLLX.Equals("5"))
             {
-                if (!sZDXJ.Equals("0") && !sBJSL.Equals("0.00") && !sZDXJ.Equals("0") && !sBJSL.Equals("0.00") && !sJGBBJ.Equals("0") && !sJGBBJ.Equals("0.00"))
+                if (!sZDXJ.Equals("0") && !sZDXJ.Equals("0.00") && !sBJSL.Equals("0") && !sBJSL.Equals("0.00") && !sJGBBJ.Equals("0") && !sJGBBJ.Equals("0.00"))
                 {
                     // Type 5 divides the custom price by the base price times the conversion
                     // coefficient; e.g. price 12, base 10, coefficient 1 gives 120.
