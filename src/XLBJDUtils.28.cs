@@ -469,7 +469,7 @@ namespace BraraRia.SalesQuote
             if (!string.IsNullOrEmpty(XLXSBJPZ.SummaryCategoryLayout)) sTJMLFW = XLXSBJPZ.SummaryCategoryLayout;
             // The empty check must run first. It stops a missing layout from ever being treated as
             // containing the rule.
-            if (!sTJMLFW.Equals("") && sTJMLFW.Contains(sTJYS))
+            if (!sTJMLFW.Equals("") && !sTJYS.Equals("") && sTJMLFW.Contains(sTJYS))
             {
                 b = true;
             }
