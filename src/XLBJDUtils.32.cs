@@ -53,7 +53,7 @@ namespace BraraRia.SalesQuote
                 //插入临时款的报价表明细材料核算价格
                 tSQL.Clear();
                 tSQL.Add(" insert into V_XLXSBJDCLHQ(V_XLXSBJDCLHQ_BJDID,V_XLXSBJDCLHQ_BJCLID,V_XLXSBJDCLHQ_WSJG,V_XLXSBJDCLHQ_HSJG,V_XLXSBJDCLHQ_WSJGF,V_XLXSBJDCLHQ_HSJGF,");
-                tSQL.Add(" V_XLXSBJDCLHQ_JGYBJCLID1,V_XLXSBJDCLHQ_HSJG1,V_XLXSBJDCLHQ_WSJG1,V_XLXSBJDCLHQ_JGBL1,");
+                tSQL.Add(" V_XLXSBJDCLHQ_JGYBJCLID1,V_XLXSBJDCLHQ_WSJG1,V_XLXSBJDCLHQ_HSJG1,V_XLXSBJDCLHQ_JGBL1,");
                 tSQL.Add(" V_XLXSBJDCLHQ_ID,V_XLXSBJDCLHQ_TZRYID,V_XLXSBJDCLHQ_TZRYGH,V_XLXSBJDCLHQ_TZRYMC,V_XLXSBJDCLHQ_TIMESTAMP,V_XLXSBJDCLHQ_WHR,V_XLXSBJDCLHQ_WHRID,V_XLXSBJDCLHQ_WHSJ)");
                 if (bHSBZ)
                 {
@@ -133,12 +133,12 @@ namespace BraraRia.SalesQuote
                             , fTJ, fLJ, strDecimal));//取最近有效期的材料报价，各物料专属的，相关物料的，公共的
                     tSQL.Add("          XLXSCLHQ_WSJGF,XLXSCLHQ_HSJGF,JGYBJCLID, ");
                     tSQL.Add(
-                        string.Format(@" case when isnull(JGYBJCLID,' ')<>' ' and JGYBJCLID=:pTBJCLID then {0}/(1+ZZSL/100.0)   
-                      when isnull(JGYBJCLID,' ')<>' ' and JGYBJCLID=:pLBJCLID then {1}/(1+ZZSL/100.0) else XLXSCLHQ_WSJG1 end as WSJG1,   "
+                        string.Format(@" case when isnull(JGYBJCLID,' ')<>' ' and JGYBJCLID=:pTBJCLID then {0}   
+                      when isnull(JGYBJCLID,' ')<>' ' and JGYBJCLID=:pLBJCLID then {1} else XLXSCLHQ_WSJG1 end as WSJG1,   "
                             , fTJ, fLJ));
                     tSQL.Add(
-                        string.Format(@" case when isnull(JGYBJCLID,' ')<>' ' and JGYBJCLID=:pTBJCLID then {0}   
-                      when isnull(JGYBJCLID,' ')<>' ' and JGYBJCLID=:pLBJCLID then {1} else XLXSCLHQ_HSJG1 end as HSJG1,   "
+                        string.Format(@" case when isnull(JGYBJCLID,' ')<>' ' and JGYBJCLID=:pTBJCLID then {0}*(1+ZZSL/100.0)   
+                      when isnull(JGYBJCLID,' ')<>' ' and JGYBJCLID=:pLBJCLID then {1}*(1+ZZSL/100.0) else XLXSCLHQ_HSJG1 end as HSJG1,   "
                             , fTJ, fLJ));
                     tSQL.Add("          XLXSCLHQ_JGBL1,:pCLVID,:pRYID,:pRYGH,:pRYMC,:pTIMESTAMP,:pWHR,:pWHRID,:pWHSJ");
                     tSQL.Add("         from XLXSCLHQ,");
