@@ -388,6 +388,8 @@ namespace BraraRia.SalesQuote
                             sql_I.Add(") as JJYZZ_" + sTJYZID);
                         else if (sJJFS.Equals("SX"))
                             sql_I.Add(") as SXYZZ_" + sTJYZID);
+                        else
+                            sql_I.Add(") as YZZ_" + sTJYZID);
                         sTJYZID = ds.Tables[0].Rows[i]["XLXSTZYZ_TJYZID"].ToString().Trim();
                         sJJFS = ds.Tables[0].Rows[i]["XLXSTZYZ_JJFS"].ToString().Trim();
                         sql_I.Add(",(");
@@ -402,6 +404,8 @@ namespace BraraRia.SalesQuote
                     sql_I.Add(") as JJYZZ_" + sTJYZID);
                 else if (sJJFS.Equals("SX"))
                     sql_I.Add(") as SXYZZ_" + sTJYZID);
+                else
+                    sql_I.Add(") as YZZ_" + sTJYZID);
                 sql_I.Add(" from XLXSJGBYZZ0");
                 sql_I.Add(" where XLXSJGBYZZ0_JGBID=:pJGBID ");
                 // This subquery must return at most one detail row for the product. More than one
