@@ -74,7 +74,7 @@ namespace BraraRia.SalesQuote
                     s.Add("where " + CMISproDataBase.GetWhereEqual("XLXSJGBMX_JGBID", sJGBIDS));
                     s.Add(" and XLXSJGBMX_XLXHID=:pXLXHID and XLXSJGBMX_XLGGID=:pXLGGID");
                     s.Add(" and XLXSJGBMX_XLBZID=:pXLBZID and isnull(XLXSJGBMX_DYDJID,' ')=:pDYDJID");
-                    s.Add(" order by XLXSJGBMX_JGBID");
+                    s.Add(" order by XLXSJGBMX_JGBID desc");
                     s.ParamByName("pXLXHID").Value = sXLXHID;
                     s.ParamByName("pXLGGID").Value = sXLGGID;
                     s.ParamByName("pXLBZID").Value = sST;
@@ -84,8 +84,8 @@ namespace BraraRia.SalesQuote
                     ds = mDatabase.OpenDataSet(s);
                     if (ds.Tables[0].Rows.Count > 0)
                     {
-                        // The rows are ordered ascending by XLXSJGBMX_JGBID, so the first row
-                        // holds the lowest matching id.
+                        // The rows are ordered descending by XLXSJGBMX_JGBID, so the first row
+                        // holds the highest matching id.
                         var sMaxJGBID = ds.Tables[0].Rows[0]["XLXSJGBMX_JGBID"].ToString().Trim();
 
                         double dLMCLCB = 0;
@@ -242,7 +242,7 @@ namespace BraraRia.SalesQuote
                 // A column is flagged when it has a quantity but its tax-inclusive price is 0.
                 if (drBJCL.Keys.Count > 0)
                 {
-                    sql.Add("case ");
+                    sql.Add("case when 1=0 then 'Y' ");
                     foreach (var key in drBJCL.Keys)
                     {
                         string S = key;
@@ -362,11 +362,11 @@ namespace BraraRia.SalesQuote
                         //ENDY-90，排除掉构件中人工成本复用的列
                         if (drRgBJCL.ContainsKey(S))
                         {
-                            // Skipped labor columns still count toward batchCount. Without this,
-                            // the final flush at batchCount == Count would never be reached when
-                            // the last key is skipped.
+                            // Skipped labor columns still count toward batchCount and go on to
+                            // the batch check, so the final flush at batchCount == Count is
+                            // reached when the last key is skipped.
                             batchCount++;
-                            continue;
+                            goto CheckBatch;
                         }
 
                         SQLSTR2 += string.Format(
@@ -421,9 +421,11 @@ namespace BraraRia.SalesQuote
                             S.Replace("第", "").Replace("列", ""));
 
                         batchCount++;
-                        // A query runs every 25 keys and once more at the last key. For example,
-                        // 60 keys give queries after keys 25, 50 and 60.
-                        if (batchCount % 25 == 0 || batchCount == drXCBJCL.Count)
+                        CheckBatch:
+                        // A query runs every 25 keys and once more at the last key, when the batch
+                        // holds a costed key. For example, 60 keys give queries after keys 25, 50
+                        // and 60.
+                        if ((batchCount % 25 == 0 || batchCount == drXCBJCL.Count) && SQLSTR2 != string.Empty)
                         {
                             sql.Clear();
                             sql.Add(SQLSTR1);
