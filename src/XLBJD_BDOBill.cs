@@ -1366,7 +1366,7 @@ namespace BraraRia.SalesQuote
             if (bKHCP)
             {
                 //先判断分段参照明细数
-                SQLlable.AppendLine(string.Format(" \t    case when MX.SL>MXCount.MXCounts*(1- {0}) AND  MX.SL<MXCount.MXCounts*(1+ {0})   ", o.DetailNameRatio));
+                SQLlable.AppendLine(string.Format(" \t    case when MX.SL>MXCount.MXCounts*(1- {0}) AND  MX.SL<MXCount.MXCounts*(1+ {0})   ", pMXTMCBL));
                 SQLlable.AppendLine(" \t    and ((GE((case when MX.SL>MXCount.MXCounts then round(100.0*sameCPBJD.sameBJCPS/MX.SL,2)   ");
                 SQLlable.AppendLine(string.Format(" \t            else round(100.0*sameCPBJD.sameBJCPS/MXCount.MXCounts,2) end),{0}) AND MXCount.MXCounts <= {1})  ", o.CurrentDiscountRatio, o.DetailDiscounts));
                 SQLlable.AppendLine(" \t        OR (GE((case when MX.SL>MXCount.MXCounts then round(100.0*sameCPBJD.sameBJCPS/MX.SL,2)   ");
@@ -1735,7 +1735,7 @@ namespace BraraRia.SalesQuote
             if (bKHCP)
             {
                 //先判断分段参照明细数
-                SQLlable.AppendLine(string.Format(" \tor (MX.SL>MXCount.MXCounts*(1- {0}) AND  MX.SL<MXCount.MXCounts*(1+{0})   ", o.DetailNameRatio));
+                SQLlable.AppendLine(string.Format(" \tor (MX.SL>MXCount.MXCounts*(1- {0}) AND  MX.SL<MXCount.MXCounts*(1+{0})   ", pMXTMCBL));
                 SQLlable.AppendLine(" \t    and ((GE((case when MX.SL>MXCount.MXCounts then round(100.0*sameCPBJD.sameBJCPS/MX.SL,2)   ");
                 SQLlable.AppendLine(string.Format(" \t        else round(100.0*sameCPBJD.sameBJCPS/MXCount.MXCounts,2) end),{0}) AND MXCount.MXCounts <= {1})  ", o.CurrentDiscountRatio, o.DetailDiscounts));
                 SQLlable.AppendLine(" \t       OR (GE((case when MX.SL>MXCount.MXCounts then round(100.0*sameCPBJD.sameBJCPS/MX.SL,2)  ");
@@ -2000,7 +2000,7 @@ namespace BraraRia.SalesQuote
                 SQL.ParamByName("pWFINST").Value = o.WFInst;
                 SQL.ParamByName("pWPID").Value = o.WPID;
                 SQL.ParamByName("pACTNAME").Value = o.GetWFActionName(TWFAction.AUTO);
-                SQL.ParamByName("pWFAWAITER").Value = "";
+                SQL.ParamByName("pWFAWAITER").Value = nAwaiter2;
                 SQL.ParamByName("pWFHANDLER").Value = nHandler;
                 SQL.ParamByName("pXLBJSQ_SQDH").Value = sBJSQDH;
                 dberp.ExecSQL(SQL);
