@@ -881,7 +881,7 @@ namespace BraraRia.SalesQuote
                 }
                 else
                 {
-                    sbSQL.AppendLine("       (select case sum(XLXSBJDMX_BJSL*XLXSBJDMX_JGBBJ) when 0 then 0 else RoundFix(sum(XLXSBJDMX_JGBBJJCE)/sum(XLXSBJDMX_BJSL*XLXSBJDMX_JGBBJ),4) *100 end as XLXSBJDMX_JGBBJJCL from XLXSBJDMX   ");
+                    sbSQL.AppendLine("       (select case sum(XLXSBJDMX_BJJE) when 0 then 0 else RoundFix(sum(XLXSBJDMX_BJSL*XLXSBJDMX_JGBBJ)/sum(XLXSBJDMX_BJJE),4) *100 end as XLXSBJDMX_JGBBJJCL from XLXSBJDMX   ");
                     if (sHZFS.Equals("3"))
                     {
                         sbSQL.AppendLine("  LEFT JOIN (select XLXHB_XLXHID,XLXHB_CPYT, ");
@@ -1375,7 +1375,7 @@ namespace BraraRia.SalesQuote
             {
                 sbSQL.AppendLine("       (select case sum(case when XLXSBJDMX_CLCB = 0 then 0 else XLXSBJDMX_BJJE end) when 0 then 0 else 100-RoundFix(sum(XLXSBJDMX_BJSL*XLXSBJDMX_CLCB)/sum(case when XLXSBJDMX_CLCB = 0 then 0 else XLXSBJDMX_BJJE end),4) *100 end as XLXSBJDMX_CLCBJCL from XLXSBJDMX  ");
                 sbSQL.AppendLine("       where XLXSBJDMX_BJDID = :XLXSBJDMX_BJDID " + sXHWhere + "and XLXSBJDMX_BJJE <> 0  ");
-                sbSQL.AppendLine(" and XLXSBJDMX_WGCPBZ<>'Y' ");
+                sbSQL.AppendLine(" and XLXSBJDMX_WGCPBZ='Y' ");
                 sbSQL.AppendLine("       ) as XLXSBJDMX_CLCBJCL,  ");
             }
             else if (sLJJCLLX.Equals("2"))
@@ -1513,7 +1513,7 @@ namespace BraraRia.SalesQuote
             {
                 sbSQL.AppendLine("       (select case sum(case when XLXSBJDMX_CLCB = 0 then 0 else XLXSBJDMX_BJJE end) when 0 then 0 else 100-RoundFix(sum(XLXSBJDMX_BJSL*XLXSBJDMX_CLCB)/sum(case when XLXSBJDMX_CLCB = 0 then 0 else XLXSBJDMX_BJJE end),4) *100 end as XLXSBJDMX_CLCBJCL from XLXSBJDMX  ");
                 sbSQL.AppendLine("       where XLXSBJDMX_BJDID = :XLXSBJDMX_BJDID " + sXHWhere + "and XLXSBJDMX_BJJE <> 0  ");
-                sbSQL.AppendLine(" and XLXSBJDMX_WGCPBZ<>'Y' ");
+                sbSQL.AppendLine(" and XLXSBJDMX_WGCPBZ='Y' ");
                 sbSQL.AppendLine("       ) as XLXSBJDMX_CLCBJCL,  ");
             }
             else if (sLJJCLLX.Equals("2"))
