@@ -1958,15 +1958,17 @@ namespace BraraRia.SalesQuote
         private bool IsTCP(string sBJCLID)
         {
             if (string.IsNullOrEmpty(sBJCLID)) return false;
-            if(!_tcpCache.ContainsKey(sBJCLID))
+            bool bCached;
+            lock (_tcpLcpLock)
+                if (_tcpCache.TryGetValue(sBJCLID, out bCached)) return bCached;
+            bool b = ExistsRecordByParam("select 1 from XLXSBJCL where XLXSBJCL_JTZ='Y' and XLXSBJCL_BJCLID=:pBJCLID", "pBJCLID", sBJCLID);
+            // The query runs outside the lock, so two requests may both run it. The second
+            // check inside the lock keeps Add from throwing on a duplicate key.
+            lock (_tcpLcpLock)
             {
-                bool b = ExistsRecordByParam("select 1 from XLXSBJCL where XLXSBJCL_JTZ='Y' and XLXSBJCL_BJCLID=:pBJCLID", "pBJCLID", sBJCLID);
-                // The query runs outside the lock, so two requests may both run it. The second
-                // check inside the lock keeps Add from throwing on a duplicate key.
-                lock (_tcpLcpLock)
-                    if (!_tcpCache.ContainsKey(sBJCLID)) _tcpCache.Add(sBJCLID, b);
+                if (!_tcpCache.ContainsKey(sBJCLID)) _tcpCache.Add(sBJCLID, b);
+                return _tcpCache[sBJCLID];
             }
-            return _tcpCache[sBJCLID];
         }
         /// <summary>
         /// 判断材料ID是否为铝材配
@@ -1976,13 +1978,15 @@ namespace BraraRia.SalesQuote
         private bool IsLCP(string sBJCLID)
         {
             if (string.IsNullOrEmpty(sBJCLID)) return false;
-            if(!_lcpCache.ContainsKey(sBJCLID))
+            bool bCached;
+            lock (_tcpLcpLock)
+                if (_lcpCache.TryGetValue(sBJCLID, out bCached)) return bCached;
+            bool b = ExistsRecordByParam("select 1 from XLXSBJCL where XLXSBJCL_JLZ='Y' and XLXSBJCL_BJCLID=:pBJCLID", "pBJCLID", sBJCLID);
+            lock (_tcpLcpLock)
             {
-                bool b = ExistsRecordByParam("select 1 from XLXSBJCL where XLXSBJCL_JLZ='Y' and XLXSBJCL_BJCLID=:pBJCLID", "pBJCLID", sBJCLID);
-                lock (_tcpLcpLock)
-                    if (!_lcpCache.ContainsKey(sBJCLID)) _lcpCache.Add(sBJCLID, b);
+                if (!_lcpCache.ContainsKey(sBJCLID)) _lcpCache.Add(sBJCLID, b);
+                return _lcpCache[sBJCLID];
             }
-            return _lcpCache[sBJCLID];
         }
 
         /// <summary>
@@ -2095,7 +2099,7 @@ namespace BraraRia.SalesQuote
         private static readonly object _tcpLcpLock = new object();
         /// <summary>
         /// Static caches used by IsTCP and IsLCP, shared across all requests and guarded by
-        /// _tcpLcpLock on write.
+        /// _tcpLcpLock on read and write.
         /// </summary>
         private static Dictionary<string, bool> _tcpCache = new Dictionary<string, bool>();
         private static Dictionary<string, bool> _lcpCache = new Dictionary<string, bool>();
@@ -2227,7 +2231,6 @@ namespace BraraRia.SalesQuote
                         sJGJSSJC += sJJ;
                         sJGJSSJC = "(" + sJGJSSJC + ")";
                     }
-                    if (!sJJ.Equals("")) sJGJSSJC += sJJ;
                     if (!sJD.Equals("")) sJGJSSJC += sJD;
                     if (!sKD.Equals("")) sJGJSSJC += sKD;
                 }
@@ -2374,6 +2377,7 @@ namespace BraraRia.SalesQuote
                     else if (sTemp6.Equals("KD")) SQL.Add(") as KDYZZ_" + sTemp5);//前一项属性特性
                     else if (sTemp6.Equals("JJ")) SQL.Add(") as JJYZZ_" + sTemp5);//前一项属性特性
                     else if (sTemp6.Equals("SX")) SQL.Add(") as SXYZZ_" + sTemp5);//前一项属性特性
+                    else SQL.Add(") as QTYZZ_" + sTemp5);
                     sTemp5 = dsJGBYZ.Tables[0].Rows[i]["XLXSTZYZ_TJYZID"].ToString().Trim();
                     sTemp6 = dsJGBYZ.Tables[0].Rows[i]["XLXSTZYZ_JJFS"].ToString().Trim();//后一项属性赋值
                     SQL.Add(",(");
@@ -2385,6 +2389,7 @@ namespace BraraRia.SalesQuote
             else if (sTemp6.Equals("KD")) SQL.Add(") as KDYZZ_" + sTemp5);  //末尾项属性特性
             else if (sTemp6.Equals("JJ")) SQL.Add(") as JJYZZ_" + sTemp5);  //末尾项属性特性
             else if (sTemp6.Equals("SX")) SQL.Add(") as SXYZZ_" + sTemp5);  //末尾项属性特性
+            else SQL.Add(") as QTYZZ_" + sTemp5);
             SQL.Add(" from XLXSBJDJJYZ");
             SQL.Add(" where XLXSBJDJJYZ_BJDID=:pBJDID ");
             SQL.Add(" ) a");
