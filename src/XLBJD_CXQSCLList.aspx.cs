@@ -166,16 +166,17 @@ namespace BraraRia.SalesQuote
             ts.ParamByName("pXH").Value = sXH;
             DataSet dsTemp = db.OpenDataSet(ts);
 
+            DataTable dt = new DataTable();
+            dt.Columns.Add("BJCLID", typeof(string));
+            dt.Columns.Add("BJCLMC", typeof(string));
+            dt.Columns.Add("WLXX", typeof(string));
+            dt.Columns.Add("CLJG", typeof(string));
+            dt.Columns.Add("CLSL", typeof(double));
+            dt.Columns.Add("px0", typeof(double));
+            dt.Columns.Add("CLCB", typeof(double));
+
             if (dsTemp.Tables[0].Rows.Count > 0)
             {
-                DataTable dt = new DataTable();
-                dt.Columns.Add("BJCLID", typeof(string));
-                dt.Columns.Add("BJCLMC", typeof(string));
-                dt.Columns.Add("WLXX", typeof(string));
-                dt.Columns.Add("CLJG", typeof(string));
-                dt.Columns.Add("CLSL", typeof(double));
-                dt.Columns.Add("px0", typeof(double));
-                dt.Columns.Add("CLCB", typeof(double));
 
                 for (int i = 1; i <= 80; i++)
                 {
@@ -218,8 +219,8 @@ namespace BraraRia.SalesQuote
                     }
 
                 }
-                ds.Tables.Add(dt);
             }
+            ds.Tables.Add(dt);
             return ds;
         }
 
@@ -255,12 +256,12 @@ namespace BraraRia.SalesQuote
 
             if (!sXLXHID.Equals(""))
             {
-                sBJCP = sBJCP + "&nbsp;&nbsp;" + sXLXHID;
+                sBJCP = sBJCP + "&nbsp;&nbsp;" + HttpUtility.HtmlEncode(sXLXHID);
             }
 
             if (!sXLGGID.Equals(""))
             {
-                sBJCP = sBJCP + "&nbsp;&nbsp;" + sXLGGID;
+                sBJCP = sBJCP + "&nbsp;&nbsp;" + HttpUtility.HtmlEncode(sXLGGID);
             }
 
             if (!sXLBZID.Equals(""))
@@ -270,7 +271,7 @@ namespace BraraRia.SalesQuote
 
             if (!sDYDJID.Equals(""))
             {
-                sBJCP = sBJCP + "&nbsp;&nbsp;" + sDYDJID;
+                sBJCP = sBJCP + "&nbsp;&nbsp;" + HttpUtility.HtmlEncode(sDYDJID);
             }
 
             sBJCP = sBJCP.Trim();
