@@ -165,10 +165,10 @@ namespace BraraRia.SalesQuote
                     // The price is padded to iXSWS decimals, e.g. "12.5" with 5 becomes
                     // "12.50000". The last argument is the row's sequence number from DataKeys.
                     e.Row.Cells[7].Text = string.Format("<A href='#' onclick=\"CellClick('{0}','{1}','{2}','{3}','{4}') \"><U>" + XLBJDUtils.strPadRight(e.Row.Cells[7].Text.Trim(), iXSWS) + "</U></A>",
-                                                                                        e.Row.Cells[1].Text.Trim(),
-                                                                                        e.Row.Cells[2].Text.Trim(),
-                                                                                        e.Row.Cells[3].Text.Trim(),
-                                                                                        e.Row.Cells[4].Text.Trim(),
+                                                                                        strJsArg(e.Row.Cells[1].Text.Trim()),
+                                                                                        strJsArg(e.Row.Cells[2].Text.Trim()),
+                                                                                        strJsArg(e.Row.Cells[3].Text.Trim()),
+                                                                                        strJsArg(e.Row.Cells[4].Text.Trim()),
                                                                                         (ContentGrid.DataKeys[e.Row.RowIndex]["XLXSBJDMX_XH"]).ToString().Trim()); //传入序号
                 }
 
@@ -205,6 +205,7 @@ namespace BraraRia.SalesQuote
             ts2.Text = GetSql();
             // The export reruns the same SQL as the grid, so it holds the same rows.
             DataSet ds = db.OpenDataSet(ts2);
+            InitDic();
 
             // The codes are replaced with readable causes in the exported data set. Only entries
             // whose keys are in dicJGBTJYZ get a name; an "A" code is always translated.
@@ -327,6 +328,11 @@ namespace BraraRia.SalesQuote
                 return;
 
             dicJGBTJYZ = XLBJDUtils.GetJzjPlanIdMap();
+        }
+
+        private string strJsArg(string s)
+        {
+            return HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlDecode(s)));
         }
 
         /// <summary>
