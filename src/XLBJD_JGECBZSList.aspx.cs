@@ -160,7 +160,7 @@ namespace BraraRia.SalesQuote
                     // to the client-side CellClick. Column 4 is the price, padded to the
                     // configured decimals. The link appears only when both the adjust-price flag
                     // and the edit flag are "Y".
-                    e.Row.Cells[4].Text = string.Format("<A href='#' onclick=\"CellClick('{0}','{1}','{2}') \"><U>" + strPadRight(e.Row.Cells[4].Text.ToString().Trim(), XLBJDUtils.BJCLPriceDecimal) + "</U></A>", e.Row.Cells[0].Text.Trim(), e.Row.Cells[1].Text.Trim(), e.Row.Cells[3].Text.Trim());
+                    e.Row.Cells[4].Text = string.Format("<A href='#' onclick=\"CellClick('{0}','{1}','{2}') \"><U>" + strPadRight(e.Row.Cells[4].Text.ToString().Trim(), XLBJDUtils.BJCLPriceDecimal) + "</U></A>", strJsArg(e.Row.Cells[0].Text.Trim()), strJsArg(e.Row.Cells[1].Text.Trim()), strJsArg(e.Row.Cells[3].Text.Trim()));
                 }
             }
 
@@ -298,17 +298,18 @@ namespace BraraRia.SalesQuote
 
             DataSet dsCLSL = tdb.OpenDataSet(tSql);
 
+            DataTable dtTbl01 = new DataTable();
+            dtTbl01.Columns.Add("BJCLID", typeof(System.String));
+            dtTbl01.Columns.Add("BJCLMC", typeof(System.String));
+            dtTbl01.Columns.Add("BJHQ", typeof(System.String));
+            dtTbl01.Columns.Add("WLXX", typeof(System.String));
+            dtTbl01.Columns.Add("CLJG", typeof(System.String));
+            dtTbl01.Columns.Add("CLSL", typeof(System.Double));
+            dtTbl01.Columns.Add("px0", typeof(System.Double));
+            dtTbl01.Columns.Add("CLCB", typeof(System.Double));
+
             if (dsCLSL.Tables[0].Rows.Count > 0)
             {
-                DataTable dtTbl01 = new DataTable();
-                dtTbl01.Columns.Add("BJCLID", typeof(System.String));
-                dtTbl01.Columns.Add("BJCLMC", typeof(System.String));
-                dtTbl01.Columns.Add("BJHQ", typeof(System.String));
-                dtTbl01.Columns.Add("WLXX", typeof(System.String));
-                dtTbl01.Columns.Add("CLJG", typeof(System.String));
-                dtTbl01.Columns.Add("CLSL", typeof(System.Double));
-                dtTbl01.Columns.Add("px0", typeof(System.Double));
-                dtTbl01.Columns.Add("CLCB", typeof(System.Double));
 
                 for (int i = 1; i <= 80; i++)
                 {
@@ -375,13 +376,13 @@ namespace BraraRia.SalesQuote
                         #endregion
                     }
                 }
-                dsDataSet.Tables.Add(dtTbl01);
             }
+            dsDataSet.Tables.Add(dtTbl01);
 
             //明细总材料成本
             txtCLCB.Value = 0;
-            // Tables[0] exists only when the quote line was found above. With no line, the DataSet
-            // has no table, and this indexing throws.
+            // Tables[0] always exists. With no quote line found above it is empty and the total
+            // stays 0.
             for (int i = 0; i < dsDataSet.Tables[0].Rows.Count; i++)
             {
                 // The total is rebuilt on every call, so each query, page change or report load
@@ -547,6 +548,11 @@ namespace BraraRia.SalesQuote
                 }
             }
             return sValue;
+        }
+
+        private string strJsArg(string s)
+        {
+            return System.Web.HttpUtility.HtmlAttributeEncode(System.Web.HttpUtility.JavaScriptStringEncode(System.Web.HttpUtility.HtmlDecode(s)));
         }
 
         protected void btnTZJG_Click(object sender, EventArgs e)
