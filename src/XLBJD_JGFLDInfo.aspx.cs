@@ -272,8 +272,8 @@ namespace BraraRia.SalesQuote
                         lSQL.ParamByName("XLXSBJDCLHQ_HSJG").Value = txtJGLHSJG.Value;
                         lSQL.ParamByName("XLXSBJDCLHQ_WSJGF").Value = txtJGLWSJGF.Value;
                         lSQL.ParamByName("XLXSBJDCLHQ_HSJGF").Value = txtJGLHSJGF.Value;
-                        lSQL.ParamByName("V_XLXSBJDCLHQ_WSJG1").Value = txtJGYLCLJG.Value;
-                        lSQL.ParamByName("V_XLXSBJDCLHQ_HSJG1").Value = txtJGYLHSJG.Value;
+                        lSQL.ParamByName("V_XLXSBJDCLHQ_WSJG1").Value = txtJCCLJG.Value;
+                        lSQL.ParamByName("V_XLXSBJDCLHQ_HSJG1").Value = txtJCHSJG.Value;
                         lSQL.ParamByName("V_XLXSBJDCLHQ_JGBL1").Value = ljgbl1;
                         lSQL.ParamByName("XLXSBJDCLHQ_WHR").Value = tSession.UserName;
                         lSQL.ParamByName("XLXSBJDCLHQ_WHRID").Value = tSession.UserId;
@@ -314,8 +314,8 @@ namespace BraraRia.SalesQuote
                         lSQL.ParamByName("XLXSBJDCLHQ_WSJGF").Value = txtJGLWSJGF.Value;
                         lSQL.ParamByName("XLXSBJDCLHQ_HSJGF").Value = txtJGLHSJGF.Value;
                         lSQL.ParamByName("V_XLXSBJDCLHQ_JGYBJCLID1").Value = ljgybjclid1;
-                        lSQL.ParamByName("V_XLXSBJDCLHQ_WSJG1").Value = txtJGYLCLJG.Value;
-                        lSQL.ParamByName("V_XLXSBJDCLHQ_HSJG1").Value = txtJGYLHSJG.Value;
+                        lSQL.ParamByName("V_XLXSBJDCLHQ_WSJG1").Value = txtJCCLJG.Value;
+                        lSQL.ParamByName("V_XLXSBJDCLHQ_HSJG1").Value = txtJCHSJG.Value;
                         lSQL.ParamByName("V_XLXSBJDCLHQ_JGBL1").Value = ljgbl1;
                         lSQL.ParamByName("XLXSBJDCLHQ_WHR").Value = tSession.UserName;
                         lSQL.ParamByName("XLXSBJDCLHQ_WHRID").Value = tSession.UserId;
