@@ -276,6 +276,8 @@ namespace BraraRia.SalesQuote
 
                     //更新报价单明细对应行的线对线报价标准
                     XLBJDUtils.UpdateXDXLBZID(tDatabase, tSql, BJDID, "", iXLXSBJDMX_XH - 1, ref cErrorMsg);
+                    if (!string.IsNullOrEmpty(cErrorMsg))
+                        throw new Exception(cErrorMsg);
 
                     //计算同步配置
                     XLBJDUtils.SyncSpecGroupsFromQuoteDetails(tDatabase, tSession, BJDID, "", iXLXSBJDMX_XH - 1);
@@ -286,6 +288,8 @@ namespace BraraRia.SalesQuote
                     if (bInsertXlXsBjdMx)
                     {
                         XLBJDCalcUtils.CalcBJDMXAfterIns(tDatabase, tSql, BJDID, iXLXSBJDMX_XH, GetOption(100860000, "BJU002"), BJU003, GetOption(100860000, "BJU018"), tSession.UserId, tSession.UserName, ref cErrorMsg);
+                        if (!string.IsNullOrEmpty(cErrorMsg))
+                            throw new Exception(cErrorMsg);
                     }
                     
                     // The message is queued before commit; if commit throws, the catch adds the
