@@ -482,7 +482,7 @@ namespace BraraRia.SalesQuote
                                         case when (case when isnull(XLXSBJDMX_CPMLMC,' ')=' ' then isnull(C.XLXSCPML_CPMLMC,' ') else isnull(XLXSBJDMX_CPMLMC,' ') end)=' ' then 1 else 2 end as px
                                         from XLXSBJDMX
                                         left join XLXSBJXHML A on A.XLXSBJXHML_XLXHID=XLXSBJDMX_XLXHID and A.XLXSBJXHML_DYDJID=XLXSBJDMX_DYDJID
-                                        left join XLXSBJXHML B on B.XLXSBJXHML_XLXHID=XLXSBJDMX_XLXHID and XLXSBJDMX_DYDJID=' '
+                                        left join XLXSBJXHML B on B.XLXSBJXHML_XLXHID=XLXSBJDMX_XLXHID and B.XLXSBJXHML_DYDJID=' '
                                         left join XLXSCPML C on  XLXSCPML_CPMLID= (case when A.XLXSBJXHML_CPMLID is null then B.XLXSBJXHML_CPMLID else A.XLXSBJXHML_CPMLID end )
                                         left join XLXSCPML D on  D.XLXSCPML_CPMLLX='Y' and ','||D.XLXSCPML_CPMLIDS||',' like '%,'||C.XLXSCPML_CPMLID||',%'
                                         where  XLXSBJDMX_BJDID=:pBJDID
@@ -645,7 +645,7 @@ namespace BraraRia.SalesQuote
                                     left join XLXHB on XLXHB_XLXHID=XLXSBJDMX_XLXHID
                                     left join XLDYDJB on XLDYDJB_DYDJID=XLXSBJDMX_DYDJID  
                                     left join XLXSBJXHML A on A.XLXSBJXHML_XLXHID=XLXSBJDMX_XLXHID and A.XLXSBJXHML_DYDJID=XLXSBJDMX_DYDJID
-                                    left join XLXSBJXHML B on B.XLXSBJXHML_XLXHID=XLXSBJDMX_XLXHID and XLXSBJDMX_DYDJID=' '
+                                    left join XLXSBJXHML B on B.XLXSBJXHML_XLXHID=XLXSBJDMX_XLXHID and B.XLXSBJXHML_DYDJID=' '
                                     left join XLXSCPML  on  XLXSCPML_CPMLID= (case when A.XLXSBJXHML_CPMLID is null then B.XLXSBJXHML_CPMLID else A.XLXSBJXHML_CPMLID end )
                                     where XLXSBJDMX_BJDID=:pBJDID ");
             if(sValue=="<NULL>")
@@ -771,7 +771,11 @@ namespace BraraRia.SalesQuote
                     if (arrCPML.Length > 1)
                     {
                         string sBJCP = arrCPML[1].Trim();
-                        if (!string.IsNullOrEmpty(sBJCP))
+                        if (sBJCP == "<NULL>")
+                        {
+                            sWhere += " and isnull(XLXSBJDMX_BJCP,' ') = ' ' ";
+                        }
+                        else if (!string.IsNullOrEmpty(sBJCP))
                         {
                             sWhere += " and XLXSBJDMX_BJCP = '" + sBJCP.Replace("'", "''") + "' ";
                         }
@@ -1485,7 +1489,8 @@ namespace BraraRia.SalesQuote
                 sqlCommand.Add(" from XLXSBJDMX ");
                 sqlCommand.Add(" left join XLXHB on XLXHB_XLXHID=XLXSBJDMX_XLXHID ");
                 sqlCommand.Add(" left join XLDYDJB on XLDYDJB_DYDJID=XLXSBJDMX_DYDJID ");
-                sqlCommand.Add(" left join XLGGB on XLGGB_XLGGID=replace(XLXSBJDMX_XLGGID,'*','×')  and XLGGB_XLGGJDGZ = isnull(XLXHB_XLGGJDGZ,'0') ");
+                sqlCommand.Add(" left join XLXSBJXLGGTHB on XLXSBJXLGGTHB_XLGGID = XLXSBJDMX_XLGGID ");
+                sqlCommand.Add(" left join XLGGB on XLGGB_XLGGID= XLXSBJXLGGTHB_XLGGIDCH  and XLGGB_XLGGJDGZ = isnull(XLXHB_XLGGJDGZ,'0') ");
                 if (XLBJDUtils.ExistXSCPML())
                 {
                     sqlCommand.Add(" left join XLXSBJXHML XHMLA on XHMLA.XLXSBJXHML_XLXHID = XLXSBJDMX_XLXHID and XHMLA.XLXSBJXHML_DYDJID = isnull(XLXSBJDMX_DYDJID, ' ') ");
@@ -2635,7 +2640,7 @@ namespace BraraRia.SalesQuote
                 sqlCommand.ParamByName("pVID").Value = iVID;
             }
             //只计算未锁定的记录
-            sqlCommand.Add("   and XLXSBJDMX_BJSDBZ<>'Y'");
+            sqlCommand.Add("   and isnull(XLXSBJDMX_BJSDBZ,'N')<>'Y'");
 
 
             // The percentage is bound as a parameter and only spliced into the formula text as
@@ -2819,7 +2824,7 @@ namespace BraraRia.SalesQuote
                 sqlCommand.ParamByName("pVID").Value = iVID;
             }
             //只计算未锁定的记录
-            sqlCommand.Add("   and XLXSBJDMX_BJSDBZ<>'Y'");
+            sqlCommand.Add("   and isnull(XLXSBJDMX_BJSDBZ,'N')<>'Y'");
 
 
             sqlCommand.ParamByName("pUpdCPBJ").Value = CMISproConvert.StrToFloat(sTZZ);
