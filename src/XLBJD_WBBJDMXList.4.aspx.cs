@@ -35,6 +35,7 @@ namespace BraraRia.SalesQuote
             TDatabase conDB = TContextDatabases.GetDatabase("DBERP");
             SqlBuilder sql = new SqlBuilder(conDB);
 
+            conDB.BeginTrans();
             try
             {
                 // There are four merges, run from most specific to least specific. The first
@@ -172,6 +173,7 @@ namespace BraraRia.SalesQuote
 
                 //如果纬边中的选型和配置已经确定后需要更新销售协议详情表配置的相关信息
                 XLBJDUtils.SyncSpecCodesFromQuote(conDB, CurSession, wbBjdId);
+                conDB.CommitTrans();
 
             }
             catch (Exception err)
