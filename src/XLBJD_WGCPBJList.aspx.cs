@@ -603,9 +603,9 @@ namespace BraraRia.SalesQuote
         protected void chkWGCP_CheckedChanged(object sender, EventArgs e)
         {
             // Changes are written only in notified mode; in "N" mode the column is hidden, so no
-            // write happens. The row comes from SelectedIndex, not from the checkbox's own row.
+            // write happens. The row comes from the checkbox's own row, not from SelectedIndex.
             if (sWGCPTZBZ == "Y")//外购产品报价通知
-                UpdateWGCP(grdGrid.SelectedIndex);
+                UpdateWGCP(((GridViewRow)((CheckBox)sender).NamingContainer).RowIndex);
         }
 
         /// <summary>
@@ -722,7 +722,7 @@ namespace BraraRia.SalesQuote
                 sql.Add(" where 1=1  ");
                 // Only zero-price lines not yet flagged and with no price-table row are flagged;
                 // flagged lines are left as they are.
-                sql.Add(" and XLXSBJDMX_BJDID=:XLXSBJDMX_BJDID and XLXSBJDMX_JGBBJ = 0 and XLXSBJDMX_WGCPBZ<>'Y' ");
+                sql.Add(" and XLXSBJDMX_BJDID=:XLXSBJDMX_BJDID and XLXSBJDMX_JGBBJ = 0 and isnull(XLXSBJDMX_WGCPBZ,'N')<>'Y' ");
                 sql.Add(" and not exists (select 1 from XLXSJGBMX left join XLXSBJXLGGTHB on XLXSBJXLGGTHB_XLGGID=XLXSJGBMX_XLGGID where XLXSJGBMX_XLXHID=XLXSBJDMX_XLXHID and XLXSBJXLGGTHB_XLGGID=XLXSBJDMX_XLGGID ");
                 sql.Add(" and XLXSJGBMX_XLBZID=XLXSBJDMX_XLBZID and XLXSJGBMX_DYDJID = XLXSBJDMX_DYDJID and XLXSJGBMX_JGBID =:pJGFID ) ");
                 sql.ParamByName("pWHR").Value = this.tSession.UserName;
