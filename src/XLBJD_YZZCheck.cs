@@ -765,7 +765,7 @@ namespace BraraRia.SalesQuote
                     // With a kilometre quote, a metre line stored at 0.3 becomes 300.
                     SQL.Add(" else 0.0 end)<> (case when tmp.XLXSBJDMX_JLDW in('M','米') then RoundFix(" + 1000 + "*XLXSBJDYZZ0_YZZ" + sYZID.Replace("BJ", "") + ",6) ");
                     foreach (string strTMPMXDW in dcLenJLDWTD.Keys)
-                        SQL.Add(" when tmp.XLXSBJDMX_JLDW='" + strTMPMXDW + "' then RoundFix(XLXSBJDYZZ0_YZZ" + sYZID.Replace("BJ", "") + "*" + dcLenJLDWTD[strTMPMXDW] + ",6) ");
+                        SQL.Add(" when tmp.XLXSBJDMX_JLDW='" + strTMPMXDW + "' then RoundFix(" + 1000 + "*XLXSBJDYZZ0_YZZ" + sYZID.Replace("BJ", "") + "/" + dcLenJLDWTD[strTMPMXDW] + ",6) ");
                     SQL.Add(" else XLXSBJDYZZ0_YZZ" + sYZID.Replace("BJ", "") + " end) ");
                 }
                 SQL.Add("          and BJD.sumYZZ > 0 ");
@@ -919,7 +919,7 @@ namespace BraraRia.SalesQuote
                 {
                     SQL.Add(" else 0.0 end)<> (case when tmp.XLXSBJDMX_JLDW in('M','米') then RoundFix(" + 1000 + "*XLXSBJDYZZ0_YZZ" + sYZID.Replace("BJ", "") + ",6) ");
                     foreach (string strTMPMXDW in dcLenJLDWTD.Keys)
-                        SQL.Add(" when tmp.XLXSBJDMX_JLDW='" + strTMPMXDW + "' then RoundFix(XLXSBJDYZZ0_YZZ" + sYZID.Replace("BJ", "") + "*" + dcLenJLDWTD[strTMPMXDW] + ",6) ");
+                        SQL.Add(" when tmp.XLXSBJDMX_JLDW='" + strTMPMXDW + "' then RoundFix(" + 1000 + "*XLXSBJDYZZ0_YZZ" + sYZID.Replace("BJ", "") + "/" + dcLenJLDWTD[strTMPMXDW] + ",6) ");
                     SQL.Add(" else XLXSBJDYZZ0_YZZ" + sYZID.Replace("BJ", "") + " end) ");
                 }
                 SQL.Add("          and BJD.sumYZZ > 0 ");
