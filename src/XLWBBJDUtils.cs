@@ -612,7 +612,7 @@ namespace BraraRia.SalesQuote
                         //XLWBBJDMX_BZ:备注
                         SQL.Add("XLWBBJDMX_BZ, ");
                     }
-                    if (dicXLWBBJDLM.ContainsKey("A"))
+                    if (dicXLWBBJDLM.ContainsKey("A") && !sSJLY.Equals("BJWL") && !sSJLY.Equals("KHWL"))
                     {
                         //XLWBBJDMX_XLYSID:询料颜色
                         SQL.Add("XLWBBJDMX_XLYSID, ");
@@ -722,7 +722,7 @@ namespace BraraRia.SalesQuote
                     {
                         SQL.Add(string.Format("XLWBBJDNR_LMNR{0} as XLWBBJDMX_BZ,", dicXLWBBJDLM["7"]));
                     }
-                    if (dicXLWBBJDLM.ContainsKey("A"))
+                    if (dicXLWBBJDLM.ContainsKey("A") && !sSJLY.Equals("BJWL") && !sSJLY.Equals("KHWL"))
                     {
                         if (xLXSBJPZXXWBBJD.ExternalQuotePricePrecision.Equals("Y"))
                         {
