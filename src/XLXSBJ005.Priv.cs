@@ -93,7 +93,8 @@ namespace BraraRia.SalesQuote
                     {
                         // Target columns follow the order of the list. The select list built below
                         // uses the same order, which keeps columns and values aligned.
-                        SQL.Add(string.Format(",XLXSBJDJJYZ_YZZ{0}", sTJYSList[i].Trim().Replace("JZ", "")));
+                        if (!sTJYSList[i].Trim().Equals(""))
+                            SQL.Add(string.Format(",XLXSBJDJJYZ_YZZ{0}", sTJYSList[i].Trim().Replace("JZ", "")));
                     }
                     SQL.Add(") ");
                     SQL.Add("select V_XSBJJSJGB_BJDID,V_XSBJJSJGB_BJDXH");
@@ -102,7 +103,8 @@ namespace BraraRia.SalesQuote
                         // Turns factor rows into columns. Each CASE keeps only the value of its
                         // own factor, and the sum folds them into one row per quote line. A factor
                         // with no value row for the line adds 0.
-                        SQL.Add(string.Format(",sum(CASE XLXSTZYZ_YZID WHEN '{0}' THEN XLXSJGBYZZ_YZZ ELSE 0 END) as YZZ{1}", sTJYSList[i].Trim(), sTJYSList[i].Trim().Replace("JZ", "")));
+                        if (!sTJYSList[i].Trim().Equals(""))
+                            SQL.Add(string.Format(",sum(CASE XLXSTZYZ_YZID WHEN '{0}' THEN XLXSJGBYZZ_YZZ ELSE 0 END) as YZZ{1}", sTJYSList[i].Trim(), sTJYSList[i].Trim().Replace("JZ", "")));
                     }
                     // XLXSTZYZ and XLXSJGBYZZ are not joined to the line itself. Every line
                     // therefore gets the same factor values. If no factor row matches, no line
