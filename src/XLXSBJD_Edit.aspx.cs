@@ -54,6 +54,8 @@ namespace BraraRia.SalesQuote
                         // here and in the insert below.
                         SQL.Add(" and isnull(XLXSBJDMX_BJLY,' ')<>'SSJGBBJ' ");
                     }
+                    if (sBLBJCP.Contains("1"))
+                        SQL.Add(" and isnull(XLXSBJDMX_JGBBJTZ,' ') <> 'Y' ");
                     SQL.ParamByName("pBJDID").Value = sBJDID;
                     SQL.ParamByName("pstartBJDXH").Value = startBJDXH;
                     dberp.ExecSQL(SQL);
@@ -1502,12 +1504,13 @@ namespace BraraRia.SalesQuote
                         SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) in ('M', '米') and V_XSBJJSJGB_JGBJLDW='{0}' then {1} ", idlen, dlenDict[idlen]));
                         SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) = '{0}' and V_XSBJJSJGB_JGBJLDW in ('Km', '千米') then 1000.0/{1} ", idlen, dlenDict[idlen]));
                         SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) = '{0}' and V_XSBJJSJGB_JGBJLDW in ('M', '米') then 1.0/{1} ", idlen, dlenDict[idlen]));
+                        foreach (string dlen2 in dlenDict.Keys)
+                            SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) = '{0}' and V_XSBJJSJGB_JGBJLDW='{1}' then 1.0*{2}/{3} ", idlen, dlen2, dlenDict[dlen2], dlenDict[idlen]));
                         strSQL = strSQL + "'" + idlen + "',";
                     }
                     strSQL = strSQL.TrimEnd(',');
                     strSQL += ")";
-                    // Two packaged units are treated as the same, with factor 1.0, even when their
-                    // lengths differ.
+                    // Two packaged units get the ratio of their lengths from the loop above.
                     SQL.Add("             when upper(V_XSBJJSJGB_CLQDJLDW) in " + strSQL + " and V_XSBJJSJGB_JGBJLDW in " + strSQL + " then 1.0");
                     SQL.Add("             when upper(V_XSBJJSJGB_CLQDJLDW) in ('T', '吨') and V_XSBJJSJGB_JGBJLDW in ('Kg', '千克', '公斤') then 0.001");
                     SQL.Add("             when upper(V_XSBJJSJGB_CLQDJLDW) in ('KG', '千克', '公斤') and V_XSBJJSJGB_JGBJLDW in ('T', '吨') then 1000.0");
@@ -1535,9 +1538,9 @@ namespace BraraRia.SalesQuote
 
                             SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) in ('KG', '千克', '公斤') and V_XSBJJSJGB_JGBJLDW='{0}' then {1}*V_XSBJJSJGB_CLZL/1000.0 ", idlen, dlenDict[idlen]));
                             SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) in ('T', '吨') and V_XSBJJSJGB_JGBJLDW='{0}' then {1}*V_XSBJJSJGB_CLZL/1000.0/1000.0 ", idlen, dlenDict[idlen]));
-                            // These branches divide by CLZL without a zero guard.
-                            SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) = '{0}' and V_XSBJJSJGB_JGBJLDW in ('KG', '千克', '公斤') then 1000.0/V_XSBJJSJGB_CLZL/{1} ", idlen, dlenDict[idlen]));
-                            SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) = '{0}' and V_XSBJJSJGB_JGBJLDW in ('T', '吨') then 1000.0*1000.0/V_XSBJJSJGB_CLZL/{1} ", idlen, dlenDict[idlen]));
+                            // In these branches a CLZL of 0 yields 0.
+                            SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) = '{0}' and V_XSBJJSJGB_JGBJLDW in ('KG', '千克', '公斤') then (case when V_XSBJJSJGB_CLZL = 0 then 0 else 1000.0/V_XSBJJSJGB_CLZL/{1} end) ", idlen, dlenDict[idlen]));
+                            SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) = '{0}' and V_XSBJJSJGB_JGBJLDW in ('T', '吨') then (case when V_XSBJJSJGB_CLZL = 0 then 0 else 1000.0*1000.0/V_XSBJJSJGB_CLZL/{1} end) ", idlen, dlenDict[idlen]));
                         }
                     }
                     else if (sBJU003.ToUpper().Equals("米") || sBJU003.ToUpper().Equals("M"))
@@ -1557,8 +1560,8 @@ namespace BraraRia.SalesQuote
 
                             SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) in ('KG', '千克', '公斤') and V_XSBJJSJGB_JGBJLDW='{0}' then {1}*V_XSBJJSJGB_CLZL ", idlen, dlenDict[idlen]));
                             SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) in ('T', '吨') and V_XSBJJSJGB_JGBJLDW='{0}' then {1}*V_XSBJJSJGB_CLZL/1000.0 ", idlen, dlenDict[idlen]));
-                            SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) = '{0}' and V_XSBJJSJGB_JGBJLDW in ('KG', '千克', '公斤') then 1/V_XSBJJSJGB_CLZL/{1} ", idlen, dlenDict[idlen]));
-                            SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) = '{0}' and V_XSBJJSJGB_JGBJLDW in ('T', '吨') then 1000.0/V_XSBJJSJGB_CLZL/{1} ", idlen, dlenDict[idlen]));
+                            SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) = '{0}' and V_XSBJJSJGB_JGBJLDW in ('KG', '千克', '公斤') then (case when V_XSBJJSJGB_CLZL = 0 then 0 else 1/V_XSBJJSJGB_CLZL/{1} end) ", idlen, dlenDict[idlen]));
+                            SQL.Add(string.Format(" when upper(V_XSBJJSJGB_CLQDJLDW) = '{0}' and V_XSBJJSJGB_JGBJLDW in ('T', '吨') then (case when V_XSBJJSJGB_CLZL = 0 then 0 else 1000.0/V_XSBJJSJGB_CLZL/{1} end) ", idlen, dlenDict[idlen]));
                         }
                     }
                     // Any other unit converts with 1.0 only when both sides are the same and are
@@ -1613,6 +1616,8 @@ namespace BraraRia.SalesQuote
                     SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) in ('M', '米') and XLXSBJDMX_JLDW='{0}' then {1} ", idlen, dlenDict[idlen]));
                     SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) = '{0}' and XLXSBJDMX_JLDW in ('Km', '千米') then 1000.0/{1} ", idlen, dlenDict[idlen]));
                     SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) = '{0}' and XLXSBJDMX_JLDW in ('M', '米') then 1.0/{1} ", idlen, dlenDict[idlen]));
+                    foreach (string dlen2 in dlenDict.Keys)
+                        SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) = '{0}' and XLXSBJDMX_JLDW='{1}' then 1.0*{2}/{3} ", idlen, dlen2, dlenDict[dlen2], dlenDict[idlen]));
                     strSQL = strSQL + "'" + idlen + "',";
                 }
                 strSQL = strSQL.TrimEnd(',');
@@ -1639,8 +1644,8 @@ namespace BraraRia.SalesQuote
 
                         SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) in ('KG', '千克', '公斤') and XLXSBJDMX_JLDW='{0}' then {1}*V_XSBJJSJGB_CLZL/1000.0 ", idlen, dlenDict[idlen]));
                         SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) in ('T', '吨') and XLXSBJDMX_JLDW='{0}' then {1}*V_XSBJJSJGB_CLZL/1000.0/1000.0 ", idlen, dlenDict[idlen]));
-                        SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) = '{0}' and XLXSBJDMX_JLDW in ('KG', '千克', '公斤') then 1000.0/V_XSBJJSJGB_CLZL/{1} ", idlen, dlenDict[idlen]));
-                        SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) = '{0}' and XLXSBJDMX_JLDW in ('T', '吨') then 1000.0*1000.0/V_XSBJJSJGB_CLZL/{1} ", idlen, dlenDict[idlen]));
+                        SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) = '{0}' and XLXSBJDMX_JLDW in ('KG', '千克', '公斤') then (case when V_XSBJJSJGB_CLZL = 0 then 0 else 1000.0/V_XSBJJSJGB_CLZL/{1} end) ", idlen, dlenDict[idlen]));
+                        SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) = '{0}' and XLXSBJDMX_JLDW in ('T', '吨') then (case when V_XSBJJSJGB_CLZL = 0 then 0 else 1000.0*1000.0/V_XSBJJSJGB_CLZL/{1} end) ", idlen, dlenDict[idlen]));
                     }
                 }
                 else if (sBJU003.ToUpper().Equals("米") || sBJU003.ToUpper().Equals("M"))
@@ -1660,8 +1665,8 @@ namespace BraraRia.SalesQuote
 
                         SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) in ('KG', '千克', '公斤') and XLXSBJDMX_JLDW='{0}' then {1}*V_XSBJJSJGB_CLZL ", idlen, dlenDict[idlen]));
                         SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) in ('T', '吨') and XLXSBJDMX_JLDW='{0}' then {1}*V_XSBJJSJGB_CLZL/1000.0 ", idlen, dlenDict[idlen]));
-                        SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) = '{0}' and XLXSBJDMX_JLDW in ('KG', '千克', '公斤') then 1/V_XSBJJSJGB_CLZL/{1} ", idlen, dlenDict[idlen]));
-                        SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) = '{0}' and XLXSBJDMX_JLDW in ('T', '吨') then 1000.0/V_XSBJJSJGB_CLZL/{1} ", idlen, dlenDict[idlen]));
+                        SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) = '{0}' and XLXSBJDMX_JLDW in ('KG', '千克', '公斤') then (case when V_XSBJJSJGB_CLZL = 0 then 0 else 1/V_XSBJJSJGB_CLZL/{1} end) ", idlen, dlenDict[idlen]));
+                        SQL.Add(string.Format(" when upper(V_XSBJJSJGB_JGBJLDW) = '{0}' and XLXSBJDMX_JLDW in ('T', '吨') then (case when V_XSBJJSJGB_CLZL = 0 then 0 else 1000.0/V_XSBJJSJGB_CLZL/{1} end) ", idlen, dlenDict[idlen]));
                     }
                 }
                 SQL.Add("             when upper(V_XSBJJSJGB_JGBJLDW)=upper(XLXSBJDMX_JLDW) and upper(V_XSBJJSJGB_JGBJLDW) not in ('M','KM','米','千米','KG','T','千克','公斤','吨') ");
