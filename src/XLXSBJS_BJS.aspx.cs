@@ -381,7 +381,7 @@ namespace BraraRia.SalesQuote
                 quoteToolButton.Enabled = ControlState == TControlState.Edit
                 && _CurWorkFlow.Awaiter.IndexOf("," + CurSession.UserId + ",") >= 0 && Master.CanEdit;
 
-                btnMXOper.Enabled = ControlState == TControlState.Edit
+                btnMXOper.Enabled = btnMXOper.Enabled && ControlState == TControlState.Edit
                     && _CurWorkFlow.Awaiter.IndexOf("," + CurSession.UserId + ",") >= 0 && Master.CanEdit;
 
                 btnPriceHistory.Enabled = ControlState == TControlState.Edit;
