@@ -394,7 +394,7 @@ namespace BraraRia.SalesQuote
                 if (e.EventFieldName.Equals("XLWBBJDMX_XLXHID") || e.EventFieldName.Equals("XLWBBJDMX_XLGGID") || e.EventFieldName.Equals("XLWBBJDMX_XLBZID") || e.EventFieldName.Equals("XLWBBJDMX_DYDJID"))
                 {
                     sXLXHID = e.RowData["XLWBBJDMX_XLXHID"].ToString().Trim().Replace("(*)", "").Replace("(**)", "");
-                    sXLGGID = e.RowData["XLWBBJDMX_XLGGID"].ToString().Trim().Replace("(*)", "");
+                    sXLGGID = e.RowData["XLWBBJDMX_XLGGID"].ToString().Trim().Replace("(*)", "").Replace("(**)", "");
                     // The flag is split at '|' before the markers are stripped, because the
                     // display form is "ID|name".
                     sXLBZID = e.RowData["XLWBBJDMX_XLBZID"].ToString().Trim().Split('|')[0].Trim().Replace("(*)", "").Replace("(**)", "");
