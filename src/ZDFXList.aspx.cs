@@ -417,8 +417,9 @@ namespace BraraRia.SalesQuote
             // 根据查询条件初始化实体类相关属性
             InitEntityByCondition();
 
+            QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(100860068);
             string sZDLX = CurQueryEntity.FieldByName("ZDLX").Value.Trim();
-            if (sZDLX.Equals("") || sZDLX.Contains("4"))
+            if (sZDLX.Equals("") && entityPZ.ProjectNameSuffixField == "Y" || sZDLX.Contains("4"))
             {
                 if (txtCZCFGS.Value <= 0)
                 {
@@ -426,7 +427,7 @@ namespace BraraRia.SalesQuote
                     return;
                 }
             }
-            if (sZDLX.Equals("") || sZDLX.Contains("5"))
+            if (sZDLX.Equals("") && entityPZ.ProductField == "Y" || sZDLX.Contains("5"))
             {
                 if (txtCPCFGS.Value <= 0)
                 {
@@ -439,7 +440,7 @@ namespace BraraRia.SalesQuote
                     return;
                 }
             }
-            if (sZDLX.Equals("") || sZDLX.Contains("6"))
+            if (sZDLX.Equals("") && entityPZ.ProductQuantityField == "Y" || sZDLX.Contains("6"))
             {
                 if (txtCPSLCFGS.Value <= 0)
                 {
@@ -447,7 +448,7 @@ namespace BraraRia.SalesQuote
                     return;
                 }
             }
-            if (sZDLX.Equals("") || sZDLX.Contains("16"))
+            if (sZDLX.Equals("") && ZDFXPZHelper.IsGGSLCFEnabled() || sZDLX.Contains("16"))
             {
                 if (txtGGSLCFGS.Value <= 0)
                 {
@@ -455,7 +456,7 @@ namespace BraraRia.SalesQuote
                     return;
                 }
             }
-            if (sZDLX.Equals("") || sZDLX.Contains("7"))
+            if (sZDLX.Equals("") && entityPZ.ModelSpecField == "Y" || sZDLX.Contains("7"))
             {
                 if (txtXHGGCFBL.Value <= 0)
                 {
@@ -839,7 +840,7 @@ namespace BraraRia.SalesQuote
             // also need the base value to be non-empty. Comma wrapping keeps codes such as 1 and
             // 16 apart.
             Boolean IsTXYCFXZ = (sfTXYXZ && !p_BZBJDH_KHMC.Equals("")
-                                        && ("," + sZDLX + ",").Contains(",1,"));
+                                        && (sZDLX.Equals("") || ("," + sZDLX + ",").Contains(",1,")));
             Boolean IsKHMCCF = (sZDLX.Equals("") || ("," + sZDLX + ",").Contains(",2,")) 
                             && !p_BZBJDH_KHMC.Equals("")
                             && ("," + sZDYY + ",").Contains(",2,");
@@ -1542,9 +1543,9 @@ namespace BraraRia.SalesQuote
             }
             if (!CurQueryEntity.FieldByName("BACKRQ").Value.Trim().Equals(""))
             {
-                // Keeps rows whose filing period is stored with the start date on or after the
-                // given date and the end date on or before it.
-                sb.AppendLine(" and YXXM_BARQS>=:pBARQ and YXXM_BARQZ<=:pBARQ ");
+                // Keeps rows whose filing period is stored with the start date on or before the
+                // given date and the end date on or after it.
+                sb.AppendLine(" and YXXM_BARQS<=:pBARQ and YXXM_BARQZ>=:pBARQ ");
                 entity.Param.Add("pBARQ", CMISproConvert.StrToDateTime(CurQueryEntity.FieldByName("BACKRQ").Value.Trim()));
             }
             #endregion
