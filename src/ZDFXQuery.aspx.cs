@@ -255,7 +255,10 @@ namespace BraraRia.SalesQuote
             {
                 txtBZBJDH.Enabled = true;
             }
-            HidZDYY.Text = sZDYY;
+            if (!IsPostBack)
+            {
+                HidZDYY.Text = sZDYY;
+            }
         }
     }
 }
