@@ -433,6 +433,23 @@ namespace SalesQuote.Tests
             page.Post(new Dictionary<string, string> { { "ctl00$MainContent$ContentGrid$sel", "0" }, { "__GTCONFIRM", "IsQD=Y" } }, button: "btnSCDRNR");
             Assert.Contains("已经导入报价单", page.Message());
         }
+
+        /// <summary>A material-code sheet with a colour column makes its lines; the colour comes from the material.</summary>
+        [Fact]
+        public void AMaterialSheetWithAColourColumnMakesItsLines()
+        {
+            string q = Db.UniquePrefix("QB"), w = Db.UniquePrefix("W"), wl = Db.UniquePrefix("WL"), xh = Db.UniquePrefix("XH");
+            Db.Exec("insert into XLWBBJDML (XLWBBJDML_BJDID, XLWBBJDML_WBBJDID, XLWBBJDML_SJLY, XLWBBJDML_NRHHS, XLWBBJDML_NRHHZ) values (:b, :w, 'BJWL', 1, 1)", "b", q, "w", w);
+            Db.Exec("insert into XLWBBJDLM (XLWBBJDLM_BJDID, XLWBBJDLM_WBBJDID, XLWBBJDLM_LMBH, XLWBBJDLM_LMMC, XLWBBJDLM_ZDLMLX) values (:b, :w, '02', '颜色', 'A')", "b", q, "w", w);
+            Db.Exec("insert into XLWBBJDNR (XLWBBJDNR_BJDID, XLWBBJDNR_WBBJDID, XLWBBJDNR_DRHH, XLWBBJDNR_LMNR01, XLWBBJDNR_LMNR02) values (:b, :w, 1, :m, '红')", "b", q, "w", w, "m", wl);
+            Db.Exec("insert into XLXLB (XLXLB_WLID, XLXLB_XLXHID, XLXLB_XLGGID, XLXLB_XLBZID, XLXLB_DYDJID, XLXLB_XLYSID) values (:m, :x, '3*95', ' ', '0.6/1kV', 'R')", "m", wl, "x", xh);
+            string err = "";
+            Assert.True(XLBJDUtils.DobtnWBBJDMX_Click(w, q, new Dictionary<string, string>(), new BraraRia.N_MISPRO.CMISproSession(), "", "", ref err), err);
+            DataTable mx = Lines(q, w);
+            Assert.Equal(1, mx.Rows.Count);
+            Assert.Equal(xh, Cell(mx, 0, "XLWBBJDMX_XLXHID"));
+            Assert.Equal("R", Cell(mx, 0, "XLWBBJDMX_XLYSID"));
+        }
         #endregion
 
         #region rules (module statics)
