@@ -525,6 +525,19 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void ACategoryPriceFormulaKeepsItsThousand()
+        {
+            // The category prices by formula (TZQCPBJGS): a list price a km quoted a metre, 100 / 1000 = 0.1.
+            Exec("update XLXSBJFL set XLXSBJFL_TZQCPBJGS = 'JGBBJ/1000' where XLXSBJFL_BJFLID = :c", "c", Cat);
+            string id = SavedQuote(100, 10);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnEdit");
+            page.Post(new Dictionary<string, string> { { "txtBJSL", "10|N,N,N" }, { "txtPLSZAll", "Y" } }, button: "btnRefreshBJSL");
+            page.AssertNoError();
+            Assert.Equal(0.1, Num(Db.Value("select XLXSBJDMX_CPBJ from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id)));
+        }
+
+        [Fact]
         public void ABillTypeChangeRepricesTheLines()
         {
             // Bill type P adds 5% to lines of this category.
