@@ -273,6 +273,19 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void RateUpOnACheckedUnsavedLineLeavesTheSavedLines()
+        {
+            string id = SavedQuote(100, 10);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnEdit");
+            AddLine(page, "VV", "2*4", price: 50, quantity: 5);
+            // Only the new line is checked; it has no line number yet, so no saved line is repriced.
+            page.Post(new Dictionary<string, string> { { "QuoteDetailGrid$chk", "1" }, { "UpwardRateField", "20" }, { "txtPLSZAll", "N" } }, button: "btnRefreshBJSF");
+            page.AssertNoError();
+            Assert.Equal(100, Num(Db.Value("select XLXSBJDMX_CPBJ from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id)));
+        }
+
+        [Fact]
         public void MenusOpenTheirPagesWithTheQuote()
         {
             Exec("update XLXSBJFL set XLXSBJFL_TZCLHQ = 'Y' where XLXSBJFL_BJFLID = :c", "c", Cat);   // fetches its own material prices
