@@ -286,6 +286,20 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void TheCardOpensWhenAFactorHasNoLimits()
+        {
+            Exec("update XLXSTZYZ set XLXSTZYZ_TJBZDYZZ = null, XLXSTZYZ_TJBZXYZZ = null where XLXSTZYZ_YZID = 'BJ01'");
+            try
+            {
+                NewQuote();
+            }
+            finally
+            {
+                Exec("update XLXSTZYZ set XLXSTZYZ_TJBZDYZZ = 0, XLXSTZYZ_TJBZXYZZ = 0 where XLXSTZYZ_YZID = 'BJ01'");
+            }
+        }
+
+        [Fact]
         public void MenusOpenTheirPagesWithTheQuote()
         {
             Exec("update XLXSBJFL set XLXSBJFL_TZCLHQ = 'Y' where XLXSBJFL_BJFLID = :c", "c", Cat);   // fetches its own material prices
