@@ -145,6 +145,21 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void ProcessedMaterialBreakdownStoresTheShownBasePrices()
+        {
+            var q = NewQuote();
+            var page = new WebPage().Get("/src/XLBJD_JGFLDInfo.aspx?BJCLID=" + q.Processed + "&BJDID=" + q.Id + "&CLVID=1&ZZSL=13&CLJG=0&HSJG=0&WSJGF=0&HSJGF=0"
+                + "&JCCLJG=50&JCHSJG=56&JGBL1=1&JGYBJCLID1=" + q.Copper);
+            page.Post(new Dictionary<string, string> { { "txtJGLWSJGF", "100" } }, eventTarget: page.FieldName("txtJGLWSJGF"));
+            page.Post(button: "btnQR");
+            DataRow row = Db.Row("select V_XLXSBJDCLHQ_WSJG,V_XLXSBJDCLHQ_WSJG1,V_XLXSBJDCLHQ_HSJG1 from V_XLXSBJDCLHQ where V_XLXSBJDCLHQ_BJDID=:p and V_XLXSBJDCLHQ_BJCLID=:c",
+                "p", q.Id, "c", q.Processed);
+            Assert.Equal(150.0, Db.Num(row[0]), 4);                                 // 100 + 50*1
+            Assert.Equal(50.0, Db.Num(row[1]), 4);                                  // the base prices shown, not 0
+            Assert.Equal(56.0, Db.Num(row[2]), 4);
+        }
+
+        [Fact]
         public void GoodsPricesOfTheQuoteConvertAndListOneMaterial()
         {
             var q = NewQuote();
