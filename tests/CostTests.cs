@@ -160,6 +160,21 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void PriceAdjustmentOfAQuoteWithNoStoredPricesIsSaved()
+        {
+            var q = NewQuote();
+            Db.Exec("delete from XLXSBJDCLHQ where XLXSBJDCLHQ_BJDID=:p", "p", q.Id);
+            var page = new WebPage().Get(AdjustUrl(q));
+            int row = GridRow(page, "DetailGrid", q.Copper);
+            page.Post(new Dictionary<string, string> { { "DetailGrid$" + row + "$CLJG", "100" } });
+            page.Post(button: "btnOK");
+            page.Post(new Dictionary<string, string> { { "__GTCONFIRM", "IsQD=Y" } }, button: "btnOK");
+            page.AssertNoError();
+            Assert.Equal(100.0, Db.Num(Db.Row("select XLXSBJDCLHQ_WSJG from XLXSBJDCLHQ where XLXSBJDCLHQ_BJDID=:p and XLXSBJDCLHQ_BJCLID=:c",
+                "p", q.Id, "c", q.Copper)[0]), 4);
+        }
+
+        [Fact]
         public void GoodsPricesOfTheQuoteConvertAndListOneMaterial()
         {
             var q = NewQuote();
