@@ -120,6 +120,21 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void BatchRaiseByPercentRepricesALineWithoutLockFlag()
+        {
+            string q = P + "Q";
+            AddQuote(q, DateTime.Today);
+            AddLine(q, 1, P + "M1", P + "G1", 10, 100, 1000);
+            Db.Exec("update XLXSBJDMX set XLXSBJDMX_BJSDBZ=null where XLXSBJDMX_BJDID=:q", "q", q);
+
+            var list = new WebPage().Get(PltjUrl(q));
+            list.Post(new Dictionary<string, string> { { "txtPLSZAll", "C" }, { "txtBJSF", "10" } }, button: "btnRefreshBJSF");
+            list.AssertNoError();
+            bool um = Db.Value("select XLXSBJPZ_BJSFTJFS from XLXSBJPZ where XLXSBJPZ_MDID=100860000") == "UM";
+            Assert.Equal(um ? 110.00 : 111.11, Db.Num(Db.Value("select XLXSBJDMX_CPBJ from XLXSBJDMX where XLXSBJDMX_BJDID=:q and XLXSBJDMX_XH=1", "q", q)), 6);
+        }
+
+        [Fact]
         public void BatchFactorFromItsDialogIsWrittenOnTheTickedLinesOnly()
         {
             string q = P + "Q", cat = P + "F";
