@@ -16,7 +16,7 @@
   </asp:TableRow>
   <asp:TableRow>
     <asp:TableCell><gt:gtLabel ID="GtLabel7" runat="server" Text="查价会员" /></asp:TableCell>
-    <asp:TableCell><gt:gtComboBox ID="cbxHY" runat="server" /></asp:TableCell>
+    <asp:TableCell><gt:gtComboBox ID="cbxHY" runat="server" QueryField="CJHY" /></asp:TableCell>
   </asp:TableRow>
   <asp:TableRow>
     <asp:TableCell><gt:gtLabel ID="GtLabel3" runat="server" Text="查价日期始" /></asp:TableCell>
