@@ -144,9 +144,11 @@ namespace BraraRia.SalesQuote
               ShowMessage("报价单已反馈，不允许删除！");
               return false;
           }
-          // This runs only after both checks pass, just before the base delete handling.
+          if (!base.Master_BeforeDeleteAction(sender, e))
+              return false;
+          // This runs only after both checks and the base delete check pass.
           XLBJDUtils.UpdateTJBZ(txtBJDID.Text.Trim(), "Delete");
-          return base.Master_BeforeDeleteAction(sender, e);
+          return true;
       }
 
       protected override void Grid_RowDataBound(object sender, GridViewRowEventArgs e)
