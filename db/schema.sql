@@ -15,7 +15,7 @@
 -- The V_* tables are the module's work tables (rows keyed by a per-run id), plain tables here, not views.
 
 -- Framework tables the module reads.
--- Active modules: XLBJDInfo.14.cs reads "select AMID,AMNAME from ACTIVEMODULE where AMSTDMD=..."; AMID is the
+-- Active modules: XLBJDInfo.PriceTableLookup.cs reads "select AMID,AMNAME from ACTIVEMODULE where AMSTDMD=..."; AMID is the
 -- active module's id, AMSTDMD the standard module it derives from.
 create table activemodule (
   amid integer not null primary key,

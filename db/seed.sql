@@ -18,7 +18,7 @@ insert into MODULEOPTION (MOMDID, MOCODE, MOVALUE) values (100860043, 'BJU069', 
 
 -- The quote's price factors BJ01-BJ20 (XLXSTZYZ_MXBH 'BJD'): the quote card lays out its detail grid's factor columns
 -- TZYZ_BJ01..TZYZ_BJ20 from them and reads their limits (TJBZDYZZ/TJBZXYZZ, not null) on every load
--- (XLBJDInfo.5.cs ApplyQuoteCategoryLayout, XLBJDInfo.19.cs LoadPriceItemData); without them the card does not open. Each counts
+-- (XLXSBJInfo.aspx.cs ApplyQuoteCategoryLayout, XLBJDInfo.CostAndFactorRows.cs LoadPriceItemData); without them the card does not open. Each counts
 -- as itself in a line's price (XLXSTZYZ_TJYZID, read by CalcField_JGBBJ_TZCL) and adds its percentage ('JD').
 -- TJLX '1' (a plain factor): the lines' recalculation after a factor change (XLBJDUtils.UpdateBJDMX, behind the batch
 -- adjustment XLBJD_PLTJList) prices with factors of TJLX '1' only. TJYS ' ' (no range type): the batch menus (PLTJ's

@@ -20,8 +20,8 @@ namespace BraraRia.SalesQuote
         /// <summary>
         /// 明细表格 QuoteDetailGrid 的计算字段事件：依次交给各 CalcField_ 处理，
         /// 每个只处理自己的 e.EventFieldName(颜色；产品报价与报价数量；表价、因子、调整等其余字段)。
-        /// amountColumnKeys(有金额列的因子，表格里金额列紧跟因子列)取自 SalesAmountBox，同建表格列时(XLBJDInfo.4.aspx.cs)；
-        /// 报价分类、选项、行的单位/数量/锁定与因子值先取好，同新增行(XLBJDInfo.10.cs)与 CalcRow(XLBJDInfo.21.cs)
+        /// amountColumnKeys(有金额列的因子，表格里金额列紧跟因子列)取自 SalesAmountBox，同建表格列时(XLBJDInfo.GridSetup.aspx.cs)；
+        /// 报价分类、选项、行的单位/数量/锁定与因子值先取好，同新增行(XLBJDInfo.NewDetailRow.cs)与 CalcRow(XLBJDInfo.CostExportAndCalcRow.cs)
         /// </summary>
         protected void QuoteDetailGrid_CalculateField(object sender, BraraRia.N_CONTROL.CalculateFieldEventArgs e)
         {
