@@ -169,7 +169,7 @@ namespace BraraRia.SalesQuote
                         // each line from the header values, options BJU003 and BJU018, and the
                         // category's material settings, so they match the current factors before
                         // CalcRow.
-                        Dictionary<string,double> ResultRecord=XLBJDUtils.GetBJDMXBaseJG(txtBJDID.Text.Trim(),QuoteDate.Text.Trim(),BaseQuoteCheck.Checked,SalesDecimalPlaces,CopperPrice.Value.ToString().Trim(),AccumulatedAmount.Value.ToString().Trim(),GetOption(100860000,"BJU003"),GetOption(100860000,"BJU018"),InstitutionCombo.SelectedValue.Trim(),txtBJLY.Text.Trim(),ClassIdList.Text.Trim(),CategoryCombo.SelectedValue.Trim(),BJDHQLY,BJFLbTZCLHQ,TBJCLID,LBJCLID,BJMXZDXLXBH,BJMXZDXLGGID,BJMXZDXLBZID,BJMXZDXLDYDJID,BJMXZDXLJLDW,BJMXZDXLBJLY,BJMXZDXLWGCPBZ,BJMXZDXLJGBBJ,BJMXZDXLJGBJJ,BJMXZDXLCLCB,BJMXZDXLBJDHQCLCB);
+                        Dictionary<string,double> ResultRecord=XLBJDUtils.GetBJDMXBaseJG(txtBJDID.Text.Trim(),QuoteDate.Text.Trim(),BaseQuoteCheck.Checked,SalesDecimalPlaces,CopperPrice.Value.ToString().Trim(),AluminumPrice.Value.ToString().Trim(),GetOption(100860000,"BJU003"),GetOption(100860000,"BJU018"),InstitutionCombo.SelectedValue.Trim(),txtBJLY.Text.Trim(),ClassIdList.Text.Trim(),CategoryCombo.SelectedValue.Trim(),BJDHQLY,BJFLbTZCLHQ,TBJCLID,LBJCLID,BJMXZDXLXBH,BJMXZDXLGGID,BJMXZDXLBZID,BJMXZDXLDYDJID,BJMXZDXLJLDW,BJMXZDXLBJLY,BJMXZDXLWGCPBZ,BJMXZDXLJGBBJ,BJMXZDXLJGBJJ,BJMXZDXLCLCB,BJMXZDXLBJDHQCLCB);
                         MYDR["XLXSBJDMX_CLCB"]=ResultRecord["XLXSBJDMX_CLCB"];
                         MYDR["XLXSBJDMX_JGBJJ"]=ResultRecord["XLXSBJDMX_JGBJJ"];
                         MYDR["XLXSBJDMX_JGBBJ"]=ResultRecord["XLXSBJDMX_JGBBJ"];

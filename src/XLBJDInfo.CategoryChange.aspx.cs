@@ -365,9 +365,9 @@ namespace BraraRia.SalesQuote
                         if (!YFYZ.Equals(""))
                         {
                             YFYZ = YFYZ.Split('|')[0];
-                            // This factor uses region, copper price and accumulated amount from
+                            // This factor uses region, copper price and aluminium price from
                             // hidden fields rather than the detail row, except for the model.
-                            EC3D = XLBJDUtils.GetYFYZZ(YFYZ, this.RegionIdField.Value, HXH, this.CopperPrice.Value, this.AccumulatedAmount.Value);
+                            EC3D = XLBJDUtils.GetYFYZZ(YFYZ, this.RegionIdField.Value, HXH, this.CopperPrice.Value, this.AluminumPrice.Value);
                             foreach (string key in EC3D.Keys)
                             {
                                 strING = key;

@@ -717,7 +717,7 @@ namespace BraraRia.SalesQuote
                         p.AddString("TBJCLID", finfo.SubstituteMaterialId);
                         p.AddString("LBJCLID", finfo.LinkedMaterialId);
                         p.AddString("TJ", CopperPrice.Value.ToString());
-                        p.AddString("LJ", AccumulatedAmount.Value.ToString());
+                        p.AddString("LJ", AluminumPrice.Value.ToString());
                         p.AddString("CPBJMRXSWS", finfo.ProductQuoteDecimals);
                         p.AddString("XSYXJ", finfo.ShowIsOrdinal);
                         p.AddString("XSYZ", finfo.ShowVerify);
@@ -757,7 +757,7 @@ namespace BraraRia.SalesQuote
                         p.AddString("TBJCLID", finfo.SubstituteMaterialId);
                         p.AddString("LBJCLID", finfo.LinkedMaterialId);
                         p.AddString("TJ", CopperPrice.Value.ToString());
-                        p.AddString("LJ", AccumulatedAmount.Value.ToString());
+                        p.AddString("LJ", AluminumPrice.Value.ToString());
                         p.AddString("CPBJMRXSWS", finfo.ProductQuoteDecimals);
                         base.OpenDialogClickBtn(p, RefreshCostButton.ClientID.ToString());
                     }

@@ -106,7 +106,7 @@ namespace BraraRia.SalesQuote
             oPageParams.AddString("TBJCLID", oBJFLXX.SubstituteMaterialId);
             oPageParams.AddString("LBJCLID", oBJFLXX.LinkedMaterialId);
             oPageParams.AddString("TJ", CopperPrice.Value.ToString());
-            oPageParams.AddString("LJ", AccumulatedAmount.Value.ToString());
+            oPageParams.AddString("LJ", AluminumPrice.Value.ToString());
             oPageParams.AddString("CPBJMRXSWS", oBJFLXX.ProductQuoteDecimals);
             oPageParams.AddString("JYF", oBJFLXX.ProcessingFee);
             oPageParams.AddString("YSJDID", BudgetNodeCombo.SelectedValue.Trim());

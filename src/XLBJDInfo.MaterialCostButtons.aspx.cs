@@ -59,7 +59,7 @@ namespace BraraRia.SalesQuote
                     pp.AddString("TBJCLID",    bjflXx.SubstituteMaterialId);
                     pp.AddString("LBJCLID",    bjflXx.LinkedMaterialId);
                     pp.AddString("TJ",         CopperPrice.Value.ToString());
-                    pp.AddString("LJ",         AccumulatedAmount.Value.ToString());
+                    pp.AddString("LJ",         AluminumPrice.Value.ToString());
                     pp.AddString("JCLLX",      bjflXx.QuoteBaseMaterialType);
                     pp.AddString("LJJCLLX",    bjflXx.AccessoryMaterialType);
                     pp.AddString("BJLY",       txtBJLY.Text.Trim());
@@ -103,7 +103,7 @@ namespace BraraRia.SalesQuote
                         pp.AddString("TBJCLID",    bjflXx.SubstituteMaterialId);
                         pp.AddString("LBJCLID",    bjflXx.LinkedMaterialId);
                         pp.AddString("TJ",         CopperPrice.Value.ToString());
-                        pp.AddString("LJ",         AccumulatedAmount.Value.ToString());
+                        pp.AddString("LJ",         AluminumPrice.Value.ToString());
                         pp.AddString("JCLLX",      bjflXx.QuoteBaseMaterialType);
                         pp.AddString("LJJCLLX",    bjflXx.AccessoryMaterialType);
                         pp.AddString("BJLY",       txtBJLY.Text.Trim());
@@ -163,7 +163,7 @@ namespace BraraRia.SalesQuote
                         pp.AddString("TBJCLID",       bjflXx.SubstituteMaterialId);
                         pp.AddString("LBJCLID",       bjflXx.LinkedMaterialId);
                         pp.AddString("TJ",            CopperPrice.Value.ToString());
-                        pp.AddString("LJ",            AccumulatedAmount.Value.ToString());
+                        pp.AddString("LJ",            AluminumPrice.Value.ToString());
                         pp.AddString("JCLLX",         bjflXx.QuoteBaseMaterialType);
                         pp.AddString("LJJCLLX",       bjflXx.AccessoryMaterialType);
                         pp.AddString("BJLY",          txtBJLY.Text.Trim());
@@ -201,7 +201,7 @@ namespace BraraRia.SalesQuote
                 pp.AddString("TBJCLID",    bjflXx.SubstituteMaterialId);
                 pp.AddString("LBJCLID",    bjflXx.LinkedMaterialId);
                 pp.AddString("TJ",         CopperPrice.Value.ToString());
-                pp.AddString("LJ",         AccumulatedAmount.Value.ToString());
+                pp.AddString("LJ",         AluminumPrice.Value.ToString());
                 base.OpenDialog(pp);
             }
         }

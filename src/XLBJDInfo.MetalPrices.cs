@@ -206,7 +206,7 @@ namespace BraraRia.SalesQuote
             Dictionary<string, string> dicRet = GetMetalPricesByDate(QuoteDate.Text, CategoryCombo.SelectedValue.Trim(), BaseQuoteCheck.Checked, InstitutionCombo.SelectedValue.Trim());
             // An empty or unreadable price becomes 0 instead of raising an error.
             CopperPrice.Value = Utility.CMISproConvert.StrToFloat(dicRet["TJ"], 0);
-            AccumulatedAmount.Value = Utility.CMISproConvert.StrToFloat(dicRet["LJ"], 0);
+            AluminumPrice.Value = Utility.CMISproConvert.StrToFloat(dicRet["LJ"], 0);
 
             // The form area is updated before the change handler runs below.
             base.FormAreaUpdate();

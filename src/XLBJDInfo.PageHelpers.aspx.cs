@@ -384,10 +384,10 @@ namespace BraraRia.SalesQuote
             PageParams.AddString("HSBZ", BaseQuoteCheck.Checked ? "Y" : "N");
             PageParams.AddString("TBJCLID", xxBJFL.SubstituteMaterialId);
             PageParams.AddString("LBJCLID", xxBJFL.LinkedMaterialId);
-            // The copper and accumulated values are passed in their current culture's ToString
+            // The copper and aluminium prices are passed in their current culture's ToString
             // form.
             PageParams.AddString("TJ", CopperPrice.Value.ToString());
-            PageParams.AddString("LJ", AccumulatedAmount.Value.ToString());
+            PageParams.AddString("LJ", AluminumPrice.Value.ToString());
             PageParams.AddString("CPBJMRXSWS", xxBJFL.ProductQuoteDecimals);
             PageParams.AddString("JYF", xxBJFL.ProcessingFee);
             PageParams.AddString("YSJDID", BudgetNodeCombo.SelectedValue.Trim());

@@ -80,7 +80,7 @@ namespace BraraRia.SalesQuote
                 // cannot be parsed become 0 through StrToFloat's default.
                 Dictionary<string, string> dicTLJ = GetMetalPricesByDate(QuoteDate.Text, CategoryCombo.SelectedValue.Trim(), BaseQuoteCheck.Checked, InstitutionCombo.SelectedValue.Trim());
                 CopperPrice.Value = CMISproConvert.StrToFloat(dicTLJ["TJ"], 0);
-                AccumulatedAmount.Value = CMISproConvert.StrToFloat(dicTLJ["LJ"], 0);
+                AluminumPrice.Value = CMISproConvert.StrToFloat(dicTLJ["LJ"], 0);
                 // Runs after both values are set, so the labels show the prices just fetched.
                 InitLable_TLJ();
                 #endregion
@@ -109,10 +109,10 @@ namespace BraraRia.SalesQuote
 
                     #region 根据订单型号、规格、包装、等级ID获取价格表信息
                     // The header values are read on every pass, so CopperPrice and
-                    // AccumulatedAmount must be set before this loop. The first argument is passed
+                    // AluminumPrice must be set before this loop. The first argument is passed
                     // as an empty string.
                     Dictionary<string, double> dicJGBXX = XLBJDUtils.GetBJDMXBaseJG("", QuoteDate.Text.Trim(), BaseQuoteCheck.Checked, SalesDecimalPlaces
-                                                                                            , CopperPrice.Value.ToString().Trim(), AccumulatedAmount.Value.ToString().Trim()
+                                                                                            , CopperPrice.Value.ToString().Trim(), AluminumPrice.Value.ToString().Trim()
                                                                                             , GetOption(100860000, "BJU003"), GetOption(100860000, "BJU018")
                                                                                             , InstitutionCombo.SelectedValue.Trim(), txtBJLY.Text.Trim(), ClassIdList.Text.Trim()
                                                                                             , CategoryCombo.SelectedValue.Trim()

@@ -50,7 +50,7 @@ namespace BraraRia.SalesQuote
                             "TBJCLID=" + tBJFLXX.SubstituteMaterialId,
                             "LBJCLID=" + tBJFLXX.LinkedMaterialId,
                             "TJ=" + CopperPrice.Value.ToString(),
-                            "LJ=" + AccumulatedAmount.Value.ToString(),
+                            "LJ=" + AluminumPrice.Value.ToString(),
                             "CPBJMRXSWS=" + tBJFLXX.ProductQuoteDecimals,
                             "JYF=" + tBJFLXX.ProcessingFee,
                             "YSJDID=" + BudgetNodeCombo.SelectedValue.Trim(),
@@ -98,7 +98,7 @@ namespace BraraRia.SalesQuote
                     tParams.AddString("TBJCLID", tBJFLXX.SubstituteMaterialId);
                     tParams.AddString("LBJCLID", tBJFLXX.LinkedMaterialId);
                     tParams.AddString("TJ", CopperPrice.Value.ToString());
-                    tParams.AddString("LJ", AccumulatedAmount.Value.ToString());
+                    tParams.AddString("LJ", AluminumPrice.Value.ToString());
                     tParams.AddString("JCLLX", tBJFLXX.QuoteBaseMaterialType);
                     tParams.AddString("LJJCLLX", tBJFLXX.AccessoryMaterialType);
                     tParams.AddString("BJLY", txtBJLY.Text.Trim());

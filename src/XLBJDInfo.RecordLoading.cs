@@ -32,11 +32,11 @@ namespace BraraRia.SalesQuote
             if (BaseQuoteCheck.Checked) txtJZBJHS.Text = "Y";
             else txtJZBJHS.Text = "N";
 
-            // The loaded copper price, accumulated amount, customer, institution and project are
+            // The loaded copper price, aluminium price, customer, institution and project are
             // kept in hidden "old" fields, so these values stay available after the user changes
             // the visible controls.
             txtOLDTJ.Value = CopperPrice.Value.ToString();
-            txtOLDLJ.Value = AccumulatedAmount.Value.ToString();
+            txtOLDLJ.Value = AluminumPrice.Value.ToString();
 
             PreviousCustomerId.Value = txtKHID.Text.ToString();
             PreviousCustomerName.Value = CustomerCode.Text.ToString();
@@ -387,13 +387,13 @@ namespace BraraRia.SalesQuote
             if (!part0.QuoteUnitAuxiliary.Equals("Y"))
             {
                 // When the auto-date option is off and the institution passes IsJGEJGB, the copper
-                // price and accumulated amount are looked up again for the new date. A missing or
+                // price and aluminium price are looked up again for the new date. A missing or
                 // unreadable value becomes 0.
                 if (XLBJDUtils.IsJGEJGB(InstitutionCombo.SelectedValue.Trim()))
                 {
                     Dictionary<string, string> dicTL = GetMetalPricesByDate(QuoteDate.Text, CategoryCombo.SelectedValue.Trim(), BaseQuoteCheck.Checked, InstitutionCombo.SelectedValue.Trim());
                     CopperPrice.Value = CMISproConvert.StrToFloat(dicTL["TJ"], 0);
-                    AccumulatedAmount.Value = CMISproConvert.StrToFloat(dicTL["LJ"], 0);
+                    AluminumPrice.Value = CMISproConvert.StrToFloat(dicTL["LJ"], 0);
                 }
             }
 

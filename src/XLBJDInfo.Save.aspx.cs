@@ -125,9 +125,9 @@ namespace BraraRia.SalesQuote
                 CopperPrice.Value = 0;
             }
             //同上，如果不显示，则保存时赋值为0
-            if (!AccumulatedAmount.Visible)
+            if (!AluminumPrice.Visible)
             {
-                AccumulatedAmount.Value = 0;
+                AluminumPrice.Value = 0;
             }
 
             //同时给明细赋序号
@@ -364,7 +364,7 @@ namespace BraraRia.SalesQuote
             // The current prices become the baseline the edit branch of HandleHeadForInsertOrCopy
             // compares against on the next save.
             txtOLDTJ.Value = CopperPrice.Value.ToString();
-            txtOLDLJ.Value = AccumulatedAmount.Value.ToString();
+            txtOLDLJ.Value = AluminumPrice.Value.ToString();
 
             entity.sYBJDID = "";
 
@@ -454,7 +454,7 @@ namespace BraraRia.SalesQuote
                     {
 
 
-                        XLBJDUtils.InsertXLXSBJDCLHQ_WLHQ(dberp, SQL, bidCategory.QuoteAcquireSource, txtBJDID.Text.Trim(), QuoteDate.Text.Trim(), BaseQuoteCheck.Checked, bidCategory.SubstituteMaterialId, bidCategory.LinkedMaterialId, CopperPrice.Value, AccumulatedAmount.Value, CurSession.UserName, CurSession.UserId, InstitutionCombo.SelectedValue.Trim());
+                        XLBJDUtils.InsertXLXSBJDCLHQ_WLHQ(dberp, SQL, bidCategory.QuoteAcquireSource, txtBJDID.Text.Trim(), QuoteDate.Text.Trim(), BaseQuoteCheck.Checked, bidCategory.SubstituteMaterialId, bidCategory.LinkedMaterialId, CopperPrice.Value, AluminumPrice.Value, CurSession.UserName, CurSession.UserId, InstitutionCombo.SelectedValue.Trim());
                     }
                     else
                     {
@@ -464,7 +464,7 @@ namespace BraraRia.SalesQuote
                         if (bidCategory.JLBJDHQChecked())     //如果基础报价则重新写入材料汇总表、物料汇总表
                         {
                             XLBJDUtils.InsertXLXSBJDCLHQ_WLHQ_WithJGBHQ(dberp, SQL, bidCategory.QuoteAcquireSource, txtBJDID.Text.Trim(), QuoteDate.Text.Trim(), CurSession.UserName, CurSession.UserId, InstitutionCombo.SelectedValue.Trim());
-                            XLBJDUtils.UpdateBJDHQByTLJ(dberp, SQL, txtBJDID.Text.Trim(), bidCategory.SubstituteMaterialId, bidCategory.LinkedMaterialId, CopperPrice.Value, AccumulatedAmount.Value, BaseQuoteCheck.Checked, CurSession.UserId, CurSession.UserName);
+                            XLBJDUtils.UpdateBJDHQByTLJ(dberp, SQL, txtBJDID.Text.Trim(), bidCategory.SubstituteMaterialId, bidCategory.LinkedMaterialId, CopperPrice.Value, AluminumPrice.Value, BaseQuoteCheck.Checked, CurSession.UserId, CurSession.UserName);
                         }
                     }
 
@@ -474,9 +474,9 @@ namespace BraraRia.SalesQuote
             else if (ctrlState.Value.Equals("E"))
             {
                 //修改绑定价格材料信息的表里的价格信息
-                if (!txtOLDTJ.Value.Equals(CopperPrice.Value.ToString()) || !txtOLDLJ.Value.Equals(AccumulatedAmount.Value.ToString()))
+                if (!txtOLDTJ.Value.Equals(CopperPrice.Value.ToString()) || !txtOLDLJ.Value.Equals(AluminumPrice.Value.ToString()))
                 {
-                    XLBJDUtils.UpdateBJDHQByTLJ(dberp, SQL, txtBJDID.Text.Trim(), bidCategory.SubstituteMaterialId, bidCategory.LinkedMaterialId, CopperPrice.Value, AccumulatedAmount.Value, BaseQuoteCheck.Checked, CurSession.UserId, CurSession.UserName);
+                    XLBJDUtils.UpdateBJDHQByTLJ(dberp, SQL, txtBJDID.Text.Trim(), bidCategory.SubstituteMaterialId, bidCategory.LinkedMaterialId, CopperPrice.Value, AluminumPrice.Value, BaseQuoteCheck.Checked, CurSession.UserId, CurSession.UserName);
                 }
             }
         }

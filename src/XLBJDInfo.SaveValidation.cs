@@ -331,7 +331,7 @@ namespace BraraRia.SalesQuote
             }
             if (!bjflinfo.LinkedMaterialId.Equals(""))
             {
-                if (AccumulatedAmount.Value == 0)
+                if (AluminumPrice.Value == 0)
                 {
                     if (!JGWingdings.Equals(""))
                         JGWingdings += "、";

@@ -171,7 +171,7 @@ namespace BraraRia.SalesQuote
                         Args.Add("sTBJCLID", info.SubstituteMaterialId);
                         Args.Add("sLBJCLID", info.LinkedMaterialId);
                         Args.Add("sTJ", CopperPrice.Text.Trim());
-                        Args.Add("sLJ", AccumulatedAmount.Text.Trim());
+                        Args.Add("sLJ", AluminumPrice.Text.Trim());
                         Args.Add("sBJU003", GetOption(100860000, "BJU003"));
                         Args.Add("sBJU018", GetOption(100860000, "BJU018"));
                         // Both flags default to "N" for each line. UpdateQuoteDetailAmounts may

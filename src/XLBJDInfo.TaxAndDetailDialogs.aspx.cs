@@ -93,7 +93,7 @@ namespace BraraRia.SalesQuote
                         {
                             // The id check for the first material comes first, so if both category
                             // ids are equal, every matching row sets CopperPrice and
-                            // AccumulatedAmount stays unchanged.
+                            // AluminumPrice stays unchanged.
                             if (ds.Tables[0].Rows[i]["XLXSBJDCLHQ_BJCLID"].ToString().Trim().Equals(strTBJCLID))
                             {
                                 if (BaseQuoteCheck.Checked)
@@ -111,11 +111,11 @@ namespace BraraRia.SalesQuote
                             {
                                 if (BaseQuoteCheck.Checked)
                                 {
-                                    AccumulatedAmount.Value = CMISproConvert.StrToFloat(ds.Tables[0].Rows[i]["XLXSBJDCLHQ_HSJG"].ToString(), 0);
+                                    AluminumPrice.Value = CMISproConvert.StrToFloat(ds.Tables[0].Rows[i]["XLXSBJDCLHQ_HSJG"].ToString(), 0);
                                 }
                                 else
                                 {
-                                    AccumulatedAmount.Value = CMISproConvert.StrToFloat(ds.Tables[0].Rows[i]["XLXSBJDCLHQ_WSJG"].ToString(), 0);
+                                    AluminumPrice.Value = CMISproConvert.StrToFloat(ds.Tables[0].Rows[i]["XLXSBJDCLHQ_WSJG"].ToString(), 0);
                                 }
                             }
                         }
@@ -128,7 +128,7 @@ namespace BraraRia.SalesQuote
                         Dictionary<string, string> dic = GetMetalPricesByDate(QuoteDate.Text, CategoryCombo.SelectedValue.Trim(), BaseQuoteCheck.Checked, InstitutionCombo.SelectedValue.Trim());
 
                         CopperPrice.Value = CMISproConvert.StrToFloat(dic["TJ"], 0);
-                        AccumulatedAmount.Value = CMISproConvert.StrToFloat(dic["LJ"], 0);
+                        AluminumPrice.Value = CMISproConvert.StrToFloat(dic["LJ"], 0);
                     }
 
                     // Each header price column is written only when its material id is defined, so
@@ -147,7 +147,7 @@ namespace BraraRia.SalesQuote
                         sql.Clear();
                         sql.Add("update XLXSBJD set XLXSBJD_LJ = :pLJ where 1=1 and XLXSBJD_BJDID=:pBJDID ");
                         sql.ParamByName("pBJDID").Value = txtBJDID.Text.Trim();
-                        sql.ParamByName("pLJ").Value = AccumulatedAmount.Value;
+                        sql.ParamByName("pLJ").Value = AluminumPrice.Value;
                         db.ExecSQL(sql);
                     }
                 }
@@ -254,7 +254,7 @@ namespace BraraRia.SalesQuote
             // The metal prices are passed as formatted double text, so the receiving page parses
             // the current culture's number format.
             pp.AddString("TJ", CopperPrice.Value.ToString());
-            pp.AddString("LJ", AccumulatedAmount.Value.ToString());
+            pp.AddString("LJ", AluminumPrice.Value.ToString());
             pp.AddString("XSJGBBJJCE", xBJFLXX.XSJGBBJJCEChecked() ? "Y" : "N");
             pp.AddString("CPBJMRXSWS", xBJFLXX.ProductQuoteDecimals);
             pp.AddString("JGBIDS", txtJGBIDS.Text.Trim());
@@ -531,7 +531,7 @@ namespace BraraRia.SalesQuote
                     "TBJCLID=" + xBJFLXX.SubstituteMaterialId,
                     "LBJCLID=" + xBJFLXX.LinkedMaterialId,
                     "TJ=" + CopperPrice.Value.ToString(),
-                    "LJ=" + AccumulatedAmount.Value.ToString(),
+                    "LJ=" + AluminumPrice.Value.ToString(),
                     "JGBID="+InstitutionCombo.SelectedValue.Trim(),
                     "JGBTJYS=" + PriceRuleText.Text.Trim(),"MXBH="+xBJFLXX.DetailCode,"JGBIDS="+txtJGBIDS.Text.Trim(),"JSBLFS="+SettlementMethod.Text.Trim(),
                     "JCLLX="+xBJFLXX.QuoteBaseMaterialType,"LJJCLLX="+xBJFLXX.AccessoryMaterialType,

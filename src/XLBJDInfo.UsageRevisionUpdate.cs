@@ -197,7 +197,7 @@ namespace BraraRia.SalesQuote
                      bjflxx.SubstituteMaterialId,
                      bjflxx.LinkedMaterialId,
                      CopperPrice.Value,
-                     AccumulatedAmount.Value,
+                     AluminumPrice.Value,
                      CurSession.UserName,
                      CurSession.UserId);
 
@@ -243,7 +243,7 @@ namespace BraraRia.SalesQuote
                         pJSBJD001.Add("sTBJCLID", bjflxx.SubstituteMaterialId);
                         pJSBJD001.Add("sLBJCLID", bjflxx.LinkedMaterialId);
                         pJSBJD001.Add("sTJ", CopperPrice.Value.ToString());
-                        pJSBJD001.Add("sLJ", AccumulatedAmount.Value.ToString());
+                        pJSBJD001.Add("sLJ", AluminumPrice.Value.ToString());
                         pJSBJD001.Add("sBJU003", base.GetOption(100860000, "BJU003"));
                         pJSBJD001.Add("sBJU018", base.GetOption(100860000, "BJU018"));
                         string sWGCPBZ = "N";

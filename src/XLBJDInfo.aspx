@@ -82,7 +82,7 @@
       <gt:gtLabel ID="BottomMaterialLabel" runat="server" Text="：" />
     </td>
     <td>
-      <gt:gtNumTextBox ID="AccumulatedAmount" runat="server" Width="100px" />
+      <gt:gtNumTextBox ID="AluminumPrice" runat="server" Width="100px" />
       <a id="aRefTLJ" runat="server" href="#" title="刷新铜铝价" onclick="var b=document.querySelector('[id$=btnRefTLJ]');if(b)b.click();return false;">刷新</a>
     </td>
     <td>
@@ -453,7 +453,7 @@ document.addEventListener('change', function (e) {
   var v = function (f) { return xlbjdCell(tr, 'XLXSBJDMX_' + f); };
   var bjfl = xlbjdAjax('GetBJFLXX', [xlbjdHeader('CategoryCombo')]);
   var jg = xlbjdAjax('GetBJDMXBaseJG', [xlbjdHeader('txtBJDID'), xlbjdHeader('QuoteDate'), xlbjdHeader('BaseQuoteCheck'), <%= SalesDecimalPlaces %>,
-    xlbjdHeader('CopperPrice'), xlbjdHeader('AccumulatedAmount'), '<%= GetOption(100860000, "BJU003") %>', '<%= GetOption(100860000, "BJU018") %>',
+    xlbjdHeader('CopperPrice'), xlbjdHeader('AluminumPrice'), '<%= GetOption(100860000, "BJU003") %>', '<%= GetOption(100860000, "BJU018") %>',
     xlbjdHeader('InstitutionCombo'), xlbjdHeader('txtBJLY'), xlbjdHeader('ClassIdList'), xlbjdHeader('CategoryCombo'),
     bjfl.QuoteAcquireSource, bjfl.InvestMaterialFetch, bjfl.SubstituteMaterialId, bjfl.LinkedMaterialId,
     v('XLXHID'), v('XLGGID'), v('XLBZID').split('|')[0], v('DYDJID'), v('JLDW'), v('BJLY'), v('WGCPBZ'),

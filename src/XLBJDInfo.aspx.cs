@@ -180,7 +180,7 @@ namespace BraraRia.SalesQuote {
                     if (pgBar.PageSize > pgBar.MaxPageSize) pgBar.PageSize = pgBar.MaxPageSize;
                 }
             }
-            this.AccumulatedAmount.DecimalPlaces = XLBJDUtils.BJCLPriceDecimal;
+            this.AluminumPrice.DecimalPlaces = XLBJDUtils.BJCLPriceDecimal;
             this.CopperPrice.DecimalPlaces = XLBJDUtils.BJCLPriceDecimal;
 
             // CustomPageSize is taken after the paging block. On a postback it comes from

@@ -203,7 +203,7 @@ namespace BraraRia.SalesQuote
         protected gtNumTextBox CopperPrice;
         protected LinkButton AluminumLink;
         protected gtLabel BottomMaterialLabel;
-        protected gtNumTextBox AccumulatedAmount;
+        protected gtNumTextBox AluminumPrice;
         protected HtmlAnchor aRefTLJ;
         protected HtmlTableRow trHQJCJY;
         protected gtLabel lblHQJCJY;

@@ -370,7 +370,7 @@ namespace BraraRia.SalesQuote
         }
 
         [DataMember(DbField = "XLXSBJD_LJ", DbTitle = "铝价", IsKey = false, DbType = TGtdbType.Number,
-             Len = 0, IsNullable = true, DefValue = "0", CtlName = "AccumulatedAmount", CtlType = FieldType.Number)]
+             Len = 0, IsNullable = true, DefValue = "0", CtlName = "AluminumPrice", CtlType = FieldType.Number)]
         public string XLXSBJD_LJ
         {
             get { return GetField("XLXSBJD_LJ").ToString().Trim(); }

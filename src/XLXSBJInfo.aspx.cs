@@ -38,11 +38,11 @@ namespace BraraRia.SalesQuote {
             }
             if (!bjflxx.LinkedMaterialId.Trim().Equals("")) {
                 this.AluminumLink.Visible = true;
-                this.AccumulatedAmount.Visible = true;
+                this.AluminumPrice.Visible = true;
                 this.BottomMaterialLabel.Visible = true;
             } else {
                 this.AluminumLink.Visible = false;
-                this.AccumulatedAmount.Visible = false;
+                this.AluminumPrice.Visible = false;
                 this.BottomMaterialLabel.Visible = false;
             }
            
@@ -59,14 +59,14 @@ namespace BraraRia.SalesQuote {
                 // leaves their state as it is.
                 if (QuoteDetailGrid.RowCount >0 && this.ControlState == TControlState.tcCopy){
                     CopperPrice.Enabled = false;
-                    AccumulatedAmount.Enabled = false;
+                    AluminumPrice.Enabled = false;
                 } else {
                     if (bjflxx.DetailCode.Equals("JGB")){
                         CopperPrice.Enabled = false;
-                        AccumulatedAmount.Enabled = false;
+                        AluminumPrice.Enabled = false;
                     } else {
                         CopperPrice.Enabled = true;
-                        AccumulatedAmount.Enabled = true;
+                        AluminumPrice.Enabled = true;
                     }
                 }
             }
@@ -93,7 +93,7 @@ namespace BraraRia.SalesQuote {
                 if (ControlState == TControlState.tcAdd) {
                     Dictionary<string, string> oTLJ = GetMetalPricesByDate(this.QuoteDate.Text, CategoryCombo.SelectedValue.Trim(), BaseQuoteCheck.Checked, InstitutionCombo.SelectedValue.Trim());
                     CopperPrice.Value = CMISproConvert.StrToFloat(oTLJ["TJ"], 0);
-                    AccumulatedAmount.Value = CMISproConvert.StrToFloat(oTLJ["LJ"], 0);
+                    AluminumPrice.Value = CMISproConvert.StrToFloat(oTLJ["LJ"], 0);
                 }                
             }            
 

@@ -183,7 +183,7 @@ namespace BraraRia.SalesQuote
 
                     BaseQuoteCheck.Enabled = false;
                     CopperPrice.Enabled = false;
-                    AccumulatedAmount.Enabled = false;
+                    AluminumPrice.Enabled = false;
                     PaymentTermCombo.Enabled = false;
                     BillTypeComboBox.Enabled = false;
 
@@ -202,13 +202,13 @@ namespace BraraRia.SalesQuote
                 BaseQuoteCheck.Enabled = false;
 
             // This category check runs after the Add block and disables the copper price and
-            // accumulated amount whatever state was set above.
+            // aluminium price whatever state was set above.
             if (CMISproDataBase.ExistsRecord("DBERP",
                 string.Format("SELECT 1 FROM XLXSBJFL WHERE XLXSBJFL_BJFLID = '{0}' AND XLXSBJFL_MXBH = 'JGB'",
                 CategoryCombo.SelectedValue.Trim().Replace("'", "''"))))
             {
                 CopperPrice.Enabled = false;
-                AccumulatedAmount.Enabled = false;
+                AluminumPrice.Enabled = false;
             }
 
             // The button starts off. It is turned on only in Edit and only when the check passes,

@@ -44,11 +44,11 @@ namespace BraraRia.SalesQuote
 
 				// If either metal price is still zero there is nothing to convert, so both are
 				// reloaded for the quote date in the new tax mode rather than scaled.
-				if(CopperPrice.Value == 0 || AccumulatedAmount.Value == 0)
+				if(CopperPrice.Value == 0 || AluminumPrice.Value == 0)
 				{
 					Dictionary<string,string> dicTLJ = GetMetalPricesByDate(QuoteDate.Text,CategoryCombo.SelectedValue.Trim(),BaseQuoteCheck.Checked,InstitutionCombo.SelectedValue.Trim());
 					CopperPrice.Value = CMISproConvert.StrToFloat(dicTLJ["TJ"],0);
-					AccumulatedAmount.Value = CMISproConvert.StrToFloat(dicTLJ["LJ"],0);
+					AluminumPrice.Value = CMISproConvert.StrToFloat(dicTLJ["LJ"],0);
 				}
 				else
 				{
@@ -64,12 +64,12 @@ namespace BraraRia.SalesQuote
 						// 56500.00. Unchecked divides instead, so switching back returns the value
 						// to within the two-place rounding.
 						CopperPrice.Value = NumberUtils.RoundX(CopperPrice.Value*(1 + sTZRate/100),2);
-						AccumulatedAmount.Value = NumberUtils.RoundX(AccumulatedAmount.Value*(1 + sLZRate/100),2);
+						AluminumPrice.Value = NumberUtils.RoundX(AluminumPrice.Value*(1 + sLZRate/100),2);
 					}
 					else
 					{
 						CopperPrice.Value = NumberUtils.RoundX(CopperPrice.Value/(1 + sTZRate/100),2);
-						AccumulatedAmount.Value = NumberUtils.RoundX(AccumulatedAmount.Value/(1 + sLZRate/100),2);
+						AluminumPrice.Value = NumberUtils.RoundX(AluminumPrice.Value/(1 + sLZRate/100),2);
 					}
 				}
 
@@ -110,7 +110,7 @@ namespace BraraRia.SalesQuote
 
 					// The base prices and material costs are recomputed from the metal prices just
 					// converted above. Those must therefore be updated before this call.
-					Dictionary<string,double> dicMX = XLBJDUtils.GetBJDMXBaseJG("",QuoteDate.Text.Trim(),BaseQuoteCheck.Checked,SalesDecimalPlaces,CopperPrice.Value.ToString().Trim(),AccumulatedAmount.Value.ToString().Trim(),
+					Dictionary<string,double> dicMX = XLBJDUtils.GetBJDMXBaseJG("",QuoteDate.Text.Trim(),BaseQuoteCheck.Checked,SalesDecimalPlaces,CopperPrice.Value.ToString().Trim(),AluminumPrice.Value.ToString().Trim(),
 						GetOption(100860000,"BJU003"),GetOption(100860000,"BJU018"),InstitutionCombo.SelectedValue.Trim(),txtBJLY.Text.Trim(),ClassIdList.Text.Trim(),
 						CategoryCombo.SelectedValue.Trim(),sBJDHQLY,sBJDHQTZCLID,sBJDHQTBJCLID,sBJDHQLBJCLID,sXLXH,sXLGG,sXLBZ,sDYDJ,sJLDW,
 						bjly,wgcpbz,jgbbj,jgbjj,clcb,bjdhqclcb);
