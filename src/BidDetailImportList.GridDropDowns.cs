@@ -11,12 +11,11 @@ namespace BraraRia.SalesQuote
     using BraraRia.N_MISPRO.Utility;
     using BraraRia.N_MISPROAS.Utils;
     using BraraRia.N_MISPROAS;
-    using N_MODEL8 = BraraRia.N_MODEL.Page;
     using BraraRia.N_CONTROL;
     using BraraRia.N_XLPUB;
     using BraraRia.N_JG.JSON;
 
-    public partial class BidDetailImportList : N_MODEL8.OperationBase
+    public partial class BidDetailImportList : BraraRia.N_MODEL.Page.OperationBase
     {
         protected void QueryGrid_OnGetDropDownColumnItems(object sender, GetDropDownColumnItemsEventArgs e)
         {
