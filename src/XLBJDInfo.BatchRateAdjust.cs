@@ -21,13 +21,13 @@ namespace BraraRia.SalesQuote
             , string sCZLM, string sJCLLX, string sLJJCLLX, string sZDXJJCLLX, string sJYF, string sYFWLID, string sBJHYF, string sCPBJMRXSWS
             , int tmpXSWS, string sBJU002, bool bWBJ, bool bFWG, ref string sErrorMsg)
         {
-            TDatabase megiaDB = TContextDatabases.GetDatabase("DBERP");
-            SqlBuilder sLSQL = new SqlBuilder(megiaDB);
+            TDatabase dberp = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder sLSQL = new SqlBuilder(dberp);
             string sXJJS = "0";
             string sCZLM_ZHZ = ""; //操作类分值
             try
             {
-                megiaDB.BeginTrans();
+                dberp.BeginTrans();
 
                 // With GDZ the operation-class value adds nothing, so the margin rate is just
                 // :pUpdCLCBLRL.
@@ -196,7 +196,7 @@ namespace BraraRia.SalesQuote
 
                 sLSQL.ParamByName("pUpdCLCBLRL").Value = dCLCBLR;
                 sLSQL.ParamByName("pBJDID").Value = sBJDID;
-                megiaDB.ExecSQL(sLSQL);
+                dberp.ExecSQL(sLSQL);
 
                 //初始化
                 // 单位报价保留小数位数
@@ -300,27 +300,27 @@ namespace BraraRia.SalesQuote
                 }
 
                 sLSQL.ParamByName("pBJDID").Value = sBJDID;
-                megiaDB.ExecSQL(sLSQL);
+                dberp.ExecSQL(sLSQL);
 
                 //重算折多小节关税
-                XLBJDUtils.UpdateAutoQuotePrices(megiaDB, sLSQL, sBJDID, sBJFLID, sBJU002, sBJDXHList, 1, false, bWBJ, false, bFWG, "");
+                XLBJDUtils.UpdateAutoQuotePrices(dberp, sLSQL, sBJDID, sBJFLID, sBJU002, sBJDXHList, 1, false, bWBJ, false, bFWG, "");
 
                 //重算机加关税
-                XLBJDUtils.UpdateJSJGS(megiaDB, sLSQL, sBJDID, sBJFLID, sBJU002, sBJDXHList, 1, false, bWBJ, false, bFWG, "");
+                XLBJDUtils.UpdateJSJGS(dberp, sLSQL, sBJDID, sBJFLID, sBJU002, sBJDXHList, 1, false, bWBJ, false, bFWG, "");
 
 
                 //单据头创建修改信息
-                XLBJDUtils.UpdateXLXSBJD(megiaDB, sLSQL, sBJDID, sJCLLX, sLJJCLLX, sZDXJJCLLX, sJYF, "", "", sYFWLID, sBJHYF);
+                XLBJDUtils.UpdateXLXSBJD(dberp, sLSQL, sBJDID, sJCLLX, sLJJCLLX, sZDXJJCLLX, sJYF, "", "", sYFWLID, sBJHYF);
 
 
-                megiaDB.CommitTrans();
+                dberp.CommitTrans();
             }
             catch (Exception ex)
             {
                 // Failures are not rethrown. The caller learns of them only through sErrorMsg, and
                 // all statements of the batch are rolled back.
                 sErrorMsg = "批量调价-料价价差率出现错误，请联系系统管理员！" + ex.Message;
-                megiaDB.RollbackTrans();
+                dberp.RollbackTrans();
             }
         }
 
@@ -331,11 +331,11 @@ namespace BraraRia.SalesQuote
         public static void BatchAdjustQuoteLimitPrice(string sBJDXHList, int VnewID, string sBJDID, string sBJFLID, string sJCLLX, string sLJJCLLX, string sZDXJJCLLX, string sJYF, string sYFWLID
             , string sBJHYF, string sCPBJBLXSWS, string sBJU002, string sJTZBJXJWF, double dKDYZ, double dJJYZ, ref string sErrorMsg)
         {
-            TDatabase megiaDB = TContextDatabases.GetDatabase("DBERP");
-            SqlBuilder sLSQL = new SqlBuilder(megiaDB);
+            TDatabase dberp = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder sLSQL = new SqlBuilder(dberp);
             try
             {
-                megiaDB.BeginTrans();
+                dberp.BeginTrans();
 
                 // This normalises the decimal count to an integer string before it is embedded in
                 // the SQL format strings.
@@ -434,25 +434,25 @@ namespace BraraRia.SalesQuote
                 sLSQL.ParamByName("pJJYZ").Value = dJJYZ;
                 sLSQL.ParamByName("pBJDID").Value = sBJDID;
 
-                megiaDB.ExecSQL(sLSQL);
+                dberp.ExecSQL(sLSQL);
 
                 //重算折多小节关税
-                XLBJDUtils.UpdateAutoQuotePrices(megiaDB, sLSQL, sBJDID, sBJFLID, sBJU002, sBJDXHList, 1, false, false, false, true, "");
+                XLBJDUtils.UpdateAutoQuotePrices(dberp, sLSQL, sBJDID, sBJFLID, sBJU002, sBJDXHList, 1, false, false, false, true, "");
 
                 //重算机加关税
-                XLBJDUtils.UpdateJSJGS(megiaDB, sLSQL, sBJDID, sBJFLID, sBJU002, sBJDXHList, 1, false, false, false, true, "");
+                XLBJDUtils.UpdateJSJGS(dberp, sLSQL, sBJDID, sBJFLID, sBJU002, sBJDXHList, 1, false, false, false, true, "");
 
 
                 //单据头创建修改信息
-                XLBJDUtils.UpdateXLXSBJD(megiaDB, sLSQL, sBJDID, sJCLLX, sLJJCLLX, sZDXJJCLLX, sJYF, "", "", sYFWLID, sBJHYF);
+                XLBJDUtils.UpdateXLXSBJD(dberp, sLSQL, sBJDID, sJCLLX, sLJJCLLX, sZDXJJCLLX, sJYF, "", "", sYFWLID, sBJHYF);
 
 
-                megiaDB.CommitTrans();
+                dberp.CommitTrans();
             }
             catch (Exception ex)
             {
                 sErrorMsg = "批量调价-报价限价出现错误，请联系系统管理员！" + ex;
-                megiaDB.RollbackTrans();
+                dberp.RollbackTrans();
             }
         }
 
