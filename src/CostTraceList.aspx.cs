@@ -934,8 +934,8 @@ namespace BraraRia.SalesQuote
             {
                 XLBJDUtils.GetCatalogDetailByRowNo(JGBID, iSYXH, ref sXLXHID, ref sXLGGID, ref sXLBZID, ref sDYDJID);
             }
-            TDatabase mBaseIntf1 = TContextDatabases.GetDatabase("DBERP");
-            SqlBuilder SQL11 = new SqlBuilder(mBaseIntf1);
+            TDatabase dberp = TContextDatabases.GetDatabase("DBERP");
+            SqlBuilder SQL11 = new SqlBuilder(dberp);
             SQL11.Clear();
             SQL11.Add(" select XLXSCLQD_JGCZBID as JGCZBID, XLXSCLQD_JGCZBBBID  as JGCZBBBID");
             SQL11.Add(" from XLXSCLQD where 1=1 and XLXSCLQD_WPID ='ZZZZ'  ");
@@ -948,7 +948,7 @@ namespace BraraRia.SalesQuote
             SQL11.ParamByName("pXLBZID").Value = sXLBZID;
             // An empty voltage id is sent as a single space.
             SQL11.ParamByName("pDYDJID").Value = sDYDJID.Equals("") ? " " : sDYDJID;
-            DataSet ds = mBaseIntf1.OpenDataSet(SQL11);
+            DataSet ds = dberp.OpenDataSet(SQL11);
             if (ds.Tables[0].Rows.Count > 0)
             {
                 jgczbBBID = ds.Tables[0].Rows[0]["JGCZBBBID"].ToString().Trim();
