@@ -145,10 +145,10 @@ namespace BraraRia.SalesQuote
                 SQL.Add("   and (XLXSJGB_YXQZ is null or XLXSJGB_YXQZ>=:pBJRQ)");
                 SQL.Add(" order by XLXSJGB_JGBID");
                 SQL.ParamByName("pBJRQ").Value = sBJRQ;
-                DataSet dsFffff = dberp.OpenDataSet(SQL);
-                if (dsFffff.Tables[0].Rows.Count > 0)
+                DataSet dsJGB = dberp.OpenDataSet(SQL);
+                if (dsJGB.Tables[0].Rows.Count > 0)
                 {
-                    string sJGFID = dsFffff.Tables[0].Rows[0]["XLXSJGB_JGBID"].ToString().Trim();
+                    string sJGFID = dsJGB.Tables[0].Rows[0]["XLXSJGB_JGBID"].ToString().Trim();
                     SQL.Clear();
 
                     // This merge prices the lines that appear in the JGF table and sets their
