@@ -62,7 +62,7 @@ namespace BraraRia.SalesQuote
                         //'处理规则内容
                         if ((boolIsGZ) || (boolIsGZ1))
                         {
-                            string aaa = "";
+                            string sXLGGIDMerged = "";
                             // Only neighbouring parts are merged. When a part has the same section
                             // as the one before it, their counts are added into the later part and
                             // the earlier one is blanked. For example, "3*4+1*4+1*2.5" becomes
@@ -98,11 +98,11 @@ namespace BraraRia.SalesQuote
                                 // is trimmed after the loop. If every part were blank, the column
                                 // would be set to "".
                                 if (!AllArray[j].Trim().Equals(""))
-                                    aaa += AllArray[j].Trim() + "+";
+                                    sXLGGIDMerged += AllArray[j].Trim() + "+";
                             }
 
-                            aaa = aaa.TrimEnd('+');
-                            ds.Tables[0].Rows[i]["XLWBBJDMX_XLGGID"] = aaa;
+                            sXLGGIDMerged = sXLGGIDMerged.TrimEnd('+');
+                            ds.Tables[0].Rows[i]["XLWBBJDMX_XLGGID"] = sXLGGIDMerged;
                         }
                         else
                         {
