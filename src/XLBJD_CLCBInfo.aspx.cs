@@ -1857,13 +1857,13 @@ namespace BraraRia.SalesQuote
                     if (cbjyl.ContainsKey(key1))
                     {
                         //已经存在相同的报价材料，则进行累加处理
-                        DataRow earsRow = cbjyl[key1];
-                        var clyl_id = CMISproConvert.StrToFloat(earsRow["材料用量"].ToString(),0);
-                        var clcb_id = CMISproConvert.StrToFloat(earsRow["材料成本"].ToString(),0);
-                        earsRow["材料用量"] = clyl_id + clyl;
-                        earsRow["材料成本"] = clcb_id + clcb;
+                        DataRow existingRow = cbjyl[key1];
+                        var clyl_id = CMISproConvert.StrToFloat(existingRow["材料用量"].ToString(),0);
+                        var clcb_id = CMISproConvert.StrToFloat(existingRow["材料成本"].ToString(),0);
+                        existingRow["材料用量"] = clyl_id + clyl;
+                        existingRow["材料成本"] = clcb_id + clcb;
                         //需要进行重新计算材料单价
-                        earsRow["材料价格(元/Kg)"] = NumberUtils.RoundX((clcb_id + clcb) / (clyl_id + clyl), 6);
+                        existingRow["材料价格(元/Kg)"] = NumberUtils.RoundX((clcb_id + clcb) / (clyl_id + clyl), 6);
                     }
                     else
                     {
