@@ -363,7 +363,7 @@ namespace BraraRia.SalesQuote
             BraraRia.N_MISPRO.CMISproSession session = BraraRia.N_MISPRO.CMISproSessionManager.GetCurrentSession();
             // The number of decimals for the ZDXJ rate comes from session option BJU054. A missing
             // or non-numeric value is converted by StrToInt.
-            int bu_dan1 = BraraRia.N_MISPRO.Utility.CMISproConvert.StrToInt(session.GetOption(100860000, "BJU054"));
+            int iBJU054 = BraraRia.N_MISPRO.Utility.CMISproConvert.StrToInt(session.GetOption(100860000, "BJU054"));
             // This step must come after the earlier rates, because it overwrites dZJE and dBJDCLCB
             // that those rates already used.
             if (sz.Equals("Y"))
@@ -377,35 +377,35 @@ namespace BraraRia.SalesQuote
                 if (dZJE == 0)
                     dZDXJJCL = 0;
                 else
-                    dZDXJJCL = 100 - NumberUtils.RoundX(dZDXJ / dZJE * 100, bu_dan1);
+                    dZDXJJCL = 100 - NumberUtils.RoundX(dZDXJ / dZJE * 100, iBJU054);
             }
             else if (sZDXJJCLLX.Equals("2"))
             {
                 if (dZDXJ == 0)
                     dZDXJJCL = 0;
                 else
-                    dZDXJJCL = NumberUtils.RoundX(dZJE / dZDXJ * 100, bu_dan1) - 100;
+                    dZDXJJCL = NumberUtils.RoundX(dZJE / dZDXJ * 100, iBJU054) - 100;
             }
             else if (sZDXJJCLLX.Equals("3"))
             {
                 if (dZJE == 0)
                     dZDXJJCL = 0;
                 else
-                    dZDXJJCL = NumberUtils.RoundX(dZDXJ / dZJE * 100, bu_dan1);
+                    dZDXJJCL = NumberUtils.RoundX(dZDXJ / dZJE * 100, iBJU054);
             }
             else if (sZDXJJCLLX.Equals("4"))
             {
                 if (dZDXJ == 0)
                     dZDXJJCL = 0;
                 else
-                    dZDXJJCL = 100 - NumberUtils.RoundX(dBJDCLCB / dZDXJ * 100, bu_dan1);
+                    dZDXJJCL = 100 - NumberUtils.RoundX(dBJDCLCB / dZDXJ * 100, iBJU054);
             }
             else if (sZDXJJCLLX.Equals("5"))
             {
                 if (dCPJE == 0)
                     dZDXJJCL = 0;
                 else
-                    dZDXJJCL = NumberUtils.RoundX(dZDXJ / (dCPJE * ConversionCoefficient) * 100, bu_dan1);
+                    dZDXJJCL = NumberUtils.RoundX(dZDXJ / (dCPJE * ConversionCoefficient) * 100, iBJU054);
             }
 
 
