@@ -269,17 +269,17 @@ namespace BraraRia.SalesQuote
                         }
                     }
 
-                    string sExiteMis = "N";
+                    string sExistCLQD = "N";
                     // A ZZZZ row in XLXSCLQD stops the row switch and the rule-"3" recalculation
                     // below.
                     if (CMISproDataBase.ExistsRecord("DBERP", string.Format("select 1 from XLXSCLQD where XLXSCLQD_XLXHID='{0}' and XLXSCLQD_XLGGID='{1}' and XLXSCLQD_XLBZID='{2}' and XLXSCLQD_DYDJID='{3}' and XLXSCLQD_WPID='ZZZZ' ",
                         (sXLXHID ?? "").Replace("'", "''"), (sXLGGID ?? "").Replace("'", "''"), (sXLBZID ?? "").Replace("'", "''"), (sDYDJID ?? "").Replace("'", "''"))))
-                        sExiteMis = "Y";
+                        sExistCLQD = "Y";
 
                     // The IDs are switched again, this time across the cost steps below. The
                     // restore further down tests the same condition, so both conditions must stay
                     // identical or the IDs leak out switched.
-                    if (bShengYin && sExiteMis.Equals("N"))
+                    if (bShengYin && sExistCLQD.Equals("N"))
                     {
                         sXLXHID_Following = sXLXHID;
                         sXLGGID_Following = sXLGGID;
@@ -374,7 +374,7 @@ namespace BraraRia.SalesQuote
                     string sCPLJGS = GetCPLJGS();
                     // This undoes the switch above. After it, dSYSL or dSYGD scales the costs,
                     // depending on rule "2" or "4".
-                    if (bShengYin && sExiteMis.Equals("N"))
+                    if (bShengYin && sExistCLQD.Equals("N"))
                     {
                         sXLXHID = sXLXHID_Following;
                         sXLGGID = sXLGGID_Following;
@@ -394,7 +394,7 @@ namespace BraraRia.SalesQuote
 
                     // Rule "3" replaces the quote-acquired cost with a recalculated one, but only
                     // when the product has no ZZZZ row in XLXSCLQD.
-                    if (sExiteMis.Equals("N") && sCPLJGS == "3")
+                    if (sExistCLQD.Equals("N") && sCPLJGS == "3")
                     {
                         double dCLCB_TZ = CalculateMaterialCost(sBJDID, sRQ, sXLXHID, sXLGGID, sXLBZID, sDYDJID, bJZBJHS, sCPJGDW, sBJU003);
                         sBJDHQCLCB = Convert.ToString(dCLCB_TZ);
