@@ -106,7 +106,7 @@ namespace BraraRia.SalesQuote
                         // imports as well.
                         db.BeginTrans();
 
-                        //20150722需求：如导入明细对话框存在是覆盖选项，则先行删除所有原来的明细行信息
+                        //如导入明细对话框存在是覆盖选项，则先行删除所有原来的明细行信息
                         if(ImportCheckField.Value.Trim().Equals("Y"))
                         {
                             //删除可能存在的压制系数明细信息

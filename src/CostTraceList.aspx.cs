@@ -450,7 +450,7 @@ namespace BraraRia.SalesQuote
             // dsclhq values embedded in the SQL.
             if (cldict.Count != 0 || cldict_hq.Count != 0)
             {
-                /*2021/09/16 新增需求，根据物料行情记录设置存在替代关系的物料关系，
+                /*根据物料行情记录设置存在替代关系的物料关系，
                     处理时，物料关系中，设置desWL_WLID关系后将替代desWL_WLID代入计算*/
                 Dictionary<string, string> dictExWL_WLID = new Dictionary<string, string>();
 

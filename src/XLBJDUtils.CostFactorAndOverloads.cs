@@ -503,7 +503,7 @@ namespace BraraRia.SalesQuote
             return false;
         }
         /// <summary>
-        /// 拆分报价材料N9467
+        /// 拆分报价材料
         /// </summary>
         /// <param name="sBJFLID"></param>
         /// <param name="bWGCP"></param>

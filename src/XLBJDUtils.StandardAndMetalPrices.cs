@@ -335,7 +335,7 @@ namespace BraraRia.SalesQuote
             // passed as a parameter.
             string strBJCLPriceDecimal = BJCLPriceDecimal.ToString();
 
-            //redmine21311铜锡柱替换为铜锡板时，铜锡板除税价及含税价要除以 1+增值税率
+            //铜锡柱替换为铜锡板时，铜锡板除税价及含税价要除以 1+增值税率
             if (bHSBZ)
             {
                 SQL.Clear();
@@ -424,7 +424,7 @@ namespace BraraRia.SalesQuote
             SQL.Add("  XLXSBJDCLHQ_JGBL1=1.0,  ");
             SQL.Add("  XLXSBJDCLHQ_WHRID = :pWHRID,  ");
             SQL.Add("  XLXSBJDCLHQ_WHR = :pWHR,  ");
-            SQL.Add("  XLXSBJDCLHQ_WHSJ = :pWHSJ  ");//REDMINE31470
+            SQL.Add("  XLXSBJDCLHQ_WHSJ = :pWHSJ  ");
 
             // A blank material ID, after trimming, skips its propagation, and no statement runs
             // for it.

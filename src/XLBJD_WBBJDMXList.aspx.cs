@@ -176,7 +176,7 @@ namespace BraraRia.SalesQuote
                 }
             }
 
-            // VSTS_461590 外部线缆产品基础信息维护页面界面优化
+            // 外部线缆产品基础信息维护页面界面优化
             QueryGrid.FindColumnByFieldName("XLWBBJDMX_ZHCPMLMC").Visible = false;
             // These columns are hidden first and shown again only when SalesProductFlag is "Z".
             // The same flag drives lblZHCPML and CatalogCodeBox further down, so the grid columns
@@ -202,7 +202,7 @@ namespace BraraRia.SalesQuote
 
             QueryGrid.FindColumnByFieldName("XLWBBJDMX_GWWLBM").Visible = false;
 
-            // VSTS-430025 数量小数位控制根据系统参数BJU030进行处理
+            // 数量小数位控制根据系统参数BJU030进行处理
             int iSLXSWS = CMISproConvert.StrToInt(GetOption(100860000, "BJU030"));
             // A negative BJU030 leaves the quantity column's default formatting. For example, 2
             // switches off quantity mode and shows two decimal places.
@@ -248,7 +248,6 @@ namespace BraraRia.SalesQuote
                 CatalogCodeBox.Visible = false;
             }
 
-            // VSTS_447031
             if (XLBJDUtils.GetQuoteConfigByMdId(100860043).MeasureConvertProduct == "Y")
             {
                 // The grid column, its link and its filter combo are shown or hidden together, so
@@ -264,10 +263,10 @@ namespace BraraRia.SalesQuote
                 cbxXD.Visible = false;
             }
 
-            // VSTS_462544 线缆产品维护参数化需求
+            // 线缆产品维护参数化需求
             if (GetOption (100860043, "BJU028") == "Y") linkXLBZID.Enabled = false;
             
-            // VSTS_466831 按系统参数BJU046控制型号调整按钮是否可见
+            // 按系统参数BJU046控制型号调整按钮是否可见
             if (!string.IsNullOrEmpty(GetOption (100860000, "BJU046")))
             {
                 // Contains is a substring test on the raw option text, so a user id that appears

@@ -9,7 +9,7 @@ using Xunit;
 namespace SalesQuote.Tests
 {
     /// <summary>
-    /// External bid import (issue 12): the sheet list (XLBJD_WBBJDDRList), the paste dialog (XLBJD_WBBJDXDRInfo),
+    /// External bid import: the sheet list (XLBJD_WBBJDDRList), the paste dialog (XLBJD_WBBJDXDRInfo),
     /// a sheet's lines (XLBJD_WBBJDMXList, class BidDetailImportList) and the import into a quote; then the
     /// parse, matching and replacement rules through the module's own static methods.
     /// Each test makes its own quote id, sheet id and master rows with a unique suffix.
