@@ -629,7 +629,7 @@ namespace BraraRia.SalesQuote
                         ShowMessage("如下显示序号的相同报价产品的报价不同！\r\n" + sResultMsg);
                     }
                 }
-                QuoteSettings oXLXSBJPZXX = XLBJDUtils.GetQuoteConfigByMdId(100860068);
+                QuoteSettings oXLXSBJPZXX = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID);
                 if (oXLXSBJPZXX.AutoFieldDictionary == "Y")
                 {
                     //获取指定确认人结果

@@ -132,7 +132,7 @@ namespace BraraRia.SalesQuote
                 // Only on first load: if the current workflow step is listed in the auto-confirm
                 // task setting, any stored auto-collision message is shown once. The setting is
                 // matched with Contains, so an empty step ID matches any non-empty setting.
-                string sZDQRWPID = XLBJDUtils.GetQuoteConfigByMdId(100860068).AutoConfirmTaskId;
+                string sZDQRWPID = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID).AutoConfirmTaskId;
 
                 if (!sZDQRWPID.Equals(""))
                 {

@@ -318,7 +318,7 @@ namespace BraraRia.SalesQuote
                 ShowBJSLYZZCheckOrZDFX(db, strSQL, txtBJDID.Text.Trim(), CategoryCombo.SelectedValue.Trim(), GetOption(100860000, "BJU003"), bjflxx.SystemProductQuoteCheck);
 
                 //当项目名称控制配置为Y 并且项目名称改变时，重新插入相关信息
-                QuoteSettings XLXSBJPZXX = XLBJDUtils.GetQuoteConfigByMdId(100860068);
+                QuoteSettings XLXSBJPZXX = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID);
                 //1、判断配置，以及项目名称的改变
                 if (XLXSBJPZXX.ProjectNameSuffixField == "Y")
                 {

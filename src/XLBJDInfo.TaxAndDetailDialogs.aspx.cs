@@ -495,7 +495,7 @@ namespace BraraRia.SalesQuote
                 }
             }
 
-            QuoteSettings xXLXSBJPZXX = XLBJDUtils.GetQuoteConfigByMdId(100860068);
+            QuoteSettings xXLXSBJPZXX = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID);
             TDatabase db = TContextDatabases.GetDatabase("DBERP");
             SqlBuilder sql = new SqlBuilder(db);
             // Auto analysis runs only when the bill's confirmation field is null or blank, so it

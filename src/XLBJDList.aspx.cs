@@ -413,7 +413,7 @@ namespace BraraRia.SalesQuote
             }
 
             //读取ERP端的配置属性
-            String BJU015 = XLBJDUtils.GetQuoteConfigByMdId(100860068).AutoConfirmTaskId;
+            String BJU015 = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID).AutoConfirmTaskId;
 
             //更新自动确认人工号
             UpdZDQRRGH(Sender, Action, sBJDID, sWPID, BJU015);

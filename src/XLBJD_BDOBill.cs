@@ -748,7 +748,7 @@ namespace BraraRia.SalesQuote
 
             // AutoConfirmTaskId is a list of node ids; Contains is a substring test, so any node
             // id that appears in that text matches.
-            string sZCWPID = XLBJDUtils.GetQuoteConfigByMdId(100860068).AutoConfirmTaskId;
+            string sZCWPID = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID).AutoConfirmTaskId;
             if (!sZCWPID.Equals(""))
             {
                 if (Action == TWFAction.BACK)
@@ -1191,16 +1191,16 @@ namespace BraraRia.SalesQuote
         /// </summary>
         public static string GetDuplicateCheckTypes(string sBJDID)
         {
-            if (XLBJDUtils.GetQuoteConfigByMdId(100860068).AutoDictType.Equals(""))
+            if (XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID).AutoDictType.Equals(""))
                 return "";
             string sZDZDLX = string.Empty;
             // Codes A to G are turned into 10 to 16 so GetZDSQL can match them as numbers in comma
             // lists; the SQL it builds still emits the letter codes, which is why dicZDLX is keyed
             // by letters.
-            string sZDLX = XLBJDUtils.GetQuoteConfigByMdId(100860068).AutoDictType.Replace("A", "10").Replace("B", "11")
+            string sZDLX = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID).AutoDictType.Replace("A", "10").Replace("B", "11")
                 .Replace("C", "12").Replace("D", "13").Replace("E", "14").Replace("F", "15").Replace("G", "16");
             // A missing or zero month setting falls back to six months of history.
-            int iYF = CMISproConvert.StrToInt(XLBJDUtils.GetQuoteConfigByMdId(100860068).AutoDictMonth, 0);
+            int iYF = CMISproConvert.StrToInt(XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID).AutoDictMonth, 0);
             if (iYF == 0)
                 iYF = 6;
             string sSQL = GetZDSQL(sZDLX, sBJDID, iYF);
@@ -1300,7 +1300,7 @@ namespace BraraRia.SalesQuote
             sLXDH = sLXDH.Replace("'", "''");
             sXMMC = sXMMC.Replace("'", "''");
             sXMID = sXMID.Replace("'", "''");
-            QuoteSettings o = XLBJDUtils.GetQuoteConfigByMdId(100860068);
+            QuoteSettings o = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID);
             // The name ratio is stored as a percentage and divided by 100 here.
             double pMXTMCBL = CMISproConvert.StrToFloat(o.DetailNameRatio) / 100;
             double pMXFDS = CMISproConvert.StrToFloat(o.DetailDiscounts);

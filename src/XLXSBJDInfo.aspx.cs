@@ -252,7 +252,7 @@ namespace BraraRia.SalesQuote
             {
                 btnOnlyRefresh_Click(null, null);
                 //如果设置报价明细中各行增加修改时限制定标人确认标识，则对报价单的修改则设置标识
-                var bjpzR = XLBJDUtils.GetQuoteConfigByMdId(100860068);
+                var bjpzR = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID);
                 // When AutoFieldDictionary is "Y" and the quotation has no XLXSBJD_ZDQRRGH yet,
                 // btnZDFX_Click runs after the reload.
                 if (bjpzR.AutoFieldDictionary == "Y")

@@ -133,7 +133,7 @@ namespace BraraRia.SalesQuote
                 {
                     // The confirm and undo buttons are shown only when no automatic confirmation
                     // task is configured.
-                    if (XLBJDUtils.GetQuoteConfigByMdId(100860068).AutoConfirmTaskId.Equals(""))
+                    if (XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID).AutoConfirmTaskId.Equals(""))
                     {
                         btnQD.Visible = true;
                         btnQX.Visible = true;
@@ -186,7 +186,7 @@ namespace BraraRia.SalesQuote
             
             if (!IsPostBack)
             {
-                QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(100860068);
+                QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID);
                 // Hides the threshold inputs for product features that are turned off in the
                 // configuration.
                 if (entityPZ.ProductField.Trim().Equals("N"))
@@ -264,7 +264,7 @@ namespace BraraRia.SalesQuote
         /// <param name="e"></param>
         protected override void Master_OnStandardQuery(object sender, EventArgs e)
         {
-            QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(100860068);
+            QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID);
             if (txtCPCFBL.Value > 100)
             {
                 ShowMessage("产品重复比例不允许大于100");
@@ -417,7 +417,7 @@ namespace BraraRia.SalesQuote
             // 根据查询条件初始化实体类相关属性
             InitEntityByCondition();
 
-            QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(100860068);
+            QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID);
             string sZDLX = CurQueryEntity.FieldByName("ZDLX").Value.Trim();
             if (sZDLX.Equals("") && entityPZ.ProjectNameSuffixField == "Y" || sZDLX.Contains("4"))
             {
@@ -486,7 +486,7 @@ namespace BraraRia.SalesQuote
         /// </summary>
         private void InitColumn()
         {
-            QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(100860068);
+            QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID);
 
             if (entityPZ.ExceptionCostRelation.Equals("Y"))
             {
@@ -572,7 +572,7 @@ namespace BraraRia.SalesQuote
         /// </summary>
         private String GetTSC()
         {
-            QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(100860068);
+            QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID);
             if (!String.IsNullOrEmpty(entityPZ.ProjectNameSpecialOp))
                 return CMISproDataBase.GetWhereEqual("XLXSBJZDCZ_XMCZ", entityPZ.ProjectNameSpecialOp);
             else
@@ -585,7 +585,7 @@ namespace BraraRia.SalesQuote
         /// </summary>
         private void InitCXTJ()
         {
-            QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(100860068);
+            QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID);
 
             txtCPCFBL.Value = CMISproConvert.StrToFloat(entityPZ.ProductFieldRatio, 0);
             txtCPCFGS.Value = CMISproConvert.StrToFloat(entityPZ.ProductFieldFormat,0);
@@ -797,7 +797,7 @@ namespace BraraRia.SalesQuote
                 dBJRQ = CMISproConvert.StrToDateTime(dsBase.Tables[0].Rows[0]["XLXSBJD_BJRQ"].ToString().Trim());
             }
 
-            QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(100860068);
+            QuoteSettings entityPZ = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID);
             // The configured percentage is divided by 100 here, because the SQL multiplies it
             // against counts as a fraction (1 ± pMXTMCBL).
             Double MXTMCBL = CMISproConvert.StrToFloat(entityPZ.DetailNameRatio) / 100;

@@ -109,7 +109,7 @@ namespace BraraRia.SalesQuote
 
             bool m_ContentNotEmpty = false;
             WorkFlowUtils.SetCheckedDropDownList_WFPROC("XLXSBJ_BJD", cbxWFState);
-            QuoteSettings m_PZXX = XLBJDUtils.GetQuoteConfigByMdId(100860068);
+            QuoteSettings m_PZXX = XLBJDUtils.GetQuoteConfigByMdId(ZDFXPZHelper.ZDFX_MDID);
             cbxZDLX.ClearItems();
             if (m_PZXX.CustomerLevelLimit == "Y")
             {
