@@ -93,9 +93,9 @@ namespace BraraRia.SalesQuote
                 sconXSMINUSYZ = sconXSMINUSYZ.TrimEnd(',');
                 sconSUBYZ = sconSUBYZ.TrimEnd(',');
 
-                MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-Begin"));
+                MacLog.TraceFormat("AddXLXSJGBYZZ0-Begin");
                 AddPriceFactors(dberp, sMXBH, sJGBID, sconJDYZ, sconKDYZ, sconJJYZ, sconXSADDYZ, sconMINUSYZ, sconXSMINUSYZ, sconSUBYZ, bInsertXLXSJGBYZZ0, sJGCZBID, sJGCZBBBID, maxXH);
-                MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-End"));
+                MacLog.TraceFormat("AddXLXSJGBYZZ0-End");
                 //调整结构表材料，材料理论方法调整
                 #region VARIABLE 专线参数
                 string sconJDYZzdz = "1";//专用值计算公式字段
@@ -581,9 +581,9 @@ namespace BraraRia.SalesQuote
                     sqln.ParamByName("pWHRID").Value = sWHRID;
                     sqln.ParamByName("pWHSJ").Value = System.DateTime.Now.ToString();
 
-                    MacLog.TraceFormat(string.Format("DoCPJJ-merge-Begin"));
+                    MacLog.TraceFormat("DoCPJJ-merge-Begin");
                     dberp.ExecSQL(sqln);
-                    MacLog.TraceFormat(string.Format("DoCPJJ-merge-End"));
+                    MacLog.TraceFormat("DoCPJJ-merge-End");
                 }
                 else
                 {
@@ -831,16 +831,16 @@ namespace BraraRia.SalesQuote
                     sqln.ParamByName("pWHRID").Value = sWHRID;
                     sqln.ParamByName("pWHSJ").Value = System.DateTime.Now.ToString();
 
-                    MacLog.TraceFormat(string.Format("DoCPJJ-merge-Begin"));
+                    MacLog.TraceFormat("DoCPJJ-merge-Begin");
                     dberp.ExecSQL(sqln);
-                    MacLog.TraceFormat(string.Format("DoCPJJ-merge-End"));
+                    MacLog.TraceFormat("DoCPJJ-merge-End");
                 }
             }
             else
             {
-                MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-Begin"));
+                MacLog.TraceFormat("AddXLXSJGBYZZ0-Begin");
                 AddPriceFactors(dberp, sMXBH, sJGBID, "", "", "", "", "", "", "", true, sJGCZBID, sJGCZBBBID, maxXH);
-                MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-End"));
+                MacLog.TraceFormat("AddXLXSJGBYZZ0-End");
             }
             #endregion
         }

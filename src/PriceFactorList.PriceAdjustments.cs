@@ -96,11 +96,11 @@ namespace BraraRia.SalesQuote
                 sZZ0JD_TYPE8 = sZZ0JD_TYPE8.TrimEnd(',');
                 sZZ0JD_TYPE9 = sZZ0JD_TYPE9.TrimEnd(',');
 
-                Mac.MacLog.TraceFormat(String.Format("AddXLXSJGBYZZ0-Begin"));
+                Mac.MacLog.TraceFormat("AddXLXSJGBYZZ0-Begin");
                 // This must run before the MERGE below, because the MERGE reads its factor values
                 // from XLXSJGBYZZ0, which these lists fill.
                 SavePriceFactors(dberp, sMXBH, sJGBID, sZZ0JD_TYPE0, sZZ0JD_TYPE1, sZZ0JD_TYPE3, sZZ0JD_TYPE4, sZZ0JD_TYPE5, sZZ0JD_TYPE8, sZZ0JD_TYPE9, bInsertXLXSJGBYZZ0, sJGCZBID, sJGCZBBBID, maxXH, sBJU003);
-                Mac.MacLog.TraceFormat(String.Format("AddXLXSJGBYZZ0-End"));
+                Mac.MacLog.TraceFormat("AddXLXSJGBYZZ0-End");
                 //计量单位换算
                 string jldw_szm_jz = "";
                 // This is a SQL CASE that gives, for each detail line, the number that a fixed
@@ -671,9 +671,9 @@ namespace BraraRia.SalesQuote
                     sql.ParamByName("pWHSJ").Value = DateTime.Now.ToString();
 
                     string sql1 = sql.Text;
-                    Mac.MacLog.TraceFormat(String.Format("DoCPJJ-merge-Begin"));
+                    Mac.MacLog.TraceFormat("DoCPJJ-merge-Begin");
                     dberp.ExecSQL(sql);
-                    Mac.MacLog.TraceFormat(String.Format("DoCPJJ-merge-End"));
+                    Mac.MacLog.TraceFormat("DoCPJJ-merge-End");
                 }
                 else
                 {
@@ -965,18 +965,18 @@ namespace BraraRia.SalesQuote
                     sql.ParamByName("pWHSJ").Value = DateTime.Now.ToString();
                     
                     string sql1 = sql.Text;
-                    Mac.MacLog.TraceFormat(String.Format("DoCPJJ-merge-Begin"));
+                    Mac.MacLog.TraceFormat("DoCPJJ-merge-Begin");
                     dberp.ExecSQL(sql);
-                    Mac.MacLog.TraceFormat(String.Format("DoCPJJ-merge-End"));
+                    Mac.MacLog.TraceFormat("DoCPJJ-merge-End");
                 }
             }
             else
             {
                 // With no factors configured, empty lists are saved and the insert is forced to
                 // true. No price is recalculated.
-                Mac.MacLog.TraceFormat(String.Format("AddXLXSJGBYZZ0-Begin"));
+                Mac.MacLog.TraceFormat("AddXLXSJGBYZZ0-Begin");
                 SavePriceFactors(dberp, sMXBH, sJGBID, "", "", "", "", "", "", "", true, sJGCZBID, sJGCZBBBID, maxXH, sBJU003);
-                Mac.MacLog.TraceFormat(String.Format("AddXLXSJGBYZZ0-End"));
+                Mac.MacLog.TraceFormat("AddXLXSJGBYZZ0-End");
             }
         }
     }

@@ -37,7 +37,7 @@ namespace BraraRia.SalesQuote
             // here gets no factor values.
             if (bInsertXLXSJGBYZZ0)
             {
-                MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-InsXLXSJGBYZZ0-Begin", new object[0]), new object[0]);
+                MacLog.TraceFormat("AddXLXSJGBYZZ0-InsXLXSJGBYZZ0-Begin", new object[0]);
                 // A blank sTJYSList_ still needs a row per line, so the else branch inserts keys
                 // only and leaves the factor columns at their defaults.
                 if (!sTJYSList_.Trim().Equals(""))
@@ -95,7 +95,7 @@ namespace BraraRia.SalesQuote
                     // refer to the same parameter value.
                     sql.ParamByName("pJGBID").Value = (object)sJGBID;
                     dberp.ExecSQL(sql);
-                    MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-InsXLXSJGBYZZ0-调价因素为空1-end", new object[0]), new object[0]);
+                    MacLog.TraceFormat("AddXLXSJGBYZZ0-InsXLXSJGBYZZ0-调价因素为空1-end", new object[0]);
                 }
                 else
                 {
@@ -118,7 +118,7 @@ namespace BraraRia.SalesQuote
                     sql.Add(") ");
                     sql.ParamByName("pJGBID").Value = (object)sJGBID;
                     dberp.ExecSQL(sql);
-                    MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-InsXLXSJGBYZZ0-调价因素为空2-end", new object[0]), new object[0]);
+                    MacLog.TraceFormat("AddXLXSJGBYZZ0-InsXLXSJGBYZZ0-调价因素为空2-end", new object[0]);
                 }
             }
             // Resets every factor column of the numbered kinds before they are filled. The merges
@@ -287,9 +287,9 @@ namespace BraraRia.SalesQuote
                 }
                 sql.ParamByName("pJGBID").Value = (object)sJGBID;
                 // Trace text is kept as is. Log readers may search for it.
-                MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-清空TJYS<>' '的调价因子值-begin", new object[0]), new object[0]);
+                MacLog.TraceFormat("AddXLXSJGBYZZ0-清空TJYS<>' '的调价因子值-begin", new object[0]);
                 dberp.ExecSQL(sql);
-                MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-清空TJYS<>' '的调价因子值-end", new object[0]), new object[0]);
+                MacLog.TraceFormat("AddXLXSJGBYZZ0-清空TJYS<>' '的调价因子值-end", new object[0]);
             }
             // One staging id is used for the whole call. Every pass inserts under it, merges from
             // it and deletes it before the next pass. Without the delete, the next merge would see

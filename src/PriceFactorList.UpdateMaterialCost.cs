@@ -30,7 +30,7 @@ namespace BraraRia.SalesQuote
             // Base-price mode depends on any material being marked '2' anywhere, not only in this
             // calculation.
             if (CMISproDataBase.ExistsRecord("DBERP",
-                string.Format("select top 1 XLXSBJCL_BJCLID from XLXSBJCL where XLXSBJCL_BJHQ='2'")))
+                "select top 1 XLXSBJCL_BJCLID from XLXSBJCL where XLXSBJCL_BJHQ='2'"))
             {
                 bImport = true;
             }

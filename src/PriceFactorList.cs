@@ -30,7 +30,7 @@ namespace BraraRia.SalesQuote
             //XLXSJGBYZZ0
             if (bInsertXLXSJGBYZZ0)
             {
-                MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-InsXLXSJGBYZZ0-Begin"));
+                MacLog.TraceFormat("AddXLXSJGBYZZ0-InsXLXSJGBYZZ0-Begin");
                 if (!sTJYSList_.Trim().Equals(""))
                 {
                     string[] yzList;
@@ -66,7 +66,7 @@ namespace BraraRia.SalesQuote
                     ssqlerp.Add("  group by XLXSJGBMX_JGBID,XLXSJGBMX_XH,XLXSJGBMX_JLDW");
                     ssqlerp.ParamByName("pJGBID").Value = sJGBID;
                     dberp.ExecSQL(ssqlerp);
-                    MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-InsXLXSJGBYZZ0-调价因素为空1-end"));
+                    MacLog.TraceFormat("AddXLXSJGBYZZ0-InsXLXSJGBYZZ0-调价因素为空1-end");
                 }
                 else
                 {
@@ -89,7 +89,7 @@ namespace BraraRia.SalesQuote
                     ssqlerp.Add(") ");
                     ssqlerp.ParamByName("pJGBID").Value = sJGBID;
                     dberp.ExecSQL(ssqlerp);
-                    MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-InsXLXSJGBYZZ0-调价因素为空2-end"));
+                    MacLog.TraceFormat("AddXLXSJGBYZZ0-InsXLXSJGBYZZ0-调价因素为空2-end");
                 }
             }
 
@@ -246,9 +246,9 @@ namespace BraraRia.SalesQuote
                     ssqlerp.ParamByName("pJGCZBBBID").Value = sJGCZBBBID.Trim();
                 }
                 ssqlerp.ParamByName("pJGBID").Value = sJGBID;
-                MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-清空TJYS<>' '的调价因子值-begin"));
+                MacLog.TraceFormat("AddXLXSJGBYZZ0-清空TJYS<>' '的调价因子值-begin");
                 dberp.ExecSQL(ssqlerp);
-                MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-清空TJYS<>' '的调价因子值-end"));
+                MacLog.TraceFormat("AddXLXSJGBYZZ0-清空TJYS<>' '的调价因子值-end");
             }
             int iV_XLXSBJTJ_ID = 0;
             iV_XLXSBJTJ_ID = CMISproDataBase.NewID("DBERP", "V_XLXSBJTJ");
@@ -308,9 +308,9 @@ namespace BraraRia.SalesQuote
                         ssqlerp.Add(string.Format("XLXSJGBYZZ0_YZZ{0}=V_XLXSBJTJ_YZZ ", yzList[i].Trim().Replace("JZ", "")));
                         ssqlerp.ParamByName("pID").Value = iV_XLXSBJTJ_ID;
                         ssqlerp.ParamByName("pJGBID").Value = sJGBID;
-                        MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-TJYS=1-begin"));
+                        MacLog.TraceFormat("AddXLXSJGBYZZ0-TJYS=1-begin");
                         dberp.ExecSQL(ssqlerp);
-                        MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-TJYS=1-end"));
+                        MacLog.TraceFormat("AddXLXSJGBYZZ0-TJYS=1-end");
                         ssqlerp.Clear();
                         ssqlerp.Add("delete from V_XLXSBJTJ where V_XLXSBJTJ_ID=:pID ");
                         ssqlerp.ParamByName("pID").Value = iV_XLXSBJTJ_ID;
@@ -359,9 +359,9 @@ namespace BraraRia.SalesQuote
                         ssqlerp.Add(string.Format("XLXSJGBYZZ0_YZZ{0}=V_XLXSBJTJ_YZZ ", yzList[i].Trim().Replace("JZ", "")));
                         ssqlerp.ParamByName("pID").Value = iV_XLXSBJTJ_ID;
                         ssqlerp.ParamByName("pJGBID").Value = sJGBID;
-                        MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-TJYS=1-begin"));
+                        MacLog.TraceFormat("AddXLXSJGBYZZ0-TJYS=1-begin");
                         dberp.ExecSQL(ssqlerp);
-                        MacLog.TraceFormat(string.Format("AddXLXSJGBYZZ0-TJYS=1-end"));
+                        MacLog.TraceFormat("AddXLXSJGBYZZ0-TJYS=1-end");
                         ssqlerp.Clear();
                         ssqlerp.Add("delete from V_XLXSBJTJ where V_XLXSBJTJ_ID=:pID ");
                         ssqlerp.ParamByName("pID").Value = iV_XLXSBJTJ_ID;

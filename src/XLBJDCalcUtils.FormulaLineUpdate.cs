@@ -334,7 +334,7 @@ namespace BraraRia.SalesQuote
             SQL.Add(" when matched then update set ");
             SQL.Add("XLXSBJDMX_TZQCPBJ=RoundFix(" + sTZQCPBJGS + "," +
                 (BraraRia.N_MISPRO.Utility.CMISproConvert.StrToInt(sCPBJMRXSWS) > tmpXSWS ? BraraRia.N_MISPRO.Utility.CMISproConvert.StrToInt(sCPBJMRXSWS) : tmpXSWS) + "),");
-            SQL.Add(string.Format("XLXSBJDMX_TZQBJJE=RoundFix(XLXSBJDMX_CPBJ*XLXSBJDMX_BJSL,2),"));
+            SQL.Add("XLXSBJDMX_TZQBJJE=RoundFix(XLXSBJDMX_CPBJ*XLXSBJDMX_BJSL,2),");
 
             SQL.Add("XLXSBJDMX_BJJE=" + cpbjgs + ",");
             //JGBBJ可能会有最低限价 要按照最低限价的情况来 计算工程量差价

@@ -21,7 +21,7 @@ namespace BraraRia.SalesQuote
 
             // A single material using material market pricing is enough to turn on the consistency
             // check and the material-price pass.
-            if (CMISproDataBase.ExistsRecord("DBERP",string.Format("select top 1 XLXSBJCL_BJCLID from XLXSBJCL where XLXSBJCL_BJHQ='2'")))
+            if (CMISproDataBase.ExistsRecord("DBERP","select top 1 XLXSBJCL_BJCLID from XLXSBJCL where XLXSBJCL_BJHQ='2'"))
                 bForGSXLStandardMode = true;
 
             string sBJFLID = "";

@@ -456,7 +456,7 @@ namespace BraraRia.SalesQuote
                                 aSQL6 += string.Format(") a{0} ", s.Replace("第", "").Replace("列", ""));
                                 aSQL6 += "    left join XLXSBJCLWL on XLXSBJCLWL_WLID=WLID";
                                 aSQL6 += "    left join XLXSBJCL on XLXSBJCL_BJCLID=XLXSBJCLWL_BJCLID";
-                                aSQL6 += string.Format("  where XLXSWLHQ_JGBID=' ' and XLXSWLHQ_WLID=WLID and XLXSWLHQ_YXQS=maxYXQS");
+                                aSQL6 += "  where XLXSWLHQ_JGBID=' ' and XLXSWLHQ_WLID=WLID and XLXSWLHQ_YXQS=maxYXQS";
                                 aSQL6 += string.Format(") c{0} on c{0}.WLID=XLXSCLQDWL_WLID{0} ", s.Replace("第", "").Replace("列", ""));
                             }
                             else 
