@@ -232,9 +232,7 @@ namespace BraraRia.SalesQuote
 
         protected void btnGGTZ_OnDropDown(object sender, EventArgs e)
         {
-            Dictionary<string, string> TZ_ANXX_DIC = new Dictionary<string, string>();
-            TZ_ANXX_DIC.Clear();
-            TZ_ANXX_DIC = XLBJDUtils.GetAdjustmentRules("02");
+            Dictionary<string, string> TZ_ANXX_DIC = XLBJDUtils.GetAdjustmentRules("02");
             this.SpecAdjustButton.Nodes.Clear();
             //添加规格正则替换
             this.SpecAdjustButton.Nodes.Add(new gtTreeNode("GGZZTH", "规格正则替换"));

@@ -408,10 +408,8 @@ namespace BraraRia.SalesQuote
                 return;
             }
 
-            Dictionary<string, string> checkDic = new Dictionary<string, string>(); ;
-            checkDic.Clear();
-            Dictionary<string, string> errorDic = new Dictionary<string, string>(); ;
-            errorDic.Clear();
+            Dictionary<string, string> checkDic = new Dictionary<string, string>();
+            Dictionary<string, string> errorDic = new Dictionary<string, string>();
             string checkRows = "";
             QueryGrid_Checked(ref checkRows);
             // Empty entries from stray commas are dropped before counting.

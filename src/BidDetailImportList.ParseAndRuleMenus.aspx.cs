@@ -399,9 +399,7 @@ namespace BraraRia.SalesQuote
             //没有可选项，则初始化规则
             if (vDataSet != null && vDataSet.Tables.Count > 0 && vDataSet.Tables[0].Rows.Count > 0)
             {
-                Dictionary<string, string> DIC_ANXX = new Dictionary<string, string>();
-                DIC_ANXX.Clear();
-                DIC_ANXX = XLBJDUtils.GetAdjustmentRules("01");
+                Dictionary<string, string> DIC_ANXX = XLBJDUtils.GetAdjustmentRules("01");
 
                 for (int i = 0; i < vDataSet.Tables[0].Rows.Count; i++)
                 {
@@ -414,9 +412,7 @@ namespace BraraRia.SalesQuote
             }
             else
             {
-                Dictionary<string, string> DIC_ANXX = new Dictionary<string, string>();
-                DIC_ANXX.Clear();
-                DIC_ANXX = XLBJDUtils.GetModelDefaultRules();
+                Dictionary<string, string> DIC_ANXX = XLBJDUtils.GetModelDefaultRules();
                 foreach (KeyValuePair<string, string> kvp in DIC_ANXX)
                 {
                     ModelAdjustButton.Nodes.Add(new gtTreeNode(kvp.Key, kvp.Value));

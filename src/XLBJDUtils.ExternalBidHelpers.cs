@@ -203,7 +203,6 @@ namespace BraraRia.SalesQuote
             // Keys are rule codes that callers store and look up, so the codes must stay stable
             // even though insertion order does not follow them.
             Dictionary<string, string> dic = new Dictionary<string, string>();
-            dic.Clear();
             dic.Add("1", "去除非数值字符");
             dic.Add("2", "1*截面");
             dic.Add("3", "x/X替换为*");
@@ -225,7 +224,6 @@ namespace BraraRia.SalesQuote
             // "8" maps NH- differently from "0". Which rule applies is decided by the selected
             // code, not by this dictionary.
             Dictionary<string, string> dic = new Dictionary<string, string>();
-            dic.Clear();
             dic.Add("0", "NH-替换为N-");
             dic.Add("1", "ZR-替换为ZC-");
             dic.Add("2", "ZN-替换为ZCN-");
@@ -251,7 +249,6 @@ namespace BraraRia.SalesQuote
         public static Dictionary<string, string> GetModelExtraRules()
         {
             Dictionary<string, string> dic = new Dictionary<string, string>();
-            dic.Clear();
             dic.Add("0", "NH-替换为N-");
             dic.Add("1", "ZR-替换为ZC-");
             dic.Add("2", "ZN-替换为ZCN-");
@@ -310,7 +307,6 @@ namespace BraraRia.SalesQuote
         public static Dictionary<string, string> GetAdjustmentRules(string sTZLX)
         {
             Dictionary<string, string> dic = new Dictionary<string, string>();
-            dic.Clear();
             //自动生成型号
             if (sTZLX.Trim().Equals("01"))
             {
