@@ -73,7 +73,7 @@ namespace BraraRia.SalesQuote
             WorkFlowUtils.SetCheckedDropDownList_WFPROC("XLXSBJ_BJD", cbxWFState);
             //营销报价分类
 
-            string sql = string.Format(@"select XLXSBJFL_BJFLID,case isnull(XLXSBJFL_TYBZ,' ') when 'Y' then rtrim(XLXSBJFL_BJFLMC)||'(停用)' else XLXSBJFL_BJFLMC end as Name from XLXSBJFL where 1 = 1  ");
+            string sql = @"select XLXSBJFL_BJFLID,case isnull(XLXSBJFL_TYBZ,' ') when 'Y' then rtrim(XLXSBJFL_BJFLMC)||'(停用)' else XLXSBJFL_BJFLMC end as Name from XLXSBJFL where 1 = 1  ";
             // When option BJU012 has a value, the category list is limited to the ids it names.
             // Rows whose category id is blank still match the added "or" branch. When the option
             // is empty, every category is listed.
