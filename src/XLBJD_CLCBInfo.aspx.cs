@@ -1958,17 +1958,7 @@ namespace BraraRia.SalesQuote
         private bool IsTCP(string sBJCLID)
         {
             if (string.IsNullOrEmpty(sBJCLID)) return false;
-            bool bCached;
-            lock (_tcpLcpLock)
-                if (_tcpCache.TryGetValue(sBJCLID, out bCached)) return bCached;
-            bool b = ExistsRecordByParam("select 1 from XLXSBJCL where XLXSBJCL_JTZ='Y' and XLXSBJCL_BJCLID=:pBJCLID", "pBJCLID", sBJCLID);
-            // The query runs outside the lock, so two requests may both run it. The second
-            // check inside the lock keeps Add from throwing on a duplicate key.
-            lock (_tcpLcpLock)
-            {
-                if (!_tcpCache.ContainsKey(sBJCLID)) _tcpCache.Add(sBJCLID, b);
-                return _tcpCache[sBJCLID];
-            }
+            return CachedFlag(_tcpCache, "select 1 from XLXSBJCL where XLXSBJCL_JTZ='Y' and XLXSBJCL_BJCLID=:pBJCLID", sBJCLID);
         }
         /// <summary>
         /// 判断材料ID是否为铝材配
@@ -1978,14 +1968,24 @@ namespace BraraRia.SalesQuote
         private bool IsLCP(string sBJCLID)
         {
             if (string.IsNullOrEmpty(sBJCLID)) return false;
+            return CachedFlag(_lcpCache, "select 1 from XLXSBJCL where XLXSBJCL_JLZ='Y' and XLXSBJCL_BJCLID=:pBJCLID", sBJCLID);
+        }
+
+        /// <summary>
+        /// The cached answer of sSQL for sBJCLID, read and written under _tcpLcpLock.
+        /// </summary>
+        private static bool CachedFlag(Dictionary<string, bool> cache, string sSQL, string sBJCLID)
+        {
             bool bCached;
             lock (_tcpLcpLock)
-                if (_lcpCache.TryGetValue(sBJCLID, out bCached)) return bCached;
-            bool b = ExistsRecordByParam("select 1 from XLXSBJCL where XLXSBJCL_JLZ='Y' and XLXSBJCL_BJCLID=:pBJCLID", "pBJCLID", sBJCLID);
+                if (cache.TryGetValue(sBJCLID, out bCached)) return bCached;
+            bool b = ExistsRecordByParam(sSQL, "pBJCLID", sBJCLID);
+            // The query runs outside the lock, so two requests may both run it. The second
+            // check inside the lock keeps Add from throwing on a duplicate key.
             lock (_tcpLcpLock)
             {
-                if (!_lcpCache.ContainsKey(sBJCLID)) _lcpCache.Add(sBJCLID, b);
-                return _lcpCache[sBJCLID];
+                if (!cache.ContainsKey(sBJCLID)) cache.Add(sBJCLID, b);
+                return cache[sBJCLID];
             }
         }
 
