@@ -111,7 +111,7 @@ namespace BraraRia.SalesQuote
                     // passed to CellClick, and cell 4 is the price, padded to BJCLPriceDecimal
                     // places.
                     e.Row.Cells[4].Text = string.Format("<A href='#' onclick=\"CellClick('{0}','{1}','{2}') \"><U>" + strPadRight(e.Row.Cells[4].Text.ToString().Trim(), XLBJDUtils.BJCLPriceDecimal) + "</U></A>",
-                        strJsArg(e.Row.Cells[0].Text.Trim()), strJsArg(e.Row.Cells[1].Text.Trim()), strJsArg(e.Row.Cells[3].Text.Trim()));
+                        XLBJDUtils.strJsArg(e.Row.Cells[0].Text.Trim()), XLBJDUtils.strJsArg(e.Row.Cells[1].Text.Trim()), XLBJDUtils.strJsArg(e.Row.Cells[3].Text.Trim()));
                 }
             }
             base.moduleGV_RowDataBound(sender, e);
@@ -840,11 +840,6 @@ namespace BraraRia.SalesQuote
                 }
             }
             return c;
-        }
-
-        private string strJsArg(string s)
-        {
-            return System.Web.HttpUtility.HtmlAttributeEncode(System.Web.HttpUtility.JavaScriptStringEncode(System.Web.HttpUtility.HtmlDecode(s)));
         }
 
         /// <summary>

@@ -258,6 +258,15 @@ namespace BraraRia.SalesQuote
         }
 
         /// <summary>
+        /// A grid cell's text as a quoted argument of a script call in an HTML attribute: the
+        /// cell's HTML entities decoded, then escaped for the script string and the attribute.
+        /// </summary>
+        public static string strJsArg(string s)
+        {
+            return System.Web.HttpUtility.HtmlAttributeEncode(System.Web.HttpUtility.JavaScriptStringEncode(System.Web.HttpUtility.HtmlDecode(s)));
+        }
+
+        /// <summary>
         /// Right-pads the fraction to at least x digits and never truncates it. For x=2, "1.5"
         /// becomes "1.50", "1.234" stays as it is, and "3" becomes "3.00". With x&lt;=0 an integer
         /// stays unchanged. Input with two or more dots is treated as having no fraction and gets

@@ -165,10 +165,10 @@ namespace BraraRia.SalesQuote
                     // The price is padded to iXSWS decimals, e.g. "12.5" with 5 becomes
                     // "12.50000". The last argument is the row's sequence number from DataKeys.
                     e.Row.Cells[7].Text = string.Format("<A href='#' onclick=\"CellClick('{0}','{1}','{2}','{3}','{4}') \"><U>" + XLBJDUtils.strPadRight(e.Row.Cells[7].Text.Trim(), iXSWS) + "</U></A>",
-                                                                                        strJsArg(e.Row.Cells[1].Text.Trim()),
-                                                                                        strJsArg(e.Row.Cells[2].Text.Trim()),
-                                                                                        strJsArg(e.Row.Cells[3].Text.Trim()),
-                                                                                        strJsArg(e.Row.Cells[4].Text.Trim()),
+                                                                                        XLBJDUtils.strJsArg(e.Row.Cells[1].Text.Trim()),
+                                                                                        XLBJDUtils.strJsArg(e.Row.Cells[2].Text.Trim()),
+                                                                                        XLBJDUtils.strJsArg(e.Row.Cells[3].Text.Trim()),
+                                                                                        XLBJDUtils.strJsArg(e.Row.Cells[4].Text.Trim()),
                                                                                         (ContentGrid.DataKeys[e.Row.RowIndex]["XLXSBJDMX_XH"]).ToString().Trim()); //传入序号
                 }
 
@@ -328,11 +328,6 @@ namespace BraraRia.SalesQuote
                 return;
 
             dicJGBTJYZ = XLBJDUtils.GetJzjPlanIdMap();
-        }
-
-        private string strJsArg(string s)
-        {
-            return HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlDecode(s)));
         }
 
         /// <summary>

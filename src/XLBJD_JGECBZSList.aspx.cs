@@ -160,7 +160,7 @@ namespace BraraRia.SalesQuote
                     // to the client-side CellClick. Column 4 is the price, padded to the
                     // configured decimals. The link appears only when both the adjust-price flag
                     // and the edit flag are "Y".
-                    e.Row.Cells[4].Text = string.Format("<A href='#' onclick=\"CellClick('{0}','{1}','{2}') \"><U>" + strPadRight(e.Row.Cells[4].Text.ToString().Trim(), XLBJDUtils.BJCLPriceDecimal) + "</U></A>", strJsArg(e.Row.Cells[0].Text.Trim()), strJsArg(e.Row.Cells[1].Text.Trim()), strJsArg(e.Row.Cells[3].Text.Trim()));
+                    e.Row.Cells[4].Text = string.Format("<A href='#' onclick=\"CellClick('{0}','{1}','{2}') \"><U>" + strPadRight(e.Row.Cells[4].Text.ToString().Trim(), XLBJDUtils.BJCLPriceDecimal) + "</U></A>", XLBJDUtils.strJsArg(e.Row.Cells[0].Text.Trim()), XLBJDUtils.strJsArg(e.Row.Cells[1].Text.Trim()), XLBJDUtils.strJsArg(e.Row.Cells[3].Text.Trim()));
                 }
             }
 
@@ -548,11 +548,6 @@ namespace BraraRia.SalesQuote
                 }
             }
             return sValue;
-        }
-
-        private string strJsArg(string s)
-        {
-            return System.Web.HttpUtility.HtmlAttributeEncode(System.Web.HttpUtility.JavaScriptStringEncode(System.Web.HttpUtility.HtmlDecode(s)));
         }
 
         protected void btnTZJG_Click(object sender, EventArgs e)
