@@ -113,8 +113,7 @@ namespace BraraRia.SalesQuote
                     // Type 1 treats the rate as a margin on the amount: base total / (1 -
                     // rate/100). With base 100 and rate 20 this gives 125. Returns 0 for zero
                     // quantity or a total of 100, where the divisor would be zero. The 100 test
-                    // reads the same rate :pUpdJGBBJJCL that is
-                    // applied.
+                    // reads the same rate :pUpdJGBBJJCL that is applied.
                     vValue = "RoundFix(case when (:pUpdJGBBJJCL + " + vField + ") = 100  or XLXSBJDMX_BJSL=0 then 0 else XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL/(1- (:pUpdJGBBJJCL + " + vField + ")/100.0) end, 2)";
                 }
                 else if (pBJJCLLX.Equals("2"))
@@ -124,8 +123,8 @@ namespace BraraRia.SalesQuote
                 }
                 else if (pBJJCLLX.Equals("3"))
                 {
-                    // Type 3 divides the base total by rate/100. A
-                    // rate of 0 yields 0 instead of a division by zero.
+                    // Type 3 divides the base total by rate/100. A rate of 0 yields 0 instead of
+                    // a division by zero.
                     vValue = "RoundFix(case when (:pUpdJGBBJJCL + " + vField + ") = 0 then 0 else XLXSBJDMX_JGBBJ*XLXSBJDMX_BJSL/((:pUpdJGBBJJCL + " + vField + ")/100.0) end, 2)";
                 }
                 else if (pBJJCLLX.Equals("4"))
