@@ -404,7 +404,7 @@ namespace BraraRia.SalesQuote
                         SQL.Add(BuildWLHQJoin(sCol, sJGBHQLY, sTBJCLID, dTJ, sLBJCLID, dLJ, htJGYCL_WSJG, htJGYCL_HSJG));
                         // Every column's join uses the same parameter names, so setting them again
                         // for each column writes the same values.
-                        SetWLHQParams(SQL, sJGBHQLY, sBJDID, sJGBID);
+                        SetWLHQParams(SQL, sJGBHQLY, sBJDID, sJGBID, sBJRQ);
                     }
                     SQL.Add("  where XLXSCLQD_JGCZBID=:pJGCZBID and XLXSCLQD_JGCZBBBID=:pJGCZBBBID ");
                     SQL.Add("   ) b ");
@@ -477,7 +477,7 @@ namespace BraraRia.SalesQuote
                                 SQL.Add(sJoins);
                                 SQL.Add(sMergeOn);
                                 SQL.Add(sSets);
-                                SetWLHQParams(SQL, sJGBHQLY, sBJDID, sJGBID);
+                                SetWLHQParams(SQL, sJGBHQLY, sBJDID, sJGBID, sBJRQ);
                                 SQL.ParamByName("pID").Value = iID;
                                 SQL.ParamByName("pHSBZ").Value = sHSBZ;
                                 SQL.ParamByName("pJGCZBID").Value = sCzbID;
@@ -748,13 +748,13 @@ namespace BraraRia.SalesQuote
         /// <summary>
         /// 物料行情关联所需参数
         /// </summary>
-        private static void SetWLHQParams(SqlBuilder SQL, string sJGBHQLY, string sBJDID, string sJGBID)
+        private static void SetWLHQParams(SqlBuilder SQL, string sJGBHQLY, string sBJDID, string sJGBID, string sBJRQ)
         {
             if (sJGBHQLY.Equals("BJDHQ"))
             {
-                // The quote source still uses day prices valid today for materials without quote
-                // prices, not prices valid on the quote date.
-                SQL.ParamByName("pRQ").Value = DateTime.Now.ToShortDateString();
+                // The quote source uses day prices valid on the quote date for materials without
+                // quote prices, as the consistency check does.
+                SQL.ParamByName("pRQ").Value = sBJRQ;
                 SQL.ParamByName("pBJDID").Value = sBJDID;
             }
             else if (PriceFactorList.NeedPriceAllocation())

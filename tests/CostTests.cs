@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Text.RegularExpressions;
+using BraraRia.N_MISPRO.Data;
+using BraraRia.SalesQuote;
 using SalesQuote.Tests.Helpers;
 using static SalesQuote.Tests.Helpers.WebPage;
 using Xunit;
@@ -186,6 +188,16 @@ namespace SalesQuote.Tests
             var list = new WebPage().Get("/src/XLBJD_WLHQList.aspx?BJCLID=" + q.Compound + "&BJRQ=2024-05-01");
             Assert.Contains(q.Goods, list.Html);
             Assert.Matches(">10(\\.0+)?<", RowOf(list.Html, q.Goods));              // the list price on the quote date
+        }
+
+        [Fact]
+        public void RecostingAPastQuoteFromItsOwnPricesTakesTheGoodsDayPriceOfTheQuoteDate()
+        {
+            var q = NewQuote();                                                      // dated 2024-05-01
+            Db.Exec("update XLXSWLHQ set XLXSWLHQ_YXQZ='2024-12-31' where XLXSWLHQ_WLID=:w", "w", q.Goods);   // its goods price at 10 has since ended
+            XLBJDCalcUtils.UpdateCLSH(Db.Erp, new SqlBuilder(Db.Erp), q.Id, q.Id, "");
+            Assert.Equal(11.0, Db.Num(Db.Row("select XLXSCLQD_JGBWSCB from XLXSCLQD where XLXSCLQD_XLXHID=:p and XLXSCLQD_XLGGID='3*10'",
+                "p", q.Id)[0]), 4);                                                 // 0.2*50 + 0.1*10, not marked missing
         }
 
         // ---- job 4: exceptions ----
