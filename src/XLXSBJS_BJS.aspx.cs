@@ -384,7 +384,7 @@ namespace BraraRia.SalesQuote
                 btnMXOper.Enabled = btnMXOper.Enabled && ControlState == TControlState.Edit
                     && _CurWorkFlow.Awaiter.IndexOf("," + CurSession.UserId + ",") >= 0 && Master.CanEdit;
 
-                btnPriceHistory.Enabled = ControlState == TControlState.Edit;
+                btnPriceHistory.Enabled = btnPriceHistory.Enabled && ControlState == TControlState.Edit;
 
             }
 

@@ -325,6 +325,20 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void PriceHistoryStaysOffInEditWithoutItsRight()
+        {
+            // a category that enters quote products, at a later step of another applicant's quote: the card leaves 料价 shown
+            string id = SavedQuote(100, 10);
+            Exec("update XLXSBJFL set XLXSBJFL_JLRBJCP = 'Y' where XLXSBJFL_BJFLID = :c", "c", Cat);
+            Exec("update XLXSBJD set XLXSBJD_WPID = 'ZZZZ', XLXSBJD_SQRID = 'X' where XLXSBJD_BJDID = :b", "b", id);
+            ForbidModule(100860024);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnEdit");
+            page.AssertNoError();
+            Assert.Contains("disabled=\"disabled\"", Regex.Match(page.Html, "<input\\b[^>]*name=\"" + Regex.Escape(page.FieldName("btnPriceHistory")) + "\"[^>]*>").Value);
+        }
+
+        [Fact]
         public void MenuExportsProduceTheirFiles()
         {
             // YJV 3*95 takes 0.5 Kg a metre of this test's copper (material list column 01), at 60 with tax in the price list's
