@@ -235,7 +235,7 @@ namespace BraraRia.SalesQuote
                 string str = txtBJDID.Text + ",";
                 str += txtSQR.Value + ",";
                 str += QuoteDate.Text;
-                string strEncryptData = BraraRia.N_MODEL.Dialog.AttachDocDlg.EncryptString(str, "YOUR_ENCRYPTION_KEY");
+                string strEncryptData = BraraRia.N_MODEL.Dialog.AttachDocDlg.EncryptString(str, System.Configuration.ConfigurationManager.AppSettings["EWMNRKey"]);
                 // The encrypted text is URL-encoded so that it stays intact as the data query
                 // parameter.
                 string strUrlEncode = HttpUtility.UrlEncode(strEncryptData);   //url编码
