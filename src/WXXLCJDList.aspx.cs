@@ -250,12 +250,13 @@ namespace BraraRia.SalesQuote {
 				return;
 			}
 			
+			tDB.BeginTrans();
 			// 客户名称和项目名称修改
             if (!grdWXXLCJD.DataKeys[grdWXXLCJD.SelectedIndex]["WXXLCJD_KHMC"].ToString().Equals("")&&
 	            !grdWXXLCJD.DataKeys[grdWXXLCJD.SelectedIndex]["WXXLCJD_XMMC"].ToString().Trim().Equals(""))
             {
-				// These header updates run before BeginTrans, so a rollback of the import below
-				// does not undo them.
+				// These header updates run inside the import's transaction, so they are kept
+				// only when the sheet's lines are imported and committed.
 				tsql.Clear();
 				tsql.Add(" UPDATE XLXSBJD SET ");
 				tsql.Add(" XLXSBJD_KH = :XLXSBJD_KH,");
@@ -300,8 +301,8 @@ namespace BraraRia.SalesQuote {
 				 	
 				DataSet TDS = tDB.OpenDataSet(tsql);
 				
-				// A sheet with no detail lines imports nothing and leaves the transaction
-				// unopened.
+				// A sheet with no detail lines imports nothing and rolls the header updates
+				// back.
 				if(TDS.Tables[0].Rows.Count > 0)
 				{
                     try
@@ -322,7 +323,6 @@ namespace BraraRia.SalesQuote {
 						int MaxXH = 0;
                         string MRJLDW = GetOption(100860000,"BJU003");
 						
-                        tDB.BeginTrans();
                         for(int i=0;i<TDS.Tables[0].Rows.Count;i++)
                         {
 							XLXHID = TDS.Tables[0].Rows[i]["WXXLCJDMX_XLXHID"].ToString().Trim();
@@ -501,6 +501,7 @@ namespace BraraRia.SalesQuote {
 				}
 				else
 				{
+					tDB.RollbackTrans();
 					ShowMessage("导入明细数量为0，请重新选择！");
 				}
 			}

@@ -105,6 +105,23 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void PriceCheckSheetWithoutLinesLeavesTheQuoteHeaderAlone()
+        {
+            string bjdid = NewQuote();
+            string cjbh = Db.UniquePrefix("CJ");
+            Db.Exec("insert into WXXLCJD (WXXLCJD_CJBH, WXXLCJD_ZT, WXXLCJD_WXCJSJ, WXXLCJD_KHMC, WXXLCJD_XMMC, WXXLCJD_BZ) values (:c, 'Z', :t, '查价客户', '查价项目', '查价备注')",
+                 "c", cjbh, "t", DateTime.Now);
+
+            WebPage page = new WebPage().Get("/src/WXXLCJDList.aspx?BJDID=" + bjdid);
+            page.PostCondition(Cond("CJBH", cjbh));
+            page.Post(new Dictionary<string, string> { { "grdWXXLCJD$sel", "0" } }, button: "btnDR");
+
+            Assert.Contains("导入明细数量为0，请重新选择！", page.Message());
+            Assert.Equal("", Db.Value("select XLXSBJD_KH from XLXSBJD where XLXSBJD_BJDID = :id", "id", bjdid));
+            Assert.Equal("", Db.Value("select XLXSBJKZXX_KZZF01 from XLXSBJKZXX where XLXSBJKZXX_BJDID = :id", "id", bjdid));
+        }
+
+        [Fact]
         public void PriceCheckImportWithNoSheetSelectedChangesNothing()
         {
             string bjdid = NewQuote();
