@@ -1136,8 +1136,9 @@ namespace BraraRia.SalesQuote
                         sql.Add("  from XLXSJGBMX,XLXSTZYZ,XLXSJGBYZZ8 ");
                         // The material list is joined on all four keys of the rule row. Those
                         // equal the line's keys through the WHERE conditions, so CLZL belongs to
-                        // the line's own item.
-                        sql.Add("  left join XLXSCLQD on XLXSCLQD_XLXHID=XLXSJGBYZZ8_XLXHID and XLXSCLQD_XLGGID=XLXSJGBYZZ8_XLGGID and XLXSCLQD_XLBZID=XLXSJGBYZZ8_XLBZID and XLXSCLQD_DYDJID=XLXSJGBYZZ8_DYDJID ");
+                        // the line's own item. Only the approved row (WPID 'ZZZZ') supplies it, so
+                        // a list still in approval that holds the same item adds no second row.
+                        sql.Add("  left join XLXSCLQD on XLXSCLQD_XLXHID=XLXSJGBYZZ8_XLXHID and XLXSCLQD_XLGGID=XLXSJGBYZZ8_XLGGID and XLXSCLQD_XLBZID=XLXSJGBYZZ8_XLBZID and XLXSCLQD_DYDJID=XLXSJGBYZZ8_DYDJID and XLXSCLQD_WPID='ZZZZ' ");
                         sql.Add("  where XLXSJGBMX_JGBID=:pJGBID ");
                         if (maxXH != 0d)
                         {

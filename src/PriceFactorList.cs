@@ -1030,7 +1030,7 @@ namespace BraraRia.SalesQuote
                         ssqlerp.Add("  select :pID,XLXSJGBMX_JGBID as JGBID,XLXSJGBMX_XH as XH");
                         ssqlerp.Add(string.Format(",ISNULL(XLXSJGBYZZ8_YZZ * XLXSCLQD_CLZL/1000,0) as YZZ{0},:pTIMESTAMP,:pWHR,:pWHRID,:pWHSJ ", yzList[i].Trim().Replace("JZ", "")));
                         ssqlerp.Add("  from XLXSJGBMX,XLXSTZYZ,XLXSJGBYZZ8 ");
-                        ssqlerp.Add("  left join XLXSCLQD on XLXSCLQD_XLXHID=XLXSJGBYZZ8_XLXHID and XLXSCLQD_XLGGID=XLXSJGBYZZ8_XLGGID and XLXSCLQD_XLBZID=XLXSJGBYZZ8_XLBZID and XLXSCLQD_DYDJID=XLXSJGBYZZ8_DYDJID ");
+                        ssqlerp.Add("  left join XLXSCLQD on XLXSCLQD_XLXHID=XLXSJGBYZZ8_XLXHID and XLXSCLQD_XLGGID=XLXSJGBYZZ8_XLGGID and XLXSCLQD_XLBZID=XLXSJGBYZZ8_XLBZID and XLXSCLQD_DYDJID=XLXSJGBYZZ8_DYDJID and XLXSCLQD_WPID='ZZZZ' ");
                         ssqlerp.Add("  where XLXSJGBMX_JGBID=:pJGBID ");
                         if (!(maxXH == 0))
                         {

@@ -200,6 +200,29 @@ namespace SalesQuote.Tests
                 "p", q.Id)[0]), 4);                                                 // 0.2*50 + 0.1*10, not marked missing
         }
 
+        // ---- price list factors ----
+
+        [Fact]
+        public void AWeightFactorTakesTheWeightOfTheApprovedMaterialListOnly()
+        {
+            // a list line whose factor JZ07 (kind 8) is 200 a tonne; its approved material list weighs it 500,
+            // another list holding the same product is still in approval (node 0010) and weighs it 800
+            string p = Db.UniquePrefix("WF");
+            Db.Exec("insert into XLXSJGBMX (XLXSJGBMX_JGBID,XLXSJGBMX_XH,XLXSJGBMX_XLXHID,XLXSJGBMX_XLGGID,XLXSJGBMX_XLBZID,XLXSJGBMX_DYDJID,XLXSJGBMX_JLDW)"
+                + " values (:p,1,:p,'3*10',' ',' ','Km')", "p", p);
+            Db.Exec("insert into XLXSTZYZ (XLXSTZYZ_YZID,XLXSTZYZ_YZMC,XLXSTZYZ_MXBH,XLXSTZYZ_TJYS,XLXSTZYZ_JGBID) values ('JZ07',:p,'JZJ','8',:p)", "p", p);
+            Db.Exec("insert into XLXSJGBYZZ8 (XLXSJGBYZZ8_JGBID,XLXSJGBYZZ8_YZID,XLXSJGBYZZ8_XLXHID,XLXSJGBYZZ8_XLGGID,XLXSJGBYZZ8_XLBZID,XLXSJGBYZZ8_DYDJID,XLXSJGBYZZ8_YZZ)"
+                + " values (:p,'JZ07',:p,'3*10',' ',' ',200)", "p", p);
+            Db.Exec("insert into XLXSCLQD (XLXSCLQD_XLXHID,XLXSCLQD_XLGGID,XLXSCLQD_XLBZID,XLXSCLQD_DYDJID,XLXSCLQD_JGCZBID,XLXSCLQD_JGCZBBBID,XLXSCLQD_WPID,XLXSCLQD_CLZL)"
+                + " values (:p,'3*10',' ',' ',:p,'1','ZZZZ',500),(:p,'3*10',' ',' ',:q,'1','0010',800)", "p", p, "q", p + "Q");
+            try
+            {
+                BraraRia.SalesQuote.PriceFactorList.AddPriceFactors(Db.Erp, "JGE", p, "", "", "", "", "", "JZ07", "", true, "", "", 0);
+                Assert.Equal(100.0, Db.Num(Db.Value("select XLXSJGBYZZ0_YZZ07 from XLXSJGBYZZ0 where XLXSJGBYZZ0_JGBID=:p", "p", p)), 4);  // 200 * 500 / 1000
+            }
+            finally { Db.Exec("delete from XLXSTZYZ where XLXSTZYZ_JGBID=:p", "p", p); }
+        }
+
         // ---- job 4: exceptions ----
 
         [Fact]
