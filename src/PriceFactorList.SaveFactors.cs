@@ -95,6 +95,28 @@ namespace BraraRia.SalesQuote
                     // refer to the same parameter value.
                     sql.ParamByName("pJGBID").Value = (object)sJGBID;
                     dberp.ExecSQL(sql);
+                    // Lines skipped above keep the "JJ" values that the unit ratio at the end
+                    // already multiplied on an earlier run. They are set back to the value the
+                    // insert gives, so each run multiplies the same value once.
+                    string[] baseUnitIds = unitFactorIds.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (baseUnitIds.Length > 0)
+                    {
+                        sql.Clear();
+                        sql.Add("update XLXSJGBYZZ0 set ");
+                        for (int index = 0; index < baseUnitIds.Length; ++index)
+                        {
+                            sql.Add(string.Format("{0}XLXSJGBYZZ0_YZZ{1}=isnull((select sum(XLXSJGBYZZ_YZZ) from XLXSTZYZ,XLXSJGBYZZ where XLXSTZYZ_MXBH='JZJ' and XLXSTZYZ_YZID=:pYZID{2} and XLXSTZYZ_TJYS=' ' and XLXSJGBYZZ_JGBID=XLXSTZYZ_JGBID and XLXSJGBYZZ_YZID=XLXSTZYZ_YZID),0)", index == 0 ? "" : ",", (object)baseUnitIds[index].Replace("JZ", ""), (object)index));
+                            sql.ParamByName("pYZID" + index).Value = (object)baseUnitIds[index];
+                        }
+                        sql.Add(" where XLXSJGBYZZ0_JGBID=:pJGBID ");
+                        if (maxXH != 0d)
+                        {
+                            sql.Add(" and XLXSJGBYZZ0_XH > :pmaxXH ");
+                            sql.ParamByName("pmaxXH").Value = (object)maxXH;
+                        }
+                        sql.ParamByName("pJGBID").Value = (object)sJGBID;
+                        dberp.ExecSQL(sql);
+                    }
                     MacLog.TraceFormat("AddXLXSJGBYZZ0-InsXLXSJGBYZZ0-调价因素为空1-end", new object[0]);
                 }
                 else

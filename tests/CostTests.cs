@@ -223,6 +223,29 @@ namespace SalesQuote.Tests
             finally { Db.Exec("delete from XLXSTZYZ where XLXSTZYZ_JGBID=:p", "p", p); }
         }
 
+        [Fact]
+        public void RepricingAListAgainKeepsItsUnitFactorsConvertedOnce()
+        {
+            // a list quoted by the km with a fixed-amount factor JZ06 of 5000 a km; its line is sold by the metre: 5 a metre
+            string p = Db.UniquePrefix("JJ");
+            Db.Exec("insert into XLXSJGB (XLXSJGB_JGBID,XLXSJGB_JGBMC,XLXSJGB_MXBH,XLXSJGB_TJYS,XLXSJGB_YXQS) values (:p,:p,'JGE','0','2020-01-01')", "p", p);
+            Db.Exec("insert into XLXSJGBMX (XLXSJGBMX_JGBID,XLXSJGBMX_XH,XLXSJGBMX_XLXHID,XLXSJGBMX_XLGGID,XLXSJGBMX_XLBZID,XLXSJGBMX_DYDJID,XLXSJGBMX_JLDW,"
+                + "XLXSJGBMX_WSJJ,XLXSJGBMX_HSJJ) values (:p,1,:p,'3*10',' ',' ','M',10,10)", "p", p);
+            Db.Exec("insert into XLXSTZYZ (XLXSTZYZ_YZID,XLXSTZYZ_YZMC,XLXSTZYZ_MXBH,XLXSTZYZ_JJFS,XLXSTZYZ_TJYZID,XLXSTZYZ_TJYS,XLXSTZYZ_JGBID)"
+                + " values ('JZ06',:p,'JZJ','JJ','JZ06',' ',:p)", "p", p);
+            Db.Exec("insert into XLXSJGBYZ (XLXSJGBYZ_JGBID,XLXSJGBYZ_YZID) values (:p,'JZ06')", "p", p);
+            Db.Exec("insert into XLXSJGBYZZ (XLXSJGBYZZ_JGBID,XLXSJGBYZZ_YZID,XLXSJGBYZZ_YZZ) values (:p,'JZ06',5000)", "p", p);
+            try
+            {
+                for (int run = 1; run <= 2; run++)
+                {
+                    BraraRia.SalesQuote.PriceFactorList.DoCPJJ(Db.Erp, "JGE", p, true, 2, "", WebPage.UserId, "Admin", "KM");
+                    Assert.Equal(5.0, Db.Num(Db.Value("select XLXSJGBYZZ0_YZZ06 from XLXSJGBYZZ0 where XLXSJGBYZZ0_JGBID=:p", "p", p)), 4);
+                }
+            }
+            finally { Db.Exec("delete from XLXSTZYZ where XLXSTZYZ_JGBID=:p", "p", p); }
+        }
+
         // ---- job 4: exceptions ----
 
         [Fact]
