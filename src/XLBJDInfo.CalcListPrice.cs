@@ -1681,12 +1681,9 @@ namespace BraraRia.SalesQuote
                         }
                         else if (bidCategory.QuoteBaseMaterialType.Trim().Equals("4"))
                         {
-                            if (dJGBBJJCL != 100)
-                            {
-                                // Inverse of type 4 marks up the reference amount: 10 × 10 × 1.1 =
-                                // 110.00.
-                                dBJJE = NumberUtils.RoundX((double)(quoteQuantity * dJGBBJ * (1 + dJGBBJJCL / 100)), 2);
-                            }
+                            // Inverse of type 4 marks up the reference amount: 10 × 10 × 1.1 =
+                            // 110.00.
+                            dBJJE = NumberUtils.RoundX((double)(quoteQuantity * dJGBBJ * (1 + dJGBBJJCL / 100)), 2);
                             dJGBBJJCE = NumberUtils.RoundX((double)(dJGBBJJCL * quoteQuantity * dJGBBJ / 100), 2);
                         }
 

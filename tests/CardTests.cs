@@ -475,6 +475,18 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void AMarkupRateOfAHundredDoublesTheListAmount()
+        {
+            // Rate type 4 marks the list amount up: 100 x 10 x (1 + 100%) = 2000, a price of 200 (XSTZCPBJ: the rate is editable).
+            Exec("update XLXSBJFL set XLXSBJFL_BJJCLLX = '4', XLXSBJFL_XSTZCPBJ = 'Y' where XLXSBJFL_BJFLID = :c", "c", Cat);
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            page.Post(new Dictionary<string, string> { { GridCell(0, "XLXSBJDMX_JGBBJJCL"), "100" } });
+            page.AssertNoError();
+            Assert.Equal(200, Cell(page, 0, "XLXSBJDMX_CPBJ"));
+        }
+
+        [Fact]
         public void TwoHeaderFactorChangesBeforeOneSaveBothPriceTheLine()
         {
             // Bill type P adds 4%, term F 2%.
