@@ -166,7 +166,7 @@ namespace BraraRia.SalesQuote
                 string sBJDXHList = "";
                 // "N" means only the checked rows are affected. Any other value leaves the list
                 // empty, which the calculation treats as all lines of the quote. Line numbers that
-                // are empty or "0" are skipped.
+                // are empty or "0" are skipped; if none is left, nothing is recalculated.
                 if (txtPLSZAll.Value.Trim().Equals("N"))
                 {
                     string[] sRaw = QuoteDetailGrid.CheckedRows.Split(',');
@@ -180,6 +180,8 @@ namespace BraraRia.SalesQuote
                         }
                     }
                     sBJDXHList = sBJDXHList.TrimEnd(',');
+                    if (sBJDXHList.Equals(""))
+                        return;
                 }
                 DoRefreshBJDYZClick(sBJDXHList, false);
             }
@@ -307,9 +309,10 @@ namespace BraraRia.SalesQuote
             string sBJDXHList = "";
             if (txtPLSZAll.Value.Trim().Equals("N"))
             {
-                // When the grid has no checkbox column or no rows are checked, nothing is changed.
-                // This prevents the empty list from meaning "all lines". Unlike the factor
-                // recalculation, "0" line numbers are not filtered out here.
+                // When the grid has no checkbox column, no rows are checked or none of them has a
+                // line number yet, nothing is changed. This prevents the empty list from meaning
+                // "all lines". Unlike the factor recalculation, "0" line numbers are not filtered
+                // out here.
                 bool bSFXZ = QuoteDetailGrid.CheckBox;
                 string sXZ = QuoteDetailGrid.CheckedRows;
                 if (!bSFXZ || string.IsNullOrEmpty(sXZ))
@@ -324,6 +327,8 @@ namespace BraraRia.SalesQuote
                     sBJDXHList = sBJDXHList + sXH + ",";
                 }
                 sBJDXHList = sBJDXHList.TrimEnd(',');
+                if (sBJDXHList.Equals(""))
+                    return;
                 
             }
             string sErrMsg;
@@ -375,6 +380,8 @@ namespace BraraRia.SalesQuote
                     sBJDXHList = sBJDXHList + sXH + ",";
                 }
                 sBJDXHList = sBJDXHList.TrimEnd(',');
+                if (sBJDXHList.Equals(""))
+                    return;
             }
 
             // 集团报价
@@ -475,6 +482,8 @@ namespace BraraRia.SalesQuote
                     sBJDXHList = sBJDXHList + sXH + ",";
                 }
                 sBJDXHList = sBJDXHList.TrimEnd(',');
+                if (sBJDXHList.Equals(""))
+                    return;
             }
             // 集团报价
             oSQL.Clear();

@@ -286,6 +286,29 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void RefreshesOnACheckedUnsavedLineLeaveTheSavedLines()
+        {
+            string id = SavedQuote(100, 10);
+            var page = new WebPage().Get(Card + "?XLXSBJD_BJDID=" + id);
+            page.Post(button: "btnEdit");
+            AddLine(page, "VV", "2*4", price: 50, quantity: 5);
+            // Only the new line is checked; it has no line number yet, so the factor, quantity and
+            // institution-price dialogs change no saved line.
+            var dialogs = new[]
+            {
+                new[] { "btnRefreshBJDYZ", "txtPLSZYZList", "BJ01|10|N,N,N" }, new[] { "btnRefreshBJSL", "txtBJSL", "20|N,N,N" },
+                new[] { "btnRefreshJGBBJTZ", "txtJGBBJTZ", "5|N,N,N" }, new[] { "btnRefreshJGBBJSC", "txtJGBBJTZ", "|N,N,N" }
+            };
+            foreach (var d in dialogs)
+            {
+                page.Post(new Dictionary<string, string> { { "QuoteDetailGrid$chk", "1" }, { d[1], d[2] }, { "txtPLSZAll", "N" } }, button: d[0]);
+                page.AssertNoError();
+                var line = Row("select * from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", id);
+                Assert.Equal(new[] { 100.0, 10, 100 }, new[] { Num(line["XLXSBJDMX_CPBJ"]), Num(line["XLXSBJDMX_BJSL"]), Num(line["XLXSBJDMX_JGBBJ"]) });
+            }
+        }
+
+        [Fact]
         public void TheCardOpensWhenAFactorHasNoLimits()
         {
             Exec("update XLXSTZYZ set XLXSTZYZ_TJBZDYZZ = null, XLXSTZYZ_TJBZXYZZ = null where XLXSTZYZ_YZID = 'BJ01'");
