@@ -514,8 +514,8 @@ namespace BraraRia.SalesQuote
                     SQL.Add("(");
                     SQL.Add(" select XLXSBJDYZZ0_BJDID as BJDID,XLXSBJDYZZ0_XH as XH,");
                     SQL.Add(" (");
-                    // Builds the same per-group sums as the first merge, but related JJ factors
-                    // are never tax-divided here. They fall to the additive branch.
+                    // Builds the same per-group sums as the first merge, related JJ factors
+                    // divided by (1 + tax rate) as there.
                     var lockedFirstFactorExpr = string.Format("XLXSBJDYZZ0_YZZ{0}", factorData.Tables[0].Rows[0]["XLXSBJFLYZ_YZID"].ToString().Trim().Replace("BJ", ""));
                     if (!factorData.Tables[0].Rows[0]["XLXSTZYZ_TYZZYZID"].ToString().Trim().Equals(""))
                     {
@@ -526,6 +526,8 @@ namespace BraraRia.SalesQuote
                                 lockedFirstFactorExpr += string.Format("*(1+XLXSBJDYZZ0_YZZ{0}/100.0)", relatedIds[index].Replace("BJ", ""));
                             else if (GetYZXXByYZID(relatedIds[index]).SettleMode == "KD")
                                 lockedFirstFactorExpr += string.Format("/(case when (1-XLXSBJDYZZ0_YZZ{0}/100.0)=0 then 1 else (1-XLXSBJDYZZ0_YZZ{0}/100.0) end)", relatedIds[index].Replace("BJ", ""));
+                            else if (GetYZXXByYZID(relatedIds[index]).SettleMode == "JJ" && !bjdhsbz && !noTaxRate)
+                                lockedFirstFactorExpr += string.Format("+ XLXSBJDYZZ0_YZZ{0}/ (1+" + taxRate.ToString() + ")", relatedIds[index].Replace("BJ", ""));
                             else
                                 lockedFirstFactorExpr = "(" + lockedFirstFactorExpr + string.Format("+XLXSBJDYZZ0_YZZ{0} )", relatedIds[index].Replace("BJ", ""));
                         }
@@ -549,6 +551,8 @@ namespace BraraRia.SalesQuote
                                         factorExpr += string.Format("*(1+XLXSBJDYZZ0_YZZ{0}/100.0)", relatedIds[relatedIndex].Replace("BJ", ""));
                                     else if (GetYZXXByYZID(relatedIds[relatedIndex]).SettleMode == "KD")
                                         factorExpr += string.Format("/(case when (1-XLXSBJDYZZ0_YZZ{0}/100.0)=0 then 1 else (1-XLXSBJDYZZ0_YZZ{0}/100.0) end)", relatedIds[relatedIndex].Replace("BJ", ""));
+                                    else if (GetYZXXByYZID(relatedIds[relatedIndex]).SettleMode == "JJ" && !bjdhsbz && !noTaxRate)
+                                        factorExpr += string.Format("+ XLXSBJDYZZ0_YZZ{0}/ (1+" + taxRate.ToString() + ")", relatedIds[relatedIndex].Replace("BJ", ""));
                                     else
                                         factorExpr = "(" + factorExpr + string.Format("+XLXSBJDYZZ0_YZZ{0} )", relatedIds[relatedIndex].Replace("BJ", ""));
                                 }
@@ -588,6 +592,8 @@ namespace BraraRia.SalesQuote
                                         factorExpr += string.Format("*(1+XLXSBJDYZZ0_YZZ{0}/100.0)", relatedIds[relatedIndex].Replace("BJ", ""));
                                     else if (GetYZXXByYZID(relatedIds[relatedIndex]).SettleMode == "KD")
                                         factorExpr += string.Format("/(case when (1-XLXSBJDYZZ0_YZZ{0}/100.0)=0 then 1 else (1-XLXSBJDYZZ0_YZZ{0}/100.0) end)", relatedIds[relatedIndex].Replace("BJ", ""));
+                                    else if (GetYZXXByYZID(relatedIds[relatedIndex]).SettleMode == "JJ" && !bjdhsbz && !noTaxRate)
+                                        factorExpr += string.Format("+ XLXSBJDYZZ0_YZZ{0}/ (1+" + taxRate.ToString() + ")", relatedIds[relatedIndex].Replace("BJ", ""));
                                     else
                                         factorExpr = "(" + factorExpr + string.Format("+XLXSBJDYZZ0_YZZ{0} )", relatedIds[relatedIndex].Replace("BJ", ""));
                                 }

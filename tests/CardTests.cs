@@ -510,6 +510,38 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void ALockedLineTakesARelatedAmountFactorWithoutTaxAsAnUnlockedOne()
+        {
+            // BJ01 takes BJ03's amount (JJ) with it, which a quote of list prices without tax takes without tax (BJU055 13%):
+            // 11.3 / 1.13 = 10%, a pre-adjustment price of 110 on the unlocked line and on the locked one.
+            Exec("update XLXSTZYZ set XLXSTZYZ_TYZZYZID = 'BJ03' where XLXSTZYZ_YZID = 'BJ01'");
+            Exec("update XLXSTZYZ set XLXSTZYZ_JJFS = 'JJ' where XLXSTZYZ_YZID = 'BJ03'");
+            Exec("insert into MODULEOPTION (MOMDID, MOCODE, MOVALUE) values (100860000, 'BJU055', '13')");
+            try
+            {
+                var page = NewQuote();
+                AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+                AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+                Save(page);
+                string id = page.Value("txtBJDID");
+                Exec("update XLXSBJDYZZ0 set XLXSBJDYZZ0_YZZ03 = 11.3 where XLXSBJDYZZ0_BJDID = :b", "b", id);
+                Exec("update XLXSBJD set XLXSBJD_JZBJHS = 'N' where XLXSBJD_BJDID = :b", "b", id);
+                Exec("update XLXSBJDMX set XLXSBJDMX_BJSDBZ = 'Y', XLXSBJDMX_JLDW = 'M' where XLXSBJDMX_BJDID = :b and XLXSBJDMX_XH = 2", "b", id);
+                page.Post(button: "btnEdit");
+                page.Post(new Dictionary<string, string> { { "txtBJSL", "10|N,N,N" }, { "txtPLSZAll", "Y" } }, button: "btnRefreshBJSL");
+                page.AssertNoError();
+                const string before = "select XLXSBJDMX_TZQCPBJ from XLXSBJDMX where XLXSBJDMX_BJDID = :b and XLXSBJDMX_XH = :x";
+                Assert.Equal(new[] { 110.0, 110 }, new[] { Num(Db.Value(before, "b", id, "x", 1)), Num(Db.Value(before, "b", id, "x", 2)) });
+            }
+            finally
+            {
+                Exec("delete from MODULEOPTION where MOMDID = 100860000 and MOCODE = 'BJU055'");
+                Exec("update XLXSTZYZ set XLXSTZYZ_JJFS = 'JD' where XLXSTZYZ_YZID = 'BJ03'");
+                Exec("update XLXSTZYZ set XLXSTZYZ_TYZZYZID = null where XLXSTZYZ_YZID = 'BJ01'");
+            }
+        }
+
+        [Fact]
         public void TwoHeaderFactorChangesBeforeOneSaveBothPriceTheLine()
         {
             // Bill type P adds 4%, term F 2%.
