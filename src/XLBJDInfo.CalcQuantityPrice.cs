@@ -95,7 +95,9 @@ namespace BraraRia.SalesQuote
                         // First pass. It sums the raw values of every column whose key appears
                         // among the values of dicTYZZYZIDXX. Keys are taken from the data field
                         // after its first five characters, so each data field must be at least
-                        // five characters long. Later passes read these sums through dicTYZZDJ.
+                        // five characters long. The second pass reads these sums through dicTYZZDJ;
+                        // the passes after it undo the factors from dicYZZ, the values the forward
+                        // pricing applies.
                         for (int iIndex = sConColumnsCount; iIndex < QuoteDetailGrid.Columns.Count - sAddColumnsCount; iIndex++)
                         {
                             string _sDataField = QuoteDetailGrid.Columns[iIndex].DataField;
@@ -198,13 +200,13 @@ namespace BraraRia.SalesQuote
                             if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JJ)"))
                             {
                                 //推荐因子、汇总增值因子（除发生分类增值因子）的除法
-                                if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
+                                if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
                                 {
-                                    dJDuQBJ += dicTYZZDJ[_sDataField.Substring(5)];
+                                    dJDuQBJ += dicYZZ[_sDataField.Substring(5)];
                                     //不包括发生分类
                                     if (!sFSYZ.Equals(_sDataField.Substring(5)))
                                     {
-                                        dFSSBJ += dicTYZZDJ[_sDataField.Substring(5)];
+                                        dFSSBJ += dicYZZ[_sDataField.Substring(5)];
                                     }
                                 }
                                 if (sFSYZ.Equals(_sDataField.Substring(5)))
@@ -237,69 +239,69 @@ namespace BraraRia.SalesQuote
                                     //除法
                                     if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG /= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG /= (1 + dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //不加
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(KD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG *= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG *= (1 - dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //乘法
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG *= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG *= (1 + dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG /= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG /= (1 - dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //相除
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG = HisXInSheSolJiaG / dicTYZZDJ[_sDataField.Substring(5)] * 100.0;
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG = HisXInSheSolJiaG / dicYZZ[_sDataField.Substring(5)] * 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
                                         {
                                             // A zero factor under "(MX)" or "(DX)" sets bJCError
                                             // and leaves the price unchanged. The solved factor is
                                             // then not written back at all.
-                                            if (dicTYZZDJ[_sDataField.Substring(5)] != 0)
-                                                HisXInSheSolJiaG /= dicTYZZDJ[_sDataField.Substring(5)];
+                                            if (dicYZZ[_sDataField.Substring(5)] != 0)
+                                                HisXInSheSolJiaG /= dicYZZ[_sDataField.Substring(5)];
                                             else
                                                 bJCError = true;
                                         }
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
                                         {
-                                            if (dicTYZZDJ[_sDataField.Substring(5)] != 0)
-                                                HisXInSheSolJiaG *= dicTYZZDJ[_sDataField.Substring(5)];
+                                            if (dicYZZ[_sDataField.Substring(5)] != 0)
+                                                HisXInSheSolJiaG *= dicYZZ[_sDataField.Substring(5)];
                                             else
                                                 bJCError = true;
                                         }
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(SX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
                                         {
                                             // "(SX)" changes direction with the sign of its rate,
                                             // so positive and negative rates are each undone by
                                             // the matching formula.
-                                            if (dicTYZZDJ[_sDataField.Substring(5)] >= 0)
+                                            if (dicYZZ[_sDataField.Substring(5)] >= 0)
                                             {
-                                                HisXInSheSolJiaG *= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                                HisXInSheSolJiaG *= (1 - dicYZZ[_sDataField.Substring(5)] / 100.0);
                                             }
                                             else
                                             {
-                                                HisXInSheSolJiaG /= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                                HisXInSheSolJiaG /= (1 + dicYZZ[_sDataField.Substring(5)] / 100.0);
                                             }
                                         }
                                     }
@@ -326,63 +328,63 @@ namespace BraraRia.SalesQuote
                                     //除法
                                     if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG /= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG /= (1 + dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //不加
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(KD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG *= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG *= (1 - dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //乘法
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG *= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG *= (1 + dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG /= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG /= (1 - dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //相除
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG = HisXInSheSolJiaG / dicTYZZDJ[_sDataField.Substring(5)] * 100.0;
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG = HisXInSheSolJiaG / dicYZZ[_sDataField.Substring(5)] * 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                         {
-                                            if (dicTYZZDJ[_sDataField.Substring(5)] != 0)
-                                                HisXInSheSolJiaG /= dicTYZZDJ[_sDataField.Substring(5)];
+                                            if (dicYZZ[_sDataField.Substring(5)] != 0)
+                                                HisXInSheSolJiaG /= dicYZZ[_sDataField.Substring(5)];
                                             else
                                                 bJCError = true;
                                         }
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                         {
-                                            if (dicTYZZDJ[_sDataField.Substring(5)] != 0)
-                                                HisXInSheSolJiaG *= dicTYZZDJ[_sDataField.Substring(5)];
+                                            if (dicYZZ[_sDataField.Substring(5)] != 0)
+                                                HisXInSheSolJiaG *= dicYZZ[_sDataField.Substring(5)];
                                             else
                                                 bJCError = true;
                                         }
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(SX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                         {
-                                            if (dicTYZZDJ[_sDataField.Substring(5)] >= 0)
+                                            if (dicYZZ[_sDataField.Substring(5)] >= 0)
                                             {
-                                                HisXInSheSolJiaG *= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                                HisXInSheSolJiaG *= (1 - dicYZZ[_sDataField.Substring(5)] / 100.0);
                                             }
                                             else
                                             {
-                                                HisXInSheSolJiaG /= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                                HisXInSheSolJiaG /= (1 + dicYZZ[_sDataField.Substring(5)] / 100.0);
                                             }
                                         }
                                     }
@@ -410,48 +412,48 @@ namespace BraraRia.SalesQuote
                                     // stripped 110 against base 100 gives (110/100-1)*100 = 10.
                                     if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(JD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                             dOne = (HisXInSheSolJiaG / dZZJGBJ - 1) * 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(KD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                             dOne = (1 - dZZJGBJ / HisXInSheSolJiaG) * 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(DD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                             dOne = (dZZJGBJ / HisXInSheSolJiaG - 1) * 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(MD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                             dOne = (HisXInSheSolJiaG / dZZJGBJ - 1) * 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(MP)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                             dOne = HisXInSheSolJiaG / dZZJGBJ * 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(MX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                         {
                                             dOne = HisXInSheSolJiaG / dZZJGBJ;
                                         }
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(DX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                         {
                                             dOne = dZZJGBJ / HisXInSheSolJiaG;
                                         }
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(SX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                         {
-                                            if (dicTYZZDJ[sFSYZID] >= 0)
+                                            if (dicYZZ[sFSYZID] >= 0)
                                             {
                                                 dOne = (1 - dZZJGBJ / HisXInSheSolJiaG) * 100.0;
                                             }
@@ -491,40 +493,40 @@ namespace BraraRia.SalesQuote
 
                                     if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG *= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG *= (1 + dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(KD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG /= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG /= (1 - dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG /= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG /= (1 + dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG *= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG *= (1 - dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG *= dicTYZZDJ[_sDataField.Substring(5)] / 100.0;
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG *= dicYZZ[_sDataField.Substring(5)] / 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG *= dicTYZZDJ[_sDataField.Substring(5)];
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG *= dicYZZ[_sDataField.Substring(5)];
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
                                         {
-                                            if (dicTYZZDJ[_sDataField.Substring(5)] != 0)
-                                                HisXInSheSolJiaG /= dicTYZZDJ[_sDataField.Substring(5)];
+                                            if (dicYZZ[_sDataField.Substring(5)] != 0)
+                                                HisXInSheSolJiaG /= dicYZZ[_sDataField.Substring(5)];
                                             else
                                                 bJCError = true;
                                         }
@@ -532,12 +534,12 @@ namespace BraraRia.SalesQuote
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(SX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)))
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
                                         {
-                                            if (dicTYZZDJ[_sDataField.Substring(5)] >= 0)
-                                                HisXInSheSolJiaG /= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                            if (dicYZZ[_sDataField.Substring(5)] >= 0)
+                                                HisXInSheSolJiaG /= (1 - dicYZZ[_sDataField.Substring(5)] / 100.0);
                                             else
-                                                HisXInSheSolJiaG *= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                                HisXInSheSolJiaG *= (1 + dicYZZ[_sDataField.Substring(5)] / 100.0);
                                         }
                                     }
                                     string sTempFDM = _sDataField.Replace("TZYZ_", "");
@@ -564,63 +566,63 @@ namespace BraraRia.SalesQuote
                                     //除法
                                     if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(JD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG /= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG /= (1 + dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //不加
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(KD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG *= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG *= (1 - dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //乘法
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG *= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG *= (1 + dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG /= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG /= (1 - dicYZZ[_sDataField.Substring(5)] / 100.0);
                                     }
                                     //相除
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG = HisXInSheSolJiaG / dicTYZZDJ[_sDataField.Substring(5)] * 100.0;
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                            HisXInSheSolJiaG = HisXInSheSolJiaG / dicYZZ[_sDataField.Substring(5)] * 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                         {
-                                            if (dicTYZZDJ[_sDataField.Substring(5)] != 0)
-                                                HisXInSheSolJiaG /= dicTYZZDJ[_sDataField.Substring(5)];
+                                            if (dicYZZ[_sDataField.Substring(5)] != 0)
+                                                HisXInSheSolJiaG /= dicYZZ[_sDataField.Substring(5)];
                                             else
                                                 bJCError = true;
                                         }
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(DX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                         {
-                                            if (dicTYZZDJ[_sDataField.Substring(5)] != 0)
-                                                HisXInSheSolJiaG *= dicTYZZDJ[_sDataField.Substring(5)];
+                                            if (dicYZZ[_sDataField.Substring(5)] != 0)
+                                                HisXInSheSolJiaG *= dicYZZ[_sDataField.Substring(5)];
                                             else
                                                 bJCError = true;
                                         }
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(SX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
+                                        if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
                                         {
-                                            if (dicTYZZDJ[_sDataField.Substring(5)] >= 0)
+                                            if (dicYZZ[_sDataField.Substring(5)] >= 0)
                                             {
-                                                HisXInSheSolJiaG *= (1 - dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                                HisXInSheSolJiaG *= (1 - dicYZZ[_sDataField.Substring(5)] / 100.0);
                                             }
                                             else
                                             {
-                                                HisXInSheSolJiaG /= (1 + dicTYZZDJ[_sDataField.Substring(5)] / 100.0);
+                                                HisXInSheSolJiaG /= (1 + dicYZZ[_sDataField.Substring(5)] / 100.0);
                                             }
                                         }
                                     }
@@ -644,48 +646,48 @@ namespace BraraRia.SalesQuote
                                 {
                                     if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(JD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                             dOne = (HisXInSheSolJiaG / dZZJGBJ - 1) * 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(KD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                             dOne = (1 - dZZJGBJ / HisXInSheSolJiaG) * 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(DD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                             dOne = (dZZJGBJ / HisXInSheSolJiaG - 1) * 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(MD)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                             dOne = (HisXInSheSolJiaG / dZZJGBJ - 1) * 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(MP)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                             dOne = HisXInSheSolJiaG / dZZJGBJ * 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(MX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                         {
                                             dOne = HisXInSheSolJiaG / dZZJGBJ;
                                         }
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(DX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                         {
                                             dOne = dZZJGBJ / HisXInSheSolJiaG;
                                         }
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(SX)"))
                                     {
-                                        if (dicTYZZDJ.ContainsKey(sFSYZID))
+                                        if (dicYZZ.ContainsKey(sFSYZID))
                                         {
-                                            if (dicTYZZDJ[sFSYZID] >= 0)
+                                            if (dicYZZ[sFSYZID] >= 0)
                                             {
                                                 dOne = (1 - dZZJGBJ / HisXInSheSolJiaG) * 100.0;
                                             }

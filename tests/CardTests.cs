@@ -42,6 +42,8 @@ namespace SalesQuote.Tests
         {
             foreach (string factor in headerFactors)
                 Exec("update XLXSTZYZ set XLXSTZYZ_TJYS = ' ', XLXSTZYZ_JGBID = null where XLXSTZYZ_YZID = :y", "y", factor);
+            foreach (string factor in modeFactors)
+                Exec("update XLXSTZYZ set XLXSTZYZ_JJFS = 'JD', XLXSTZYZ_BJSDTZFSYZZ = null where XLXSTZYZ_YZID = :y", "y", factor);
             const string mine = "(select XLXSBJD_BJDID from XLXSBJD where XLXSBJD_BJFLID = :c)";
             Exec("delete from XLXSBJDYZZ0 where XLXSBJDYZZ0_BJDID in " + mine, "c", Cat);
             Exec("delete from XLXSBJDMX where XLXSBJDMX_BJDID in " + mine, "c", Cat);
@@ -660,6 +662,19 @@ namespace SalesQuote.Tests
             Assert.Equal(1050, Amount(page.Value("txtBJDID")));
         }
 
+        [Fact]
+        public void ATypedPriceSolvesTheMarkedFactorPastTheOthers()
+        {
+            // BJ01 is solved back from a typed price; BJ02 adds 10%: 132 = 100 x 1.2 x 1.1 gives BJ01 20.
+            Factor("BJ01", "JD", solved: "Y");
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            page.Post(new Dictionary<string, string> { { GridCell(0, "TZYZ_BJ02"), "10" } });
+            page.Post(new Dictionary<string, string> { { GridCell(0, "XLXSBJDMX_CPBJ"), "132" } });
+            page.AssertNoError();
+            Assert.Equal(20, Cell(page, 0, "TZYZ_BJ01"));
+        }
+
 
         #endregion
 
@@ -701,6 +716,16 @@ namespace SalesQuote.Tests
             string id = page.Value("txtBJDID");
             Assert.Equal(1, Count("select count(*) from XLXSBJD where XLXSBJD_BJDID = :b", "b", id));
             return id;
+        }
+
+        /// <summary>The seed's factors this test gave another pricing mode; Dispose puts back 'JD', not solved.</summary>
+        readonly List<string> modeFactors = new List<string>();
+
+        /// <summary>Gives factor the pricing mode jjfs (JD, MD, JJ ...); solved "Y" makes it the factor a typed price is solved back into.</summary>
+        void Factor(string factor, string jjfs, string solved = "N")
+        {
+            modeFactors.Add(factor);
+            Exec("update XLXSTZYZ set XLXSTZYZ_JJFS = :m, XLXSTZYZ_BJSDTZFSYZZ = :s where XLXSTZYZ_YZID = :y", "m", jjfs, "s", solved, "y", factor);
         }
 
         /// <summary>The seed's factors this test made header factors; Dispose puts their blank condition back.</summary>
