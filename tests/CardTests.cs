@@ -675,6 +675,20 @@ namespace SalesQuote.Tests
             Assert.Equal(20, Cell(page, 0, "TZYZ_BJ01"));
         }
 
+        [Fact]
+        public void ATypedPriceSolvesAMinusFactorToItsRateWhenAmountsComeFirst()
+        {
+            // BJ01, the category's first factor, is an amount, so amounts go in before the rates. BJ02 takes its
+            // percentage off and is solved back: 90 = 100 x (1 - 10%) gives 10.
+            Factor("BJ01", "JJ");
+            Factor("BJ02", "MD", solved: "Y");
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            page.Post(new Dictionary<string, string> { { GridCell(0, "XLXSBJDMX_CPBJ"), "90" } });
+            page.AssertNoError();
+            Assert.Equal(10, Cell(page, 0, "TZYZ_BJ02"));
+        }
+
 
         #endregion
 
