@@ -662,7 +662,7 @@ namespace BraraRia.SalesQuote
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(MD)"))
                                     {
                                         if (dicYZZ.ContainsKey(sFSYZID))
-                                            dOne = (HisXInSheSolJiaG / dZZJGBJ - 1) * 100.0;
+                                            dOne = (1 - HisXInSheSolJiaG / dZZJGBJ) * 100.0;
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(sFSYZID + "|" + sTJYZID + "(MP)"))
                                     {

@@ -676,6 +676,18 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void ATypedPriceSolvesAMinusFactorToItsRate()
+        {
+            // BJ01 takes its percentage off the price and is solved back: 90 = 100 x (1 - 10%) gives BJ01 10.
+            Factor("BJ01", "MD", solved: "Y");
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            page.Post(new Dictionary<string, string> { { GridCell(0, "XLXSBJDMX_CPBJ"), "90" } });
+            page.AssertNoError();
+            Assert.Equal(10, Cell(page, 0, "TZYZ_BJ01"));
+        }
+
+        [Fact]
         public void ATypedPriceSolvesAMinusFactorToItsRateWhenAmountsComeFirst()
         {
             // BJ01, the category's first factor, is an amount, so amounts go in before the rates. BJ02 takes its
