@@ -72,7 +72,9 @@ namespace BraraRia.SalesQuote
                 //计量公式.
                 //用价格修饰,并约束变价范围.            
 				//初始化需要用到的Dictionary
-                if (!sFSYZ.Equals(""))
+                // A factor is solved only when one is marked for it and the category has no
+                // calculation rule; otherwise the else below records the rate of change.
+                if (!sFSYZ.Equals("") && XLBJDUtils.GetQuoteCalcRule(e.MasterDataSet["CategoryCombo"].Trim()).Equals(""))
                 {
                     // The quote category selected on the master record picks both the calculation
                     // rule and the order in which factors are applied.
@@ -728,9 +730,9 @@ namespace BraraRia.SalesQuote
                 }
                 else
                 {
-                    // When a quote calculation rule is configured for the category, no factor is
-                    // solved for. Only the rate of change against the pre-adjustment price is
-                    // recorded.
+                    // When no factor is marked to be solved, or a quote calculation rule is
+                    // configured for the category, no factor is solved for. Only the rate of
+                    // change against the pre-adjustment price is recorded.
                     double dTZQCPBJ = BraraRia.N_MISPRO.Utility.CMISproConvert.StrToFloat(e.RowData["XLXSBJDMX_TZQCPBJ"].ToString().Trim(), 0);
                     //投资比率
                     double dTZBL = 0;

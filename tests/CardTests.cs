@@ -701,6 +701,20 @@ namespace SalesQuote.Tests
             Assert.Equal(10, Cell(page, 0, "TZYZ_BJ02"));
         }
 
+        [Fact]
+        public void ATypedPriceUnderACategoryFormulaKeepsItsChangeAgainstTheFormulaPrice()
+        {
+            // The category prices by formula, so a typed price solves no factor: 110 against the formula's 100 is kept as +10%.
+            Exec("update XLXSBJFL set XLXSBJFL_TZQCPBJGS = 'JGBBJ' where XLXSBJFL_BJFLID = :c", "c", Cat);
+            Factor("BJ01", "JD", solved: "Y");
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            page.Post(new Dictionary<string, string> { { GridCell(0, "XLXSBJDMX_CPBJ"), "110" } });
+            Save(page);
+            var line = Row("select * from XLXSBJDMX where XLXSBJDMX_BJDID = :b", "b", page.Value("txtBJDID"));
+            Assert.Equal(new[] { 100.0, 10 }, new[] { Num(line["XLXSBJDMX_TZQCPBJ"]), Num(line["XLXSBJDMX_TZCPBJ"]) });
+        }
+
 
         #endregion
 
