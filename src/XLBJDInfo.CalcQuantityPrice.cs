@@ -265,15 +265,20 @@ namespace BraraRia.SalesQuote
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
                                     {
                                         if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG = HisXInSheSolJiaG / dicYZZ[_sDataField.Substring(5)] * 100.0;
+                                        {
+                                            if (dicYZZ[_sDataField.Substring(5)] != 0)
+                                                HisXInSheSolJiaG = HisXInSheSolJiaG / dicYZZ[_sDataField.Substring(5)] * 100.0;
+                                            else
+                                                bJCError = true;
+                                        }
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
                                     {
                                         if (dicYZZ.ContainsKey(_sDataField.Substring(5)))
                                         {
-                                            // A zero factor under "(MX)" or "(DX)" sets bJCError
-                                            // and leaves the price unchanged. The solved factor is
-                                            // then not written back at all.
+                                            // A zero factor under "(MP)", "(MX)" or "(DX)" sets
+                                            // bJCError and leaves the price unchanged. The solved
+                                            // factor is then not written back at all.
                                             if (dicYZZ[_sDataField.Substring(5)] != 0)
                                                 HisXInSheSolJiaG /= dicYZZ[_sDataField.Substring(5)];
                                             else
@@ -354,7 +359,12 @@ namespace BraraRia.SalesQuote
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
                                     {
                                         if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG = HisXInSheSolJiaG / dicYZZ[_sDataField.Substring(5)] * 100.0;
+                                        {
+                                            if (dicYZZ[_sDataField.Substring(5)] != 0)
+                                                HisXInSheSolJiaG = HisXInSheSolJiaG / dicYZZ[_sDataField.Substring(5)] * 100.0;
+                                            else
+                                                bJCError = true;
+                                        }
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
                                     {
@@ -592,7 +602,12 @@ namespace BraraRia.SalesQuote
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MP)"))
                                     {
                                         if (dicYZZ.ContainsKey(_sDataField.Substring(5)) && !sFSYZID.Equals(_sDataField.Substring(5)))
-                                            HisXInSheSolJiaG = HisXInSheSolJiaG / dicYZZ[_sDataField.Substring(5)] * 100.0;
+                                        {
+                                            if (dicYZZ[_sDataField.Substring(5)] != 0)
+                                                HisXInSheSolJiaG = HisXInSheSolJiaG / dicYZZ[_sDataField.Substring(5)] * 100.0;
+                                            else
+                                                bJCError = true;
+                                        }
                                     }
                                     else if (e.MasterDataSet["BjdFactorBox"].Contains(_sDataField.Substring(5) + "|" + _sHeaderText + "(MX)"))
                                     {

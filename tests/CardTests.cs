@@ -702,6 +702,21 @@ namespace SalesQuote.Tests
         }
 
         [Fact]
+        public void ATypedPriceOverABlankPercentOfFactorLeavesTheSolvedAmount()
+        {
+            // BJ12 prices at a percentage of the price and is blank on the line: no amount BJ01 gives 120, so BJ01 is not rewritten.
+            Factor("BJ01", "JJ", solved: "Y");
+            Factor("BJ12", "MP");
+            Exec("insert into XLXSBJFLYZ (XLXSBJFLYZ_BJFLID, XLXSBJFLYZ_YZID) values (:c, 'BJ12')", "c", Cat);
+            var page = NewQuote();
+            AddLine(page, "YJV", "3*95", price: 100, quantity: 10);
+            page.Post(new Dictionary<string, string> { { GridCell(0, "TZYZ_BJ01"), "5" } });
+            page.Post(new Dictionary<string, string> { { GridCell(0, "XLXSBJDMX_CPBJ"), "120" } });
+            page.AssertNoError();
+            Assert.Equal(5, Cell(page, 0, "TZYZ_BJ01"));
+        }
+
+        [Fact]
         public void ATypedPriceUnderACategoryFormulaKeepsItsChangeAgainstTheFormulaPrice()
         {
             // The category prices by formula, so a typed price solves no factor: 110 against the formula's 100 is kept as +10%.
